@@ -1,0 +1,710 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+	public partial class BetterListView
+	{
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			if(!IsUpdating) {
+				ContextMenuStrip contextMenu = null;
+				InteractionState state = SelectionState;
+				SelectionTarget focusTarget = SelectionAnchor;
+				SelectionState selection = SelectionResult;
+				BetterListViewSelectionChangeMode changeMode = BetterListViewSelectionChangeMode.Undefined;
+				BetterListViewHitTestInfo hitTest = HitTest(e.Location);
+
+				ResetCursor();
+
+				// A first click clears dragInProgress, which OnDoubleClick checks before doing
+				// anything.
+				if(e.Clicks == 1) {
+					lastClickTime = DateTime.Now;
+					dragInProgress = false;
+				}
+
+				if(state.a == BetterListViewState.Normal) {
+					if(ColumnHeaderBounds.Contains(e.Location) && e.Button == MouseButtons.Right && ContextMenuStripColumns != null) {
+						contextMenu = ContextMenuStripColumns;
+					}
+					else if(BoundsContent.Contains(e.Location) && e.Button == MouseButtons.Right && ContextMenuStrip != null) {
+						// A right click in empty content with a menu attached clears the selection
+						// and keeps only selection.c.
+						selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.c);
+						contextMenu = ContextMenuStrip;
+					}
+				}
+
+				if(state.a == BetterListViewState.ColumnSelection) {
+					// A header action runs only when the release is over the same header that was
+					// pressed; otherwise the header is just redrawn.
+					if(object.ReferenceEquals(hitTest.ColumnHeader, state.c.b)) {
+						BetterListViewColumnHeaderStyle headerStyle = hitTest.ColumnHeader.h(this);
+						if(headerStyle == BetterListViewColumnHeaderStyle.Clickable || headerStyle == BetterListViewColumnHeaderStyle.Sortable || headerStyle == BetterListViewColumnHeaderStyle.Unsortable) {
+							DoDefaultAction(state.c.b, e.Button == MouseButtons.Middle);
+						}
+						else {
+							this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+						}
+					}
+					else {
+						this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+					}
+				}
+
+				if(state.a == BetterListViewState.ColumnResize) {
+					// BeginUpdate and EndUpdate stay paired through try/finally even if an event
+					// handler throws.
+					try {
+						BeginUpdate();
+						ColumnResizeState resizeState = state.d;
+						// When resizeState.e is set, no width is applied, yet OnColumnWidthChanged
+						// is still raised.
+						if(!resizeState.e) {
+							resizeState.b.b(resizeState.d, BetterListViewColumnWidthChangeSource.ResizeMouse, false);
+							// Item measurements are reset only in Details view; other views only
+							// redraw.
+							if(View == BetterListViewView.Details) {
+								foreach(BetterListViewItem item in this) {
+									((IBetterListViewStateElement)item).l(global::ViewAction.b);
+								}
+								this.l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+							}
+							else {
+								this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+							}
+						}
+						OnColumnWidthChanged(new BetterListViewColumnWidthChangedEventArgs(state.d.b, BetterListViewColumnWidthChangeSource.ResizeMouse));
+					}
+					finally {
+						EndUpdate(true);
+					}
+				}
+
+				if(state.a == BetterListViewState.ColumnReorder) {
+					ColumnReorderState reorderState = state.e;
+					Rectangle headerBounds = ColumnHeaderBounds;
+					BetterListViewColumnHeader column = reorderState.d;
+					BetterListViewColumnHeaderBounds columnBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)column).o;
+					Point origin = ContentOrigin;
+					BetterListViewColumnHeader targetColumn;
+					BetterListViewHitPart hitPart;
+					// X is clamped to the header strip so a release left or right of the headers
+					// still hits a column. Y is pinned to the dragged column's row, offset by the
+					// content origin, so only X picks the target.
+					GetColumnHeaderAt(new Point(Math.Min(Math.Max(e.X, headerBounds.Left), headerBounds.Left + columnLayout.b - 1), columnBounds.BoundsOuter.Top + origin.Y), out targetColumn, out hitPart);
+					if(targetColumn != null) {
+						BetterListViewColumnReorderedEventArgs reorderedArgs = null;
+						try {
+							BeginUpdate();
+							int indexFrom = reorderState.d.Index;
+							// Dropping on the right part of a header inserts after it, so a target
+							// at index 2 gives indexTo 3.
+							int indexTo = (hitPart & BetterListViewHitPart.Right) == BetterListViewHitPart.Right ? targetColumn.Index + 1 : targetColumn.Index;
+							BetterListViewColumnReorderEventArgs reorderArgs = new BetterListViewColumnReorderEventArgs(column, indexFrom, indexTo);
+							OnColumnReorder(reorderArgs);
+							// In Custom mode, or when a handler cancels, only OnColumnReorder is
+							// raised and no columns move.
+							if(ColumnReorderMode != BetterListViewColumnReorderMode.Custom && !reorderArgs.Cancel) {
+								ReorderColumns(indexFrom, indexTo, ColumnReorderMode == BetterListViewColumnReorderMode.Enabled ? BetterListViewColumnReorderOptions.ReorderItems : BetterListViewColumnReorderOptions.None);
+								reorderedArgs = new BetterListViewColumnReorderedEventArgs(column, indexFrom, indexTo);
+							}
+						}
+						finally {
+							EndUpdate(true);
+						}
+						// OnColumnReordered fires after EndUpdate, so handlers see the finished
+						// reorder.
+						if(reorderedArgs != null) {
+							OnColumnReordered(reorderedArgs);
+						}
+					}
+					// The reorder state is disposed and replaced even when no target column was
+					// found.
+					reorderState.Dispose();
+					state.e = global::ColumnReorderState.zs;
+					this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				}
+
+				if(state.a == BetterListViewState.GroupBeforeExpand && (hitTest.Locations & BetterListViewHitTestLocations.GroupExpandButton) == BetterListViewHitTestLocations.GroupExpandButton) {
+					try {
+						BeginUpdate();
+						BetterListViewGroup group = hitTest.Group;
+						group.IsExpanded = !group.IsExpanded;
+					}
+					finally {
+						EndUpdate(true);
+					}
+				}
+
+				// A group header reacts only when press and release hit the same group.
+				if(state.a == BetterListViewState.GroupBeforeSelection && (hitTest.Locations & BetterListViewHitTestLocations.Group) == BetterListViewHitTestLocations.Group && object.ReferenceEquals(hitTest.Group, lastHitTest.Group)) {
+					changeMode = BetterListViewSelectionChangeMode.MouseButton;
+					if((GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.MouseSelect) == BetterListViewGroupHeaderBehavior.MouseSelect) {
+						SelectionFlags flags = global::SelectionFlags.h;
+						if((GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.MouseFocus) == BetterListViewGroupHeaderBehavior.MouseFocus) {
+							flags |= global::SelectionFlags.b;
+						}
+						this.ComputeSelectionChange(hitTest.Group, (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, flags, BetterListViewSelectionChangeMode.MouseButton, ref selection, ref focusTarget);
+					}
+					else if((GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.MouseFocus) == BetterListViewGroupHeaderBehavior.MouseFocus) {
+						focusTarget = new SelectionTarget(hitTest.Group);
+					}
+				}
+
+				// A check box toggles only when press and release hit the same displayed item with
+				// the left button.
+				if(state.a == BetterListViewState.ItemBeforeCheckMouse && object.ReferenceEquals(hitTest.ItemDisplay, lastHitTest.ItemDisplay)) {
+					ItemCheckData checkData = state.f;
+					if(e.Button == MouseButtons.Left && (hitTest.Locations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox && checkData.b.Contains(hitTest.ItemDisplay)) {
+						BetterListViewSubItem checkSubItem = checkData.a;
+						try {
+							BeginUpdate();
+							// Checking a selected item applies the change to every selected item;
+							// checking an unselected one changes only that item.
+							if(checkSubItem.Item.Selected) {
+								this.SelectionFlags(checkSubItem, SelectedItems, BetterListViewCheckStateChangeMode.Mouse);
+							}
+							else {
+								BetterListViewItem[] checkItems = new BetterListViewItem[] { checkSubItem.Item };
+								this.SelectionFlags(checkSubItem, new BetterListViewItemCollection((IEnumerable<BetterListViewItem>)checkItems), BetterListViewCheckStateChangeMode.Mouse);
+							}
+						}
+						finally {
+							EndUpdate(true);
+						}
+						this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+					}
+				}
+
+				if(state.a == BetterListViewState.GroupBeforeSelection || state.a == BetterListViewState.ItemBeforeSelection || state.a == BetterListViewState.ItemSelection || state.a == BetterListViewState.ItemBeforeDrag || state.a == BetterListViewState.ItemBeforeLabelEdit) {
+					if(Activation == ItemActivation.OneClick && e.Button == MouseButtons.Left && e.Clicks == 1 && hitTest.ItemSelection != null) {
+						// One-click activation needs the release at exactly the press point, with
+						// no DoubleClickSize tolerance.
+						if(e.Location.X == state.h.a.X && e.Location.Y == state.h.a.Y) {
+							BetterListViewItemActivateEventArgs activateArgs = new BetterListViewItemActivateEventArgs(hitTest.ItemSelection, BetterListViewItemActivationSource.Mouse);
+							try {
+								BeginUpdate();
+								// The state is set to Normal before OnItemActivate, so the handler
+								// sees no pending interaction.
+								state.a = BetterListViewState.Normal;
+								this.SetSelectionState(state);
+								OnItemActivate(activateArgs);
+							}
+							finally {
+								EndUpdate(true);
+							}
+						}
+					}
+
+					// && binds tighter than ||. This means a left release outside drag selection,
+					// or a right release ending a drag selection.
+					if(e.Button == MouseButtons.Left && state.a != BetterListViewState.ItemSelection || e.Button == MouseButtons.Right && state.a == BetterListViewState.ItemSelection) {
+						if(hitTest.Group == null && object.ReferenceEquals(hitTest.ItemSelection, lastHitTest.ItemSelection)) {
+							Rectangle selectionRectangle = this.GetSelectionRectangle(e.Location);
+							BetterListViewItem hitItem = null;
+							int hitCount = 0;
+
+							// Hits are counted only among pinned display items from groupArea.a to
+							// groupArea.b inclusive. Without pinned items, hitCount stays 0 and
+							// hitItem stays null.
+							if(HasPinnedItems) {
+								Point offset = ItemPositionOffset;
+								for(int index = groupArea.a; index <= groupArea.b; index++) {
+									BetterListViewItem item = displayItems[index];
+									Rectangle itemBounds = ((IBetterListViewLayoutElementDisplayable)item).o.BoundsOuterExtended;
+									itemBounds.Offset(offset);
+									if(selectionRectangle.IntersectsWith(itemBounds)) {
+										hitItem = item;
+										hitCount++;
+									}
+								}
+							}
+
+							// Zero hits on plain content area clears the selection.
+							if(hitCount == 0 && hitTest.Locations == BetterListViewHitTestLocations.ContentArea) {
+								SelectedItemKeys = new BetterListViewItem[0];
+							}
+							else if(hitCount == 1 && (hitTest.Locations & BetterListViewHitTestLocations.ColumnHeader) != BetterListViewHitTestLocations.ColumnHeader && (hitTest.Locations & BetterListViewHitTestLocations.SubItemCheckBox) != BetterListViewHitTestLocations.SubItemCheckBox) {
+								bool singleClick = (LabelEditActivation & BetterListViewLabelEditActivation.SingleClick) == BetterListViewLabelEditActivation.SingleClick;
+								bool clickThrough = (LabelEditActivation & BetterListViewLabelEditActivation.ClickThrough) == BetterListViewLabelEditActivation.ClickThrough;
+								bool labelEditStarted = false;
+								BetterListViewSubItem editSubItem;
+
+								if(hitTest.SubItem != null) {
+									editSubItem = hitTest.SubItem;
+								}
+								else if(hitTest.ItemSelection != null) {
+									// A hit on the item but not on a sub-item edits the first
+									// sub-item.
+									editSubItem = hitTest.ItemSelection.SubItems[0];
+								}
+								else {
+									editSubItem = null;
+								}
+
+								bool canEdit = false;
+								// A label edit needs a plain left click and exactly one selected
+								// item.
+								if(LabelEdit && editSubItem != null && e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && selection.bh_.Count == 1) {
+									if(clickThrough || !SelectionState.b) {
+										BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)editSubItem.Item).o.Clone();
+										itemBounds.Offset(ItemPositionOffset);
+										if((hitTest.Locations & BetterListViewHitTestLocations.SubItem) == BetterListViewHitTestLocations.SubItem) {
+											if(hitTest.SubItem.Index == 0 && LabelEditCurrentState != BetterListViewLabelEditMode.None || hitTest.SubItem.Index != 0 && LabelEditDefaultState != BetterListViewLabelEditMode.None) {
+												canEdit = itemBounds.SubItemBounds[editSubItem.Index].BoundsCell.Contains(e.Location);
+												// Count is 1 here, so selectedKeys[0] is the only
+												// selected item.
+												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.bh_.Count];
+												selection.bh_.Keys.CopyTo(selectedKeys, 0);
+												canEdit &= object.ReferenceEquals(editSubItem.Item, selectedKeys[0]);
+											}
+										}
+										else if((hitTest.Locations & BetterListViewHitTestLocations.Item) == BetterListViewHitTestLocations.Item) {
+											if(LabelEditCurrentState != BetterListViewLabelEditMode.None) {
+												canEdit = itemBounds.SubItemBounds[0].BoundsCell.Contains(e.Location);
+												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.bh_.Count];
+												selection.bh_.Keys.CopyTo(selectedKeys, 0);
+												canEdit &= object.ReferenceEquals(hitTest.ItemSelection, selectedKeys[0]);
+											}
+										}
+									}
+								}
+
+								if(canEdit) {
+									// Editing starts at once in single-click mode. Otherwise it
+									// starts only when SelectionState.h.d holds the same items as
+									// the selection, so clicking an already selected item edits
+									// it.
+									if(singleClick || SelectionState.h.d.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>((IEnumerable<BetterListViewItem>)selection.bh_.Keys))) {
+										this.QueueLabelEdit(editSubItem, (LabelEditActivation & BetterListViewLabelEditActivation.Immediate) == BetterListViewLabelEditActivation.Immediate);
+										// The state is re-read after queuing, so the reset below
+										// works on the current state rather than the copy taken on
+										// entry.
+										state = SelectionState;
+										labelEditStarted = true;
+									}
+								}
+
+								if(!labelEditStarted && MultiSelect) {
+									SelectionFlags flags = global::SelectionFlags.h;
+									if(state.a == BetterListViewState.ItemBeforeDrag || state.a == BetterListViewState.ItemBeforeSelection) {
+										flags |= global::SelectionFlags.b;
+									}
+									if(state.a == BetterListViewState.ItemSelection) {
+										changeMode = BetterListViewSelectionChangeMode.MouseDragSelection;
+									}
+									else {
+										changeMode = BetterListViewSelectionChangeMode.MouseButton;
+									}
+									this.ComputeSelectionChange(hitItem, (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, flags, changeMode, ref selection, ref focusTarget);
+								}
+							}
+						}
+					}
+
+					if(e.Button == MouseButtons.Right) {
+						if((hitTest.Locations & BetterListViewHitTestLocations.Item) == BetterListViewHitTestLocations.Item) {
+							// A right click on a selected item keeps the selection and prefers the
+							// items menu, falling back to ContextMenuStrip.
+							if(hitTest.ItemDisplay != null && hitTest.ItemDisplay.Selected) {
+								if(ContextMenuStripItems != null) {
+									contextMenu = ContextMenuStripItems;
+								}
+								else {
+									contextMenu = ContextMenuStrip;
+								}
+							}
+							else {
+								// A right click on an unselected item clears the selection before
+								// the menu opens.
+								selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.c);
+								contextMenu = ContextMenuStrip;
+							}
+						}
+						else if((hitTest.Locations & BetterListViewHitTestLocations.Group) == BetterListViewHitTestLocations.Group && ContextMenuStripGroups != null) {
+							contextMenu = ContextMenuStripGroups;
+						}
+						else if(BoundsContent.Contains(e.Location) && ContextMenuStrip != null) {
+							selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.c);
+							contextMenu = ContextMenuStrip;
+						}
+					}
+
+					if(state.a == BetterListViewState.ItemSelection) {
+						this.RaiseSelectedItemsChanged(state.h.d);
+					}
+				}
+
+				// Every other state returns to Normal on release; label edit states survive it.
+				if(state.a != BetterListViewState.LabelEditInit && state.a != BetterListViewState.LabelEdit) {
+					state.a = BetterListViewState.Normal;
+				}
+
+				this.SetSelectionState(state);
+
+				// Focus is moved before selection, and neither is updated unless some branch set a
+				// change mode.
+				if(changeMode != BetterListViewSelectionChangeMode.Undefined) {
+					this.UpdateFocusedItem(focusTarget, changeMode);
+					this.UpdateSelection(selection, changeMode);
+				}
+
+				this.UpdateHitTest(HitTest());
+				RefreshView();
+
+				// The menu opens last, after selection, hit test and redraw are updated.
+				if(contextMenu != null) {
+					this.ArgumentChecks(contextMenu, PointToScreen(e.Location), ContextMenuStripPlacement);
+				}
+			}
+
+			// base is called even while the control is updating.
+			base.OnMouseUp(e);
+		}
+
+		protected override void OnDoubleClick(EventArgs e)
+		{
+			// A double click that ends a drag is dropped entirely, and base is not called.
+			if(dragInProgress) {
+				return;
+			}
+
+			MouseEventArgs mouseArgs = e as MouseEventArgs;
+			InteractionState state = SelectionState;
+			BetterListViewHitTestInfo hitTest = mouseArgs != null ? HitTest(mouseArgs.Location) : HitTestInfo;
+
+			// Keyboard-sourced, non-left, read-only or updating double clicks go only to base.
+			if(IsUpdating || ReadOnly || mouseArgs == null || mouseArgs.Button != MouseButtons.Left) {
+				base.OnDoubleClick(e);
+				return;
+			}
+
+			// A double click on a header border in Details view with items sizes that column from
+			// its header and content. It only applies within DoubleClickSize of the press point.
+			if(SelectionState.a == BetterListViewState.ColumnBeforeResize && (hitTest.Locations & BetterListViewHitTestLocations.ColumnHeaderBorder) == BetterListViewHitTestLocations.ColumnHeaderBorder && View == BetterListViewView.Details && Items.Count != 0) {
+				if(Math.Abs(mouseArgs.X - SelectionState.d.a.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.d.a.Y) <= SystemInformation.DoubleClickSize.Height) {
+					Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle> resizeStyles = new Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle>();
+					resizeStyles.Add(hitTest.ColumnHeader, BetterListViewColumnHeaderAutoResizeStyle.HeaderSize | BetterListViewColumnHeaderAutoResizeStyle.ColumnContent);
+					this.ApplyAutoResizeStyles(resizeStyles, 0, false);
+				}
+			}
+
+			if(SelectionState.a == BetterListViewState.ItemBeforeDrag || SelectionState.a == BetterListViewState.ItemBeforeLabelEdit || SelectionState.a == BetterListViewState.ItemBeforeSelection || SelectionState.a == BetterListViewState.ItemSelection) {
+				if((hitTest.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
+					if(Activation == ItemActivation.Standard || Activation == ItemActivation.TwoClick) {
+						if(Math.Abs(mouseArgs.X - SelectionState.h.a.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.h.a.Y) <= SystemInformation.DoubleClickSize.Height) {
+							BetterListViewItemActivateEventArgs activateArgs = new BetterListViewItemActivateEventArgs(hitTest.ItemSelection, BetterListViewItemActivationSource.Mouse);
+							state.a = BetterListViewState.Normal;
+							this.SetSelectionState(state);
+							OnItemActivate(activateArgs);
+						}
+					}
+				}
+			}
+
+			// base.OnDoubleClick is raised only over the content area; elsewhere the event is
+			// swallowed.
+			if((hitTest.Locations & BetterListViewHitTestLocations.ContentArea) == BetterListViewHitTestLocations.ContentArea) {
+				state.a = BetterListViewState.Normal;
+				this.SetSelectionState(state);
+				base.OnDoubleClick(e);
+			}
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			// Shift is the only modifier allowed; a wheel turn with Ctrl or Alt goes to base
+			// without scrolling.
+			if(!IsUpdating && !ReadOnly && (Control.ModifierKeys & ~Keys.Shift) == Keys.None) {
+				if(e.Delta != 0 && (HScrollBarVisible || VScrollBarVisible)) {
+					// One wheel notch reports a Delta of 120, so with MouseWheelScrollExtent 3 a
+					// forward notch gives -3. The sign is flipped so that rolling forward lowers
+					// the scroll position.
+					float scrollAmount = -e.Delta * MouseWheelScrollExtent / 120f;
+					bool vertical = LayoutItemsCurrent.OrientationVertical;
+
+					// Shift, or a hidden scroll bar on the preferred axis, flips the axis. The
+					// flip happens once, so Shift together with a hidden bar on the other axis
+					// lands on that hidden axis, and the clamp still applies.
+					if(Control.ModifierKeys == Keys.Shift || (vertical && !VScrollBarVisible || !vertical && !HScrollBarVisible)) {
+						vertical = !vertical;
+					}
+
+					if(vertical) {
+						int oldPosition = ScrollPositionVertical;
+						// The result is clamped to the range a scroll bar can reach through its
+						// own UI, Minimum to Maximum - LargeChange + 1. For example, Maximum 999
+						// and LargeChange 200 cap the position at 800. With SmallChange 16 and a
+						// scroll amount of -3, the position moves by -48 before clamping.
+						int newPosition = Math.Min(Math.Max(ScrollPositionVertical + (int)Math.Round((double)(VScrollBar.SmallChange * scrollAmount)), VScrollBar.Minimum), VScrollBar.Maximum - VScrollBar.LargeChange + 1);
+						if(newPosition != oldPosition) {
+							ScrollPositionVertical = newPosition;
+						}
+					}
+					else {
+						int oldPosition = ScrollPositionHorizontal;
+						int newPosition = Math.Min(Math.Max(ScrollPositionHorizontal + (int)Math.Round((double)(HScrollBar.SmallChange * scrollAmount)), HScrollBar.Minimum), HScrollBar.Maximum - HScrollBar.LargeChange + 1);
+						if(newPosition != oldPosition) {
+							ScrollPositionHorizontal = newPosition;
+						}
+					}
+				}
+			}
+
+			base.OnMouseWheel(e);
+		}
+
+		protected override void OnMouseCaptureChanged(EventArgs e)
+		{
+			InteractionState previousState = SelectionState;
+
+			// Losing capture during drag selection still raises the selection change.
+			if(previousState.a == BetterListViewState.ItemSelection) {
+				this.RaiseSelectedItemsChanged(SelectionState.h.d);
+			}
+
+			// The state resets to Normal, except during an item drag or a label edit.
+			if(SelectionState.a != BetterListViewState.ItemDrag && SelectionState.a != BetterListViewState.LabelEditInit && SelectionState.a != BetterListViewState.LabelEdit) {
+				InteractionState state = SelectionState;
+				state.a = BetterListViewState.Normal;
+				this.SetSelectionState(state);
+			}
+
+			base.OnMouseCaptureChanged(e);
+		}
+
+		private void ApplyCursorKind(CursorCatalog cursorKind)
+		{
+			switch(cursorKind) {
+				case global::CursorCatalog.a:
+					base.Cursor = Cursors.SizeAll;
+					return;
+				case global::CursorCatalog.b:
+					base.Cursor = Cursors.VSplit;
+					return;
+				case global::CursorCatalog.c:
+					base.Cursor = cursor;
+					return;
+				case global::CursorCatalog.d:
+					BetterListView.NativeMethods.SetCursor(BetterListView.NativeMethods.LoadCursor(0, 32649));
+					return;
+				default:
+					return;
+			}
+		}
+
+		[DefaultValue("")]
+		[Category("Accessibility")]
+		public new string AccessibleDefaultActionDescription {
+			get {
+				return base.AccessibleDefaultActionDescription;
+			}
+			set {
+				base.AccessibleDefaultActionDescription = value;
+			}
+		}
+
+		/// <summary>
+		/// DefaultValue only affects designer serialization and reset; it does not assign the
+		/// property.
+		/// </summary>
+		[DefaultValue("List Control")]
+		[Category("Accessibility")]
+		public new string AccessibleDescription {
+			get {
+				return base.AccessibleDescription;
+			}
+			set {
+				base.AccessibleDescription = value;
+			}
+		}
+
+		[DefaultValue("BetterListView")]
+		[Category("Accessibility")]
+		public new string AccessibleName {
+			get {
+				return base.AccessibleName;
+			}
+			set {
+				base.AccessibleName = value;
+			}
+		}
+
+		[Category("Accessibility")]
+		[DefaultValue(AccessibleRole.List)]
+		public new AccessibleRole AccessibleRole {
+			get {
+				return base.AccessibleRole;
+			}
+			set {
+				base.AccessibleRole = value;
+			}
+		}
+
+		/// <summary>
+		/// Per its description, this alignment applies when BackgroundImageLayout is None.
+		/// </summary>
+		[Description("Background image alignment; works with BackgroundImageLayout.None")]
+		[Category("Appearance")]
+		public ContentAlignment BackgroundImageAlignment {
+			get {
+				return backgroundImageAlignment;
+			}
+			set {
+				if(backgroundImageAlignment == value) {
+					return;
+				}
+				backgroundImageAlignment = value;
+				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+			}
+		}
+
+		[Description("Gets or sets the background image layout as defined in the System.Windows.Forms.ImageLayout enumeration.")]
+		[Category("Appearance")]
+		public override ImageLayout BackgroundImageLayout {
+			get {
+				return base.BackgroundImageLayout;
+			}
+			set {
+				if(base.BackgroundImageLayout == value) {
+					return;
+				}
+				base.BackgroundImageLayout = value;
+				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+			}
+		}
+
+		[Category("Appearance")]
+		[Description("Background image opacity")]
+		public byte BackgroundImageOpacity {
+			get {
+				return backgroundImageOpacity;
+			}
+			set {
+				if(backgroundImageOpacity == value) {
+					return;
+				}
+				backgroundImageOpacity = value;
+				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+			}
+		}
+
+		[Category("Appearance")]
+		[Description("Display of the check boxes")]
+		public BetterListViewCheckBoxes CheckBoxes {
+			get {
+				return checkBoxMode;
+			}
+			set {
+				if(checkBoxMode == value) {
+					return;
+				}
+				checkBoxMode = value;
+				// Switching to TwoState turns each Indeterminate item into Unchecked, marked as a
+				// UserCode change.
+				if(value == BetterListViewCheckBoxes.TwoState) {
+					foreach(BetterListViewItem item in Items) {
+						if(item.CheckState == CheckState.Indeterminate) {
+							item.g(CheckState.Unchecked, BetterListViewCheckStateChangeMode.UserCode, false);
+						}
+					}
+				}
+				foreach(BetterListViewItem item in this) {
+					((IBetterListViewStateElement)item).l(global::ViewAction.b);
+				}
+				this.l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+			}
+		}
+
+		[Category("Appearance")]
+		[Description("Keep items with hidden check box aligned the same way as items with visible check box")]
+		[DefaultValue(true)]
+		public bool CheckBoxesAlign {
+			get {
+				return checkBoxesAlign;
+			}
+			set {
+				if(checkBoxesAlign == value) {
+					return;
+				}
+				checkBoxesAlign = value;
+				foreach(BetterListViewItem item in this) {
+					((IBetterListViewStateElement)item).l(global::ViewAction.b);
+				}
+				this.l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+			}
+		}
+
+		[Description("Color of the column resizing line")]
+		[Category("Appearance")]
+		public Color ColorColumnResizeLine {
+			get {
+				return backColor;
+			}
+			set {
+				// Empty falls back to DisabledBorderColor. This setter requests no redraw.
+				backColor = value.IsEmpty ? DisabledBorderColor : value;
+			}
+		}
+
+		[Description("Color of the grid lines")]
+		[Category("Appearance")]
+		public Color ColorGridLines {
+			get {
+				return foreColor;
+			}
+			set {
+				if(foreColor == value) {
+					return;
+				}
+				// The comparison runs before Empty is replaced, so assigning Empty always stores
+				// DefaultBackColor.
+				foreColor = value.IsEmpty ? DefaultBackColor : value;
+				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+			}
+		}
+
+		[Description("Color of the insertion mark (column headers)")]
+		[Category("Appearance")]
+		public Color ColorInsertionMark {
+			get {
+				return insertionMarkColor;
+			}
+			set {
+				if(insertionMarkColor == value) {
+					return;
+				}
+				// Empty falls back to the empty insertion mark's colour; no redraw is requested.
+				insertionMarkColor = value.IsEmpty ? BetterListViewInsertionMark.Empty.Color : value;
+			}
+		}
+
+		[Category("Appearance")]
+		[Description("Color of the label highlight rectangle.")]
+		public Color ColorSearchHighlight {
+			get {
+				return searchHighlightColor;
+			}
+			set {
+				if(searchHighlightColor == value) {
+					return;
+				}
+				// Empty falls back to HighlightColor.
+				searchHighlightColor = value.IsEmpty ? HighlightColor : value;
+				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+			}
+		}
+	}
+}

@@ -1,0 +1,696 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+	public partial class BetterListView : BetterListViewBase, IEnumerable<BetterListViewItem>, IEnumerable
+	{
+		#region Protected Methods
+		protected override void OnDragDrop(DragEventArgs drgevent)
+		{
+			if (DesignMode || ReadOnly)
+				return;
+
+			try
+			{
+				SelectionSnapshot state = SelectionResult;
+				// The first pass ignores the insertion flag and only finds the item under the
+				// cursor. That item can override the drop display, so the second pass recomputes
+				// dropInfo with the display it chose.
+				BetterListViewInsertionLocation dropInfo = this.GetDropInfo(drgevent.X, drgevent.Y, false);
+				BetterListViewItem dropItem = (!dropInfo.IsEmpty ? this.GetItemFromAddress(dropInfo.Address) : null);
+				dropInfo = this.GetDropInfo(drgevent.X, drgevent.Y, GetDropDisplayFor(dropItem) == BetterListViewDragDropDisplay.InsertionMark);
+
+				// Stopped first so a pending tick cannot expand a group after the drop.
+				StopAutoExpandTimer();
+
+				try
+				{
+					BeginUpdate();
+					this.SuppressSelectionChanged();
+
+					if (!dropInfo.IsEmpty)
+					{
+						// Only InternalItems drags reorder. External and Internal drags raise
+						// ItemDrop instead.
+						if (SelectionState.Drag.Mode == DragMode.InternalItems)
+						{
+							BetterListViewItemDragData drag = (BetterListViewItemDragData)drgevent.Data.GetData(typeof(BetterListViewItemDragData));
+
+							BetterListViewCheckItemReorderEventArgs checkEventArgs = new BetterListViewCheckItemReorderEventArgs(
+								drgevent.Data, drgevent.KeyState, drgevent.X, drgevent.Y, drgevent.AllowedEffect,
+								drgevent.Effect, drag.Items, dropInfo, ItemReorderOptions);
+
+							OnCheckItemReorder(checkEventArgs);
+							if (checkEventArgs.IsValid)
+							{
+								BetterListViewItemCollection items = new BetterListViewItemCollection();
+								items.AddRange(drag.Items);
+
+								// Save original addresses
+								BetterListViewAddress[] originalAddresses = new BetterListViewAddress[items.Count];
+								// Addresses are captured before anything is removed or inserted.
+								// They become the keys of the address map passed to ItemReorder.
+								for (int i = 0; i < items.Count; ++i)
+									originalAddresses[i] = items[i].Address;
+
+								// Store items by owner collection in case they come from multiple collections
+								Dictionary<BetterListViewItemCollection, List<BetterListViewItem>> bycollection = new Dictionary<BetterListViewItemCollection, List<BetterListViewItem>>();
+								// Items with no OwnerCollection are not grouped, so RemoveRange
+								// never sees them.
+								foreach (BetterListViewItem item in items)
+								{
+									BetterListViewItemCollection itemCollection = (BetterListViewItemCollection)item.OwnerCollection;
+									if (itemCollection != null)
+									{
+										List<BetterListViewItem> itemList;
+										if (bycollection.TryGetValue(itemCollection, out itemList))
+											itemList.Add(item);
+										else
+											bycollection.Add(itemCollection, new List<BetterListViewItem>(new BetterListViewItem[] { item }));
+									}
+								}
+
+								BetterListViewAddress dropAddress = this.GetAddressFromLocation(dropInfo);
+								// useDefault is true, so an IndexGroup of -1 yields defaultGroup.
+								// The ReferenceEquals check below depends on that.
+								BetterListViewGroup dropGroup = this.GetGroupFromAddress2(dropAddress, true);
+
+								BetterListViewItemCollection targetCollection;
+								BetterListViewAddress startAddress;
+								// A drop on a group inserts at index 0 of Items. The parent comes
+								// from the first item of that group, or is null when the group is
+								// empty.
+								if (dropAddress.IsGroup)
+								{
+									ReadOnlyCollection<BetterListViewItem> groupItems = dropGroup.GetItems(this);
+									if (groupItems.Count != 0)
+										startAddress = new BetterListViewAddress(0, groupItems[0].Owner.Address);
+									else
+										startAddress = new BetterListViewAddress(0, (BetterListViewAddress)null);
+									targetCollection = Items;
+								}
+								else
+								{
+									// Dropping at address
+
+									BetterListViewItem parentItem = (dropAddress.ParentAddress != null ? GetItemFromAddress(dropAddress.ParentAddress) : null);
+									targetCollection = (parentItem != null ? parentItem.ChildItems : Items);
+
+									// Adjust index for removal of dragged items before drop address
+									int count = 0;
+									// This count must be taken before RemoveRange, while
+									// drag.Items still hold their old indexes. Each dragged item
+									// in the target collection that sits above the drop index
+									// moves the start up by one. For example, dragging indexes 1
+									// and 2 to drop index 5 gives a start index of 3.
+									foreach (BetterListViewItem item in drag.Items)
+									{
+										if (object.ReferenceEquals(item.OwnerCollection, targetCollection) && item.Index < dropAddress.Index)
+											--count;
+									}
+
+									startAddress = new BetterListViewAddress(dropAddress.Index + count, dropAddress.ParentAddress);
+								}
+
+								if (ItemReorderMode == BetterListViewItemReorderMode.Enabled)
+								{
+									if (dataSource != null)
+										throw new InvalidOperationException("Internal error: expected null restoreState");
+
+									foreach (BetterListViewItemCollection itemCollection in bycollection.Keys)
+									{
+										// Unsort runs at most once, and only if some source
+										// collection has no m_Owner. It runs before anything is
+										// removed.
+										if (itemCollection.m_Owner == null)
+										{
+											Unsort();
+											break;
+										}
+									}
+
+									// For each item collection, remove the list of items
+									foreach (KeyValuePair<BetterListViewItemCollection, List<BetterListViewItem>> pair in bycollection)
+									{
+										BetterListViewItemCollection itemCollection = pair.Key;
+										List<BetterListViewItem> itemList = pair.Value;
+										// All dragged items leave their collections before any are
+										// inserted. startAddress.Index is therefore relative to
+										// the collection with those items already removed.
+										itemCollection.RemoveRange(itemList);
+									}
+
+									// If dragged items originally had a Group, should we retain that membership?
+									if ((ItemReorderOptions & BetterListViewItemReorderOptions.KeepGroups) != BetterListViewItemReorderOptions.KeepGroups)
+									{
+										if (startAddress.Level == 0)
+										{
+											// Targetting a Group or a top-level item
+											// In either case, dragged items should show up as members of this Group,
+											// unless the target is the default group
+											if (object.ReferenceEquals(dropGroup, defaultGroup))
+											{
+												foreach (BetterListViewItem item in items)
+													item.Group = null;
+											}
+											else
+											{
+												GroupItemCollection col = (GroupItemCollection)dropGroup.Items;
+												// AutoUpdate is off while each item's Group is set.
+												// Afterwards it goes back to its previous value, not
+												// to true.
+												bool prevAutoUpdate = col.AutoUpdate;
+												col.AutoUpdate = false;
+
+												foreach (BetterListViewItem item in items)
+													item.Group = dropGroup;
+
+												col.AutoUpdate = prevAutoUpdate;
+											}
+										}
+										else
+										{
+											// If dropping into a sub-level, then items need to be removed from any Groups
+											foreach (BetterListViewItem item in items)
+												item.Group = null;
+										}
+									}
+
+									targetCollection.InsertRange(startAddress.Index, items);
+
+									BetterListViewItemSet newItemStates = new BetterListViewItemSet();
+									// Only items still contained in the list keep their selection
+									// entry, and the groups are recomputed from them.
+									foreach (BetterListViewItem item in state.ItemStates.Keys)
+									{
+										if (Contains(item))
+											newItemStates.Add(item);
+									}
+									state = new SelectionSnapshot(CollectGroups(newItemStates), newItemStates, null);
+								}
+
+								// Address map
+								Dictionary<BetterListViewAddress, BetterListViewAddress> addressMap = new Dictionary<BetterListViewAddress, BetterListViewAddress>();
+								int i_2 = 0;
+								// i_2 is shared across the recursion, so every dragged item and
+								// its descendants get consecutive indexes under
+								// startAddress.ParentAddress. For example, with start 3, A with
+								// two children, then B: A is 3, its children are 4 and 5, and B is
+								// 6.
+								MapReorderedAddresses(startAddress, originalAddresses, items, addressMap, ref i_2);
+
+								OnItemReorder(new BetterListViewItemReorderEventArgs(drgevent.Data, drgevent.KeyState, drgevent.X, drgevent.Y, drgevent.AllowedEffect,
+									drgevent.Effect, new ComponentOwl.BetterThumbnailBrowser.Collections.ReadOnlyDictionary<BetterListViewAddress, BetterListViewAddress>(addressMap), items, dropAddress, startAddress));
+
+								// In Custom mode the ItemReorder handler moves the items itself,
+								// so the selection is read again after the event.
+								if (ItemReorderMode == BetterListViewItemReorderMode.Custom)
+								{
+									state = SelectionResult;
+								}
+
+							} // if check passed
+
+						} // if itemdrag
+						else
+						{
+							BetterListViewItemDropEventArgs e = new BetterListViewItemDropEventArgs(drgevent.Data, drgevent.KeyState, drgevent.X,
+								drgevent.Y, drgevent.AllowedEffect, drgevent.Effect, GetItemFromAddress(dropInfo.Address), dropInfo.DropPart);
+
+							OnItemDrop(e);
+						}
+					} // if dropinfo.IsEmpty
+
+					if (GetDropDisplayFor(dropItem) == BetterListViewDragDropDisplay.InsertionMark)
+					{
+						insertionMark = BetterListViewInsertionMark.Empty;
+						Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+					}
+
+					// Update display
+					InteractionState state_2 = SelectionState;
+					state_2.State = BetterListViewState.Normal;
+					BetterListViewItem item_1 = null;
+					// The first enumerated selected item becomes the focused item. With no
+					// selection the focus target is ColumnTemplate.Empty.
+					foreach (BetterListViewItem overItem in state.ItemStates.Keys)
+					{
+						item_1 = overItem;
+						break;
+					}
+					ColumnTemplate hitInfo = (item_1 != null ? new ColumnTemplate(item_1, 0) : ColumnTemplate.Empty);
+					SetSelectionState(state_2);
+					UpdateFocusedItem(hitInfo, BetterListViewSelectionChangeMode.DragDrop);
+					UpdateSelection(state, BetterListViewSelectionChangeMode.DragDrop);
+
+					ResumeSelectionChanged();
+				}
+				finally
+				{
+					EndUpdate();
+				}
+
+				// This runs after EndUpdate, even when dropInfo is empty. The early return above
+				// means the DragDrop event is never raised in design mode or when ReadOnly.
+				base.OnDragDrop(drgevent);
+			}
+			catch (Exception ex)
+			{
+				// The debug report becomes the message and the original exception the inner one.
+				// The dialog shows only if a handler leaves ShowExceptionDialog set.
+				StringBuilder builder = new StringBuilder();
+				AppendDebugReport(ref builder);
+				BetterListViewDragDropExceptionEventArgs e = new BetterListViewDragDropExceptionEventArgs(new ApplicationException(builder.ToString(), ex));
+				OnDragDropException(e);
+				if (e.ShowExceptionDialog)
+					ShowDragDropError(ex);
+			}
+		}
+
+		// When dragging outside of control, remove hightlighting, clear any drop insertion, and redraw control
+		protected override void OnDragLeave(EventArgs e)
+		{
+			if (DesignMode || ReadOnly)
+				return;
+
+			try
+			{
+				StopAutoExpandTimer();
+				// GetDefaultDropDisplay ignores per-item overrides. The mark is cleared only when
+				// the control-wide display is InsertionMark.
+				if (GetDefaultDropDisplay() == BetterListViewDragDropDisplay.InsertionMark)
+				{
+					insertionMark = BetterListViewInsertionMark.Empty;
+					Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				}
+
+				InteractionState state = SelectionState;
+				BetterListViewHitTestInfo hitInfo = HitTestInfo;
+				state.State = BetterListViewState.Normal;
+				hitInfo = BetterListViewHitTestInfo.Empty;
+				SetSelectionState(state);
+				UpdateHitTest(hitInfo);
+				RefreshView();
+				base.OnDragLeave(e);
+			}
+			catch (Exception ex)
+			{
+				BetterListViewDragDropExceptionEventArgs e_2 = new BetterListViewDragDropExceptionEventArgs(ex);
+				OnDragDropException(e_2);
+				if (e_2.ShowExceptionDialog)
+					ShowDragDropError(ex);
+			}
+		}
+
+		protected override void OnQueryContinueDrag(QueryContinueDragEventArgs qcdevent)
+		{
+			if (DesignMode || ReadOnly)
+				return;
+
+			try
+			{
+				// If we're "dragging", but not really AllowDrop, then we need to cancel the drag in these
+				// cases to provide a better experience:
+
+				if (!AllowDrop)
+				{
+					// Escape, or any button state other than left alone, resets the control's drag
+					// state. qcdevent.Action is left to the base class.
+					if (qcdevent.EscapePressed || Control.MouseButtons != MouseButtons.Left)
+					{
+						InteractionState state = SelectionState;
+						state.State = BetterListViewState.Normal;
+						SetSelectionState(state);
+						RefreshView();
+					}
+				}
+
+				base.OnQueryContinueDrag(qcdevent);
+			}
+			catch (Exception ex)
+			{
+				BetterListViewDragDropExceptionEventArgs e = new BetterListViewDragDropExceptionEventArgs(ex);
+				OnDragDropException(e);
+				if (e.ShowExceptionDialog)
+					ShowDragDropError(ex);
+			}
+		}
+
+		#endregion
+
+		#region Private Methods
+
+		static void ShowDragDropError(Exception ex)
+		{
+			MessageBox.Show(ex.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+		}
+
+		static void MapReorderedAddresses(BetterListViewAddress startAddress, BetterListViewAddress[] originalAddresses, BetterListViewItemCollection items, Dictionary<BetterListViewAddress, BetterListViewAddress> addressMap, ref int offset)
+		{
+			for (int index = 0; index < originalAddresses.Length; ++index)
+			{
+				BetterListViewAddress originalAddress = originalAddresses[index];
+				// An address already mapped is skipped and does not advance offset, so a duplicate
+				// address takes no slot.
+				if (!addressMap.ContainsKey(originalAddress))
+				{
+					BetterListViewAddress newAddress = new BetterListViewAddress(startAddress.Index + offset, startAddress.ParentAddress);
+					addressMap.Add(originalAddress, newAddress);
+
+					++offset;
+					BetterListViewItem item = items[index];
+					BetterListViewItemCollection childItems = item.ChildItems;
+					if (childItems.Count > 0)
+					{
+						BetterListViewAddress[] childAddresses = new BetterListViewAddress[childItems.Count];
+						for (int childIndex = 0; childIndex < childItems.Count; ++childIndex)
+							childAddresses[childIndex] = new BetterListViewAddress(childIndex, originalAddress);
+						MapReorderedAddresses(startAddress, childAddresses, childItems, addressMap, ref offset);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Unlike MapReorderedAddresses, children are mapped under their parent's new address,
+		/// starting again at index 0. Dictionary.Add throws if an original address appears twice.
+		/// </summary>
+		static void MapItemAddresses(BetterListViewAddress startAddress, BetterListViewAddress[] originalAddresses, BetterListViewItemCollection items, Dictionary<BetterListViewAddress, BetterListViewAddress> addressMap)
+		{
+			for (int index = 0; index < originalAddresses.Length; ++index)
+			{
+				BetterListViewAddress originalAddress = originalAddresses[index];
+				BetterListViewAddress newAddress = new BetterListViewAddress(startAddress.Index + index, startAddress.ParentAddress);
+				addressMap.Add(originalAddress, newAddress);
+
+				BetterListViewItem item = items[index];
+				BetterListViewItemCollection childItems = item.ChildItems;
+				if (childItems.Count > 0)
+				{
+					BetterListViewAddress childStart = new BetterListViewAddress(0, newAddress);
+					BetterListViewAddress[] childAddresses = new BetterListViewAddress[childItems.Count];
+					for (int childIndex = 0; childIndex < childItems.Count; ++childIndex)
+						childAddresses[childIndex] = new BetterListViewAddress(childIndex, originalAddress);
+					MapItemAddresses(childStart, childAddresses, childItems, addressMap);
+				}
+			}
+		}
+
+		void InitializeAutoExpandTimer()
+		{
+			autoExpandTimer = new Timer();
+			autoExpandTimer.Tick += new EventHandler(OnAutoExpandTick);
+		}
+
+		BetterListViewDragDropDisplay GetDefaultDropDisplay()
+		{
+			return GetDropDisplayFor(null);
+		}
+
+		/// <summary>
+		/// Outside the ItemDrag state this is always None. An item's custom display applies unless
+		/// it is Default.
+		/// </summary>
+		BetterListViewDragDropDisplay GetDropDisplayFor(BetterListViewItem hotItem)
+		{
+			switch (SelectionState.State)
+			{
+			case BetterListViewState.ItemDrag:
+				switch (SelectionState.Drag.Mode)
+				{
+				case DragMode.External:
+					if (hotItem == null || hotItem.CustomDropDisplayExternal == BetterListViewDragDropDisplay.Default)
+						return ItemDropDisplayExternal;
+					else
+						return hotItem.CustomDropDisplayExternal;
+
+				case DragMode.Internal:
+				case DragMode.InternalItems:
+					if (hotItem == null || hotItem.CustomDropDisplayInternal == BetterListViewDragDropDisplay.Default)
+						return ItemDropDisplayInternal;
+					else
+						return hotItem.CustomDropDisplayInternal;
+
+				default:
+					throw new ApplicationException(string.Format("ItemDragType.{0} is not valid", SelectionState.Drag.Mode));
+				}
+
+			default:
+				return BetterListViewDragDropDisplay.None;
+			}
+		}
+
+		// Set drop mark state and update display
+		bool SetInsertionMark(BetterListViewInsertionMark mark)
+		{
+			// An unchanged mark returns false without invalidating, so repeated DragOver calls do
+			// not repaint.
+			if (mark == insertionMark)
+				return false;
+
+			insertionMark = mark;
+			Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+
+			return true;
+		}
+
+		void UpdateDragOver(DragEventArgs a)
+		{
+			InteractionState state = SelectionState;
+			DragInfo drag = state.Drag;
+			bool isItemDrag = drag.Mode == DragMode.InternalItems;
+
+			BetterListViewDragDropEffectSettingEventArgs e = new BetterListViewDragDropEffectSettingEventArgs(
+				a.Data, a.KeyState, a.X, a.Y, a.AllowedEffect, a.Effect, isItemDrag, true);
+			OnDragDropEffectSetting(e);
+			// With reordering Enabled, an internal item drag still moves even if the handler
+			// leaves the effect at None.
+			if (e.Effect == DragDropEffects.None && isItemDrag && ItemReorderMode == BetterListViewItemReorderMode.Enabled)
+				a.Effect = DragDropEffects.Move;
+			else
+				a.Effect = e.Effect;
+
+			BetterListViewInsertionLocation location = GetDropInfo(a.X, a.Y, true);
+			BetterListViewItem overItem = (!location.IsEmpty ? GetItemFromAddress(location.Address) : null);
+
+			if (a.Effect != DragDropEffects.None &&
+				GetDropDisplayFor(overItem) == BetterListViewDragDropDisplay.InsertionMark && !location.IsEmpty)
+			{
+				bool show;
+				if (isItemDrag)
+				{
+					BetterListViewItemDragData dragData = (BetterListViewItemDragData)a.Data.GetData(typeof(BetterListViewItemDragData));
+
+					BetterListViewCheckItemReorderEventArgs checkEventArgs = new BetterListViewCheckItemReorderEventArgs(a.Data, a.KeyState, a.X, a.Y,
+						a.AllowedEffect, a.Effect, dragData.Items, location, ItemReorderOptions);
+
+					OnCheckItemReorder(checkEventArgs);
+					// An invalid reorder keeps the mark's location but hides it.
+					show = checkEventArgs.IsValid;
+				}
+				else
+					show = true;
+
+				SetInsertionMark(new BetterListViewInsertionMark(location, Color.Empty, show));
+			}
+			else if (e.UpdateInsertionMark)
+				SetInsertionMark(BetterListViewInsertionMark.Empty);
+
+			// AutoScrollEnabled is actually the current state
+			if ((a.AllowedEffect & DragDropEffects.Scroll) == DragDropEffects.Scroll)
+			{
+				// Auto-scroll starts only once per drag. It stops as soon as Scroll is no longer
+				// allowed.
+				if (AllowAutoScroll && AutoScrollEnabled == false)
+				{
+					AutoScrollStart(BetterListViewAutoScrollMode.Inside);
+					a.Effect |= DragDropEffects.Scroll;
+				}
+			}
+			else if (AutoScrollEnabled)
+				AutoScrollStop();
+		}
+
+		BetterListViewDropPart GetDropPart(bool isInsert, BetterListViewHitPart hitPart)
+		{
+			// Non-insert drops split the hit at the horizontal middle, where Right means After.
+			// Insert drops split vertically, where Bottom means After.
+			return !isInsert ?
+				((hitPart & BetterListViewHitPart.Right) == BetterListViewHitPart.Right ? BetterListViewDropPart.After : BetterListViewDropPart.Before) :
+				((hitPart & BetterListViewHitPart.Bottom) == BetterListViewHitPart.Bottom ? BetterListViewDropPart.After : BetterListViewDropPart.Before);
+		}
+
+		void RestartAutoExpandTimer()
+		{
+			autoExpandTimer.Stop();
+
+			// A delay of 0 expands at once. Timer.Interval must be at least 1, so a negative delay
+			// throws.
+			if (AutoExpandDelay != 0)
+			{
+				autoExpandTimer.Interval = AutoExpandDelay;
+				autoExpandTimer.Start();
+			}
+			else
+				ExpandGroupUnderCursor();
+		}
+
+		void StopAutoExpandTimer()
+		{
+			autoExpandTimer.Stop();
+		}
+
+		void OnAutoExpandTick(object sender, EventArgs e)
+		{
+			ExpandGroupUnderCursor();
+		}
+
+		void ExpandGroupUnderCursor()
+		{
+			InteractionState state = SelectionState;
+			if (state.State != BetterListViewState.ItemDrag)
+				return;
+
+			Point clientPoint = PointToClient(Control.MousePosition);
+			BetterListViewGroup group = GetGroupAt(clientPoint);
+			if (group != null)
+			{
+				// The group expands only if the cursor is still over the hot group when the timer
+				// fires.
+				if (object.ReferenceEquals(group, SelectionState.Drag.HotGroup))
+					group.IsExpanded = true;
+			}
+		}
+
+		BetterListViewGroup GetGroupFromAddress2(BetterListViewAddress address, bool useDefault)
+		{
+			int index = address.IndexGroup;
+			// -1 means the default group. Any other out-of-range index gives null.
+			if (index == -1)
+			{
+				if (!useDefault)
+					return null;
+
+				return defaultGroup;
+			}
+
+			if (index < 0 || index >= Groups.Count)
+				return null;
+
+			return Groups[index];
+		}
+
+		void RaiseDrawColumnHeaderBackground(Graphics graphics, BetterListViewColumnHeader columnHeader, BetterListViewColumnHeaderBounds bounds)
+		{
+			// Hit locations are passed only for the header under the cursor, otherwise 0.
+			BetterListViewColumnHeaderStateInfo stateInfo = GetColumnHeaderStateInfo(columnHeader, (object.ReferenceEquals(HitTestInfo.ColumnHeader, columnHeader) ? HitTestInfo.Locations : 0));
+			OnDrawColumnHeaderBackground(new BetterListViewDrawColumnHeaderBackgroundEventArgs(graphics, columnHeader, bounds, stateInfo));
+		}
+
+		void RaiseDrawColumnHeader(Graphics graphics, BetterListViewColumnHeader columnHeader, BetterListViewColumnHeaderBounds bounds)
+		{
+			BetterListViewColumnHeaderStateInfo stateInfo = GetColumnHeaderStateInfo(columnHeader, (object.ReferenceEquals(HitTestInfo.ColumnHeader, columnHeader) ? HitTestInfo.Locations : 0));
+			OnDrawColumnHeader(new BetterListViewDrawColumnHeaderEventArgs(graphics, columnHeader, bounds, stateInfo));
+		}
+
+		void GetColumnHeaderPart(int columnIndex, BetterListViewColumnHeaderStateInfo stateInfo, out ColumnHeaderDrawState part)
+		{
+			part = ColumnHeaderDrawState.None;
+
+			// With a single column, index 0 takes the First branch, not Last. A disabled header
+			// always draws Normal. A state outside the four cases leaves None.
+			if (columnIndex == 0)
+			{
+				// First column
+				if (!Enabled)
+				{
+					part = ColumnHeaderDrawState.FirstNormal;
+					return;
+				}
+
+				switch (stateInfo.ColumnHeaderState)
+				{
+				case BetterListViewColumnHeaderState.Normal:
+					part = ColumnHeaderDrawState.FirstNormal;
+					break;
+
+				case BetterListViewColumnHeaderState.Hot:
+					part = ColumnHeaderDrawState.FirstHot;
+					break;
+
+				case BetterListViewColumnHeaderState.Pressed:
+					part = ColumnHeaderDrawState.FirstPressed;
+					break;
+
+				case BetterListViewColumnHeaderState.Sorted:
+					part = ColumnHeaderDrawState.FirstSorted;
+					break;
+				}
+				return;
+			}
+
+			if (columnIndex == Columns.Count - 1)
+			{
+				// Last column
+				if (!Enabled)
+				{
+					part = ColumnHeaderDrawState.LastNormal;
+					return;
+				}
+
+				switch (stateInfo.ColumnHeaderState)
+				{
+				case BetterListViewColumnHeaderState.Normal:
+					part = ColumnHeaderDrawState.LastNormal;
+					break;
+
+				case BetterListViewColumnHeaderState.Hot:
+					part = ColumnHeaderDrawState.LastHot;
+					break;
+
+				case BetterListViewColumnHeaderState.Pressed:
+					part = ColumnHeaderDrawState.LastPressed;
+					break;
+
+				case BetterListViewColumnHeaderState.Sorted:
+					part = ColumnHeaderDrawState.LastSorted;
+					break;
+				}
+				return;
+			}
+
+			// Middle column
+			if (!Enabled)
+			{
+				part = ColumnHeaderDrawState.MiddleNormal;
+				return;
+			}
+
+			switch (stateInfo.ColumnHeaderState)
+			{
+			case BetterListViewColumnHeaderState.Normal:
+				part = ColumnHeaderDrawState.MiddleNormal;
+				break;
+
+			case BetterListViewColumnHeaderState.Hot:
+				part = ColumnHeaderDrawState.MiddleHot;
+				break;
+
+			case BetterListViewColumnHeaderState.Pressed:
+				part = ColumnHeaderDrawState.MiddlePressed;
+				break;
+
+			case BetterListViewColumnHeaderState.Sorted:
+				part = ColumnHeaderDrawState.MiddleSorted;
+				break;
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,693 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Design;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using ComponentOwl.BetterThumbnailBrowser;
+
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+	[Description("Ultimate ListView control replacement")]
+	[DefaultProperty("Items")]
+	[DefaultBindingProperty("SelectedValue")]
+	[LicenseProvider(typeof(BetterListViewLicenseProvider))]
+	[ToolboxBitmap(typeof(BetterListView), "Resources.BetterListView.bmp")]
+	[ToolboxItemFilter("System.Windows.Forms")]
+	[ToolboxItem(false)]
+	[System.Windows.Forms.Docking(DockingBehavior.Ask)]
+	[Designer(typeof(BetterListViewDesigner))]
+	[DefaultEvent("SelectedIndexChanged")]
+	[LookupBindingProperties("DataSource", "DisplayMember", "ValueMember", "SelectedValue")]
+	public partial class BetterListView : BetterListViewBase, IEnumerable<BetterListViewItem>, IEnumerable
+	{
+		private const string DefaultKey = "Default";
+		private const int DefaultColumnWidth = 120;
+		internal const int NoIndex = -1;
+		private const ContentAlignment DefaultTextAlignment = ContentAlignment.BottomRight;
+		private const byte ByteMaxValue = 255;
+		private const BetterListViewCheckBoxes DefaultCheckBoxes = BetterListViewCheckBoxes.Hide;
+		private const bool AllowColumnResize = true;
+		private const BetterListViewColumnHeaderDisplayMode DefaultHeaderDisplayMode = BetterListViewColumnHeaderDisplayMode.ShowDetails;
+		private const bool AllowLabelEdit = true;
+		private const BetterListViewGridLines DefaultGridLines = BetterListViewGridLines.Vertical;
+		private const BetterListViewScrollBarDisplayMode DefaultScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
+		private const BetterListViewSortedColumnsRowsHighlight DefaultSortedRowsHighlight = BetterListViewSortedColumnsRowsHighlight.ShowMultiColumnOnly;
+		private const BetterListViewView DefaultView = BetterListViewView.Details;
+		private const ItemActivation DefaultItemActivation = ItemActivation.Standard;
+		private const bool AllowSorting = true;
+		private const bool AllowDrop2 = true;
+		private const bool AllowItemHover = true;
+		private const bool AllowRowSelect = true;
+		private const bool AllowFullRowSelect = true;
+		private const DragDropEffects DefaultDragDropEffects = DragDropEffects.Move | DragDropEffects.Scroll;
+		private const bool AllowSearch = false;
+		private const bool AllowMultiSelect = false;
+		private const bool ShowGroups2 = true;
+		private const int DefaultPostponeLimit = 1000;
+		private const bool AutoArrange = false;
+		private const BetterListViewUnselectionBehavior DefaultUnselectionBehavior = BetterListViewUnselectionBehavior.SelectParent;
+		private const BetterListViewColumnReorderMode DefaultColumnReorderMode = BetterListViewColumnReorderMode.Disabled;
+		private const bool HandleColumnResize = false;
+		private const BetterListViewGroupHeaderBehavior DefaultGroupHeaderBehavior = BetterListViewGroupHeaderBehavior.All;
+		private const bool ShowColumnHeaders = true;
+		private const BetterListViewHeaderStyle DefaultHeaderStyle = BetterListViewHeaderStyle.Clickable;
+		private const bool ShowItemCheckBoxes = true;
+		private const BetterListViewHideSelectionMode DefaultHideSelection = BetterListViewHideSelectionMode.Hide;
+		private const BetterListViewDragDropDisplay DefaultDragDropDisplay = BetterListViewDragDropDisplay.Highlight;
+		private const BetterListViewDragDropDisplay DefaultInsertionDisplay = BetterListViewDragDropDisplay.InsertionMark;
+		private const BetterListViewItemReorderMode DefaultItemReorderMode = BetterListViewItemReorderMode.Disabled;
+		private const BetterListViewItemReorderOptions DefaultItemReorderOptions = BetterListViewItemReorderOptions.None;
+		private const bool AllowDoubleBuffer = true;
+		private const LabelEditStatus DefaultPrimaryRenderer = LabelEditStatus.None;
+		private const LabelEditStatus DefaultSecondaryRenderer = LabelEditStatus.None;
+		private const int MaxTextLength = 1024;
+		private const float DefaultScaleFactor = 2f;
+		private const bool AllowEdgeScroll = true;
+		private const bool AllowItemDrag = false;
+		private const int DefaultCallDelay = 1000;
+		private const bool AllowVirtualMode = true;
+		private const bool AllowTooltips = false;
+		private const bool ShowLines = true;
+		private const bool AllowHeaderDrag = false;
+		private const bool AllowGroupCollapse = true;
+		private const bool AllowPartialSelect = false;
+		private const bool ShowEmptyText = false;
+		private const bool AllowAutoSort = false;
+		private const bool AllowItemSearch = false;
+		private const bool AllowColumnHide = false;
+		private const BetterListViewSubItemFocusBehavior DefaultSubItemFocusBehavior = BetterListViewSubItemFocusBehavior.Auto;
+		private const bool AllowSubItemEdit = false;
+		private const bool ShowHeaderSortIcons = true;
+		private const bool AllowMouseWheel = false;
+		private const BetterListViewHotTracking DefaultHotTracking = BetterListViewHotTracking.AllHot;
+		private const int DefaultSearchDelay = 1000;
+		private const bool AllowKeyboardNav = true;
+		private const bool AllowGroupDrag = true;
+		private const bool AllowInsertionMark = true;
+
+		private CurrencyManager dataManager;
+		private BindingMemberInfo[] bindingMembers;
+		private bool isDataBound;
+		private bool isBindingActive;
+		private bool isSortPending;
+		private bool dataUpdateSuppressed;
+		private System.Windows.Forms.Timer autoExpandTimer;
+		private readonly Dictionary<BetterListViewView, ImageList> imageListsByView;
+		private bool isPostponed;
+		private BetterListViewCheckItemReorderEventHandler checkItemReorderHandler;
+		private BetterListViewColumnClickEventHandler columnClickHandler;
+		private BetterListViewColumnClickedEventHandler columnClickedHandler;
+		private BetterListViewColumnReorderEventHandler columnReorderHandler;
+		private BetterListViewColumnReorderedEventHandler columnReorderedHandler;
+		private BetterListViewGroupCollapseEventHandler groupCollapseHandler;
+		private BetterListViewGroupExpandEventHandler groupExpandHandler;
+		private BetterListViewHitTestChangedEventHandler hitTestChangedHandler;
+		private BetterListViewItemActivateEventHandler itemActivateHandler;
+		private BetterListViewItemCheckEventHandler itemCheckHandler;
+		private BetterListViewItemCheckedEventHandler itemCheckedHandler;
+		private BetterListViewItemReorderEventHandler itemReorderHandler;
+		private BetterListViewItemReorderEventHandler itemReorderedHandler;
+		private BetterListViewItemSearchEventHandler itemSearchHandler;
+		private BetterListViewDrawBackgroundEventHandler drawBackgroundHandler;
+		private BetterListViewDrawColumnHeaderEventHandler drawColumnHeaderHandler;
+		private BetterListViewDrawColumnHeaderBackgroundEventHandler drawColumnHeaderBackgroundHandler;
+		private BetterListViewDrawDragSelectionEventHandler drawDragSelectionHandler;
+		private BetterListViewDrawGroupEventHandler drawGroupHandler;
+		private BetterListViewDrawGroupBackgroundEventHandler drawGroupBackgroundHandler;
+		private BetterListViewDrawInsertionMarkEventHandler drawInsertionMarkHandler;
+		private BetterListViewDrawItemEventHandler drawItemHandler;
+		private BetterListViewDrawItemBackgroundEventHandler drawItemBackgroundHandler;
+		private BetterListViewAfterItemSortEventHandler afterItemSortHandler;
+		private BetterListViewLabelEditEventHandler labelEditHandler;
+		private BetterListViewLabelEditCancelEventHandler labelEditCancelHandler2;
+		private CancelEventHandler beforeDragSelectionHandler;
+		private BetterListViewBeforeItemSortEventHandler beforeItemSortHandler;
+		private BetterListViewLabelEditCancelEventHandler beforeLabelEditHandler;
+		private BetterListViewCheckedItemsChangedEventHandler checkedItemsChangedHandler;
+		private DrawToolTipEventHandler drawToolTipHandler;
+		private BetterListViewFocusedItemChangedEventHandler focusedItemChangedHandler;
+		private BetterListViewItemSelectionChangedEventHandler itemSelectionChangedHandler;
+		private PopupEventHandler popupToolTipHandler;
+		private EventHandler selectedIndexChangedHandler;
+		private BetterListViewSelectedItemsChangedEventHandler selectedItemsChangedHandler;
+		private EventHandler dataSourceChangedHandler;
+		private EventHandler displayMemberChangedHandler;
+		private BetterListViewBeforeDragEventHandler beforeDragHandler;
+		private BetterListViewDragDropEffectSettingEventHandler dragDropEffectSettingHandler;
+		private BetterListViewDragDropExceptionEventHandler dragDropExceptionHandler;
+		private BetterListViewItemDragEventHandler itemDragHandler;
+		private BetterListViewItemDropEventHandler itemDropHandler;
+		private BetterListViewItemMouseHoverEventHandler itemMouseHoverHandler;
+		private BetterListViewColumnWidthChangedEventHandler columnWidthChangedHandler;
+		private BetterListViewColumnWidthChangingEventHandler columnWidthChangingHandler;
+		private BetterListViewViewChangedEventHandler viewChangedHandler;
+		private BetterListViewGroup defaultGroup;
+		private System.Windows.Forms.Timer labelEditTimer;
+		private EventHandler labelEditLeaveHandler;
+		private EventHandler fourthEventHandler;
+		private EventHandler fifthEventHandler;
+		private EventHandler labelEditCancelHandler;
+		private SortedDictionary<BetterListViewViewInternal, BetterListViewLayoutGroups> layoutGroupsByView;
+		private SortedDictionary<BetterListViewViewInternal, BetterListViewLayoutItems> layoutItemsByView;
+		private ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders;
+		private ReadOnlyCollection<BetterListViewGroup> groupList;
+		private ReadOnlyCollection<BetterListViewItem> itemList;
+		private ReadOnlyCollection<BetterListViewItem> displayItems;
+		private ListViewDefaults lastLayoutResult;
+		private ReadOnlyCollection<int> columnWidths;
+		private ColumnLayout columnSettings;
+		private GroupLayout columnLayout;
+		private GroupLayout layoutBounds;
+		private bool hasActiveRemoval;
+		private Size cachedSize;
+		private VisibleRange clientArea;
+		private VisibleRange columnMetrics;
+		private VisibleRange headerArea;
+		private VisibleRange groupArea;
+		private ReadOnlyCollection<BetterListViewColumnHeader> cachedColumns;
+		private ReadOnlyCollection<BetterListViewGroup> cachedGroups;
+		private ReadOnlyCollection<BetterListViewItem> cachedItems;
+		private bool isLayoutValid;
+		private BetterListViewHitTestInfo lastHitTest;
+		private DateTime lastClickTime;
+		private bool dragInProgress;
+		private static readonly Color DisabledBorderColor;
+		private static readonly new Color DefaultBackColor;
+		private static readonly Color HighlightColor;
+		private static readonly Color AccentColor;
+		private static readonly new Color DefaultForeColor;
+		private static readonly Color HoverBackColor;
+		private ContentAlignment backgroundImageAlignment;
+		private byte backgroundImageOpacity;
+		private BetterListViewCheckBoxes checkBoxMode;
+		private bool checkBoxesAlign;
+		private Color backColor;
+		private Color foreColor;
+		private Color insertionMarkColor;
+		private Color searchHighlightColor;
+		private Color hotColor;
+		private Color gridLineColor;
+		private Color headerColor;
+		private BetterListViewColumnHeaderDisplayMode headerDisplayMode;
+		private BetterListViewEmptyText emptyTextSettings;
+		private Font headerFont;
+		private Font itemFont;
+		private Color groupHeaderColor;
+		private Color groupHeaderBackColor;
+		private bool allowLabelEdit;
+		private BetterListViewGridLines gridLines;
+		private BetterListViewScrollBarDisplayMode scrollBarMode;
+		private int horizontalScrollHeight;
+		private int selectedIndex;
+		private BetterListViewSortedColumnsRowsHighlight sortedHighlight;
+		private BetterListViewToolTipInfo toolTipInfo;
+		private BetterListViewScrollBarDisplayMode scrollBarDisplay;
+		private BetterListViewView currentView;
+		private int verticalScrollWidth;
+		private static readonly BetterListViewSearchSettings defaultSearchSettings;
+		private ItemActivation itemActivation;
+		private bool allowDrop;
+		private bool allowItemHover;
+		private bool allowRowSelect;
+		private bool allowFullRowSelect;
+		private bool allowSearch;
+		private bool allowMultiSelect;
+		private bool allowDropSet;
+		private bool allowSorting;
+		private DragDropEffects dragDropEffects;
+		private int postponeLimit;
+		private bool autoArrange;
+		private BetterListViewUnselectionBehavior unselectionBehavior;
+		private BetterListViewColumnReorderMode columnReorderMode;
+		private readonly BetterListViewColumnHeaderCollection columnHeaders2;
+		private ContextMenuStrip contextMenu;
+		private BetterListViewContextMenuPlacement contextMenuPlacement;
+		private ContextMenuStrip headerContextMenu;
+		private ContextMenuStrip itemContextMenu;
+		private ContextMenuStrip groupContextMenu;
+		private bool handleColumnResize;
+		private BetterListViewGroupHeaderBehavior groupHeaderBehavior;
+		private bool showColumnHeaders;
+		private readonly BetterListViewGroupCollection groupCollection;
+		private BetterListViewHeaderStyle headerStyle;
+		private BetterListViewHideSelectionMode hideSelectionMode;
+		private ImageList imageListColumns;
+		private ImageList imageListGroups;
+		private BetterListViewDragDropDisplay dragDropDisplay;
+		private BetterListViewDragDropDisplay insertionDisplay;
+		private BetterListViewItemReorderMode itemReorderMode;
+		private BetterListViewItemReorderOptions itemReorderOptions;
+		private readonly BetterListViewItemCollection itemCollection;
+		private BetterListViewLabelEditActivation labelEditActivation;
+		private bool allowDoubleBuffer;
+		private LabelEditStatus labelEditCurrentState;
+		private LabelEditStatus labelEditDefaultState;
+		private int maxTextLength;
+		private float mouseWheelScrollExtent;
+		private bool allowEdgeScroll;
+		private bool allowItemDrag;
+		private BetterListViewSearchSettings searchSettings;
+		private int callDelay;
+		private bool allowVirtualMode;
+		private bool allowTooltips;
+		private bool showGroupExpandButtonsFlag;
+		private bool allowHeaderDrag;
+		private bool allowGroupCollapse;
+		private bool allowPartialSelect;
+		private bool showEmptyText;
+		private bool allowAutoSort;
+		private bool allowItemSearch;
+		private bool allowColumnHide;
+		private BetterListViewSubItemFocusBehavior subItemFocusBehavior;
+		private BetterListViewToolTipOptions toolTipOptions;
+		private Cursor cursor;
+		private BetterListViewInsertionMark insertionMark;
+		private BetterListViewItemComparer itemComparer;
+		private BetterListViewSortList sortList;
+		private bool allowSubItemEdit;
+		private bool isLayoutSuspended;
+		private object dataSource;
+		private BindingMemberInfo dataBindingMemberInfo;
+		private BindingMemberInfo secondaryBindingMember;
+		private bool autoSizeDetails;
+		private BetterListViewHotTracking hotTracking;
+		private int maximumToolTipLength;
+		private bool allowMouseWheel;
+		private bool allowKeyboardNav;
+		private bool allowGroupDrag;
+		private string dataSourceName;
+		private DateTime lastKeyTime;
+		private BetterListViewSelectedIndexCollection selectedIndices;
+		private BetterListViewSelectedItemCollection selectedItems;
+		private BetterListViewCheckedIndexCollection checkedIndices;
+		private BetterListViewCheckedItemCollection checkedItems;
+		private InteractionState defaultTemplateA;
+		private SelectionState defaultTemplateB;
+		private SelectionTarget defaultTemplateC;
+		private BetterListViewHitTestInfo hitTestInfo;
+		private int hoverIndex;
+		private int sortSuspendCount;
+		private readonly Dictionary<BetterListViewPostponedCallType, PostponedCall> postponedCalls;
+		private ToolTip toolTip;
+
+		protected override void AccessibilityInitialize()
+		{
+			base.AccessibilityInitialize();
+			AccessibleDefaultActionDescription = "";
+			AccessibleDescription = EmbeddedStrings.LookupString(28212);
+			AccessibleName = EmbeddedStrings.LookupString(28199);
+			AccessibleRole = AccessibleRole.List;
+		}
+
+		/// <summary>
+		/// Accessibility clients see this AccessibleChildIds object for the control.
+		/// </summary>
+		protected override AccessibleObject CreateAccessibilityInstance()
+		{
+			return new AccessibleChildIds(this);
+		}
+
+		/// <summary>
+		/// objectId is used directly as the child index of the accessibility object.
+		/// </summary>
+		protected override AccessibleObject GetAccessibilityObjectById(int objectId)
+		{
+			return AccessibilityObject.GetChild(objectId);
+		}
+
+		/// <summary>
+		/// Takes indices into Columns, not visible positions. Sub items and the sort list are moved
+		/// along with the column.
+		/// </summary>
+		public void ReorderColumns(int indexSource, int indexTarget)
+		{
+			ReorderColumns(indexSource, indexTarget, BetterListViewColumnReorderOptions.ReorderItems);
+		}
+
+		public void ReorderColumns(int indexSource, int indexTarget, BetterListViewColumnReorderOptions columnReorderOptions)
+		{
+			bool flag = (columnReorderOptions & BetterListViewColumnReorderOptions.VisibleIndices) == BetterListViewColumnReorderOptions.VisibleIndices;
+			bool flag2 = (columnReorderOptions & BetterListViewColumnReorderOptions.ReorderItems) == BetterListViewColumnReorderOptions.ReorderItems;
+			// Reordering is refused while DataBindColumns is set. This and the range checks run
+			// before BeginUpdate, so a rejected call leaves the update state untouched.
+			Guard.ThrowIfInvalidOperation(DataBindColumns, EmbeddedStrings.LookupString(28200), EmbeddedStrings.LookupString(28632));
+			Guard.Assert(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
+			// With VisibleIndices, both indices refer to positions in columnHeaders. They are
+			// turned into Columns indices here, and the target may equal the count, which means
+			// after the last one.
+			if (flag)
+			{
+				Guard.Assert(this.columnHeaders.Count != 0, EmbeddedStrings.LookupString(28560));
+				Guard.AssertInRange<int>(indexSource, 0, this.columnHeaders.Count - 1, EmbeddedStrings.LookupString(28602));
+				Guard.AssertInRange<int>(indexTarget, 0, this.columnHeaders.Count, EmbeddedStrings.LookupString(28590));
+				indexSource = this.columnHeaders[indexSource].Index;
+				// A target just past the end of columnHeaders maps to Columns.Count, so the column
+				// is appended after every column, not only after the last one in columnHeaders.
+				indexTarget = ((indexTarget == this.columnHeaders.Count) ? Columns.Count : this.columnHeaders[indexTarget].Index);
+			}
+			Guard.Assert(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
+			Guard.AssertInRange<int>(indexSource, 0, Columns.Count - 1, EmbeddedStrings.LookupString(28602));
+			// The target may equal Columns.Count, meaning the column is placed after the last
+			// column. The source must point at an existing column.
+			Guard.AssertInRange<int>(indexTarget, 0, Columns.Count, EmbeddedStrings.LookupString(28590));
+			// Inserting a column just before itself (target == source) or just after itself
+			// (target == source + 1) leaves the order unchanged. For example, source 2 and target
+			// 3 removes index 2 and inserts back at 2, so the method returns without touching
+			// items or the sort list.
+			if (indexSource == indexTarget || indexSource == indexTarget - 1)
+			{
+				return;
+			}
+			// Sub items are padded up to this count so both positions exist before the move. For
+			// example, source 1 and target 4 gives 5, so an item with only 2 sub items gets 3
+			// empty ones added before index 1 is moved to index 3.
+			int num2 = Math.Max(indexSource, indexTarget) + 1;
+			// EndUpdate in finally keeps BeginUpdate/EndUpdate balanced even if moving columns,
+			// rebinding or rebuilding sub items throws.
+			try
+			{
+				BeginUpdate();
+				// The sort list stores column indices, and those change when a column moves. So
+				// each sort entry is captured here by its header object and order, and turned back
+				// into indices after the move.
+				List<KeyValuePair<BetterListViewColumnHeader, bool>> list = null;
+				if (flag2)
+				{
+					list = new List<KeyValuePair<BetterListViewColumnHeader, bool>>();
+					foreach (BetterListViewSortInfo current in this.sortList)
+					{
+						list.Add(new KeyValuePair<BetterListViewColumnHeader, bool>(Columns[current.ColumnIndex], current.OrderAscending));
+					}
+				}
+				BetterListViewColumnHeader betterListViewColumnHeader = Columns[indexSource];
+				Columns.RemoveAt(indexSource);
+				// indexTarget is an insertion position counted before the removal. When it lies
+				// after the source, the removal shifts it down by one. For example, source 0 and
+				// target 3 with 3 columns inserts at 2, which is the last slot.
+				Columns.Insert((indexTarget > indexSource) ? (indexTarget - 1) : indexTarget, betterListViewColumnHeader);
+				if (flag2)
+				{
+					// Bound items are rebuilt from the data source, which already follows the new
+					// column order. Their sub items are not moved by hand.
+					if (this.dataSource != null)
+					{
+						this.RebindData(this.dataSource, this.dataBindingMemberInfo, true);
+					}
+					else
+					{
+						foreach (BetterListViewItem current2 in Items)
+						{
+							// The list starts with the item itself, and PopulateLines may add
+							// further items. Every item in the result has its sub items moved, not
+							// just the top-level one.
+							List<BetterListViewItem> list2 = new List<BetterListViewItem>(new BetterListViewItem[]
+							{
+								current2
+							});
+							current2.PopulateLines(true, ref list2);
+							foreach (BetterListViewItem current3 in list2)
+							{
+								while (current3.SubItems.Count < num2)
+								{
+									current3.SubItems.Add(new BetterListViewSubItem());
+								}
+								BetterListViewSubItem item = current3.SubItems[indexSource];
+								current3.SubItems.RemoveAt(indexSource);
+								// Uses the same index adjustment as the column move, so each sub
+								// item stays under its column.
+								current3.SubItems.Insert((indexTarget > indexSource) ? (indexTarget - 1) : indexTarget, item);
+							}
+						}
+					}
+					// Uses each header's Index after the move, so sorting stays on the same
+					// columns at their new positions.
+					List<BetterListViewSortInfo> list3 = new List<BetterListViewSortInfo>();
+					foreach (KeyValuePair<BetterListViewColumnHeader, bool> current4 in list)
+					{
+						BetterListViewColumnHeader key = current4.Key;
+						bool orderAscending = current4.Value;
+						list3.Add(new BetterListViewSortInfo(key.Index, orderAscending));
+					}
+					this.sortList = new BetterListViewSortList(list3);
+				}
+			}
+			finally
+			{
+				EndUpdate();
+			}
+		}
+
+		/// <summary>
+		/// Runs when a column header is clicked. ColumnClick can cancel the click. If it is not
+		/// cancelled, the header may change the sort, and ColumnClicked is raised last.
+		/// </summary>
+		protected internal virtual void DoDefaultAction(BetterListViewColumnHeader columnHeader, bool middleButton)
+		{
+			Guard.ThrowIfNull(columnHeader, EmbeddedStrings.LookupString(28498));
+			// The header must belong to this control, because its Index is used against this
+			// control's sort list.
+			Guard.Assert(object.ReferenceEquals(columnHeader.ListView, this), EmbeddedStrings.LookupString(28485));
+			try
+			{
+				BeginUpdate();
+				BetterListViewColumnClickEventArgs betterListViewColumnClickEventArgs = new BetterListViewColumnClickEventArgs(columnHeader);
+				OnColumnClick(betterListViewColumnClickEventArgs);
+				// A cancelled ColumnClick skips both the sorting and ColumnClicked.
+				if (!betterListViewColumnClickEventArgs.Cancel)
+				{
+					BetterListViewColumnHeaderStyle betterListViewColumnHeaderStyle = columnHeader.GetCurrentStyle(this);
+					// Only the Sortable and Unsortable header styles change sorting. Other styles
+					// still raise ColumnClicked.
+					if (betterListViewColumnHeaderStyle == BetterListViewColumnHeaderStyle.Sortable || betterListViewColumnHeaderStyle == BetterListViewColumnHeaderStyle.Unsortable)
+					{
+						BetterListViewSortOptions betterListViewSortOptions = BetterListViewSortOptions.ColumnClicked;
+						// For an Unsortable header already sorted descending, the next click
+						// removes sorting. Plain clicks therefore cycle through ascending,
+						// descending and unsorted.
+						bool flag = betterListViewColumnHeaderStyle == BetterListViewColumnHeaderStyle.Unsortable && this.sortList.Contains(columnHeader.Index) && this.sortList.GetSortOrder(columnHeader.Index) == BetterListViewSortOrder.Descending;
+						// A middle click counts the same as Ctrl+click.
+						bool flag2 = middleButton || (Control.ModifierKeys & Keys.Control) == Keys.Control;
+						bool flag3 = (Control.ModifierKeys & Keys.Shift) == Keys.Shift;
+						bool sort;
+						// With multi-column sorting, Ctrl flips the order of a column that is
+						// already sorted, or adds a new sort column. Shift adds a sort column, and
+						// only flips the order when an Unsortable header would otherwise be
+						// unsorted. Without multi-column sorting, the modifiers are ignored.
+						if (this.AllowMultiColumnSorting && (flag2 || flag3))
+						{
+							if (flag2)
+							{
+								betterListViewSortOptions |= (this.sortList.Contains(columnHeader.Index) ? BetterListViewSortOptions.ToggleOrder : BetterListViewSortOptions.AppendSortColumn);
+							}
+							else
+							{
+								betterListViewSortOptions |= (flag ? BetterListViewSortOptions.ToggleOrder : BetterListViewSortOptions.AppendSortColumn);
+							}
+							sort = true;
+						}
+						else if (flag)
+						{
+							this.Unsort();
+							sort = false;
+						}
+						else
+						{
+							sort = true;
+						}
+						if (sort)
+						{
+							// A column already in the sort list keeps its position in the list. A
+							// new column starts in its header's preferred order.
+							if (this.sortList.Contains(columnHeader.Index))
+							{
+								this.SortByColumn(columnHeader.Index, betterListViewSortOptions);
+							}
+							else
+							{
+								this.ApplyColumnSort(columnHeader.Index, betterListViewSortOptions, columnHeader.PreferredSortOrderAscending);
+							}
+						}
+					}
+					OnColumnClicked(new BetterListViewColumnClickedEventArgs(columnHeader));
+				}
+			}
+			finally
+			{
+				// EndUpdate(true) runs even if a handler or the sort throws, keeping the update
+				// count balanced.
+				EndUpdate(true);
+			}
+		}
+
+		private void ArgumentChecks(ContextMenuStrip cms, Point location, BetterListViewContextMenuPlacement contextMenuPlacement)
+		{
+			ToolStripDropDownDirection toolStripDropDownDirection;
+			switch (contextMenuPlacement)
+			{
+				case BetterListViewContextMenuPlacement.Mouse:
+				{
+					// With mouse placement, the menu opens upward when its height would reach the
+					// bottom of the working area. For example, with the working area ending at
+					// 1040, Y 900 and height 200, the menu opens AboveLeft.
+					// SystemInformation.WorkingArea is the primary screen's working area.
+					toolStripDropDownDirection = (location.Y + cms.Height >= SystemInformation.WorkingArea.Bottom) ? ToolStripDropDownDirection.AboveLeft : ToolStripDropDownDirection.BelowLeft;
+					break;
+				}
+				// Other placements let the menu choose its own direction.
+				default:
+				{
+					toolStripDropDownDirection = ToolStripDropDownDirection.Default;
+					break;
+				}
+			}
+			cms.Show(location, toolStripDropDownDirection);
+		}
+
+		public BetterListView()
+		{
+			this.bindingMembers = new BindingMemberInfo[]
+			{
+				new BindingMemberInfo(string.Empty)
+			};
+			this.imageListsByView = new Dictionary<BetterListViewView, ImageList>();
+			this.layoutGroupsByView = new SortedDictionary<BetterListViewViewInternal, BetterListViewLayoutGroups>();
+			this.layoutItemsByView = new SortedDictionary<BetterListViewViewInternal, BetterListViewLayoutItems>();
+			this.columnHeaders = new ReadOnlyCollection<BetterListViewColumnHeader>(new BetterListViewColumnHeader[0]);
+			this.groupList = new ReadOnlyCollection<BetterListViewGroup>(new BetterListViewGroup[0]);
+			this.itemList = new ReadOnlyCollection<BetterListViewItem>(new BetterListViewItem[0]);
+			this.displayItems = new ReadOnlyCollection<BetterListViewItem>(new BetterListViewItem[0]);
+			this.lastLayoutResult = ListViewDefaults.Empty;
+			// Holds a single width of 0, not an empty list.
+			this.columnWidths = new ReadOnlyCollection<int>(new int[1]);
+			this.clientArea = IndexBounds.Empty;
+			this.columnMetrics = IndexBounds.Empty;
+			this.headerArea = IndexBounds.Empty;
+			this.groupArea = IndexBounds.Empty;
+			this.lastHitTest = BetterListViewHitTestInfo.Empty;
+			this.lastClickTime = DateTime.MinValue;
+			this.backgroundImageAlignment = ContentAlignment.BottomRight;
+			this.backgroundImageOpacity = 255;
+			this.checkBoxesAlign = true;
+			this.backColor = DisabledBorderColor;
+			this.foreColor = DefaultBackColor;
+			this.insertionMarkColor = BetterListViewInsertionMark.Empty.Color;
+			this.searchHighlightColor = HighlightColor;
+			this.hotColor = AccentColor;
+			this.gridLineColor = DefaultForeColor;
+			this.headerColor = HoverBackColor;
+			this.headerDisplayMode = BetterListViewColumnHeaderDisplayMode.ShowDetails;
+			this.emptyTextSettings = BetterListViewEmptyText.Empty;
+			this.groupHeaderColor = Color.Empty;
+			this.groupHeaderBackColor = Color.Empty;
+			this.allowLabelEdit = true;
+			this.gridLines = BetterListViewGridLines.Vertical;
+			this.scrollBarMode = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
+			this.horizontalScrollHeight = SystemInformation.HorizontalScrollBarHeight;
+			// -1 (NoIndex) means no item is selected.
+			this.selectedIndex = -1;
+			this.sortedHighlight = BetterListViewSortedColumnsRowsHighlight.ShowMultiColumnOnly;
+			this.toolTipInfo = BetterListViewToolTipInfo.Empty;
+			this.scrollBarDisplay = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
+			this.currentView = BetterListViewView.Details;
+			this.verticalScrollWidth = SystemInformation.VerticalScrollBarWidth;
+			this.allowDrop = true;
+			this.allowItemHover = true;
+			this.allowRowSelect = true;
+			this.allowFullRowSelect = true;
+			this.allowSearch = true;
+			this.allowSorting = true;
+			this.dragDropEffects = DragDropEffects.Move | DragDropEffects.Scroll;
+			this.postponeLimit = 1000;
+			this.unselectionBehavior = BetterListViewUnselectionBehavior.SelectParent;
+			this.groupHeaderBehavior = BetterListViewGroupHeaderBehavior.All;
+			this.showColumnHeaders = true;
+			this.headerStyle = BetterListViewHeaderStyle.Clickable;
+			this.dragDropDisplay = BetterListViewDragDropDisplay.Highlight;
+			this.insertionDisplay = BetterListViewDragDropDisplay.InsertionMark;
+			this.allowDoubleBuffer = true;
+			this.maxTextLength = 1024;
+			this.mouseWheelScrollExtent = 2f;
+			this.allowEdgeScroll = true;
+			this.searchSettings = defaultSearchSettings;
+			this.callDelay = 1000;
+			this.allowVirtualMode = true;
+			this.showGroupExpandButtonsFlag = true;
+			this.allowGroupCollapse = true;
+			this.subItemFocusBehavior = BetterListViewSubItemFocusBehavior.Auto;
+			this.toolTipOptions = BetterListViewToolTipOptions.Default;
+			this.cursor = Cursors.Default;
+			this.insertionMark = BetterListViewInsertionMark.Empty;
+			this.itemComparer = new BetterListViewItemComparer();
+			this.sortList = new BetterListViewSortList();
+			// Layout starts suspended. BeginUpdate/EndUpdate below wrap the rest of the
+			// construction, so no layout runs on a half-built control.
+			this.isLayoutSuspended = true;
+			this.dataBindingMemberInfo = new BindingMemberInfo(string.Empty);
+			this.secondaryBindingMember = new BindingMemberInfo(string.Empty);
+			this.hotTracking = BetterListViewHotTracking.AllHot;
+			this.maximumToolTipLength = 1000;
+			this.allowMouseWheel = true;
+			this.allowKeyboardNav = true;
+			this.allowGroupDrag = true;
+			this.dataSourceName = string.Empty;
+			this.lastKeyTime = DateTime.MinValue;
+			this.defaultTemplateA = InteractionState.Empty;
+			this.defaultTemplateB = SelectionSnapshot.Empty;
+			this.defaultTemplateC = ColumnTemplate.Empty;
+			this.hitTestInfo = BetterListViewHitTestInfo.Empty;
+			// The capacity is the number of BetterListViewPostponedCallType names, so there is
+			// room for one postponed call of each kind.
+			this.postponedCalls = new Dictionary<BetterListViewPostponedCallType, PostponedCall>(Enum.GetNames(typeof(BetterListViewPostponedCallType)).Length);
+			try
+			{
+				this.BeginUpdate();
+				// The collections get this control as owner before any other setup, because
+				// Contains and the element code depend on OwnerControl.
+				this.columnHeaders2 = new BetterListViewColumnHeaderCollection(true);
+				this.groupCollection = new BetterListViewGroupCollection(true);
+				this.itemCollection = new BetterListViewItemCollection(true);
+				this.columnHeaders2.OwnerControl = this;
+				this.groupCollection.OwnerControl = this;
+				this.itemCollection.OwnerControl = this;
+				this.CausesValidation = false;
+				ControlInitializer.Initialize(this);
+				this.InitializeAutoExpandTimer();
+				// The default group is created before DetailsLayoutItems, so the initial layout
+				// can place items in it.
+				this.CreateDefaultGroup();
+				this.DetailsLayoutItems();
+				this.InitializeLabelEditTimers();
+				this.CreateSelectionCollections();
+				this.InitializeToolTip();
+				// When either scroll bar takes focus, HandleRefreshRequested runs.
+				EventHandler handler = new EventHandler(this.HandleRefreshRequested);
+				this.HScrollBar.GotFocus += handler;
+				this.VScrollBar.GotFocus += handler;
+			}
+			finally
+			{
+				// Ends the update opened above even if any setup step throws.
+				this.EndUpdate(true);
+			}
+		}
+
+		/// <summary>
+		/// Membership is decided by the owner collection's control, not by searching the
+		/// collections. A null element, or one with no owner collection, gives false.
+		/// </summary>
+		public bool Contains(BetterListViewElementBase element)
+		{
+			if (element != null && element.OwnerCollection != null)
+			{
+				// Compared by reference, so elements of another BetterListView are never reported
+				// as contained.
+				return object.ReferenceEquals(element.OwnerCollection.OwnerControl, this);
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,34 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    using System;
+
+    /// <summary>
+    /// Provides data for the <see cref="BetterListView.ScrollPropertiesChanged"/> event.
+    /// </summary>
+    public class BetterListViewScrollPropertiesChangedEventArgs : EventArgs
+    {
+        private BetterListViewScrollProperties scrollProperties;
+
+
+        /// <summary>
+        /// Gets or sets the vertical scroll parameters.
+        /// </summary>
+        /// <value>The vertical scroll parameters.</value>
+        public BetterListViewScrollProperties ScrollProperties
+        {
+            get { return this.scrollProperties; }
+            // The scroll properties can never be null, even when set through the constructor.
+            set { Assert.ArgumentNotNull(value, "value"); this.scrollProperties = value; }
+        }
+
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="scrollProperties">The scroll parameters.</param>
+        public BetterListViewScrollPropertiesChangedEventArgs(BetterListViewScrollProperties scrollProperties)
+        {
+            this.ScrollProperties = scrollProperties;
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Drawing;
+using System.Drawing.Text;
+using System.Windows.Forms;
+
+// implementation of defaults fonts
+internal static class FontProvider
+{
+	private const float DefaultSize = 9f ;
+	private const string PreferedFont1 = "Segoe UI" ;
+	private const string PreferedFont2 = "Trebuchet MS" ;
+	private const string PreferedFontFallback1 = "Tahoma" ;
+	private const string PreferedFontFallback2 = "Verdana" ;
+
+	private static bool use1 = true ;
+	private static bool use2 = true ;
+	private static bool use3 = true ;
+	private static bool use4 = true ;
+
+	// returns best font suited for UI
+	public static Font CreateDefaultFont()
+	{
+		return CreateFont(FontProvider.DefaultSize, FontStyle.Regular);
+	}
+
+	// returns best font suited for UI of size
+	public static Font CreateFontOfSize(float size)
+	{
+		return CreateFont(size, FontStyle.Regular);
+	}
+
+	// returns best font suited for UI of style
+	public static Font CreateFontOfStyle(FontStyle style)
+	{
+		return CreateFont(FontProvider.DefaultSize, style);
+	}
+
+	// returns best font suited for UI of any style
+	public static Font CreateFont(float size, FontStyle style)
+	{
+		bool found;
+		Font font;
+
+		if (use1) {
+			found = TryLoadFont(PreferedFont1, size, style, out font, out use1);
+			if (found)
+				return font;
+		}
+
+		if (use2)
+		{
+			if (TryLoadFont(PreferedFont2, size, style, out font, out use2))
+				return font ;
+		}
+		
+		if (use3) {
+			if (TryLoadFont(PreferedFontFallback1, size, style, out font, out use3))
+				return font ;
+		}
+		
+		if (use4) {
+			if (TryLoadFont(PreferedFontFallback2, size, style, out font, out use4))
+				return font ;
+		}
+
+		return new Font(Control.DefaultFont.Name, FontProvider.DefaultSize, style);
+	}
+
+	// returns true and a font if the font is available, or returns false if it isn't available, system will use another font
+	private static bool TryLoadFont(string fontname, float size, FontStyle style, out Font font, out bool available)
+	{
+		try {
+			font = new Font(fontname, size, style);
+		} catch (ArgumentException) {
+			// check asap, so any dispose is not needed
+			font = null;
+			available = false;
+			return false;
+		}
+
+		// if the system substituted another font, the requested one is flagged as not available
+		if (!font.Name.Equals(fontname, StringComparison.OrdinalIgnoreCase)) {
+			font.Dispose();
+			available = false;
+			return false;
+		}
+
+		available = true;
+		return true;
+	}
+}

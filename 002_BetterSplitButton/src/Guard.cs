@@ -10,7 +10,7 @@ internal static class Guard
 
 	private const System.String UriPattern = "(([a-zA-Z][0-9a-zA-Z+\\-\\.]*:)?/{0,2}[0-9a-zA-Z;/?:@&=+$\\.\\-_!~*'()%]+)?(#[0-9a-zA-Z;/?:@&=+$\\.\\-_!~*'()%]+)?";
 
-	private const System.String EmailPattern = "[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?";
+	private const System.String EmailPattern = "^(?i)[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\z";
 
 	/// <summary>
 	/// FileInfo.Attributes yields -1 for a path that does not exist. Each path check compares
@@ -290,7 +290,7 @@ internal static class Guard
 		// The file must exist before its name is compared. The expected name must also pass the
 		// hex check that follows.
 		Guard.RequireFile(target, "文件路径");
-		Guard.RequireHexString(localArgName, default(HashAlgorithmType), ResourceStrings.xiup(39437));
+		Guard.RequireHexString(localArgName, default(HashAlgorithmType), EmbeddedStrings.LookupString(39437));
 
 		System.String localName = null;
 
@@ -321,7 +321,7 @@ internal static class Guard
 	{
 		System.String temp = null;
 
-		return Guard.TryValidateFileName(target, ResourceStrings.xiup(39594), ref temp);
+		return Guard.TryValidateFileName(target, EmbeddedStrings.LookupString(39594), ref temp);
 	}
 
 	public static System.Boolean TryValidateFileName(System.String target, System.String argName, ref System.String extInfo)
@@ -428,7 +428,7 @@ internal static class Guard
 
 		// A negative value throws an ArgumentException from here instead of returning false, even
 		// when called through TryValidateTimestamp or IsValidTimestamp.
-		Guard.RequireBoolTrue(validity, ResourceStrings.xiup(40295));
+		Guard.RequireBoolTrue(validity, EmbeddedStrings.LookupString(40295));
 
 		// Because xx is known to be at least 0, the sum is at least the offset. For example, xx =
 		// 0 gives 16777216.
@@ -518,14 +518,14 @@ internal static class Guard
 	{
 		System.String temp = string.Empty;
 
-		return Guard.TryMatchPattern(target, Guard.FilePathPattern, "文件名", ref temp);
+		return Guard.TryMatchPattern(target, Guard.EmailPattern, "文件名", ref temp);
 	}
 
 	public static void RequireHexString(System.String target, HashAlgorithmType stringInfo, System.String localArgName)
 	{
 		System.String temp = null;
 
-		if (!Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), ResourceStrings.xiup(40073), ref temp))
+		if (!Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), EmbeddedStrings.LookupString(40073), ref temp))
 		{
 			throw new System.ArgumentException(temp);
 		} // if
@@ -533,7 +533,7 @@ internal static class Guard
 
 	public static System.Boolean TryValidateHexString(System.String target, HashAlgorithmType stringInfo, System.String localArgName, ref System.String extInfo)
 	{
-		return Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), ResourceStrings.xiup(40073), ref extInfo);
+		return Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), EmbeddedStrings.LookupString(40073), ref extInfo);
 	}
 
 	public static void RequireHexBytes(System.String target, System.String localArgName)
@@ -634,7 +634,7 @@ internal static class Guard
 		// minLength must lie between 0 and maxLength. The next line checks the same ordering again
 		// from the other side.
 		Guard.RequireInRange(minLength, 0, maxLength, "minLength");
-		Guard.RequireBoolTrue(maxLength >= minLength, ResourceStrings.xiup(40786));
+		Guard.RequireBoolTrue(maxLength >= minLength, EmbeddedStrings.LookupString(40786));
 
 		// Both length bounds are inclusive.
 		if (target.Length < minLength || target.Length > maxLength)
@@ -649,7 +649,7 @@ internal static class Guard
 		try
 		{
 			Guard.RequireNotNull(target, localArgName);
-			Guard.RequireNonEmpty(regularFormat, ResourceStrings.xiup(40901));
+			Guard.RequireNonEmpty(regularFormat, EmbeddedStrings.LookupString(40901));
 		}
 		catch (System.ArgumentException ex)
 		{
@@ -717,7 +717,7 @@ internal static class Guard
 			// the composed text becomes ParamName.
 			throw new System.ArgumentNullException(string.IsNullOrEmpty(extInfo)
 													? argName
-													: extInfo + System.Environment.NewLine + ResourceStrings.xiup(40702) + argName);
+													: extInfo + System.Environment.NewLine + EmbeddedStrings.LookupString(40702) + argName);
 		} // if
 	}
 

@@ -45,7 +45,7 @@ namespace ComponentOwl.SamplesExplorer {
 		}
 		
 		public void Relocate(Form sourceForm, bool resize) {
-			Checks.CheckNotNull(sourceForm, "sourceForm");
+			Guard.RequireNotNull(sourceForm, "sourceForm");
 			if(resize) {
 				// Keeps this window's own width but copies the source's height and top, so both
 				// windows line up side by side.

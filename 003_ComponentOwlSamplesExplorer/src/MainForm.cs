@@ -219,7 +219,7 @@ namespace ComponentOwl.SamplesExplorer {
             this.thumbnailBrowserSamples.LayoutItemsDetails.AutoSizeImages = false;
             this.thumbnailBrowserSamples.LoadingProviders = new[] { new SamplesLoadingProvider( this.thumbnailBrowserSamples ) };
 
-            Font font = WinFormsUtils.CreateFont();
+            Font font = FontProvider.CreateDefaultFont();
             // Fonts are rebuilt only when the created font differs from the default, which avoids
             // walking the whole control tree for nothing.
             if ( !Equals( font, Control.DefaultFont ) ) {
@@ -602,7 +602,7 @@ namespace ComponentOwl.SamplesExplorer {
 
             // On success and failure the wait cursor is reset before the message box, so it is not
             // stuck while the dialog is open.
-            if ( Checks.CheckEMailSafe( email ) ) {
+            if ( Guard.IsEmailAddress( email ) ) {
                 this.Cursor = Cursors.WaitCursor;
                 if ( this.SubmitEmail( email ) ) {
                     this.Cursor = Cursors.Default;

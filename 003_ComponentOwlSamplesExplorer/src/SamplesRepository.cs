@@ -26,8 +26,8 @@ internal sealed class ComponentItem {
     /// The component name and sample list are checked before being stored.
     /// </summary>
     public ComponentItem(string componentName, IList<SampleItem> samples) {
-        Checks.CheckString(componentName, "componentName");
-        Checks.CheckCollection(samples, "samples");
+        Guard.RequireNonEmpty(componentName, "componentName");
+        Guard.RequireNotEmpty(samples, "samples");
 
         this.componentName = componentName;
         // Stores the caller's list itself, so later changes to that list show up in Samples.
@@ -65,16 +65,16 @@ internal sealed class SampleItem {
     public ISampleControl SampleControl { get { return sampleControl; }
                                           // Any control assigned here is checked against
                                           // SampleControlType before it is stored.
-                                          set { Checks.CheckType(value, sampleControlType, "value");
+                                          set { Guard.RequireInstanceOf(value, sampleControlType, "value");
                                                 sampleControl = value; } }
 
     public SampleItem(string name, string group, string hint,
                       SampleOptions options, Type sampleControlType) {
         // Group and hint must not be null, while name goes through the stricter string check.
-        Checks.CheckNotNull(group, "group");
-        Checks.CheckString(name, "name");
-        Checks.CheckNotNull(hint, "hint");
-        Checks.CheckNotNull(sampleControlType, "sampleControlType");
+        Guard.RequireNotNull(group, "group");
+        Guard.RequireNonEmpty(name, "name");
+        Guard.RequireNotNull(hint, "hint");
+        Guard.RequireNotNull(sampleControlType, "sampleControlType");
 
         this.name = name;
         this.group = group;

@@ -471,11 +471,11 @@ namespace ComponentOwl.BetterSplitButton
                         Color color = BackColor;
                         // Without an explicit hover color, dark colors are brightened by 20% and
                         // light ones darkened to 90%. Example: brightness 0.3 and R=100 give
-                        // R=120. Bright channels over about 212 scaled by 1.2 would exceed 255 and
-                        // make FromArgb throw, but that branch only runs for dark colors.
+                        // R=120. A saturated color can be dark with a channel over 212, so each
+                        // channel is capped at 255 for FromArgb.
                         float colorAmplifier = color.GetBrightness() < 0.5 ? 1.2f : 0.9f;
 
-                        fillColorBrush = new SolidBrush(Color.FromArgb((int)(colorAmplifier * color.R), (int)(colorAmplifier * color.G), (int)(colorAmplifier * color.B)));
+                        fillColorBrush = new SolidBrush(Color.FromArgb(Math.Min(255, (int)(colorAmplifier * color.R)), Math.Min(255, (int)(colorAmplifier * color.G)), Math.Min(255, (int)(colorAmplifier * color.B))));
                     }
                     else
                     {
@@ -496,7 +496,7 @@ namespace ComponentOwl.BetterSplitButton
 
                         float colorAmplifier = color.GetBrightness() < 0.5 ? 1.2f : 0.9f;
 
-                        fillColorBrush = new SolidBrush(Color.FromArgb((int)(colorAmplifier * color.R), (int)(colorAmplifier * color.G), (int)(colorAmplifier * color.B)));
+                        fillColorBrush = new SolidBrush(Color.FromArgb(Math.Min(255, (int)(colorAmplifier * color.R)), Math.Min(255, (int)(colorAmplifier * color.G)), Math.Min(255, (int)(colorAmplifier * color.B))));
                     }
                     else
                     {
@@ -1019,7 +1019,7 @@ namespace ComponentOwl.BetterSplitButton
             {
                 // Only −1 (meaning none) or non-negative indexes are accepted. Setting an index
                 // clears ImageKey so the two sources stay exclusive.
-                Guard.RequireBoolTrue(value == -1 || value >= 0, ResourceStrings.xiup(38162));
+                Guard.RequireBoolTrue(value == -1 || value >= 0, EmbeddedStrings.LookupString(38162));
 
                 if (imageIndex == value)
                     return;

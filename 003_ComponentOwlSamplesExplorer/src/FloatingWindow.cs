@@ -55,6 +55,17 @@ namespace ComponentOwl.SamplesExplorer {
 			this.Location = new Point(sourceForm.Left + sourceForm.Width, sourceForm.Top);
 		}
 		
+		/// <summary>
+		/// A window the user closes is hidden, not disposed, so that its button can show it again.
+		/// </summary>
+		protected override void OnFormClosing(FormClosingEventArgs e) {
+			base.OnFormClosing(e);
+			if(e.CloseReason == CloseReason.UserClosing) {
+				e.Cancel = true;
+				this.Hide();
+			}
+		}
+		
 		protected override void OnResize(EventArgs e) {
 			base.OnResize(e);
 			this.LayoutContentControl();

@@ -27,6 +27,7 @@ namespace ComponentOwl.SamplesExplorer {
         private const string PathImagePropertyGrid = "ComponentOwl.SamplesExplorer.Resources.icon-propertygrid.png";
         private const string PathImageKiller = "ComponentOwl.SamplesExplorer.Resources.icon-killer.png";
         private const string UrlComponentOwl = "http://www.componentowl.com";
+        private const string UrlSubscriptions = "http://www.componentowl.com/subscriptions";
         private const int OffsetContentOptionsControl = 16;
         private const int OffsetContentPropertyGrid = 0;
 
@@ -34,6 +35,7 @@ namespace ComponentOwl.SamplesExplorer {
         private const string LanguageNameVisualBasic = "Visual Basic";
 
         private readonly string settingsDefaultComponent;
+        private readonly string settingsSubscriptionUrl = MainForm.UrlSubscriptions;
         private readonly ReadOnlyDictionary<string, string> settingsProductCodes;
         private readonly ReadOnlyDictionary<string, string> settingsPurchaseUrls;
 
@@ -102,9 +104,14 @@ namespace ComponentOwl.SamplesExplorer {
                 XmlDocument document = new XmlDocument();
                 document.XmlResolver = null;
                 document.Load( filenameSettings );
-                // SelectSingleNode returns null when DefaultComponent is absent, so a settings
-                // file that exists but lacks that element throws here and the form never opens.
-                this.settingsDefaultComponent = document.SelectSingleNode( "SamplesExplorerSettings/DefaultComponent" ).InnerText;
+                // DefaultComponent and SubscriptionUrl are optional; SelectSingleNode returns null
+                // when an element is absent.
+                XmlNode nodeDefaultComponent = document.SelectSingleNode( "SamplesExplorerSettings/DefaultComponent" );
+                this.settingsDefaultComponent = nodeDefaultComponent != null ? nodeDefaultComponent.InnerText : null;
+                XmlNode nodeSubscriptionUrl = document.SelectSingleNode( "SamplesExplorerSettings/SubscriptionUrl" );
+                if ( nodeSubscriptionUrl != null ) {
+                    this.settingsSubscriptionUrl = nodeSubscriptionUrl.InnerText;
+                }
 
                 XmlNodeList nodeListComponents = document.SelectNodes( "SamplesExplorerSettings/Component" );
                 if ( nodeListComponents != null ) {
@@ -332,7 +339,7 @@ namespace ComponentOwl.SamplesExplorer {
 
                 byte[] postData = Encoding.ASCII.GetBytes( requestBuilder.ToString() );
 
-                WebRequest request = WebRequest.Create( "http://www.componentowl.com/subscriptions" );
+                WebRequest request = WebRequest.Create( this.settingsSubscriptionUrl );
                 if ( isFirstTry ) {
                     request.Proxy = null;
                 }

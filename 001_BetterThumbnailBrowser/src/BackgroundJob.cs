@@ -96,7 +96,7 @@ internal abstract class BackgroundJob
     }
     protected BackgroundJob(ProgressEventArgs state)
     {
-        global::a.aw(state, EmbeddedStrings.LookupString(20880));
+        Guard.RequireNotNull(state, EmbeddedStrings.LookupString(20880));
         this.state = state;
     }
     public JobResult Run(JobRequest request)
@@ -113,7 +113,7 @@ internal abstract class BackgroundJob
         this.stopRequested.Reset();
         this.stopped.Reset();
         this.State.Source = request;
-        // The result starts at status a; Execute turns an untouched a into b once DoWork returns.
+        // The result starts at status a; Execute turns an untouched a into Completed once DoWork returns.
         this.State.State = new JobResult(JobStatus.a);
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
@@ -154,7 +154,7 @@ internal abstract class BackgroundJob
             this.isStopping = false;
             this.State.Message = string.Empty;
             // The stop result is recorded even if waiting threw.
-            this.Finish(new JobResult(JobStatus.e, string.Empty));
+            this.Finish(new JobResult(JobStatus.Cancelled, string.Empty));
         }
     }
     public bool WaitForStop()
@@ -201,14 +201,14 @@ internal abstract class BackgroundJob
         {
             if (this.CheckCancel != null && this.CheckCancel())
             {
-                this.State.State = new JobResult(JobStatus.e, string.Empty);
+                this.State.State = new JobResult(JobStatus.Cancelled, string.Empty);
                 return true;
             }
             return false;
         }
         if (this.stopRequested.WaitOne(0, true))
         {
-            this.State.State = new JobResult(JobStatus.e, string.Empty);
+            this.State.State = new JobResult(JobStatus.Cancelled, string.Empty);
             // Signalling stopped wakes WaitForStop early instead of waiting out the full timeout.
             this.stopped.Set();
             return true;
@@ -273,9 +273,9 @@ internal abstract class BackgroundJob
             try
             {
                 this.DoWork();
-                if (this.State.State.a == JobStatus.a)
+                if (this.State.State.Status == JobStatus.a)
                 {
-                    this.State.State = new JobResult(JobStatus.b);
+                    this.State.State = new JobResult(JobStatus.Completed);
                 }
                 result = this.State.State;
             }

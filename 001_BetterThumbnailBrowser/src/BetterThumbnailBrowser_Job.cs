@@ -47,7 +47,7 @@ internal sealed class ItemLoadingJob : BackgroundJob
         }
         set
         {
-            global::a.g(value >= 0, EmbeddedStrings.LookupString(25503));
+            Guard.RequireBoolTrue(value >= 0, EmbeddedStrings.LookupString(25503));
             this.interval = value;
         }
     }
@@ -88,8 +88,8 @@ internal sealed class ItemLoadingJob : BackgroundJob
     #region #DoWork() : void
     protected override void DoWork()
     {
-        global::a.aw(this.State, EmbeddedStrings.LookupString(20819));
-        global::a.aw(this.State.Source, EmbeddedStrings.LookupString(20825));
+        Guard.RequireNotNull(this.State, EmbeddedStrings.LookupString(20819));
+        Guard.RequireNotNull(this.State.Source, EmbeddedStrings.LookupString(20825));
         this.currentItem = null;
         // An interval of zero turns off the timer, and each provider then hands results to the UI
         // per item (synchronize = true) instead of in timed batches.

@@ -29,7 +29,7 @@ internal sealed class ItemLoadingRequest : JobRequest
         }
         set
         {
-            global::a.aw(value, EmbeddedStrings.LookupString(31908));
+            Guard.RequireNotNull(value, EmbeddedStrings.LookupString(31908));
             this.items = value;
         }
     }
@@ -41,7 +41,7 @@ internal sealed class ItemLoadingRequest : JobRequest
         }
         set
         {
-            global::a.k(value, EmbeddedStrings.LookupString(31908));
+            Guard.RequireNotEmpty(value, EmbeddedStrings.LookupString(31908));
             this.providers = value;
         }
     }
@@ -53,11 +53,11 @@ internal sealed class ItemLoadingRequest : JobRequest
         }
         set
         {
-            global::a.g(value.Width >= 0 && value.Height >= 0, EmbeddedStrings.LookupString(20810));
+            Guard.RequireBoolTrue(value.Width >= 0 && value.Height >= 0, EmbeddedStrings.LookupString(20810));
             this.itemSize = value;
         }
     }
-    public object Tag
+    public override object Tag
     {
         get
         {

@@ -50,7 +50,7 @@ internal class ProgressEventArgs : EventArgs
 		set
 		{
 			// Null is rejected, so State always holds a result.
-			Guard.NotNull(value, EmbeddedStrings.LookupString(31908));
+			Guard.RequireNotNull(value, EmbeddedStrings.LookupString(31908));
 			this.state = value;
 		}
 	}

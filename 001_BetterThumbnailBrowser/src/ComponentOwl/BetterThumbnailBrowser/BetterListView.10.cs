@@ -13,42 +13,42 @@ namespace ComponentOwl.BetterThumbnailBrowser
          {
             // A sub-item can only be shown for an item target with a sub-item index other than -1.
             // Otherwise the target must be an item or a group.
-            Guard.g(((target.a is BetterListViewItem) && (target.b != -1)), EmbeddedStrings.LookupString(27578));
+            Guard.RequireBoolTrue(((target.Element is BetterListViewItem) && (target.SubItemIndex != -1)), EmbeddedStrings.LookupString(27578));
          }
          else
          {
-            Guard.g(((target.a is BetterListViewItem) || (target.a is BetterListViewGroup)), EmbeddedStrings.LookupString(27401));
+            Guard.RequireBoolTrue(((target.Element is BetterListViewItem) || (target.Element is BetterListViewGroup)), EmbeddedStrings.LookupString(27401));
          }
 
          // If we are selecting sub item then make sure it is visible
          if (showSubItem)
          {
-            EnsureVisible(((BetterListViewItem)target.a).SubItems[target.b]);
+            EnsureVisible(((BetterListViewItem)target.Element).SubItems[target.SubItemIndex]);
          }
          else
          {
             // In other cases we need to make item visible
-            EnsureVisible(target.a);
+            EnsureVisible(target.Element);
          }
 
          // An index of -1, or sub-item 0 when showSubItem is false, scrolls to the element itself.
-         // Any other index casts target.a to an item and scrolls to that sub-item.
-         if ((target.b == -1) || ((target.b == 0) && (showSubItem == false)))
+         // Any other index casts target.Element to an item and scrolls to that sub-item.
+         if ((target.SubItemIndex == -1) || ((target.SubItemIndex == 0) && (showSubItem == false)))
          {
-            EnsureVisible(target.a);
+            EnsureVisible(target.Element);
          }
          else
          {
-            EnsureVisible(((BetterListViewItem)target.a).SubItems[target.b]);
+            EnsureVisible(((BetterListViewItem)target.Element).SubItems[target.SubItemIndex]);
          }
       }
 
       private SelectionTarget FindFocusTarget(SelectionTarget target, BetterListViewTargetElement direction)
       {
-         // When target.c is set, focus starts at the first display item. If there are none, it
+         // When target.IsEmpty is set, focus starts at the first display item. If there are none, it
          // starts at the first group header, provided groups are shown and that group is not the
-         // default group. Otherwise SelectionTarget.wd is returned.
-         if (target.c)
+         // default group. Otherwise SelectionTarget.Empty is returned.
+         if (target.IsEmpty)
          {
             if (this.displayItems.Count > 0)
             {
@@ -67,35 +67,35 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             else
             {
-               return SelectionTarget.wd;
+               return SelectionTarget.Empty;
             }
          }
 
          // Navigate on items                                   
-         if (target.a is BetterListViewItem)
+         if (target.Element is BetterListViewItem)
          {
             return FindItemFocusTarget(target, direction);
          }
 
          // Navigate on collection of groups
-         if (target.a is BetterListViewGroup)
+         if (target.Element is BetterListViewGroup)
          {
             return FindGroupFocusTarget(target, direction);
          }
 
          // If we came here then something went wrong
-         throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(28472), target.a.GetType().FullName));
+         throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(28472), target.Element.GetType().FullName));
       }
 
       private SelectionTarget FindGroupFocusTarget(SelectionTarget target, BetterListViewTargetElement direction)
       {
          // Get object that has focus
-         BetterListViewGroup group = (BetterListViewGroup)target.a;
+         BetterListViewGroup group = (BetterListViewGroup)target.Element;
          // Calculate target object based on direction
          switch (direction)
          {
             case BetterListViewTargetElement.Up:
-               int iStartIndex = ((IBetterListViewLayoutElementSelectable)group).q;
+               int iStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                int iEndIndex;
                if (CircularSelection == true)
                {
@@ -107,7 +107,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   // move goes to the last group instead.
                   if ((object.ReferenceEquals(previous, this.defaultGroup) == true)
                       && (ShowDefaultGroupHeader == false)
-                      && (previous.bo_ == -1))
+                      && (previous.LastSelectableIndex == -1))
                   {
                      iEndIndex = this.groupList.Count - 1;
                   }
@@ -124,9 +124,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   BetterListViewGroup end = this.groupList[iEndIndex];
                   // An expanded group with items receives focus on the item at bo_. Otherwise its
                   // header receives focus if shown; failing both, nothing moves.
-                  if ((end.IsExpanded == true) && (end.bo_ != -1))
+                  if ((end.IsExpanded == true) && (end.LastSelectableIndex != -1))
                   {
-                     return new SelectionTarget(this.displayItems[end.bo_], 0);
+                     return new SelectionTarget(this.displayItems[end.LastSelectableIndex], 0);
                   }
                   else if (this.ShouldShowGroupHeader(end) == true)
                   {
@@ -144,13 +144,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
             case BetterListViewTargetElement.Down:
                // With wrap-around, the last group moves to 0. With 4 groups, index 3 becomes 0.
                // Without wrap-around, the result may equal Count, which the next check rejects.
-               int endIndex = (CircularSelection == true ? (((IBetterListViewLayoutElementSelectable)group).q < (this.groupList.Count - 1) ? ((IBetterListViewLayoutElementSelectable)group).q + 1 : 0) : ((IBetterListViewLayoutElementSelectable)group).q + 1);
-               if ((endIndex < this.groupList.Count) && (endIndex != ((IBetterListViewLayoutElementSelectable)group).q))
+               int endIndex = (CircularSelection == true ? (((IBetterListViewLayoutElementSelectable)group).SelectionIndex < (this.groupList.Count - 1) ? ((IBetterListViewLayoutElementSelectable)group).SelectionIndex + 1 : 0) : ((IBetterListViewLayoutElementSelectable)group).SelectionIndex + 1);
+               if ((endIndex < this.groupList.Count) && (endIndex != ((IBetterListViewLayoutElementSelectable)group).SelectionIndex))
                {
                   BetterListViewGroup end = this.groupList[endIndex];
-                  if ((group.IsExpanded == true) && (group.bn_ != -1))
+                  if ((group.IsExpanded == true) && (group.FirstSelectableIndex != -1))
                   {
-                     return new SelectionTarget(this.displayItems[group.bn_], 0);
+                     return new SelectionTarget(this.displayItems[group.FirstSelectableIndex], 0);
                   }
                   else if (this.ShouldShowGroupHeader(end) == true)
                   {
@@ -165,9 +165,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                {
                   // Even when no next group exists, an expanded group with items still passes
                   // focus down into its own item at bn_.
-                  if ((group.IsExpanded == true) && (group.bn_ != -1))
+                  if ((group.IsExpanded == true) && (group.FirstSelectableIndex != -1))
                   {
-                     return new SelectionTarget(this.displayItems[group.bn_], 0);
+                     return new SelectionTarget(this.displayItems[group.FirstSelectableIndex], 0);
                   }
                   else
                   {
@@ -182,7 +182,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
                else
                {
-                  int iiStartIndex = ((IBetterListViewLayoutElementSelectable)group).q;
+                  int iiStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                   int iiEndIndex;
                   if (CircularSelection == true)
                   {
@@ -218,7 +218,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
                else
                {
-                  int iiiStartIndex = ((IBetterListViewLayoutElementSelectable)group).q;
+                  int iiiStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                   int iiiEndIndex;
                   if (CircularSelection == true)
                   {
@@ -252,13 +252,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                BetterListViewGroup current = null;
                // Only groups above the focused one that have items and a shown header are
                // candidates.
-               for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).q - 1; iCurrentGroupIndex >= 0; iCurrentGroupIndex--)
+               for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex - 1; iCurrentGroupIndex >= 0; iCurrentGroupIndex--)
                {
                   BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                   // BetterListView does not have capability of displaying empty
                   // groups by default. In such case we need to check if group
                   // really has items and if they are visible
-                  if ((iCurrentGroup.bn_ != -1) &&
+                  if ((iCurrentGroup.FirstSelectableIndex != -1) &&
                       (this.ShouldShowGroupHeader(iCurrentGroup) == true))
                   {
                      current = iCurrentGroup;
@@ -270,7 +270,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                {
                   // Paging starts from this group's own item at bn_ when it has one, otherwise
                   // from the candidate's item at bo_. It then reuses item paging.
-                  BetterListViewItem iStart = this.displayItems[(group.bn_ != -1 ? group.bn_ : current.bo_)];
+                  BetterListViewItem iStart = this.displayItems[(group.FirstSelectableIndex != -1 ? group.FirstSelectableIndex : current.LastSelectableIndex)];
                   return FindItemFocusTarget(new SelectionTarget(iStart, 0), BetterListViewTargetElement.PageUp);
                }
                else
@@ -281,8 +281,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   if ((this.GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.KeyboardFocus)
                       == BetterListViewGroupHeaderBehavior.KeyboardFocus)
                   {
-                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.d(this.groupList, ((IBetterListViewLayoutElementSelectable)group).q,
-                                                                          this.layoutBounds.a, this.columnMetrics.c,
+                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.d(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
+                                                                          this.layoutBounds.Columns, this.columnMetrics.c,
                                                                           0, this.groupList.Count - 1,
                                                                           BetterListViewTargetElement.PageUp);
                      iCurrent = (iCurrent == null ? this.groupList[0] : iCurrent);
@@ -304,14 +304,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
                // We need to search for group with items that is lower in the list
                // than the one that has focus
                BetterListViewGroup down = null;
-               for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).q + 1;
+               for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex + 1;
                     iCurrentGroupIndex < this.groupList.Count; iCurrentGroupIndex++)
                {
                   BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                   // BetterListView does not have capability of displaying empty
                   // groups by default. In such case we need to check if group
                   // really has items and if they are visible
-                  if ((iCurrentGroup.bn_ != -1) &&
+                  if ((iCurrentGroup.FirstSelectableIndex != -1) &&
                       (this.ShouldShowGroupHeader(iCurrentGroup) == true))
                   {
                      down = iCurrentGroup;
@@ -321,7 +321,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                if (down != null)
                {
-                  BetterListViewItem iStart = this.displayItems[(group.bn_ != -1 ? group.bn_ : down.bo_)];
+                  BetterListViewItem iStart = this.displayItems[(group.FirstSelectableIndex != -1 ? group.FirstSelectableIndex : down.LastSelectableIndex)];
                   return FindItemFocusTarget(new SelectionTarget(iStart, 0), BetterListViewTargetElement.PageDown);
                }
                else
@@ -330,8 +330,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   if ((this.GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.KeyboardFocus)
                       == BetterListViewGroupHeaderBehavior.KeyboardFocus)
                   {
-                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.d(this.groupList, ((IBetterListViewLayoutElementSelectable)group).q,
-                                                                          this.layoutBounds.a, this.columnMetrics.c,
+                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.d(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
+                                                                          this.layoutBounds.Columns, this.columnMetrics.c,
                                                                           0, this.groupList.Count - 1,
                                                                           BetterListViewTargetElement.PageDown);
                      iCurrent = (iCurrent == null ? this.groupList[this.groupList.Count - 1] : iCurrent);
@@ -352,9 +352,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
             case BetterListViewTargetElement.Home:
                BetterListViewGroup iEndVisibleFirst = groupList[0];
                // Home prefers the first group's item at bn_ and falls back to its header.
-               if (iEndVisibleFirst.bn_ != -1)
+               if (iEndVisibleFirst.FirstSelectableIndex != -1)
                {
-                  return new SelectionTarget(this.displayItems[iEndVisibleFirst.bn_], 0);
+                  return new SelectionTarget(this.displayItems[iEndVisibleFirst.FirstSelectableIndex], 0);
                }
                else
                {
@@ -370,9 +370,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
             case BetterListViewTargetElement.End:
                BetterListViewGroup iEndVisibleLast = groupList[this.groupList.Count - 1];
                // End prefers the last group's item at bo_ and falls back to its header.
-               if (iEndVisibleLast.bo_ != -1)
+               if (iEndVisibleLast.LastSelectableIndex != -1)
                {
-                  return new SelectionTarget(this.displayItems[iEndVisibleLast.bo_], 0);
+                  return new SelectionTarget(this.displayItems[iEndVisibleLast.LastSelectableIndex], 0);
                }
                else
                {
@@ -393,7 +393,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
       private SelectionTarget FindItemFocusTarget(SelectionTarget target, BetterListViewTargetElement direction)
       {
          // Get object that has focus
-         BetterListViewItem item = (BetterListViewItem)target.a;
+         BetterListViewItem item = (BetterListViewItem)target.Element;
          // Get group of object with focus
          BetterListViewGroup group = GetItemGroup(item, false);
          BetterListViewLayoutItems layout = LayoutItemsCurrent;
@@ -415,13 +415,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
          {
             iStart = 0;
          }
-         if ((group.bn_ != -1) && (group.bo_ != -1))
+         if ((group.FirstSelectableIndex != -1) && (group.LastSelectableIndex != -1))
          {
             // The in-group search runs only when the group has both bn_ and bo_. The page step is
             // capped to the number of display items. A null result falls through to the
             // cross-group moves below.
-            iCurrent = layout.d(this.displayItems, ((IBetterListViewLayoutElementSelectable)item).q, group.bp_.a, Math.Min(iStart, this.displayItems.Count), 
-                                group.bn_, group.bo_, direction);
+            iCurrent = layout.d(this.displayItems, ((IBetterListViewLayoutElementSelectable)item).SelectionIndex, group.LayoutItems.Columns, Math.Min(iStart, this.displayItems.Count), 
+                                group.FirstSelectableIndex, group.LastSelectableIndex, direction);
          }
          else
          {
@@ -444,12 +444,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   iSubItem = 0;
                   break;
                case BetterListViewSubItemFocusBehavior.All:
-                  iSubItem = target.b;
+                  iSubItem = target.SubItemIndex;
                   break;
                case BetterListViewSubItemFocusBehavior.Auto:
                   // Under Auto, the sub-item is kept only when the new item's j_ is true;
                   // otherwise focus goes to sub-item 0.
-                  iSubItem = (iCurrent.j_ == true ? target.b : 0);
+                  iSubItem = (iCurrent.HasSubItemFocus == true ? target.SubItemIndex : 0);
                   break;
                default:
                   throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(27538), this.SubItemFocusBehavior));
@@ -457,14 +457,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
             
             // The sub-item index is clamped to the bounds the new item has. For example, sub-item
             // 3 moving to an item with 2 sub-item bounds becomes 1.
-            return new SelectionTarget(iCurrent, Math.Min(iSubItem, ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)iCurrent).o).SubItemBounds.Count - 1));
+            return new SelectionTarget(iCurrent, Math.Min(iSubItem, ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)iCurrent).LayoutBounds).SubItemBounds.Count - 1));
          }
          else
          {
             switch (direction)
             {
                case BetterListViewTargetElement.Up:
-                  int iInStartIndex = ((IBetterListViewLayoutElementSelectable)group).q;
+                  int iInStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                   int iIEndIndex;
                   // With wrap-around off, the loop ends by returning at group 0. With wrap-around
                   // on, it stops after one full cycle back to the starting group. A shown header
@@ -479,7 +479,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      else
                      {
                         // Otherwise move to one group up
-                        int iIStartIndex = ((IBetterListViewLayoutElementSelectable)group).q;
+                        int iIStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                         if (CircularSelection == true)
                         {
                            iIEndIndex = (iIStartIndex > 0 ? iIStartIndex - 1 : this.groupList.Count - 1);
@@ -497,9 +497,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         }
 
                         group = this.groupList[iIEndIndex];
-                        if (group.bo_ != -1)
+                        if (group.LastSelectableIndex != -1)
                         {
-                           return new SelectionTarget(this.displayItems[group.bo_], target.b);
+                           return new SelectionTarget(this.displayItems[group.LastSelectableIndex], target.SubItemIndex);
                         }
                      }
                   } 
@@ -507,13 +507,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                   return target;
                case BetterListViewTargetElement.Down:
-                  int iStartIndex = ((IBetterListViewLayoutElementSelectable)group).q;
+                  int iStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                   int iEndIndex;
                   // Mirror of Up, except that the next group's header is checked before its first
                   // item. Without wrap-around, the last group ends the search.
                   do
                   {
-                     iEndIndex = ((IBetterListViewLayoutElementSelectable)group).q;
+                     iEndIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                      if (CircularSelection == true)
                      {
                         iEndIndex = (iEndIndex < (this.groupList.Count - 1) ? iEndIndex + 1 : 0);
@@ -537,9 +537,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      }
                      else
                      {
-                        if (group.bn_ != -1)
+                        if (group.FirstSelectableIndex != -1)
                         {
-                           return new SelectionTarget(this.displayItems[group.bn_], target.b);
+                           return new SelectionTarget(this.displayItems[group.FirstSelectableIndex], target.SubItemIndex);
                         }
                      }
                   } while ((CircularSelection == false) || (iEndIndex != iStartIndex));
@@ -551,13 +551,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   BetterListViewGroup current = null;
                   if (CircularSelection == true)
                   {
-                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).q - 1; iCurrentGroupIndex >= 0; iCurrentGroupIndex--)
+                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex - 1; iCurrentGroupIndex >= 0; iCurrentGroupIndex--)
                      {
                         BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                         // BetterListView does not have capability of displaying empty
                         // groups by default. In such case we need to check if group
                         // really has items and if they are visible
-                        if (iCurrentGroup.bn_ != -1)
+                        if (iCurrentGroup.FirstSelectableIndex != -1)
                         {
                            current = iCurrentGroup;
                            break;
@@ -569,13 +569,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // Wrapping restarts from the last group and goes down to the current group
                         // inclusive. The current group itself can therefore be chosen when no
                         // other group has items.
-                        for (int iCurrentGroupIndex = this.groupList.Count - 1; iCurrentGroupIndex >= ((IBetterListViewLayoutElementSelectable)group).q; iCurrentGroupIndex--)
+                        for (int iCurrentGroupIndex = this.groupList.Count - 1; iCurrentGroupIndex >= ((IBetterListViewLayoutElementSelectable)group).SelectionIndex; iCurrentGroupIndex--)
                         {
                            BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                            // BetterListView does not have capability of displaying empty
                            // groups by default. In such case we need to check if group
                            // really has items and if they are visible
-                           if (iCurrentGroup.bn_ != -1)
+                           if (iCurrentGroup.FirstSelectableIndex != -1)
                            {
                               current = iCurrentGroup;
                               break;
@@ -585,13 +585,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   }
                   else
                   {
-                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).q - 1; iCurrentGroupIndex >= 0; iCurrentGroupIndex--)
+                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex - 1; iCurrentGroupIndex >= 0; iCurrentGroupIndex--)
                      {
                         BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                         // BetterListView does not have capability of displaying empty
                         // groups by default. In such case we need to check if group
                         // really has items and if they are visible
-                        if (iCurrentGroup.bn_ != -1)
+                        if (iCurrentGroup.FirstSelectableIndex != -1)
                         {
                            current = iCurrentGroup;
                            break;
@@ -601,8 +601,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                   // In horizontal layout the target keeps the column of the focused item. Start at
                   // the first index of the last row of current, then add the offset of item within
-                  // its own group. With current.bl_ = 10, current.bm_ = 22, current.bp_.a = 5,
-                  // item p = 33, group.bl_ = 30 and group.bp_.a = 5 this gives 22 - 12 % 5 + 3 % 5
+                  // its own group. With current.FirstItemIndex = 10, current.LastItemIndex = 22, current.LayoutItems.Columns = 5,
+                  // item p = 33, group.FirstItemIndex = 30 and group.LayoutItems.Columns = 5 this gives 22 - 12 % 5 + 3 % 5
                   // = 23, which is capped to 22. The index then steps backwards past itemList
                   // entries whose l is false. If it drops below 0, focus stays where it is.
                   if (current != null)
@@ -610,18 +610,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      // If we are in vertical layout then just move to last item in group
                      if (layout.OrientationVertical == true)
                      {
-                        return new SelectionTarget(this.displayItems[current.bo_], target.b);
+                        return new SelectionTarget(this.displayItems[current.LastSelectableIndex], target.SubItemIndex);
                      }
                      // If we are in horizontal layout then try searching in second column
                      else
                      {
                         // Guess where next item will be placed in horizontal layout
-                        int iiStart = current.bm_ - (current.bm_ - current.bl_) % current.bp_.a
-                                       + (((IBetterListViewLayoutElementDisplayable)item).p - group.bl_) % group.bp_.a;
+                        int iiStart = current.LastItemIndex - (current.LastItemIndex - current.FirstItemIndex) % current.LayoutItems.Columns
+                                       + (((IBetterListViewLayoutElementDisplayable)item).LayoutIndex - group.FirstItemIndex) % group.LayoutItems.Columns;
                         // Don't go too far if we are at end of list in group we will be moved
-                        iiStart = Math.Min(iiStart, current.bm_);
+                        iiStart = Math.Min(iiStart, current.LastItemIndex);
                         // First go bit up
-                        for (; (iiStart >= 0) && (this.itemList[iiStart].l == false); iiStart--)
+                        for (; (iiStart >= 0) && (this.itemList[iiStart].IsSelectableEffective == false); iiStart--)
                         {
                         }
 
@@ -646,13 +646,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   BetterListViewGroup iNextGroup = null;
                   if (CircularSelection == true)
                   {
-                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).q + 1; iCurrentGroupIndex < this.groupList.Count; iCurrentGroupIndex++)
+                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex + 1; iCurrentGroupIndex < this.groupList.Count; iCurrentGroupIndex++)
                      {
                         BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                         // BetterListView does not have capability of displaying empty
                         // groups by default. In such case we need to check if group
                         // really has items and if they are visible
-                        if (iCurrentGroup.bn_ != -1)
+                        if (iCurrentGroup.FirstSelectableIndex != -1)
                         {
                            iNextGroup = iCurrentGroup;
                            break;
@@ -663,13 +663,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      {
                         // Wrapping restarts from group 0 and goes up to the current group
                         // inclusive.
-                        for (int iCurrentGroupIndex = 0; iCurrentGroupIndex <= ((IBetterListViewLayoutElementSelectable)group).q; iCurrentGroupIndex++)
+                        for (int iCurrentGroupIndex = 0; iCurrentGroupIndex <= ((IBetterListViewLayoutElementSelectable)group).SelectionIndex; iCurrentGroupIndex++)
                         {
                            BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                            // BetterListView does not have capability of displaying empty
                            // groups by default. In such case we need to check if group
                            // really has items and if they are visible
-                           if (iCurrentGroup.bn_ != -1)
+                           if (iCurrentGroup.FirstSelectableIndex != -1)
                            {
                               iNextGroup = iCurrentGroup;
                               break;
@@ -679,13 +679,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   }
                   else
                   {
-                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).q + 1; iCurrentGroupIndex < this.groupList.Count; iCurrentGroupIndex++)
+                     for (int iCurrentGroupIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex + 1; iCurrentGroupIndex < this.groupList.Count; iCurrentGroupIndex++)
                      {
                         BetterListViewGroup iCurrentGroup = this.groupList[iCurrentGroupIndex];
                         // BetterListView does not have capability of displaying empty
                         // groups by default. In such case we need to check if group
                         // really has items and if they are visible
-                        if (iCurrentGroup.bn_ != -1)
+                        if (iCurrentGroup.FirstSelectableIndex != -1)
                         {
                            iNextGroup = iCurrentGroup;
                            break;
@@ -693,9 +693,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      }
                   }
 
-                  // In horizontal layout the guess is iNextGroup.bl_ plus the column offset of
-                  // item within its own group, capped to iNextGroup.bm_. With iNextGroup.bl_ = 40,
-                  // item p = 33, group.bl_ = 30 and group.bp_.a = 5 this gives 40 + 3 = 43. The
+                  // In horizontal layout the guess is iNextGroup.FirstItemIndex plus the column offset of
+                  // item within its own group, capped to iNextGroup.LastItemIndex. With iNextGroup.FirstItemIndex = 40,
+                  // item p = 33, group.FirstItemIndex = 30 and group.LayoutItems.Columns = 5 this gives 40 + 3 = 43. The
                   // index then steps forwards past itemList entries whose l is false. Running off
                   // the end of itemList keeps the current focus.
                   if (iNextGroup != null)
@@ -703,17 +703,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      // If we are in vertical layout then just move to first item in group
                      if (layout.OrientationVertical == true)
                      {
-                        return new SelectionTarget(this.displayItems[iNextGroup.bn_], target.b);
+                        return new SelectionTarget(this.displayItems[iNextGroup.FirstSelectableIndex], target.SubItemIndex);
                      }
                      // If we are in horizontal layout then try searching in second column
                      else
                      {
                         // Guess where next item will be placed in horizontal layout
-                        int iiStart = iNextGroup.bl_ + (((IBetterListViewLayoutElementDisplayable)item).p - group.bl_) % group.bp_.a;
+                        int iiStart = iNextGroup.FirstItemIndex + (((IBetterListViewLayoutElementDisplayable)item).LayoutIndex - group.FirstItemIndex) % group.LayoutItems.Columns;
                         // Don't go too far if we are at end of list in group we will be moved
-                        iiStart = Math.Min(iiStart, iNextGroup.bm_);
+                        iiStart = Math.Min(iiStart, iNextGroup.LastItemIndex);
                         // First go bit down
-                        for (; (iiStart < this.itemList.Count) && (this.itemList[iiStart].l == false); iiStart++)
+                        for (; (iiStart < this.itemList.Count) && (this.itemList[iiStart].IsSelectableEffective == false); iiStart++)
                         {
                         }
                         if (iiStart < this.itemList.Count)
@@ -732,7 +732,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      return target;
                   }
                case BetterListViewTargetElement.PageUp:
-                  int iStartItem = ((IBetterListViewLayoutElementDisplayable)item).p;
+                  int iStartItem = ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex;
                   // Paging up jumps iStart entries back, clamped at 0. With p = 12 and iStart = 5
                   // the first candidate is 7. If its l is false, the search goes back from 6 to 0,
                   // then forward from 8 to 11. If nothing is found, focus stays.
@@ -741,12 +741,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   // and when we get to top of the list search that list. When we get to our
                   // BetterListViewItem stop searching and select BetterListViewElementBounds
                   // at position we are at
-                  bool found = this.itemList[iEndItem].l;
+                  bool found = this.itemList[iEndItem].IsSelectableEffective;
                   if (found == false)
                   {
                      for (int iCurrentIndex = iEndItem - 1; iCurrentIndex >= 0; iCurrentIndex--)
                      {
-                        if (this.itemList[iCurrentIndex].l == true)
+                        if (this.itemList[iCurrentIndex].IsSelectableEffective == true)
                         {
                            iEndItem = iCurrentIndex;
                            found = true;
@@ -759,7 +759,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   {
                      for (int iCurrentIndex = iEndItem + 1; iCurrentIndex < iStartItem; iCurrentIndex++)
                      {
-                        if (this.itemList[iCurrentIndex].l == true)
+                        if (this.itemList[iCurrentIndex].IsSelectableEffective == true)
                         {
                            iEndItem = iCurrentIndex;
                            found = true;
@@ -770,14 +770,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                   if (found == true)
                   {
-                     return new SelectionTarget(this.itemList[iEndItem], target.b);
+                     return new SelectionTarget(this.itemList[iEndItem], target.SubItemIndex);
                   }
                   else
                   {
                      return target;
                   }
                case BetterListViewTargetElement.PageDown:
-                  int iStart2Item = ((IBetterListViewLayoutElementDisplayable)item).p;
+                  int iStart2Item = ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex;
                   // Paging down jumps iStart entries forward, clamped to the last entry. With p =
                   // 12, iStart = 5 and 15 entries, 17 becomes 14. The search then goes forward to
                   // the end, then back towards p, excluding p itself.
@@ -786,12 +786,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   // and when we get to bottom of the list search that list. When we get to our
                   // BetterListViewItem stop searching and select BetterListViewElementBounds
                   // at position we are at
-                  bool found2 = this.itemList[iEnd2Item].l;
+                  bool found2 = this.itemList[iEnd2Item].IsSelectableEffective;
                   if (found2 == false)
                   {
                      for (int iCurrentIndex = iEnd2Item + 1; iCurrentIndex < this.itemList.Count; iCurrentIndex++)
                      {
-                        if (this.itemList[iCurrentIndex].l == true)
+                        if (this.itemList[iCurrentIndex].IsSelectableEffective == true)
                         {
                            iEnd2Item = iCurrentIndex;
                            found2 = true;
@@ -804,7 +804,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   {
                      for (int iCurrentIndex2 = iEnd2Item - 1; iCurrentIndex2 > iStart2Item; iCurrentIndex2--)
                      {
-                        if (this.itemList[iCurrentIndex2].l == true)
+                        if (this.itemList[iCurrentIndex2].IsSelectableEffective == true)
                         {
                            iEnd2Item = iCurrentIndex2;
                            found2 = true;
@@ -815,16 +815,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                   if (found2 == true)
                   {
-                     return new SelectionTarget(this.itemList[iEnd2Item], target.b);
+                     return new SelectionTarget(this.itemList[iEnd2Item], target.SubItemIndex);
                   }
                   else
                   {
                      return target;
                   }
                case BetterListViewTargetElement.Home:
-                  return new SelectionTarget(this.displayItems[0], target.b);
+                  return new SelectionTarget(this.displayItems[0], target.SubItemIndex);
                case BetterListViewTargetElement.End:
-                  return new SelectionTarget(this.displayItems[this.displayItems.Count - 1], target.b);
+                  return new SelectionTarget(this.displayItems[this.displayItems.Count - 1], target.SubItemIndex);
                default:
                   throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(26849), direction));
             }
@@ -845,7 +845,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
       {
          // The edit is queued on the control that owns the sub-item, which need not be this one. A
          // detached sub-item is ignored.
-         Guard.aw(subItem, EmbeddedStrings.LookupString(25436));
+         Guard.RequireNotNull(subItem, EmbeddedStrings.LookupString(25436));
          // Really this should never happen, but to be sure do additional checks
          if (subItem.OwnerCollection != null)
          {
@@ -872,7 +872,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // A second request while an edit is queued or shown is ignored, so only one editor exists
          // at a time.
          if 
-         ((SelectionState.a == BetterListViewState.LabelEditInit) || (SelectionState.a == BetterListViewState.LabelEdit))
+         ((SelectionState.State == BetterListViewState.LabelEditInit) || (SelectionState.State == BetterListViewState.LabelEdit))
          {
             return;
          }
@@ -886,10 +886,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // The target sub-item is recorded and the state moves to LabelEditInit before the editor
          // exists. EndLabelEdit relies on this state to tell that an edit is in progress.
          InteractionState iCurrentState = SelectionState;
-         LabelEditContext iState = iCurrentState.i;
-         iState.a = subItem;
-         iCurrentState.a = BetterListViewState.LabelEditInit;
-         iCurrentState.i = iState;
+         LabelEditContext iState = iCurrentState.LabelEditInfo;
+         iState.SubItem = subItem;
+         iCurrentState.State = BetterListViewState.LabelEditInit;
+         iCurrentState.LabelEditInfo = iState;
          SetSelectionState(iCurrentState);
          if (immediately == true)
          {
@@ -930,25 +930,25 @@ namespace ComponentOwl.BetterThumbnailBrowser
             labelEditTimer.Stop();
          }
          // Nothing is being edited, so there is nothing to end. The method still reports success.
-         if ((SelectionState.a != BetterListViewState.LabelEditInit) && (SelectionState.a != BetterListViewState.LabelEdit))
+         if ((SelectionState.State != BetterListViewState.LabelEditInit) && (SelectionState.State != BetterListViewState.LabelEdit))
          {
             return true;
          }
 
          InteractionState currentState = SelectionState;
-         LabelEditContext precondition = currentState.i;
+         LabelEditContext precondition = currentState.LabelEditInfo;
          EmbeddedEditor control = precondition.b;
          EditableControl editable = precondition.b as EditableControl;
          // Before we do anything first check if losing focus is allowed
-         if ((SelectionState.a == BetterListViewState.LabelEdit) && (force == false) && (editable != null))
+         if ((SelectionState.State == BetterListViewState.LabelEdit) && (force == false) && (editable != null))
          {
             if (editable.d() == false)
             {
                return false;
             }
          }
-         currentState.a = BetterListViewState.Normal;
-         currentState.i = LabelEditContext.aau;
+         currentState.State = BetterListViewState.Normal;
+         currentState.LabelEditInfo = LabelEditContext.aau;
          if (control != null)
          {
             // The finally block pairs this BeginUpdate with EndUpdate(true) even if an event
@@ -956,22 +956,22 @@ namespace ComponentOwl.BetterThumbnailBrowser
             try
             {
                BeginUpdate();
-               bool isValid = object.ReferenceEquals(precondition.a.ListView, this);
+               bool isValid = object.ReferenceEquals(precondition.SubItem.ListView, this);
                if (isValid == true)
                {
-                  ((IBetterListViewStateElement)precondition.a.Item).l(ViewAction.b);
+                  ((IBetterListViewStateElement)precondition.SubItem.Item).OnStateChanged(ViewAction.b);
                }
-               l(BetterListViewInvalidationLevel.MeasureElements, 
+               Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
                  BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
                SetSelectionState(currentState);
                // CancelEdit starts as the inverse of accept, and handlers may flip it. The value
                // is written back only when it ends up false.
                BetterListViewLabelEditCancelEventArgs beforeArgs = 
-                  new BetterListViewLabelEditCancelEventArgs(!accept, precondition.b.f, precondition.a);
+                  new BetterListViewLabelEditCancelEventArgs(!accept, precondition.b.f, precondition.SubItem);
                OnAfterLabelEditCancel(beforeArgs);
                // Event handlers can run between the two checks, so ownership is tested again
                // before any index of the edited item is used.
-               isValid = object.ReferenceEquals(precondition.a.ListView, this);
+               isValid = object.ReferenceEquals(precondition.SubItem.ListView, this);
                int iItem;
                int iSubItem;
                // In this case we can't make decisions as we have no matching item and sub item for control
@@ -982,26 +982,26 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   // sub-item is looked up again by those indexes. If either index is now out of
                   // range, the context's sub-item becomes null.
                   SuspendSort();
-                  iItem = precondition.a.Item.Index;
-                  iSubItem = precondition.a.Index;
+                  iItem = precondition.SubItem.Item.Index;
+                  iSubItem = precondition.SubItem.Index;
                   if (beforeArgs.CancelEdit == false)
                   {
-                     precondition.b.c(precondition.a, beforeArgs.Label);
+                     precondition.b.c(precondition.SubItem, beforeArgs.Label);
                      if (iItem < this.Items.Count)
                      {
                         BetterListViewItem item = this.Items[iItem];
                         if (iSubItem < item.SubItems.Count)
                         {
-                           precondition.a = item.SubItems[iSubItem];
+                           precondition.SubItem = item.SubItems[iSubItem];
                         }
                         else
                         {
-                           precondition.a = null;
+                           precondition.SubItem = null;
                         }
                      }
                      else
                      {
-                        precondition.a = null;
+                        precondition.SubItem = null;
                      }
                   }
                }
@@ -1018,8 +1018,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                Controls.Remove(iControl);
                iControl.Leave -= labelEditLeaveHandler;
                iControl.LostFocus -= fourthEventHandler;
-               precondition.b.a -= fifthEventHandler;
-               precondition.b.b -= labelEditCancelHandler;
+               precondition.b.AcceptRequested -= fifthEventHandler;
+               precondition.b.CancelRequested -= labelEditCancelHandler;
                iControl.Dispose();
                if (isValid == true)
                {
@@ -1035,8 +1035,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // If we don't have control for some unknown reason then accept changes be default
          else
          {
-            ((IBetterListViewStateElement)precondition.a.Item).l(ViewAction.b);
-            l(BetterListViewInvalidationLevel.MeasureElements, 
+            ((IBetterListViewStateElement)precondition.SubItem.Item).OnStateChanged(ViewAction.b);
+            Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
               BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
             SetSelectionState(currentState);
          }
@@ -1054,8 +1054,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
       private void ShowLabelEditor()
       {
          InteractionState iCurrentState = SelectionState;
-         LabelEditContext iPrecondition = iCurrentState.i;
-         BetterListViewSubItem iSubItem = iPrecondition.a;
+         LabelEditContext iPrecondition = iCurrentState.LabelEditInfo;
+         BetterListViewSubItem iSubItem = iPrecondition.SubItem;
          System.Drawing.Rectangle iBounds;
          System.Drawing.Rectangle iBoundsContent;
          // Without bounds for the sub-item, no editor is shown.
@@ -1064,7 +1064,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             return;
          }
          BetterListViewLabelEditCancelEventArgs beforeArgs = 
-            new BetterListViewLabelEditCancelEventArgs(false, iPrecondition.a.Text, iPrecondition.a);
+            new BetterListViewLabelEditCancelEventArgs(false, iPrecondition.SubItem.Text, iPrecondition.SubItem);
          OnBeforeLabelEdit(beforeArgs);
          // A BeforeLabelEdit handler can veto the edit; the editor is then never created.
          if (beforeArgs.CancelEdit == true)
@@ -1103,13 +1103,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
          }
          else
          {
-            Guard.ay(iControl, typeof(System.Windows.Forms.Control), EmbeddedStrings.LookupString(26761));
+            Guard.RequireInstanceOf(iControl, typeof(System.Windows.Forms.Control), EmbeddedStrings.LookupString(26761));
             iControl.a(iSubItem, iPlacement);
             System.Windows.Forms.Control iCtrl = (System.Windows.Forms.Control)iControl;
             iCtrl.Leave += labelEditLeaveHandler;
             iCtrl.LostFocus += fourthEventHandler;
-            iControl.a += fifthEventHandler;
-            iControl.b += labelEditCancelHandler;
+            iControl.AcceptRequested += fifthEventHandler;
+            iControl.CancelRequested += labelEditCancelHandler;
             // The editor is attached hidden and at the back, and is shown only after it has been
             // positioned.
             iCtrl.Hide();
@@ -1163,7 +1163,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                                        eventArgs.ControlPlacement.Bounds.Top + iOffsetVertical,
                                                        iCtrl.Width, iCtrl.Height));
             // We have to get bounds that are shifted to compensate for scroll bars and such
-            if (this.TryGetSubItemBounds(iPrecondition.a, out iBounds, out iBoundsContent) == false)
+            if (this.TryGetSubItemBounds(iPrecondition.SubItem, out iBounds, out iBoundsContent) == false)
             {
                return;
             }
@@ -1177,12 +1177,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                                       (Math.Max(Math.Min(eventArgs.ControlPlacement.Bounds.Top + iOffsetVertical,
                                                                          iConstraints.Bottom - iCtrl.Height),
                                                                 iConstraints.Top)));
-            iPrecondition.a = iSubItem;
+            iPrecondition.SubItem = iSubItem;
             iPrecondition.b = iControl;
             // The state becomes LabelEdit only once the editor is placed, shown and focused. From
             // then on, EndLabelEdit lets the editor refuse to lose focus.
-            iCurrentState.a = BetterListViewState.LabelEdit;
-            iCurrentState.i = iPrecondition;
+            iCurrentState.State = BetterListViewState.LabelEdit;
+            iCurrentState.LabelEditInfo = iPrecondition;
             RefreshView();
             iCtrl.Show();
             // Apparently we need to call focus explicitly if we want control to process key events

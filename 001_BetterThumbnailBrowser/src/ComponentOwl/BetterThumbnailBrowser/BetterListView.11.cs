@@ -31,7 +31,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			BetterListViewItem item2 = subItem.Item;
 			// The editor is only kept when the row is visible and its RowIndex lies within
 			// headerArea.First..Last inclusive; otherwise the edit is cancelled.
-			if (!(((IBetterListViewStateElement)item2).IsVisible && ((IBetterListViewLayoutElementDisplayable)item2).RowIndex >= this.headerArea.First && ((IBetterListViewLayoutElementDisplayable)item2).RowIndex <= this.headerArea.Last)) {
+			if (!(((IBetterListViewStateElement)item2).IsVisible && ((IBetterListViewLayoutElementDisplayable)item2).LayoutIndex >= this.headerArea.First && ((IBetterListViewLayoutElementDisplayable)item2).LayoutIndex <= this.headerArea.Last)) {
 				this.CancelLabelEdit(true);
 				resultText = Rectangle.Empty;
 				resultCell = Rectangle.Empty;
@@ -40,7 +40,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			Point itemPositionOffset = this.ItemPositionOffset;
 			// Assumes the subitem's Index is valid in the item's SubItemBounds; a subitem beyond
 			// the laid-out cells would throw here.
-			BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item2).Bounds).SubItemBounds[subItem.Index];
+			BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item2).LayoutBounds).SubItemBounds[subItem.Index];
 			resultText = new Rectangle(subItemBounds.BoundsText.Left + itemPositionOffset.X, subItemBounds.BoundsText.Top + itemPositionOffset.Y, subItemBounds.BoundsText.Width, subItemBounds.BoundsText.Height);
 			resultCell = new Rectangle(subItemBounds.BoundsCell.Left + itemPositionOffset.X, subItemBounds.BoundsCell.Top + itemPositionOffset.Y, subItemBounds.BoundsCell.Width, subItemBounds.BoundsCell.Height);
 			return true;
@@ -84,7 +84,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// headers span to the right edge of the last column even when columns overflow the
 			// view.
 			if (this.View == BetterListViewView.Details && this.columnHeaders.Count != 0) {
-				size2 = new Size(Math.Max(((IBetterListViewLayoutElementDisplayable)this.columnHeaders[this.columnHeaders.Count - 1]).Bounds.BoundsOuter.Right, size.Width), size.Height);
+				size2 = new Size(Math.Max(((IBetterListViewLayoutElementDisplayable)this.columnHeaders[this.columnHeaders.Count - 1]).LayoutBounds.BoundsOuter.Right, size.Width), size.Height);
 			} else {
 				size2 = size;
 			}
@@ -94,12 +94,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			if (this.ShowGroups && this.groupList.Count != 0 && !this.columnSettings.IsEmpty) {
 				this.layoutBounds = this.LayoutGroupsCurrent.CalculateBoundsContent((IList<BetterListViewGroup>)this.groupList, 0, this.groupList.Count - 1, this.columnSettings.ContentSize);
 			} else if (this.itemList.Count != 0 && !this.columnSettings.IsEmpty) {
-				((IBetterListViewLayoutElementDisplayable)this.groupList[0]).Bounds.Reset();
+				((IBetterListViewLayoutElementDisplayable)this.groupList[0]).LayoutBounds.Reset();
 				GroupLayout itemsLayout = this.LayoutItemsCurrent.CalculateBounds((IList<BetterListViewItem>)this.itemList, 0, this.itemList.Count - 1, this.columnSettings.ContentSize);
 				this.layoutBounds = new GroupLayout(1, itemsLayout.Width, itemsLayout.Height);
 				BetterListViewGroup betterListViewGroup = this.groupList[0];
 				betterListViewGroup.LayoutItems = itemsLayout;
-				((IBetterListViewLayoutElementDisplayable)betterListViewGroup).Bounds.BoundsSpacing = new Rectangle(0, 0, itemsLayout.Width, itemsLayout.Height);
+				((IBetterListViewLayoutElementDisplayable)betterListViewGroup).LayoutBounds.BoundsSpacing = new Rectangle(0, 0, itemsLayout.Width, itemsLayout.Height);
 			} else {
 				this.layoutBounds = GroupLayout.Empty;
 			}
@@ -213,12 +213,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// A Measure-level change invalidates the default group, every group and every
 					// item, so sizes are measured again and not reused.
 					if (betterListViewInvalidationLevel >= BetterListViewInvalidationLevel.Measure) {
-						((IBetterListViewStateElement)this.defaultGroup).Invalidate(ViewAction.Measure);
+						((IBetterListViewStateElement)this.defaultGroup).OnStateChanged(ViewAction.Measure);
 						foreach (BetterListViewGroup current in this.Groups) {
-							((IBetterListViewStateElement)current).Invalidate(ViewAction.Measure);
+							((IBetterListViewStateElement)current).OnStateChanged(ViewAction.Measure);
 						}
 						foreach (BetterListViewItem current2 in this) {
-							((IBetterListViewStateElement)current2).Invalidate(ViewAction.Measure);
+							((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Measure);
 						}
 					}
 					this.Invalidate(betterListViewInvalidationLevel, betterListViewInvalidationFlags);
@@ -382,7 +382,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						// vertical bar's presence is known, because their width depends on it.
 						if (this.columnHeaders.Count == 0 && this.itemList.Count != 0 && this.View == BetterListViewView.Details && this.AutoSizeItemsInDetailsView) {
 							foreach (BetterListViewItem current in this.itemList) {
-								((IBetterListViewStateElement)current).Invalidate(ViewAction.Measure);
+								((IBetterListViewStateElement)current).OnStateChanged(ViewAction.Measure);
 							}
 							this.RecalculateLayout(false, newVScrollBarVisible || newVScrollBarVisibleForced);
 						}
@@ -401,7 +401,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 				} else if (this.columnHeaders.Count == 0 && this.itemList.Count != 0 && this.View == BetterListViewView.Details && this.AutoSizeItemsInDetailsView) {
 					foreach (BetterListViewItem current2 in this.itemList) {
-						((IBetterListViewStateElement)current2).Invalidate(ViewAction.Measure);
+						((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Measure);
 					}
 					this.RecalculateLayout(false, newVScrollBarVisible || newVScrollBarVisibleForced);
 				}

@@ -11,7 +11,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         private void RecalculateLayout(bool calculateHscrollBar, bool calculateVscrollBar)
         {
             var onGraphicsSecondary = this.CachedGraphics;
-            var layoutColumns = this.dw;
+            var layoutColumns = this.LayoutColumns;
             var layoutItems = this.LayoutItemsCurrent;
             var layoutGroups = this.LayoutGroupsCurrent;
             var imageListColumns = this.ImageListColumns;
@@ -39,7 +39,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                         foreach (var columnHeader in this.Columns)
                         {
-                            var image = ImageHelper.g(columnHeader, imageListColumns);
+                            var image = ImageHelper.GetElementImage(columnHeader, imageListColumns);
 
                             if (image != null)
                             {
@@ -83,7 +83,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     // stops at the first nonzero one.
                     foreach (var columnHeader in this.columnHeaders)
                     {
-                        if ((int) columnHeader.h(this) != 0)
+                        if ((int) columnHeader.GetColumnHeaderStyle(this) != 0)
                         {
                             allColumnHeadersVisible = false;
                             break;
@@ -98,19 +98,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         foreach (var columnHeader in this.columnHeaders)
                         {
                             layoutColumns.c(columnHeader, onGraphicsSecondary, imageListColumns, this.sortList, columnLayoutSettings);
-                            ((IBetterListViewStateElement) columnHeader).l(ViewAction.f);
+                            ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.f);
                         }
 
-                        this.columnLayout = this.dw.o(this.columnHeaders, 0, this.columnHeaders.Count - 1, this.columnSettings.e);
+                        this.columnLayout = this.LayoutColumns.o(this.columnHeaders, 0, this.columnHeaders.Count - 1, this.columnSettings.Width);
                     }
                     else
                     {
                         foreach (var columnHeader in this.columnHeaders)
                         {
-                            ((IBetterListViewStateElement) columnHeader).l(ViewAction.b);
+                            ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.b);
                         }
 
-                        this.columnLayout = GroupLayout.vg;
+                        this.columnLayout = GroupLayout.Empty;
                     }
                 }
 
@@ -125,7 +125,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                         foreach (var group in this.Groups)
                         {
-                            var image = ImageHelper.g(group, imageListGroups);
+                            var image = ImageHelper.GetElementImage(group, imageListGroups);
 
                             if (image != null)
                             {
@@ -181,7 +181,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 // ShowDefaultGroupHeader is off. Every other visible group always
                                 // gets true.
                                 layoutGroups.i(group, onGraphicsSecondary, groupsBounds, imageListGroups, !ReferenceEquals(group, this.defaultGroup) || this.ShowDefaultGroupHeader);
-                                ((IBetterListViewStateElement) group).l(ViewAction.f);
+                                ((IBetterListViewStateElement) group).OnStateChanged(ViewAction.f);
                             }
                         }
 
@@ -191,7 +191,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (var group in this.groupList)
                         {
-                            ((IBetterListViewStateElement) group).l(ViewAction.b);
+                            ((IBetterListViewStateElement) group).OnStateChanged(ViewAction.b);
                         }
                     }
                 }
@@ -220,7 +220,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             // Loop sub items
                             for (var j = 0; j < Math.Min(itemIterator.SubItems.Count, clientAreaColumnCount); j++)
                             {
-                                var image = ImageHelper.g(itemIterator.SubItems[j], imageListItems);
+                                var image = ImageHelper.GetElementImage(itemIterator.SubItems[j], imageListItems);
 
                                 if (image != null)
                                 {
@@ -305,15 +305,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                         foreach (var item in this.itemList)
                         {
-                            maximumLevel = Math.Max(maximumLevel, item.n_ + 1);
+                            maximumLevel = Math.Max(maximumLevel, item.Level + 1);
                         }
 
                         var columnPositions = new int[maximumLevel];
-                        var columnXBoundsOffset = layoutItems.c(onGraphicsSecondary, this.ItemSpacing);
+                        var columnXBoundsOffset = layoutItems.GetIndentWidth(onGraphicsSecondary, this.ItemSpacing);
 
                         for (var k = 0; k < columnPositions.Length; k++)
                         {
-                            columnPositions[k] = layoutItems.d(k, columnXBoundsOffset);
+                            columnPositions[k] = layoutItems.GetIndent(k, columnXBoundsOffset);
                         }
 
                         this.columnWidths = new ReadOnlyCollection<int>(columnPositions);
@@ -330,7 +330,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         this.lastLayoutResult = itemLayoutSettings;
                         // This holds the index of the column being resized, or -1 when the
                         // selection state is not ColumnResize.
-                        var columnResizeLabelIndex = this.SelectionState.a == BetterListViewState.ColumnResize ? this.SelectionState.d.b.Index : -1;
+                        var columnResizeLabelIndex = this.SelectionState.State == BetterListViewState.ColumnResize ? this.SelectionState.ColumnResize.ColumnHeader.Index : -1;
 
                         // Calculate the new bounds - do not use this.itemList because we need to work on a copy
                         foreach (var item in itemsVisible)
@@ -342,14 +342,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             // tooltip flag needs k_ and a non-empty m.
                             layoutItems.q(item, onGraphicsSecondary, imageListCurrent, this.columnHeaders, this.FullRowSelect,
                                 this.hasActiveRemoval && this.ToolTipsActive,
-                                this.ToolTipsActive && item.k_ && item.m.Count != 0,
+                                this.ToolTipsActive && item.ShowsExpandButton && item.ChildItems.Count != 0,
                                 this.CheckBoxesVisible && (this.CheckBoxesAlign || checkBoxCanBeVisible),
                                 this.CheckBoxesVisible && checkBoxCanBeVisible,
                                 this.GroupLayoutPadding, this.lastLayoutResult, this.columnWidths,
                                 textBoundsCache,
                                 columnResizeLabelIndex);
 
-                            ((IBetterListViewStateElement) item).l(ViewAction.e);
+                            ((IBetterListViewStateElement) item).OnStateChanged(ViewAction.e);
                         }
 
                         this.UpdateMinimumItemSize();
@@ -380,7 +380,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     case ViewState.f:
                     case ViewState.g:
                     {
-                        var itemBounds = ((IBetterListViewLayoutElementDisplayable) item).o.BoundsOuter;
+                        var itemBounds = ((IBetterListViewLayoutElementDisplayable) item).LayoutBounds.BoundsOuter;
 
                         itemsFallbackSize.Width = Math.Min(itemsFallbackSize.Width, itemBounds.Width);
                         itemsFallbackSize.Height = Math.Min(itemsFallbackSize.Height, itemBounds.Height);
@@ -405,11 +405,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         public void AutoResizeColumn(int columnIndex, BetterListViewColumnHeaderAutoResizeStyle columnHeaderAutoResizeStyle, int extraPadding)
         {
-            Guard.g(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
+            Guard.RequireBoolTrue(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
 
-            Guard.bc(columnIndex, 0, Columns.Count - 1, nameof(columnIndex));
+            Guard.RequireInRange(columnIndex, 0, Columns.Count - 1, nameof(columnIndex));
 
-            Guard.g(extraPadding >= 0, nameof(extraPadding));
+            Guard.RequireBoolTrue(extraPadding >= 0, nameof(extraPadding));
 
             if (columnHeaderAutoResizeStyle == BetterListViewColumnHeaderAutoResizeStyle.None)
             {
@@ -421,7 +421,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             if (IsUpdating)
             {
-                this.PostponeCall(BetterListViewPostponedCallType.None, new jp(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.a);
+                this.PostponeCall(BetterListViewPostponedCallType.None, new KeepColumnAutoResizeCoreDelegate(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.a);
             }
             else
             {
@@ -448,7 +448,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         public void AutoResizeColumns(BetterListViewColumnHeaderAutoResizeStyle columnHeaderAutoResizeStyle, int extraPadding)
         {
-            Guard.g(extraPadding >= 0, nameof(extraPadding));
+            Guard.RequireBoolTrue(extraPadding >= 0, nameof(extraPadding));
 
             if (columnHeaderAutoResizeStyle == BetterListViewColumnHeaderAutoResizeStyle.None)
             {
@@ -464,7 +464,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             if (IsUpdating)
             {
-                this.PostponeCall(BetterListViewPostponedCallType.None, new jp(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.a);
+                this.PostponeCall(BetterListViewPostponedCallType.None, new KeepColumnAutoResizeCoreDelegate(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.a);
             }
             else
             {
@@ -515,15 +515,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             var headerHit = false;
 
-            // Headers are walked from index clientArea.b down to 0, so the header drawn last is
+            // Headers are walked from index clientArea.Last down to 0, so the header drawn last is
             // tested first. After a hit, scanning goes on only while each next header also
             // contains the point, and each such header replaces the result. A run of overlapping
             // headers therefore resolves to the one with the lowest index, and the first miss
             // after a hit ends the search.
-            for (var i = this.clientArea.b; i >= 0; i--) // Z-Order
+            for (var i = this.clientArea.Last; i >= 0; i--) // Z-Order
             {
                 var columnHeaderIterator = this.columnHeaders[i];
-                var layoutElementColumnHeader = (BetterListViewColumnHeaderBounds) ((IBetterListViewLayoutElementDisplayable) columnHeaderIterator).o; // Direct access needed for IList<ROColumnHeader>
+                var layoutElementColumnHeader = (BetterListViewColumnHeaderBounds) ((IBetterListViewLayoutElementDisplayable) columnHeaderIterator).LayoutBounds; // Direct access needed for IList<ROColumnHeader>
 
                 if (!columnHeaderIterator.Visible)
                 {
@@ -656,7 +656,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                     if (itemCurrent != null)
                     {
-                        var layoutElementItem = (BetterListViewItemBounds) ((IBetterListViewLayoutElementDisplayable) itemCurrent).o;
+                        var layoutElementItem = (BetterListViewItemBounds) ((IBetterListViewLayoutElementDisplayable) itemCurrent).LayoutBounds;
                         var subItemsBounds = layoutElementItem.SubItemBounds;
                         var layoutOffset = this.ItemPositionOffset;
 
@@ -740,15 +740,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     var layoutGroups = this.LayoutGroupsCurrent;
                     var layoutOffset = this.ItemOffset;
                     // The lookup point is shifted by ItemOffset, and no lookup happens when
-                    // columnMetrics.d is true. A group is returned only if the point also lies in
+                    // columnMetrics.IsEmpty is true. A group is returned only if the point also lies in
                     // its BoundsSelection shifted by ItemPositionOffset. Otherwise the outputs are
                     // null and Undefined.
-                    var boundsGroup = this.columnMetrics.d ? null : layoutGroups.a(this.groupList, new Point(location.X + layoutOffset.X, location.Y + layoutOffset.Y), this.columnMetrics.a, this.columnMetrics.b);
+                    var boundsGroup = this.columnMetrics.IsEmpty ? null : layoutGroups.a(this.groupList, new Point(location.X + layoutOffset.X, location.Y + layoutOffset.Y), this.columnMetrics.First, this.columnMetrics.Last);
 
                     if (boundsGroup != null)
                     {
                         group = boundsGroup;
-                        var layoutElementGroup = (BetterListViewGroupBounds) ((IBetterListViewLayoutElementDisplayable) boundsGroup).o;
+                        var layoutElementGroup = (BetterListViewGroupBounds) ((IBetterListViewLayoutElementDisplayable) boundsGroup).LayoutBounds;
                         var layoutOffsetScroll = this.ItemPositionOffset;
                         var boundsDisplayed = new Rectangle(layoutElementGroup.BoundsSelection.Left + layoutOffsetScroll.X, layoutElementGroup.BoundsSelection.Top + layoutOffsetScroll.Y, layoutElementGroup.BoundsSelection.Width, layoutElementGroup.BoundsSelection.Height);
 
@@ -786,7 +786,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         public BetterListViewColumnHeaderBounds GetColumnHeaderBounds(BetterListViewColumnHeader columnHeader)
         {
-            Guard.aw(columnHeader, nameof(columnHeader));
+            Guard.RequireNotNull(columnHeader, nameof(columnHeader));
 
             if (!IsUpdating && ShowColumnHeaders2)
             {
@@ -797,7 +797,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         // The clone is offset, not the stored layout element. The result is in
                         // ContentOrigin space.
-                        var layout = (BetterListViewColumnHeaderBounds) ((IBetterListViewLayoutElementDisplayable) columnHeader).o.Clone();
+                        var layout = (BetterListViewColumnHeaderBounds) ((IBetterListViewLayoutElementDisplayable) columnHeader).LayoutBounds.Clone();
                         layout.Offset(this.ContentOrigin);
 
                         return layout;
@@ -820,9 +820,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         public Rectangle GetColumnHeaderRect(int indexColumn)
         {
-            Guard.g(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
+            Guard.RequireBoolTrue(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
 
-            Guard.bc(indexColumn, 0, Columns.Count - 1, nameof(indexColumn));
+            Guard.RequireInRange(indexColumn, 0, Columns.Count - 1, nameof(indexColumn));
 
             // A null result, for example during an update, becomes Rectangle.Empty rather than an
             // exception.
@@ -842,7 +842,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         public BetterListViewGroupBounds GetGroupBounds(BetterListViewGroup group)
         {
-            Guard.aw(group, nameof(group));
+            Guard.RequireNotNull(group, nameof(group));
 
             if (!IsUpdating && HasVisibleGroups)
             {
@@ -851,7 +851,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     if (((IBetterListViewStateElement) group).State == ViewState.f)
                     {
-                        var layout = (BetterListViewGroupBounds) ((IBetterListViewLayoutElementDisplayable) group).o.Clone();
+                        var layout = (BetterListViewGroupBounds) ((IBetterListViewLayoutElementDisplayable) group).LayoutBounds.Clone();
                         layout.Offset(this.ItemPositionOffset);
 
                         return layout;
@@ -874,9 +874,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         public Rectangle GetGroupRect(int indexGroup)
         {
-            Guard.g(Groups.Count != 0, EmbeddedStrings.LookupString(26693));
+            Guard.RequireBoolTrue(Groups.Count != 0, EmbeddedStrings.LookupString(26693));
 
-            Guard.bc(indexGroup, 0, Groups.Count - 1, nameof(indexGroup));
+            Guard.RequireInRange(indexGroup, 0, Groups.Count - 1, nameof(indexGroup));
 
             var groupBounds = GetGroupBounds(Groups[indexGroup]);
 

@@ -11,7 +11,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 		///<summary>Retrieves bounds of the specified item</summary>
 		public BetterListViewItemBounds GetItemBounds( BetterListViewItem item ) {
-			Guard.NotNull( item, EmbeddedStrings.LookupString( 31992 ) );
+			Guard.RequireNotNull( item, EmbeddedStrings.LookupString( 31992 ) );
 			do {
 				if ( IsUpdating || !HasVisibleItems )
 					return null;
@@ -40,8 +40,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 		///<summary>Retrieves bounds of the specified item</summary>
 		public Rectangle GetItemRect( int indexItem ) {
-			Guard.Assert( Items.Count != 0, EmbeddedStrings.LookupString( 27896 ) );
-			Guard.InRange( indexItem, 0, Items.Count - 1, EmbeddedStrings.LookupString( 26744 ) );
+			Guard.RequireBoolTrue( Items.Count != 0, EmbeddedStrings.LookupString( 27896 ) );
+			Guard.RequireInRange( indexItem, 0, Items.Count - 1, EmbeddedStrings.LookupString( 26744 ) );
 			var itemBounds = GetItemBounds( Items[indexItem] );
 			if ( itemBounds == null )
 				return Rectangle.Empty;
@@ -50,8 +50,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 		///<summary>Retrieves bounds of the specified item</summary>
 		public Rectangle GetItemRect( int indexItem, BetterListViewItemBoundsPortion itemBoundsPortion ) {
-			Guard.Assert( Items.Count != 0, EmbeddedStrings.LookupString( 27896 ) );
-			Guard.InRange( indexItem, 0, Items.Count - 1, EmbeddedStrings.LookupString( 26744 ) );
+			Guard.RequireBoolTrue( Items.Count != 0, EmbeddedStrings.LookupString( 27896 ) );
+			Guard.RequireInRange( indexItem, 0, Items.Count - 1, EmbeddedStrings.LookupString( 26744 ) );
 			var itemBounds = GetItemBounds( Items[indexItem] );
 			if ( itemBounds == null )
 				return Rectangle.Empty;
@@ -79,7 +79,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 		///<summary>Retrieves bounds of the specified sub-item</summary>
 		public BetterListViewSubItemBounds GetSubItemBounds( BetterListViewSubItem subItem ) {
-			Guard.NotNull( subItem, EmbeddedStrings.LookupString( 25436 ) );
+			Guard.RequireNotNull( subItem, EmbeddedStrings.LookupString( 25436 ) );
 			// Inside do-while(false), continue evaluates the false condition and leaves the loop,
 			// falling through to return null.
 			do {
@@ -104,10 +104,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 		///<summary>Retrieves bounds of the specified item</summary>
 		public Rectangle GetSubItemRect( int indexItem, int indexColumn ) {
-			Guard.Assert( Items.Count != 0, EmbeddedStrings.LookupString( 27896 ) );
-			Guard.InRange( indexItem, 0, Items.Count - 1, EmbeddedStrings.LookupString( 26744 ) );
-			Guard.Assert( Columns.Count != 0, EmbeddedStrings.LookupString( 28643 ) );
-			Guard.InRange( indexColumn, 0, Columns.Count - 1, EmbeddedStrings.LookupString( 26711 ) );
+			Guard.RequireBoolTrue( Items.Count != 0, EmbeddedStrings.LookupString( 27896 ) );
+			Guard.RequireInRange( indexItem, 0, Items.Count - 1, EmbeddedStrings.LookupString( 26744 ) );
+			Guard.RequireBoolTrue( Columns.Count != 0, EmbeddedStrings.LookupString( 28643 ) );
+			Guard.RequireInRange( indexColumn, 0, Columns.Count - 1, EmbeddedStrings.LookupString( 26711 ) );
 			var subItemBounds = GetSubItemBounds( Items[indexItem].SubItems[indexColumn] );
 			if ( subItemBounds == null )
 				return Rectangle.Empty;
@@ -277,12 +277,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						break;
 					case BetterListViewState.ItemSelection: {
 						var selection = this.SelectionResult;
-						this.SelectByDragRectangle( SelectionState.DragSelection, PointToClient( Control.MousePosition ), ref selection );
+						this.SelectByDragRectangle( SelectionState.SelectionData, PointToClient( Control.MousePosition ), ref selection );
 						this.UpdateSelection( selection, BetterListViewSelectionChangeMode.MouseDragSelection );
 						break;
 					}
 				}
-				InvalidateView( BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw );
+				Invalidate( BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw );
 			} while ( false );
 			// The item under the cursor may have changed after the rebuild.
 			UpdateHitTest( HitTest() );
@@ -292,7 +292,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		private void RebuildLayout() {
 			switch ( this.columnHeaders.Count ) {
 				case 0:
-					clientArea = IndexBounds.Empty;
+					clientArea = VisibleRange.Empty;
 					break;
 				default:
 					if ( clientArea.IsEmpty ) {
@@ -313,7 +313,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							columnFirst = columnMiddle;
 							columnLast = columnMiddle;
 						}
-						clientArea = new IndexBounds( columnFirst, columnLast );
+						clientArea = new VisibleRange( columnFirst, columnLast );
 						clientArea = this.layoutColumns.GetVisibleRange( this.columnHeaders, ColumnHeaderBounds, ContentOrigin, columnFirst, columnLast );
 					}
 					break;
@@ -334,14 +334,14 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// new range are measured (if only Included) or shown (if Measured) in the loop
 					// below, so items scrolled out do not stay Shown.
 					for ( var i = itemFirst; i <= itemLast; i++ )
-						( this.itemList[i] as IBetterListViewStateElement ).ChangeState( ViewAction.Hide );
+						( this.itemList[i] as IBetterListViewStateElement ).OnStateChanged( ViewAction.Hide );
 					if ( itemFirst > itemLast ) {
 						var itemMiddle = ( itemFirst + itemLast ) / 2;
 						itemFirst = itemMiddle;
 						itemLast = itemMiddle;
 					}
 				}
-				headerArea = new IndexBounds( itemFirst, itemLast );
+				headerArea = new VisibleRange( itemFirst, itemLast );
 				var layoutItems = LayoutItemsCurrent;
 				headerArea = layoutItems.GetVisibleRange( this.itemList, BoundsContent, ItemPositionOffset, itemFirst, itemLast );
 				if ( !headerArea.IsEmpty ) {
@@ -360,11 +360,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							// When CheckBoxesAlign is set, the first check-box flag is true for
 							// every item whenever CheckBoxesVisible is set, whatever the item's
 							// CheckBoxAppearance. The second flag always follows the item.
-							layoutItems.MeasureItem( item, graphics, imageList, this.columnHeaders, FullRowSelect, hasActiveRemoval && ToolTipsActive, ToolTipsActive && item.ShowsExpandButton && item.ChildItemsInternal.Count != 0, CheckBoxesVisible && ( CheckBoxesAlign ? true : checkBoxesVisibleForItem ), CheckBoxesVisible ? checkBoxesVisibleForItem : false, GroupLayoutPadding, lastLayoutResult, columnWidths );
-							itemAsState.ChangeState( ViewAction.Measure );
+							layoutItems.MeasureItem( item, graphics, imageList, this.columnHeaders, FullRowSelect, hasActiveRemoval && ToolTipsActive, ToolTipsActive && item.ShowsExpandButton && item.ChildItems.Count != 0, CheckBoxesVisible && ( CheckBoxesAlign ? true : checkBoxesVisibleForItem ), CheckBoxesVisible ? checkBoxesVisibleForItem : false, GroupLayoutPadding, lastLayoutResult, columnWidths );
+							itemAsState.OnStateChanged( ViewAction.Measure );
 						}
 						if ( itemAsState.State == ViewState.Measured )
-							itemAsState.ChangeState( ViewAction.Show );
+							itemAsState.OnStateChanged( ViewAction.Show );
 						if ( item.IsSelectableEffective ) {
 							var selectionIndex = ( item as IBetterListViewLayoutElementSelectable ).SelectionIndex;
 							selectableFirst = Math.Min( selectableFirst, selectionIndex );
@@ -372,27 +372,27 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							hasSelectable = true;
 						}
 					}
-					groupArea = hasSelectable ? new IndexBounds( selectableFirst, selectableLast ) : IndexBounds.Empty;
+					groupArea = hasSelectable ? new VisibleRange( selectableFirst, selectableLast ) : VisibleRange.Empty;
 				}
 				else {
-					groupArea = IndexBounds.Empty;
+					groupArea = VisibleRange.Empty;
 				}
 			}
 			else {
-				headerArea = IndexBounds.Empty;
-				groupArea = IndexBounds.Empty;
+				headerArea = VisibleRange.Empty;
+				groupArea = VisibleRange.Empty;
 			}
 			if ( this.groupList.Count != 0 )
 				if ( columnMetrics.IsEmpty ) {
 					var groupFirst = 0;
 					var groupLast = 0;
-					columnMetrics = new IndexBounds( groupFirst, groupLast );
+					columnMetrics = new VisibleRange( groupFirst, groupLast );
 					columnMetrics = LayoutGroupsCurrent.GetVisibleRange( this.groupList, BoundsContent, ItemPositionOffset, groupFirst, groupLast );
 					if ( !columnMetrics.IsEmpty ) {
 						for ( var i = columnMetrics.First; i <= columnMetrics.Last; i++ ) {
 							var group = this.groupList[i] as IBetterListViewStateElement;
 							if ( group.State == ViewState.Measured )
-								group.ChangeState( ViewAction.Show );
+								group.OnStateChanged( ViewAction.Show );
 						}
 					}
 				}
@@ -400,24 +400,24 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					var groupFirst = Math.Min( Math.Max( columnMetrics.First, 0 ), this.groupList.Count - 1 );
 					var groupLast = Math.Min( Math.Max( columnMetrics.Last, 0 ), this.groupList.Count - 1 );
 					for ( var i = groupFirst; i <= groupLast; i++ )
-						( this.groupList[i] as IBetterListViewStateElement ).ChangeState( ViewAction.Hide );
+						( this.groupList[i] as IBetterListViewStateElement ).OnStateChanged( ViewAction.Hide );
 					if ( groupFirst > groupLast ) {
 						var groupMiddle = ( groupFirst + groupLast ) / 2;
 						groupFirst = groupMiddle;
 						groupLast = groupMiddle;
 					}
-					columnMetrics = new IndexBounds( groupFirst, groupLast );
+					columnMetrics = new VisibleRange( groupFirst, groupLast );
 					columnMetrics = LayoutGroupsCurrent.GetVisibleRange( this.groupList, BoundsContent, ItemPositionOffset, groupFirst, groupLast );
 					if ( !columnMetrics.IsEmpty ) {
 						for ( var i = columnMetrics.First; i <= columnMetrics.Last; i++ ) {
 							var group = this.groupList[i] as IBetterListViewStateElement;
 							if ( group.State == ViewState.Measured )
-								group.ChangeState( ViewAction.Show );
+								group.OnStateChanged( ViewAction.Show );
 						}
 					}
 				}
 			else {
-				columnMetrics = IndexBounds.Empty;
+				columnMetrics = VisibleRange.Empty;
 			}
 			// The visible ranges have changed, so the cached lists are dropped.
 			cachedColumns = null;
@@ -432,13 +432,13 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			if ( columnsVisible ) {
 				foreach ( BetterListViewColumnHeader column in Columns ) {
 					columns.Add( column );
-					( column as IBetterListViewStateElement ).ChangeState( ViewAction.Include );
+					( column as IBetterListViewStateElement ).OnStateChanged( ViewAction.Include );
 					( column as IBetterListViewLayoutElementDisplayable ).LayoutIndex = column.Index;
 				}
 			}
 			else {
 				foreach ( BetterListViewColumnHeader column in Columns )
-					( column as IBetterListViewStateElement ).ChangeState( ViewAction.Exclude );
+					( column as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
 			}
 			this.columnHeaders = new ReadOnlyCollection<BetterListViewColumnHeader>( columns );
 			columnLayout = GroupLayout.Empty;
@@ -448,17 +448,17 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			var itemIndex = 0;
 			var selectableIndex = 0;
 			var hasChildItems = false;
-			headerArea = IndexBounds.Empty;
-			groupArea = IndexBounds.Empty;
+			headerArea = VisibleRange.Empty;
+			groupArea = VisibleRange.Empty;
 			// Everything is excluded first. Columns, groups and items not reached by the passes
 			// below stay Excluded.
 			if ( Items.Count != 0 )
 				foreach ( var item in this )
-					( item as IBetterListViewStateElement ).ChangeState( ViewAction.Exclude );
+					( item as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
 			if ( Groups.Count != 0 )
-				( defaultGroup as IBetterListViewStateElement ).ChangeState( ViewAction.Exclude );
+				( defaultGroup as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
 			foreach ( BetterListViewGroup group in Groups )
-				( group as IBetterListViewStateElement ).ChangeState( ViewAction.Exclude );
+				( group as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
 			var showGroups = ShowGroups;
 			if ( showGroups ) {
 				var groupedItems = new Dictionary<BetterListViewGroup, ReadOnlyCollection<BetterListViewItem>>();
@@ -486,7 +486,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					var itemsOfGroup = groupedItem.Value;
 					( group as IBetterListViewLayoutElementDisplayable ).LayoutIndex = groupIndex;
 					( group as IBetterListViewLayoutElementSelectable ).SelectionIndex = groupIndex;
-					( group as IBetterListViewStateElement ).ChangeState( ViewAction.Include );
+					( group as IBetterListViewStateElement ).OnStateChanged( ViewAction.Include );
 					groups.Add( group );
 					if ( group.IsExpanded && itemsOfGroup.Count != 0 ) {
 						var itemIndexNext = itemIndex;
@@ -525,7 +525,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			else if ( Items.Count != 0 ) {
 				( defaultGroup as IBetterListViewLayoutElementDisplayable ).LayoutIndex = 0;
 				( defaultGroup as IBetterListViewLayoutElementSelectable ).SelectionIndex = 0;
-				( defaultGroup as IBetterListViewStateElement ).ChangeState( ViewAction.Include );
+				( defaultGroup as IBetterListViewStateElement ).OnStateChanged( ViewAction.Include );
 				groups.Add( defaultGroup );
 				this.LayoutGroupItems( defaultGroup, Items, View == BetterListViewView.Details, true, ref items, ref selectableItems, ref itemIndex, ref selectableIndex, ref hasChildItems );
 				defaultGroup.FirstItemIndex = 0;
@@ -545,7 +545,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				hasActiveRemoval = hasChildItems;
 				if ( View == BetterListViewView.Details )
 					foreach ( var item in this )
-						( item as IBetterListViewStateElement ).ChangeState( ViewAction.Invalidate );
+						( item as IBetterListViewStateElement ).OnStateChanged( ViewAction.Invalidate );
 			}
 		}
 
@@ -572,7 +572,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Display indices number every visible item, children included, in depth-first
 				// order. Selection indices count only selectable ones and are -1 otherwise.
 				itemAsUiItem.LayoutIndex = displayIndex++;
-				itemAsState.ChangeState( ViewAction.Include );
+				itemAsState.OnStateChanged( ViewAction.Include );
 				displayList.Add( item );
 				if ( selectable && item.Selectable ) {
 					itemAsUiSelItem.SelectionIndex = selectableIndex++;
@@ -583,12 +583,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				}
 				// Children are walked only when includeChildItems is set, which is Details view at
 				// top level. hasChildItems is set even when the parent is collapsed.
-				if ( item.ChildItemsInternal.Count != 0 && includeChildItems ) {
+				if ( item.ChildItems.Count != 0 && includeChildItems ) {
 					hasChildItems = true;
 					// A child is selectable only when every ancestor was selectable and
 					// ChildItemsSelectable is set.
-					if ( item.IsExpandedInternal )
-						this.LayoutGroupItems( group, item.ChildItemsInternal, true, selectable && item.ChildItemsSelectable, ref displayList, ref selectableList, ref displayIndex, ref selectableIndex, ref hasChildItems );
+					if ( item.IsExpanded )
+						this.LayoutGroupItems( group, item.ChildItems, true, selectable && item.ChildItemsSelectable, ref displayList, ref selectableList, ref displayIndex, ref selectableIndex, ref hasChildItems );
 				}
 			}
 		}

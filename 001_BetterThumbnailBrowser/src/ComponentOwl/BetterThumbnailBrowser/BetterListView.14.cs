@@ -47,7 +47,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			EndLabelEdit(false, SelectionState.State == BetterListViewState.LabelEdit);
 			InteractionState oldState = SelectionState;
 			SelectionTarget focusTargetNew = SelectionAnchor;
-			SelectionSnapshot selectionChangeDataGroupsNew = SelectionResult;
+			SelectionState selectionChangeDataGroupsNew = SelectionResult;
 			BetterListViewHitTestInfo hitTestInfo = HitTest(e.Location);
 			// The press hit test is recorded even when the control is updating.
 			lastHitTest = hitTestInfo;
@@ -94,7 +94,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						// items; otherwise only the clicked item is affected.
 						BetterListViewReadOnlyItemSet items = GroupItemCheck && item.Selected ? new BetterListViewReadOnlyItemSet(SelectedItemKeys) : new BetterListViewReadOnlyItemSet(new BetterListViewItem[] { hitTestInfo.ItemDisplay });
 						oldState.State = BetterListViewState.ItemBeforeCheckMouse;
-						oldState.ItemCheck = new ItemCheckData(subItem, items);
+						oldState.CheckData = new ItemCheckData(subItem, items);
 					} else if ((hitTestInfo.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
 						bool itemSelectionMouseToggle;
 						// In multi-select, the press changes selection only on the image or text
@@ -104,7 +104,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						if (MultiSelect) itemSelectionMouseToggle = (hitTestInfo.Locations & (BetterListViewHitTestLocations.ItemImage | BetterListViewHitTestLocations.ItemText | BetterListViewHitTestLocations.SubItemImage | BetterListViewHitTestLocations.SubItemText)) != 0 && !hitTestInfo.ItemSelection.Selected && (Control.ModifierKeys & Keys.Control) != Keys.Control;
 						else itemSelectionMouseToggle = true;
 						if (itemSelectionMouseToggle) {
-							ComputeSelectionChange(hitTestInfo.ItemSelection, MultiSelect && (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, SelectionFlags.Focused | SelectionFlags.Selected, BetterListViewSelectionChangeMode.MouseButton, ref selectionChangeDataGroupsNew, ref focusTargetNew);
+							ComputeSelectionChange(hitTestInfo.ItemSelection, MultiSelect && (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, global::SelectionFlags.Focused | global::SelectionFlags.Selected, BetterListViewSelectionChangeMode.MouseButton, ref selectionChangeDataGroupsNew, ref focusTargetNew);
 						}
 						bool itemPossiblyInteractive = (hitTestInfo.ItemSelection.Selected || itemSelectionMouseToggle) && (ItemReorderMode != BetterListViewItemReorderMode.None || AllowDrag);
 						// Draggable items go to ItemBeforeDrag; otherwise multi-select waits for a
@@ -113,7 +113,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						else if (hitTestInfo.ItemSelection.Selected || itemSelectionMouseToggle) oldState.State = BetterListViewState.ItemBeforeLabelEdit;
 						// Captures press point, scroll position, current selection and modifiers
 						// as the base for a later drag rectangle.
-						oldState.SelectionData = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.Elements.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.Elements.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
+						oldState.SelectionData = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.LayoutSelectedItems.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.LayoutSelectedItems.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
 						// Only the left button moves the focus target to the pressed item.
 						if (e.Button == MouseButtons.Left) focusTargetNew = new SelectionTarget(hitTestInfo.ItemSelection, 0);
 						try {
@@ -126,12 +126,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					} else if (BoundsContent.Contains(e.Location)) {
 						if (MultiSelect && (HasPinnedItems || HasVisibleGroups)) {
 							oldState.State = BetterListViewState.ItemBeforeSelection;
-							oldState.SelectionData = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.Elements.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.Elements.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
+							oldState.SelectionData = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.LayoutSelectedItems.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.LayoutSelectedItems.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
 							if (AllowAutoScroll) AutoScrollStart(BetterListViewAutoScrollMode.Outside);
 						}
 						// With pinned items in single-select, clicking empty content clears the
 						// selection.
-						if (HasPinnedItems && !MultiSelect) selectionChangeDataGroupsNew = SelectionSnapshot.UnselectAll;
+						if (HasPinnedItems && !MultiSelect) selectionChangeDataGroupsNew = ComponentOwl.BetterThumbnailBrowser.SelectionState.Empty;
 					} else if ((hitTestInfo.Locations & BetterListViewHitTestLocations.ColumnHeaderBorder) == BetterListViewHitTestLocations.ColumnHeaderBorder && hitTestInfo.ColumnHeader.AllowResize && ColumnsVisible && e.Button == MouseButtons.Left) {
 						oldState.State = BetterListViewState.ColumnBeforeResize;
 						oldState.ColumnResize = new ColumnResizeState(e.Location, hitTestInfo.ColumnHeader, hitTestInfo.ColumnHeader.Width, hitTestInfo.ColumnHeader.Width, hitTestInfo.ColumnHeader.SmoothResize);
@@ -159,7 +159,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			if (!IsUpdating && !ReadOnly) {
 				InteractionState oldState = SelectionState;
 				SelectionTarget focusTargetNew = SelectionAnchor;
-				SelectionSnapshot selectionChangeDataGroupsNew = SelectionResult;
+				SelectionState selectionChangeDataGroupsNew = SelectionResult;
 				BetterListViewHitTestInfo hitTestInfo = HitTest(e.Location);
 				
 				if (oldState.State == BetterListViewState.ColumnReorder) {
@@ -223,8 +223,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							// Smooth resize lays out every item live in Details view; otherwise
 							// only a redraw happens during the drag.
 							if (data.SmoothResize) {
-								data.ColumnHeader.RequestWidth(width, BetterListViewColumnWidthChangeSource.ResizeMouse, false);
-								if (View == BetterListViewView.Details) foreach (BetterListViewItem item in this) ((IBetterListViewStateElement)item).ChangeState(ViewAction.PerformLayout);
+								data.ColumnHeader.SetWidthInternal(width, BetterListViewColumnWidthChangeSource.ResizeMouse, false);
+								if (View == BetterListViewView.Details) foreach (BetterListViewItem item in this) ((IBetterListViewStateElement)item).OnStateChanged(ViewAction.PerformLayout);
 								Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 							}
 							else Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
@@ -245,8 +245,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							OnBeforeDragSelection(cancelArgs);
 							if (!cancelArgs.Cancel) {
 								oldState.State = BetterListViewState.ItemSelection;
-								oldState.SelectionData.ScrollPositionStart = ScrollPosition;
-								oldState.SelectionData.SelectedItemsBeforeDrag = new BetterListViewReadOnlyItemSet(SelectedItemKeys);
+								oldState.SelectionData.StartScrollPosition = ScrollPosition;
+								oldState.SelectionData.Items = new BetterListViewReadOnlyItemSet(SelectedItemKeys);
 								// A rectangle started on empty content without Shift drops the
 								// focus target.
 								if (hitTestInfo.Locations == BetterListViewHitTestLocations.ContentArea && (Control.ModifierKeys & Keys.Shift) != Keys.Shift) focusTargetNew = SelectionTarget.Empty;
@@ -285,7 +285,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 								oldState.State = BetterListViewState.Normal;
 								selectionChangeDataGroupsNew = SelectionResult;
 								focusTargetNew = SelectionAnchor;
-								foreach (BetterListViewItem item in this) ((IBetterListViewStateElement)item).ChangeState(ViewAction.PerformLayout);
+								foreach (BetterListViewItem item in this) ((IBetterListViewStateElement)item).OnStateChanged(ViewAction.PerformLayout);
 								Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 							}
 						}

@@ -27,81 +27,81 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					dragInProgress = false;
 				}
 
-				if(state.a == BetterListViewState.Normal) {
+				if(state.State == BetterListViewState.Normal) {
 					if(ColumnHeaderBounds.Contains(e.Location) && e.Button == MouseButtons.Right && ContextMenuStripColumns != null) {
 						contextMenu = ContextMenuStripColumns;
 					}
 					else if(BoundsContent.Contains(e.Location) && e.Button == MouseButtons.Right && ContextMenuStrip != null) {
 						// A right click in empty content with a menu attached clears the selection
-						// and keeps only selection.c.
-						selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.c);
+						// and keeps only selection.HitTestElement.
+						selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
 						contextMenu = ContextMenuStrip;
 					}
 				}
 
-				if(state.a == BetterListViewState.ColumnSelection) {
+				if(state.State == BetterListViewState.ColumnSelection) {
 					// A header action runs only when the release is over the same header that was
 					// pressed; otherwise the header is just redrawn.
-					if(object.ReferenceEquals(hitTest.ColumnHeader, state.c.b)) {
-						BetterListViewColumnHeaderStyle headerStyle = hitTest.ColumnHeader.h(this);
+					if(object.ReferenceEquals(hitTest.ColumnHeader, state.ColumnTracking.ColumnHeader)) {
+						BetterListViewColumnHeaderStyle headerStyle = hitTest.ColumnHeader.GetColumnHeaderStyle(this);
 						if(headerStyle == BetterListViewColumnHeaderStyle.Clickable || headerStyle == BetterListViewColumnHeaderStyle.Sortable || headerStyle == BetterListViewColumnHeaderStyle.Unsortable) {
-							DoDefaultAction(state.c.b, e.Button == MouseButtons.Middle);
+							DoDefaultAction(state.ColumnTracking.ColumnHeader, e.Button == MouseButtons.Middle);
 						}
 						else {
-							this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+							this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 						}
 					}
 					else {
-						this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+						this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 					}
 				}
 
-				if(state.a == BetterListViewState.ColumnResize) {
+				if(state.State == BetterListViewState.ColumnResize) {
 					// BeginUpdate and EndUpdate stay paired through try/finally even if an event
 					// handler throws.
 					try {
 						BeginUpdate();
-						ColumnResizeState resizeState = state.d;
-						// When resizeState.e is set, no width is applied, yet OnColumnWidthChanged
+						ColumnResizeState resizeState = state.ColumnResize;
+						// When resizeState.SmoothResize is set, no width is applied, yet OnColumnWidthChanged
 						// is still raised.
-						if(!resizeState.e) {
-							resizeState.b.b(resizeState.d, BetterListViewColumnWidthChangeSource.ResizeMouse, false);
+						if(!resizeState.SmoothResize) {
+							resizeState.ColumnHeader.SetWidthInternal(resizeState.Width, BetterListViewColumnWidthChangeSource.ResizeMouse, false);
 							// Item measurements are reset only in Details view; other views only
 							// redraw.
 							if(View == BetterListViewView.Details) {
 								foreach(BetterListViewItem item in this) {
-									((IBetterListViewStateElement)item).l(global::ViewAction.b);
+									((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.b);
 								}
-								this.l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+								this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 							}
 							else {
-								this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+								this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 							}
 						}
-						OnColumnWidthChanged(new BetterListViewColumnWidthChangedEventArgs(state.d.b, BetterListViewColumnWidthChangeSource.ResizeMouse));
+						OnColumnWidthChanged(new BetterListViewColumnWidthChangedEventArgs(state.ColumnResize.ColumnHeader, BetterListViewColumnWidthChangeSource.ResizeMouse));
 					}
 					finally {
 						EndUpdate(true);
 					}
 				}
 
-				if(state.a == BetterListViewState.ColumnReorder) {
-					ColumnReorderState reorderState = state.e;
+				if(state.State == BetterListViewState.ColumnReorder) {
+					ColumnReorderState reorderState = state.ColumnReorder;
 					Rectangle headerBounds = ColumnHeaderBounds;
-					BetterListViewColumnHeader column = reorderState.d;
-					BetterListViewColumnHeaderBounds columnBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)column).o;
+					BetterListViewColumnHeader column = reorderState.HeaderOnClickDown;
+					BetterListViewColumnHeaderBounds columnBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)column).LayoutBounds;
 					Point origin = ContentOrigin;
 					BetterListViewColumnHeader targetColumn;
 					BetterListViewHitPart hitPart;
 					// X is clamped to the header strip so a release left or right of the headers
 					// still hits a column. Y is pinned to the dragged column's row, offset by the
 					// content origin, so only X picks the target.
-					GetColumnHeaderAt(new Point(Math.Min(Math.Max(e.X, headerBounds.Left), headerBounds.Left + columnLayout.b - 1), columnBounds.BoundsOuter.Top + origin.Y), out targetColumn, out hitPart);
+					GetColumnHeaderAt(new Point(Math.Min(Math.Max(e.X, headerBounds.Left), headerBounds.Left + columnLayout.Width - 1), columnBounds.BoundsOuter.Top + origin.Y), out targetColumn, out hitPart);
 					if(targetColumn != null) {
 						BetterListViewColumnReorderedEventArgs reorderedArgs = null;
 						try {
 							BeginUpdate();
-							int indexFrom = reorderState.d.Index;
+							int indexFrom = reorderState.HeaderOnClickDown.Index;
 							// Dropping on the right part of a header inserts after it, so a target
 							// at index 2 gives indexTo 3.
 							int indexTo = (hitPart & BetterListViewHitPart.Right) == BetterListViewHitPart.Right ? targetColumn.Index + 1 : targetColumn.Index;
@@ -126,11 +126,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// The reorder state is disposed and replaced even when no target column was
 					// found.
 					reorderState.Dispose();
-					state.e = global::ColumnReorderState.zs;
-					this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+					state.ColumnReorder = global::ColumnReorderState.zs;
+					this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				}
 
-				if(state.a == BetterListViewState.GroupBeforeExpand && (hitTest.Locations & BetterListViewHitTestLocations.GroupExpandButton) == BetterListViewHitTestLocations.GroupExpandButton) {
+				if(state.State == BetterListViewState.GroupBeforeExpand && (hitTest.Locations & BetterListViewHitTestLocations.GroupExpandButton) == BetterListViewHitTestLocations.GroupExpandButton) {
 					try {
 						BeginUpdate();
 						BetterListViewGroup group = hitTest.Group;
@@ -142,12 +142,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				}
 
 				// A group header reacts only when press and release hit the same group.
-				if(state.a == BetterListViewState.GroupBeforeSelection && (hitTest.Locations & BetterListViewHitTestLocations.Group) == BetterListViewHitTestLocations.Group && object.ReferenceEquals(hitTest.Group, lastHitTest.Group)) {
+				if(state.State == BetterListViewState.GroupBeforeSelection && (hitTest.Locations & BetterListViewHitTestLocations.Group) == BetterListViewHitTestLocations.Group && object.ReferenceEquals(hitTest.Group, lastHitTest.Group)) {
 					changeMode = BetterListViewSelectionChangeMode.MouseButton;
 					if((GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.MouseSelect) == BetterListViewGroupHeaderBehavior.MouseSelect) {
-						SelectionFlags flags = global::SelectionFlags.h;
+						SelectionFlags flags = global::SelectionFlags.Selected;
 						if((GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.MouseFocus) == BetterListViewGroupHeaderBehavior.MouseFocus) {
-							flags |= global::SelectionFlags.b;
+							flags |= global::SelectionFlags.Focused;
 						}
 						this.ComputeSelectionChange(hitTest.Group, (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, flags, BetterListViewSelectionChangeMode.MouseButton, ref selection, ref focusTarget);
 					}
@@ -158,10 +158,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 				// A check box toggles only when press and release hit the same displayed item with
 				// the left button.
-				if(state.a == BetterListViewState.ItemBeforeCheckMouse && object.ReferenceEquals(hitTest.ItemDisplay, lastHitTest.ItemDisplay)) {
-					ItemCheckData checkData = state.f;
-					if(e.Button == MouseButtons.Left && (hitTest.Locations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox && checkData.b.Contains(hitTest.ItemDisplay)) {
-						BetterListViewSubItem checkSubItem = checkData.a;
+				if(state.State == BetterListViewState.ItemBeforeCheckMouse && object.ReferenceEquals(hitTest.ItemDisplay, lastHitTest.ItemDisplay)) {
+					ItemCheckData checkData = state.CheckData;
+					if(e.Button == MouseButtons.Left && (hitTest.Locations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox && checkData.Items.Contains(hitTest.ItemDisplay)) {
+						BetterListViewSubItem checkSubItem = checkData.SubItem;
 						try {
 							BeginUpdate();
 							// Checking a selected item applies the change to every selected item;
@@ -177,21 +177,21 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						finally {
 							EndUpdate(true);
 						}
-						this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+						this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 					}
 				}
 
-				if(state.a == BetterListViewState.GroupBeforeSelection || state.a == BetterListViewState.ItemBeforeSelection || state.a == BetterListViewState.ItemSelection || state.a == BetterListViewState.ItemBeforeDrag || state.a == BetterListViewState.ItemBeforeLabelEdit) {
+				if(state.State == BetterListViewState.GroupBeforeSelection || state.State == BetterListViewState.ItemBeforeSelection || state.State == BetterListViewState.ItemSelection || state.State == BetterListViewState.ItemBeforeDrag || state.State == BetterListViewState.ItemBeforeLabelEdit) {
 					if(Activation == ItemActivation.OneClick && e.Button == MouseButtons.Left && e.Clicks == 1 && hitTest.ItemSelection != null) {
 						// One-click activation needs the release at exactly the press point, with
 						// no DoubleClickSize tolerance.
-						if(e.Location.X == state.h.a.X && e.Location.Y == state.h.a.Y) {
+						if(e.Location.X == state.SelectionData.StartPosition.X && e.Location.Y == state.SelectionData.StartPosition.Y) {
 							BetterListViewItemActivateEventArgs activateArgs = new BetterListViewItemActivateEventArgs(hitTest.ItemSelection, BetterListViewItemActivationSource.Mouse);
 							try {
 								BeginUpdate();
 								// The state is set to Normal before OnItemActivate, so the handler
 								// sees no pending interaction.
-								state.a = BetterListViewState.Normal;
+								state.State = BetterListViewState.Normal;
 								this.SetSelectionState(state);
 								OnItemActivate(activateArgs);
 							}
@@ -203,20 +203,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 					// && binds tighter than ||. This means a left release outside drag selection,
 					// or a right release ending a drag selection.
-					if(e.Button == MouseButtons.Left && state.a != BetterListViewState.ItemSelection || e.Button == MouseButtons.Right && state.a == BetterListViewState.ItemSelection) {
+					if(e.Button == MouseButtons.Left && state.State != BetterListViewState.ItemSelection || e.Button == MouseButtons.Right && state.State == BetterListViewState.ItemSelection) {
 						if(hitTest.Group == null && object.ReferenceEquals(hitTest.ItemSelection, lastHitTest.ItemSelection)) {
 							Rectangle selectionRectangle = this.GetSelectionRectangle(e.Location);
 							BetterListViewItem hitItem = null;
 							int hitCount = 0;
 
-							// Hits are counted only among pinned display items from groupArea.a to
-							// groupArea.b inclusive. Without pinned items, hitCount stays 0 and
+							// Hits are counted only among pinned display items from groupArea.First to
+							// groupArea.Last inclusive. Without pinned items, hitCount stays 0 and
 							// hitItem stays null.
 							if(HasPinnedItems) {
 								Point offset = ItemPositionOffset;
-								for(int index = groupArea.a; index <= groupArea.b; index++) {
+								for(int index = groupArea.First; index <= groupArea.Last; index++) {
 									BetterListViewItem item = displayItems[index];
-									Rectangle itemBounds = ((IBetterListViewLayoutElementDisplayable)item).o.BoundsOuterExtended;
+									Rectangle itemBounds = ((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.BoundsOuterExtended;
 									itemBounds.Offset(offset);
 									if(selectionRectangle.IntersectsWith(itemBounds)) {
 										hitItem = item;
@@ -250,25 +250,25 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								bool canEdit = false;
 								// A label edit needs a plain left click and exactly one selected
 								// item.
-								if(LabelEdit && editSubItem != null && e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && selection.bh_.Count == 1) {
-									if(clickThrough || !SelectionState.b) {
-										BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)editSubItem.Item).o.Clone();
+								if(LabelEdit && editSubItem != null && e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && selection.LayoutSelectedItems.Count == 1) {
+									if(clickThrough || !SelectionState.WasUnfocused) {
+										BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)editSubItem.Item).LayoutBounds.Clone();
 										itemBounds.Offset(ItemPositionOffset);
 										if((hitTest.Locations & BetterListViewHitTestLocations.SubItem) == BetterListViewHitTestLocations.SubItem) {
-											if(hitTest.SubItem.Index == 0 && LabelEditCurrentState != BetterListViewLabelEditMode.None || hitTest.SubItem.Index != 0 && LabelEditDefaultState != BetterListViewLabelEditMode.None) {
+											if(hitTest.SubItem.Index == 0 && LabelEditCurrentState != LabelEditStatus.None || hitTest.SubItem.Index != 0 && LabelEditDefaultState != LabelEditStatus.None) {
 												canEdit = itemBounds.SubItemBounds[editSubItem.Index].BoundsCell.Contains(e.Location);
 												// Count is 1 here, so selectedKeys[0] is the only
 												// selected item.
-												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.bh_.Count];
-												selection.bh_.Keys.CopyTo(selectedKeys, 0);
+												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.LayoutSelectedItems.Count];
+												selection.LayoutSelectedItems.Keys.CopyTo(selectedKeys, 0);
 												canEdit &= object.ReferenceEquals(editSubItem.Item, selectedKeys[0]);
 											}
 										}
 										else if((hitTest.Locations & BetterListViewHitTestLocations.Item) == BetterListViewHitTestLocations.Item) {
-											if(LabelEditCurrentState != BetterListViewLabelEditMode.None) {
+											if(LabelEditCurrentState != LabelEditStatus.None) {
 												canEdit = itemBounds.SubItemBounds[0].BoundsCell.Contains(e.Location);
-												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.bh_.Count];
-												selection.bh_.Keys.CopyTo(selectedKeys, 0);
+												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.LayoutSelectedItems.Count];
+												selection.LayoutSelectedItems.Keys.CopyTo(selectedKeys, 0);
 												canEdit &= object.ReferenceEquals(hitTest.ItemSelection, selectedKeys[0]);
 											}
 										}
@@ -277,10 +277,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 								if(canEdit) {
 									// Editing starts at once in single-click mode. Otherwise it
-									// starts only when SelectionState.h.d holds the same items as
+									// starts only when SelectionState.SelectionData.Items holds the same items as
 									// the selection, so clicking an already selected item edits
 									// it.
-									if(singleClick || SelectionState.h.d.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>((IEnumerable<BetterListViewItem>)selection.bh_.Keys))) {
+									if(singleClick || SelectionState.SelectionData.Items.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>((IEnumerable<BetterListViewItem>)selection.LayoutSelectedItems.Keys))) {
 										this.QueueLabelEdit(editSubItem, (LabelEditActivation & BetterListViewLabelEditActivation.Immediate) == BetterListViewLabelEditActivation.Immediate);
 										// The state is re-read after queuing, so the reset below
 										// works on the current state rather than the copy taken on
@@ -291,11 +291,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								}
 
 								if(!labelEditStarted && MultiSelect) {
-									SelectionFlags flags = global::SelectionFlags.h;
-									if(state.a == BetterListViewState.ItemBeforeDrag || state.a == BetterListViewState.ItemBeforeSelection) {
-										flags |= global::SelectionFlags.b;
+									SelectionFlags flags = global::SelectionFlags.Selected;
+									if(state.State == BetterListViewState.ItemBeforeDrag || state.State == BetterListViewState.ItemBeforeSelection) {
+										flags |= global::SelectionFlags.Focused;
 									}
-									if(state.a == BetterListViewState.ItemSelection) {
+									if(state.State == BetterListViewState.ItemSelection) {
 										changeMode = BetterListViewSelectionChangeMode.MouseDragSelection;
 									}
 									else {
@@ -322,7 +322,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							else {
 								// A right click on an unselected item clears the selection before
 								// the menu opens.
-								selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.c);
+								selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
 								contextMenu = ContextMenuStrip;
 							}
 						}
@@ -330,19 +330,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							contextMenu = ContextMenuStripGroups;
 						}
 						else if(BoundsContent.Contains(e.Location) && ContextMenuStrip != null) {
-							selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.c);
+							selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
 							contextMenu = ContextMenuStrip;
 						}
 					}
 
-					if(state.a == BetterListViewState.ItemSelection) {
-						this.RaiseSelectedItemsChanged(state.h.d);
+					if(state.State == BetterListViewState.ItemSelection) {
+						this.RaiseSelectedItemsChanged(state.SelectionData.Items);
 					}
 				}
 
 				// Every other state returns to Normal on release; label edit states survive it.
-				if(state.a != BetterListViewState.LabelEditInit && state.a != BetterListViewState.LabelEdit) {
-					state.a = BetterListViewState.Normal;
+				if(state.State != BetterListViewState.LabelEditInit && state.State != BetterListViewState.LabelEdit) {
+					state.State = BetterListViewState.Normal;
 				}
 
 				this.SetSelectionState(state);
@@ -386,20 +386,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 			// A double click on a header border in Details view with items sizes that column from
 			// its header and content. It only applies within DoubleClickSize of the press point.
-			if(SelectionState.a == BetterListViewState.ColumnBeforeResize && (hitTest.Locations & BetterListViewHitTestLocations.ColumnHeaderBorder) == BetterListViewHitTestLocations.ColumnHeaderBorder && View == BetterListViewView.Details && Items.Count != 0) {
-				if(Math.Abs(mouseArgs.X - SelectionState.d.a.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.d.a.Y) <= SystemInformation.DoubleClickSize.Height) {
+			if(SelectionState.State == BetterListViewState.ColumnBeforeResize && (hitTest.Locations & BetterListViewHitTestLocations.ColumnHeaderBorder) == BetterListViewHitTestLocations.ColumnHeaderBorder && View == BetterListViewView.Details && Items.Count != 0) {
+				if(Math.Abs(mouseArgs.X - SelectionState.ColumnResize.Point.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.ColumnResize.Point.Y) <= SystemInformation.DoubleClickSize.Height) {
 					Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle> resizeStyles = new Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle>();
 					resizeStyles.Add(hitTest.ColumnHeader, BetterListViewColumnHeaderAutoResizeStyle.HeaderSize | BetterListViewColumnHeaderAutoResizeStyle.ColumnContent);
 					this.ApplyAutoResizeStyles(resizeStyles, 0, false);
 				}
 			}
 
-			if(SelectionState.a == BetterListViewState.ItemBeforeDrag || SelectionState.a == BetterListViewState.ItemBeforeLabelEdit || SelectionState.a == BetterListViewState.ItemBeforeSelection || SelectionState.a == BetterListViewState.ItemSelection) {
+			if(SelectionState.State == BetterListViewState.ItemBeforeDrag || SelectionState.State == BetterListViewState.ItemBeforeLabelEdit || SelectionState.State == BetterListViewState.ItemBeforeSelection || SelectionState.State == BetterListViewState.ItemSelection) {
 				if((hitTest.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
 					if(Activation == ItemActivation.Standard || Activation == ItemActivation.TwoClick) {
-						if(Math.Abs(mouseArgs.X - SelectionState.h.a.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.h.a.Y) <= SystemInformation.DoubleClickSize.Height) {
+						if(Math.Abs(mouseArgs.X - SelectionState.SelectionData.StartPosition.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.SelectionData.StartPosition.Y) <= SystemInformation.DoubleClickSize.Height) {
 							BetterListViewItemActivateEventArgs activateArgs = new BetterListViewItemActivateEventArgs(hitTest.ItemSelection, BetterListViewItemActivationSource.Mouse);
-							state.a = BetterListViewState.Normal;
+							state.State = BetterListViewState.Normal;
 							this.SetSelectionState(state);
 							OnItemActivate(activateArgs);
 						}
@@ -410,7 +410,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// base.OnDoubleClick is raised only over the content area; elsewhere the event is
 			// swallowed.
 			if((hitTest.Locations & BetterListViewHitTestLocations.ContentArea) == BetterListViewHitTestLocations.ContentArea) {
-				state.a = BetterListViewState.Normal;
+				state.State = BetterListViewState.Normal;
 				this.SetSelectionState(state);
 				base.OnDoubleClick(e);
 			}
@@ -464,14 +464,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			InteractionState previousState = SelectionState;
 
 			// Losing capture during drag selection still raises the selection change.
-			if(previousState.a == BetterListViewState.ItemSelection) {
-				this.RaiseSelectedItemsChanged(SelectionState.h.d);
+			if(previousState.State == BetterListViewState.ItemSelection) {
+				this.RaiseSelectedItemsChanged(SelectionState.SelectionData.Items);
 			}
 
 			// The state resets to Normal, except during an item drag or a label edit.
-			if(SelectionState.a != BetterListViewState.ItemDrag && SelectionState.a != BetterListViewState.LabelEditInit && SelectionState.a != BetterListViewState.LabelEdit) {
+			if(SelectionState.State != BetterListViewState.ItemDrag && SelectionState.State != BetterListViewState.LabelEditInit && SelectionState.State != BetterListViewState.LabelEdit) {
 				InteractionState state = SelectionState;
-				state.a = BetterListViewState.Normal;
+				state.State = BetterListViewState.Normal;
 				this.SetSelectionState(state);
 			}
 
@@ -481,17 +481,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private void ApplyCursorKind(CursorCatalog cursorKind)
 		{
 			switch(cursorKind) {
-				case global::CursorCatalog.a:
+				case global::CursorCatalog.Arrow:
 					base.Cursor = Cursors.SizeAll;
 					return;
-				case global::CursorCatalog.b:
+				case global::CursorCatalog.VSplit:
 					base.Cursor = Cursors.VSplit;
 					return;
-				case global::CursorCatalog.c:
+				case global::CursorCatalog.Default:
 					base.Cursor = cursor;
 					return;
-				case global::CursorCatalog.d:
-					BetterListView.NativeMethods.SetCursor(BetterListView.NativeMethods.LoadCursor(0, 32649));
+				case global::CursorCatalog.Hand:
+					// Like the other kinds, set on base so the stored default cursor stays.
+					base.Cursor = Cursors.Hand;
 					return;
 				default:
 					return;
@@ -560,7 +561,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					return;
 				}
 				backgroundImageAlignment = value;
-				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -576,7 +577,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					return;
 				}
 				base.BackgroundImageLayout = value;
-				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -592,7 +593,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					return;
 				}
 				backgroundImageOpacity = value;
-				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -613,14 +614,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				if(value == BetterListViewCheckBoxes.TwoState) {
 					foreach(BetterListViewItem item in Items) {
 						if(item.CheckState == CheckState.Indeterminate) {
-							item.g(CheckState.Unchecked, BetterListViewCheckStateChangeMode.UserCode, false);
+							item.setCheckState(CheckState.Unchecked, BetterListViewCheckStateChangeMode.UserCode, false);
 						}
 					}
 				}
 				foreach(BetterListViewItem item in this) {
-					((IBetterListViewStateElement)item).l(global::ViewAction.b);
+					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.b);
 				}
-				this.l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+				this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -638,9 +639,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				}
 				checkBoxesAlign = value;
 				foreach(BetterListViewItem item in this) {
-					((IBetterListViewStateElement)item).l(global::ViewAction.b);
+					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.b);
 				}
-				this.l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+				this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -670,7 +671,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				// The comparison runs before Empty is replaced, so assigning Empty always stores
 				// DefaultBackColor.
 				foreColor = value.IsEmpty ? DefaultBackColor : value;
-				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -702,7 +703,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				}
 				// Empty falls back to HighlightColor.
 				searchHighlightColor = value.IsEmpty ? HighlightColor : value;
-				this.l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}

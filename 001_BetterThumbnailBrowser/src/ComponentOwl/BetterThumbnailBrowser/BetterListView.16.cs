@@ -130,7 +130,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     // for the new header display mode when the Setup-level layout runs.
                     foreach (BetterListViewItem bli in this)
                     {
-                        ((IBetterListViewStateElement)bli).ChangeState(ViewAction.Reset);
+                        ((IBetterListViewStateElement)bli).OnStateChanged(ViewAction.Reset);
                     }
                     
                     Invalidate(BetterListViewInvalidationLevel.Setup, 
@@ -321,7 +321,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (BetterListViewItem b in this)
                         {
-                            ((IBetterListViewStateElement)b).ChangeState(ViewAction.Reset);
+                            ((IBetterListViewStateElement)b).OnStateChanged(ViewAction.Reset);
                         }
 
                         // MeasureElements is used because selection width in Details view affects
@@ -383,7 +383,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (BetterListViewItem bli in this)
                         {
-                            ((IBetterListViewStateElement)bli).ChangeState(ViewAction.Reset);
+                            ((IBetterListViewStateElement)bli).OnStateChanged(ViewAction.Reset);
                         }
                         Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
                             BetterListViewInvalidationFlags.Position | 
@@ -416,7 +416,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 // Only positive heights pass the check, so 0 or a negative value never reaches
                 // horizontalScrollHeight.
-                Guard.Require(value > 0, EmbeddedStrings.LookupString(28258));
+                Guard.RequireBoolTrue(value > 0, EmbeddedStrings.LookupString(28258));
 
                 if (horizontalScrollHeight != value)
                 {
@@ -442,7 +442,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             set
             {
                 // -1 is the lowest accepted value, and anything below it is rejected.
-                Guard.Require(value >= -1, EmbeddedStrings.LookupString(26633));
+                Guard.RequireBoolTrue(value >= -1, EmbeddedStrings.LookupString(26633));
 
                 if (selectedIndex != value)
                 {
@@ -454,7 +454,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (BetterListViewItem bli in this)
                         {
-                            ((IBetterListViewStateElement)bli).ChangeState(ViewAction.Reset);
+                            ((IBetterListViewStateElement)bli).OnStateChanged(ViewAction.Reset);
                         }
                         Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
                             BetterListViewInvalidationFlags.Position | 
@@ -582,20 +582,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // act on items already prepared for the new view. Columns come first, then
                         // items, then the default group, and then the Groups collection. The
                         // default group is reset on its own line, separate from the Groups loop.
-                        bli.Initialize();
+                        bli.LayoutInitialize();
                     }
                     foreach (BetterListViewColumnHeader bch in Columns)
                     {
-                        ((IBetterListViewStateElement)bch).ChangeState(ViewAction.Reset);
+                        ((IBetterListViewStateElement)bch).OnStateChanged(ViewAction.Reset);
                     }
                     foreach (BetterListViewItem bli in this)
                     {
-                        ((IBetterListViewStateElement)bli).ChangeState(ViewAction.Reset);
+                        ((IBetterListViewStateElement)bli).OnStateChanged(ViewAction.Reset);
                     }
-                    ((IBetterListViewStateElement)defaultGroup).ChangeState(ViewAction.Reset);
+                    ((IBetterListViewStateElement)defaultGroup).OnStateChanged(ViewAction.Reset);
                     foreach (BetterListViewGroup bgr in Groups)
                     {
-                        ((IBetterListViewStateElement)bgr).ChangeState(ViewAction.Reset);
+                        ((IBetterListViewStateElement)bgr).OnStateChanged(ViewAction.Reset);
                     }
 
                     // The Setup level, the most extensive in this file, is used because a view
@@ -645,7 +645,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (BetterListViewItem bli in this)
                         {
-                            ((IBetterListViewStateElement)bli).ChangeState(ViewAction.Reset);
+                            ((IBetterListViewStateElement)bli).OnStateChanged(ViewAction.Reset);
                         }
                         Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
                             BetterListViewInvalidationFlags.Position | 
@@ -677,7 +677,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             set
             {
                 // Only positive widths pass the check, the same rule as HScrollBarHeight.
-                Guard.Require(value > 0, EmbeddedStrings.LookupString(28258));
+                Guard.RequireBoolTrue(value > 0, EmbeddedStrings.LookupString(28258));
 
                 if (verticalScrollWidth != value)
                 {
@@ -1225,7 +1225,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             set
             {
                 // Zero is accepted and negative delays are rejected.
-                Guard.Require(value >= 0, EmbeddedStrings.LookupString(25503));
+                Guard.RequireBoolTrue(value >= 0, EmbeddedStrings.LookupString(25503));
 
                 postponeLimit = value;
             }

@@ -47,9 +47,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Showing or hiding the header entirely uses the Setup level. Switching between
 				// two visible header styles only needs MeasureElements.
 				if ((oldValue==BetterListViewHeaderStyle.None || value==BetterListViewHeaderStyle.None))
-					l(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+					Invalidate(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				else
-					l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+					Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -71,7 +71,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				if ((HideSelection==value))
 					return;
 		        hideSelectionMode=((!value) ? (BetterListViewHideSelectionMode.AlwaysHighlight): (BetterListViewHideSelectionMode.Hide));
-                l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+                Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
                 RefreshView();
 			}
 		}
@@ -83,7 +83,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				if ((hideSelectionMode==value))
 					return;
 				hideSelectionMode=value;
-                l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+                Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -126,7 +126,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// is only stored.
 				if (ShowColumnHeaders2)
 				{
-                    l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+                    Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 					RefreshView();
 				}
 			}
@@ -145,7 +145,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Redraws only when groups are visible. Otherwise the list is only stored.
 				if (HasVisibleGroups)
 				{
-                    l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+                    Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 					RefreshView();
 				}
 			}
@@ -163,7 +163,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// The insertion mark is cleared so that a mark placed under the previous display
 				// mode is not drawn under the new one.
 				insertionMark=BetterListViewInsertionMark.Empty;
-				l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -177,7 +177,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// A Default value is stored as InsertionMark.
 				insertionDisplay=((value!=BetterListViewDragDropDisplay.Default) ? value : (BetterListViewDragDropDisplay.InsertionMark));
 				insertionMark=BetterListViewInsertionMark.Empty;
-				l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -204,7 +204,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// progress. No equality check is made, so the same value can still be assigned at
 				// other times.
 				InteractionState state=SelectionState;
-				if ((state.a==BetterListViewState.ItemDrag))
+				if ((state.State==BetterListViewState.ItemDrag))
 					throw new InvalidOperationException(EmbeddedStrings.LookupString(27092));
 				itemReorderOptions=value;
 			}
@@ -215,20 +215,20 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DefaultValue(false)]
 		public bool LabelEdit {
 			// Reads true if either the current state or the default state differs from
-			// LabelEditStatus.a.
-			get { return (labelEditCurrentState!=LabelEditStatus.a || (!((labelEditDefaultState==LabelEditStatus.a)))); }
+			// LabelEditStatus.None.
+			get { return (labelEditCurrentState!=LabelEditStatus.None || (!((labelEditDefaultState==LabelEditStatus.None)))); }
 			set {
 				// Any edit in progress is cancelled before the state changes, even when the new
 				// value equals the old one.
 				CancelLabelEdit(true);
-                LabelEditStatus newState=((value) ? (LabelEditStatus.b) : (LabelEditStatus.a));
+                LabelEditStatus newState=((value) ? (LabelEditStatus.b) : (LabelEditStatus.None));
 				if ((labelEditCurrentState==newState))
 					return;
 				labelEditCurrentState=newState;
 				// Turning editing off also resets the default state, so the getter then reads
 				// false. Turning it on leaves the default state as it is.
 				if ((!value))
-					labelEditDefaultState=LabelEditStatus.a;
+					labelEditDefaultState=LabelEditStatus.None;
                 // Accessibility clients are notified only when the current state actually changed.
                 AccessibilityNotifyClients(AccessibleEvents.StateChange, 0);
 			}
@@ -264,7 +264,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			get { return maxTextLength; }
 			set {
 				// Only values of zero and above pass this check.
-				Guard.g((value>=0), EmbeddedStrings.LookupString(25503));
+				Guard.RequireBoolTrue((value>=0), EmbeddedStrings.LookupString(25503));
 				maxTextLength=value;
 			}
 		}
@@ -274,10 +274,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		public float MouseWheelScrollExtent {
 			get { return mouseWheelScrollExtent; }
 			set {
-				Guard.bj(value, EmbeddedStrings.LookupString(31908));
+				Guard.RequireFiniteFloat(value, EmbeddedStrings.LookupString(31908));
                 // Zero is rejected, so a detent always scrolls by some amount. With the default of
                 // 2, one detent scrolls two items.
-                Guard.g((value > 0f), EmbeddedStrings.LookupString(27012));
+                Guard.RequireBoolTrue((value > 0f), EmbeddedStrings.LookupString(27012));
 				mouseWheelScrollExtent=value;
 			}
 		}
@@ -308,7 +308,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				if ((allowItemDrag==value))
 					return;
 				allowItemDrag=value;
-                l(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+                Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -325,7 +325,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			get { return callDelay; }
 			set {
 				// Zero is accepted as a delay.
-				Guard.g((value>=0), EmbeddedStrings.LookupString(25503));
+				Guard.RequireBoolTrue((value>=0), EmbeddedStrings.LookupString(25503));
 				callDelay=value;
 			}
 		}
@@ -344,13 +344,13 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				if ((!value))
 				{
 					SelectionTarget anchor=SelectionAnchor;
-					if ((object.ReferenceEquals(anchor.a, defaultGroup)))
-						UpdateFocusedItem(SelectionTarget.wd, BetterListViewSelectionChangeMode.UserCode);
+					if ((object.ReferenceEquals(anchor.Element, defaultGroup)))
+						UpdateFocusedItem(SelectionTarget.Empty, BetterListViewSelectionChangeMode.UserCode);
 				}
-				((IBetterListViewStateElement)defaultGroup).l(ViewAction.b);
+				((IBetterListViewStateElement)defaultGroup).OnStateChanged(ViewAction.b);
 				foreach (BetterListViewGroup group in Groups)
-					((IBetterListViewStateElement)group).l(ViewAction.b);
-				l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+					((IBetterListViewStateElement)group).OnStateChanged(ViewAction.b);
+				Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
                 RefreshView();
 			}
 		}
@@ -363,7 +363,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				if ((allowTooltips==value))
 					return;
 				allowTooltips=value;
-                l(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+                Invalidate(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -376,7 +376,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				if ((showGroupExpandButtonsFlag==value))
 					return;
 				showGroupExpandButtonsFlag=value;
-                l(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+                Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -392,8 +392,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Every item is updated because turning grouping on or off changes how items are
 				// laid out.
 				foreach (BetterListViewItem item in this)
-					((IBetterListViewStateElement)item).l(ViewAction.b);
-                l(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+					((IBetterListViewStateElement)item).OnStateChanged(ViewAction.b);
+                Invalidate(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -452,7 +452,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					return;
 				subItemFocusBehavior=value;
 				SelectionTarget anchor=SelectionAnchor;
-				int columnIndex=anchor.b;
+				int columnIndex=anchor.SubItemIndex;
 				// Focus can only move back to column 0 when the anchor is on a sub-item column, so
 				// an anchor in column 0 or below returns here.
 				if ((columnIndex<=0))
@@ -467,7 +467,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						break;
 					// In Auto mode the outcome depends on the anchored item's own j_ flag.
 					case BetterListViewSubItemFocusBehavior.Auto:
-						focusFirstColumn=(!((BetterListViewItem)SelectionAnchor.a).j_);
+						focusFirstColumn=(!((BetterListViewItem)SelectionAnchor.Element).HasSubItemFocus);
 						break;
 					default:
 						// Reached only for a value outside the defined enum members, for example a
@@ -477,7 +477,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Under All, focus stays on the sub-item column.
 				if ((((((!focusFirstColumn))))))
 					return;
-				UpdateFocusedItem(new SelectionTarget((BetterListViewItem)SelectionAnchor.a, 0), BetterListViewSelectionChangeMode.PropertyChanged);
+				UpdateFocusedItem(new SelectionTarget((BetterListViewItem)SelectionAnchor.Element, 0), BetterListViewSelectionChangeMode.PropertyChanged);
 				RefreshView();
 			}
 		}
@@ -612,8 +612,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewColumnHeader BottomColumn {
-			// Returns null while clientArea.d is set. In that case BottomColumnIndex returns -1.
-			get { return (((clientArea.d))) ? null : columnHeaders[clientArea.b]; }
+			// Returns null while clientArea.IsEmpty is set. In that case BottomColumnIndex returns -1.
+			get { return (((clientArea.IsEmpty))) ? null : columnHeaders[clientArea.Last]; }
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -627,9 +627,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewGroup BottomGroup {
 			get {
-				if (((columnMetrics.d)))
+				if (((columnMetrics.IsEmpty)))
 					return null;
-				BetterListViewGroup group=groupList[columnMetrics.b];
+				BetterListViewGroup group=groupList[columnMetrics.Last];
 				// The default group is never reported, so BottomGroupIndex returns -1 for it just
 				// as it does when there is no group.
 				return (((object.ReferenceEquals(group, defaultGroup)))) ? (null) : (group);
@@ -646,8 +646,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewItem BottomItem {
-			// Returns null while headerArea.d is set, and BottomItemIndex then returns -1.
-			get { return (((headerArea.d))) ? null : itemList[headerArea.b]; }
+			// Returns null while headerArea.IsEmpty is set, and BottomItemIndex then returns -1.
+			get { return (((headerArea.IsEmpty))) ? null : itemList[headerArea.Last]; }
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -33,7 +33,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
                 foreach (BetterListViewColumnHeader current in Columns)
                 {
-                    if (current.GetStyle(this) != BetterListViewColumnHeaderStyle.Hidden)
+                    if (current.GetColumnHeaderStyle(this) != BetterListViewColumnHeaderStyle.Hidden)
                     {
                         return true;
                     }
@@ -68,7 +68,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                ColumnTemplate anchor = this.SelectionAnchor;
+                SelectionTarget anchor = this.SelectionAnchor;
                 if (anchor.IsEmpty)
                 {
                     return null;
@@ -86,13 +86,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
                 // Starts as Empty so that null, a detached group or a group owned by another
                 // control clears the focus instead of being ignored.
-                ColumnTemplate target = ColumnTemplate.Empty;
+                SelectionTarget target = SelectionTarget.Empty;
                 if (value != null && value.OwnerCollection != null)
                 {
                     BetterListViewBase ownerControl = value.OwnerCollection.OwnerControl;
                     if (ownerControl != null && object.ReferenceEquals(ownerControl, this))
                     {
-                        target = new ColumnTemplate(value);
+                        target = new SelectionTarget(value);
                     }
                 }
                 this.UpdateFocusedItem(target, BetterListViewSelectionChangeMode.UserCode);
@@ -105,7 +105,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                ColumnTemplate anchor = this.SelectionAnchor;
+                SelectionTarget anchor = this.SelectionAnchor;
                 if (anchor.IsEmpty)
                 {
                     return null;
@@ -119,17 +119,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     return;
                 }
-                ColumnTemplate target = ColumnTemplate.Empty;
+                SelectionTarget target = SelectionTarget.Empty;
                 // A non-selectable item falls through with an Empty target, so assigning it clears
                 // the focus rather than leaving the old item focused.
-                if (value != null && value.OwnerCollection != null && value.IsSelectable)
+                if (value != null && value.OwnerCollection != null && value.IsSelectableEffective)
                 {
                     BetterListViewBase ownerControl = value.OwnerCollection.OwnerControl;
                     if (ownerControl != null && object.ReferenceEquals(ownerControl, this))
                     {
                         // Focusing an item places the anchor on its first column, so
                         // FocusedSubItem then returns sub-item 0.
-                        target = new ColumnTemplate(value, 0);
+                        target = new SelectionTarget(value, 0);
                     }
                 }
                 this.UpdateFocusedItem(target, BetterListViewSelectionChangeMode.UserCode);
@@ -142,7 +142,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                ColumnTemplate anchor = this.SelectionAnchor;
+                SelectionTarget anchor = this.SelectionAnchor;
                 if (anchor.IsEmpty)
                 {
                     return null;
@@ -154,7 +154,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     return null;
                 }
-                return betterListViewItem.SubItems[this.SelectionAnchor.ColumnIndex];
+                return betterListViewItem.SubItems[this.SelectionAnchor.SubItemIndex];
             }
             set
             {
@@ -163,7 +163,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     return;
                 }
-                ColumnTemplate target = ColumnTemplate.Empty;
+                SelectionTarget target = SelectionTarget.Empty;
                 if (value != null && value.OwnerCollection != null)
                 {
                     BetterListViewBase ownerControl = value.OwnerCollection.OwnerControl;
@@ -172,7 +172,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // The anchor stores the owning item plus the sub-item's index, so a
                         // sub-item focus is stored the same way as an item focus with a non-zero
                         // column.
-                        target = new ColumnTemplate(value.Item, value.Index);
+                        target = new SelectionTarget(value.Item, value.Index);
                     }
                 }
                 this.UpdateFocusedItem(target, BetterListViewSelectionChangeMode.UserCode);
@@ -537,7 +537,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     return null;
                 }
-                return this.columnHeaders[this.clientArea.Start];
+                return this.columnHeaders[this.clientArea.First];
             }
         }
 
@@ -565,7 +565,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     return null;
                 }
-                BetterListViewGroup betterListViewGroup = this.groupList[this.columnMetrics.Start];
+                BetterListViewGroup betterListViewGroup = this.groupList[this.columnMetrics.First];
                 // The default group is never reported as the top group, so TopGroupIndex is -1
                 // both when no group is visible and when the default group is first.
                 if (object.ReferenceEquals(betterListViewGroup, this.defaultGroup))
@@ -599,7 +599,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     return null;
                 }
-                return this.itemList[this.headerArea.Start];
+                return this.itemList[this.headerArea.First];
             }
         }
 
@@ -632,9 +632,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // The range is inclusive: Start 2 and End 5 give a capacity of 4. Columns
                         // whose Visible is false are skipped, so the list can be shorter than
                         // that.
-                        List<BetterListViewColumnHeader> list = new List<BetterListViewColumnHeader>(this.clientArea.End - this.clientArea.Start + 1);
-                        int num = this.clientArea.Start;
-                        while (num <= this.clientArea.End)
+                        List<BetterListViewColumnHeader> list = new List<BetterListViewColumnHeader>(this.clientArea.Last - this.clientArea.First + 1);
+                        int num = this.clientArea.First;
+                        while (num <= this.clientArea.Last)
                         {
                             BetterListViewColumnHeader columnHeader = this.columnHeaders[num];
                             if (columnHeader.Visible)
@@ -663,9 +663,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     if (!this.columnMetrics.IsEmpty)
                     {
-                        List<BetterListViewGroup> list = new List<BetterListViewGroup>(this.columnMetrics.End - this.columnMetrics.Start + 1);
-                        int num = this.columnMetrics.Start;
-                        while (num <= this.columnMetrics.End)
+                        List<BetterListViewGroup> list = new List<BetterListViewGroup>(this.columnMetrics.Last - this.columnMetrics.First + 1);
+                        int num = this.columnMetrics.First;
+                        while (num <= this.columnMetrics.Last)
                         {
                             // Unlike TopGroup, this list keeps the default group when it lies in
                             // the visible range.
@@ -692,9 +692,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     if (!this.headerArea.IsEmpty)
                     {
-                        List<BetterListViewItem> list = new List<BetterListViewItem>(this.headerArea.End - this.headerArea.Start + 1);
-                        int num = this.headerArea.Start;
-                        while (num <= this.headerArea.End)
+                        List<BetterListViewItem> list = new List<BetterListViewItem>(this.headerArea.Last - this.headerArea.First + 1);
+                        int num = this.headerArea.First;
+                        while (num <= this.headerArea.Last)
                         {
                             list.Add(this.itemList[num]);
                             num++;
@@ -722,11 +722,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 ICollection<BetterListViewItem> items = value;
                 string parameterName = EmbeddedStrings.LookupString(31908);
                 // Null is rejected; an empty collection clears the selection.
-                Guard.NotNull(items, parameterName);
-                SelectionSnapshot context = this.SelectionResult;
+                Guard.RequireNotNull(items, parameterName);
+                SelectionState context = this.SelectionResult;
                 // The groups are derived from the given items, so the selected groups follow the
                 // selected items.
-                context.Assign(this.CollectGroups(value), value);
+                context.SetItemSelection(this.CollectGroups(value), value);
                 this.UpdateSelection(context, BetterListViewSelectionChangeMode.UserCode);
                 this.RefreshView();
             }
@@ -854,7 +854,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     string parameterName = EmbeddedStrings.LookupString(31908);
                     // The type is checked before the same-reference shortcut, so a value that is
                     // neither IList nor IListSource throws even if it is already the source.
-                    Guard.OfType(expression, expectedTypes, parameterName);
+                    Guard.RequireAssignableToAny(expression, expectedTypes, parameterName);
                 }
                 // Assigning the current source again does not rebind.
                 if (object.ReferenceEquals(this.dataSource, value))

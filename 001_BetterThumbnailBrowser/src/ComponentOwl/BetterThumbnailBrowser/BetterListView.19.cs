@@ -75,7 +75,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// Every item's cached size depends on this setting, so all of them are
 					// re-measured and repositioned.
 					foreach ( var item in this ) {
-						( (IBetterListViewStateElement)item ).InvalidateState( ViewAction.Measure );
+						( (IBetterListViewStateElement)item ).OnStateChanged( ViewAction.Measure );
 					}
 
 					Invalidate( BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw );
@@ -146,7 +146,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			get => maximumToolTipLength;
 			set {
 				// Values of 0 and 1 are rejected. The property accepts only lengths of 2 or more.
-				Guard.Assert( value > 1, EmbeddedStrings.LookupString( 27042 ) );
+				Guard.RequireBoolTrue( value > 1, EmbeddedStrings.LookupString( 27042 ) );
 				maximumToolTipLength = value;
 			}
 		}
@@ -280,14 +280,14 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				items = itemList;
 			}
 
-			Guard.NotNull( queryString, EmbeddedStrings.LookupString( 27048 ) );
+			Guard.RequireNotNull( queryString, EmbeddedStrings.LookupString( 27048 ) );
 
 			if ( items.Count != 0 ) {
 				// startIndex must lie in [0, Count - 1]. For an empty list the only accepted value
 				// is 0.
-				Guard.InRange( startIndex, 0, items.Count - 1, EmbeddedStrings.LookupString( 26972 ) );
+				Guard.RequireInRange( startIndex, 0, items.Count - 1, EmbeddedStrings.LookupString( 26972 ) );
 			} else {
-				Guard.AreEqual( startIndex, 0, EmbeddedStrings.LookupString( 26972 ), EmbeddedStrings.LookupString( 32584 ) );
+				Guard.RequireEqualValues( startIndex, 0, EmbeddedStrings.LookupString( 26972 ), EmbeddedStrings.LookupString( 32584 ) );
 			}
 
 			// Skip items which are not visible
@@ -525,7 +525,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// The search begins from the focused item's display row. With no focused item, or
 				// one not shown in the view, it begins at row 0.
 				var focusedItemRow = ( focusedItem != null ) && ( (IBetterListViewStateElement)focusedItem ).VisibleInView
-										 ? ( (IBetterListViewLayoutElementDisplayable)focusedItem ).DisplayIndex
+										 ? ( (IBetterListViewLayoutElementDisplayable)focusedItem ).LayoutIndex
 										 : 0;
 
 				var baseOptions = searchSettings.Options;
@@ -802,7 +802,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		/// The collection of item indices to scroll into view	
 		/// </param>
 		public void EnsureVisible( IEnumerable<int> indices ) {
-			Guard.NotNull( indices, EmbeddedStrings.LookupString( 31818 ) );
+			Guard.RequireNotNull( indices, EmbeddedStrings.LookupString( 31818 ) );
 
 			Rectangle contentBounds = BoundsContent;
 
@@ -881,10 +881,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		/// <param name="searchDirection">Search direction offset.</param>
 		/// <returns>Item in the specified direction or <b>null</b> if no item is found in that direction.</returns>
 		public BetterListViewItem FindNearestItem( BetterListViewItem item, SearchDirectionHint searchDirection ) {
-			Guard.NotNull( item, EmbeddedStrings.LookupString( 31992 ) );
+			Guard.RequireNotNull( item, EmbeddedStrings.LookupString( 31992 ) );
 			// The item must belong to a list. If that list is another control, the search is
 			// handed to it so its own layout is used.
-			Guard.PropertyNotNull( item.ListView, EmbeddedStrings.LookupString( 26945 ), EmbeddedStrings.LookupString( 25058 ) );
+			Guard.RequireNotNullWithMessage( item.ListView, EmbeddedStrings.LookupString( 26945 ), EmbeddedStrings.LookupString( 25058 ) );
 
 			if ( !object.ReferenceEquals( item.ListView, this ) ) {
 				return item.ListView.FindNearestItem( item, searchDirection );
@@ -899,7 +899,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			var horizontalFlow = LayoutItemsCurrent.OrientationVertical;
 			var verticalFlow = !horizontalFlow;
 			var group = GetItemGroup( item, false );
-			var displayIndex = ( (IBetterListViewLayoutElementDisplayable)item ).DisplayIndex;
+			var displayIndex = ( (IBetterListViewLayoutElementDisplayable)item ).LayoutIndex;
 
 			// Edge checks reject moves that would leave the item's group or row. For vertical
 			// flow, Left and Right are passed straight to FindFocusTarget.
@@ -908,26 +908,26 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					 verticalFlow && ( searchDirection == SearchDirectionHint.Left ) ) {
 					// With 4 columns, display index 2 moving Up gives 2 - 4 = -2, which is below
 					// the group's first row index 0, so there is no neighbour.
-					if ( ( displayIndex - group.ThumbnailCounts.Columns ) < group.FirstRowDisplayIndex ) {
+					if ( ( displayIndex - group.LayoutItems.Columns ) < group.FirstItemIndex ) {
 						return null;
 					}
 				} else if ( horizontalFlow && ( searchDirection == SearchDirectionHint.Down ) ||
 							verticalFlow && ( searchDirection == SearchDirectionHint.Right ) ) {
-					if ( ( displayIndex + group.ThumbnailCounts.Columns ) > group.LastRowDisplayIndex ) {
+					if ( ( displayIndex + group.LayoutItems.Columns ) > group.LastItemIndex ) {
 						return null;
 					}
 				} else if ( horizontalFlow && ( searchDirection == SearchDirectionHint.Left ) ||
 							verticalFlow && ( searchDirection == SearchDirectionHint.Up ) ) {
 					// Column position comes from display index modulo the column count. With 4
 					// columns, index 8 is at column 0, so Left finds nothing.
-					if ( displayIndex % group.ThumbnailCounts.Columns == 0 ) {
+					if ( displayIndex % group.LayoutItems.Columns == 0 ) {
 						return null;
 					}
 				} else if ( horizontalFlow && ( searchDirection == SearchDirectionHint.Right ) ||
 							verticalFlow && ( searchDirection == SearchDirectionHint.Down ) ) {
 					// With 4 columns, index 7 gives (7 + 1) % 4 = 0, so it is the last in its row
 					// and Right finds nothing.
-					if ( ( displayIndex + 1 ) % group.ThumbnailCounts.Columns == 0 ) {
+					if ( ( displayIndex + 1 ) % group.LayoutItems.Columns == 0 ) {
 						return null;
 					}
 				}
@@ -975,7 +975,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		#region Events raisers
 
 		internal void ChangeSelection( BetterListViewElementBase target, SelectionFlags options, BetterListViewSelectionChangeMode selectionChangeMode ) {
-			Guard.NotNull( target, EmbeddedStrings.LookupString( 26898 ) );
+			Guard.RequireNotNull( target, EmbeddedStrings.LookupString( 26898 ) );
 
 			// The selection is built on copies of the anchor and result, then focus and selection
 			// are committed, and only then is the view refreshed.

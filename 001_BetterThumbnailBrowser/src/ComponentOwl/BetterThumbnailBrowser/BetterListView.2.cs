@@ -25,8 +25,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				return;
 			}
 			
-			Guard.NotNull(collection, EmbeddedStrings.LookupString(28520));
-			Guard.NotNull(changeInfo, EmbeddedStrings.LookupString(28445));
+			Guard.RequireNotNull(collection, EmbeddedStrings.LookupString(28520));
+			Guard.RequireNotNull(changeInfo, EmbeddedStrings.LookupString(28445));
 			
 			// These must be read before any branch below changes state. Both are written back at
 			// the end in UserCode mode.
@@ -235,7 +235,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					else if (columnHeaderCollection != null || groupCollection != null)
 					{
 						// BetterListView.Columns || BetterListView.Groups
-						foreach (BetterListViewElement element in changeInfo.Elements.Keys)
+						foreach (BetterListViewElementBase element in changeInfo.Elements.Keys)
 						{
 							((IBetterListViewStateElement)(element)).OnStateChanged(ViewAction.Attach);
 						}
@@ -267,7 +267,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					else if (columnHeaderCollection != null || groupCollection != null)
 					{
 						// BetterListView.Columns || BetterListView.Groups
-						foreach (BetterListViewElement element in changeInfo.Elements.Keys)
+						foreach (BetterListViewElementBase element in changeInfo.Elements.Keys)
 						{
 							if (object.ReferenceEquals(element.OwnerCollection.OwnerControl, this))
 							{
@@ -279,9 +279,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				// Anchor ItemIndex -1 or 0 means the element is a group or an item. A higher value
 				// names a sub-item of an item. The anchor is cleared if its element left this view
 				// or the sub-item index is now out of range.
-				if (!temp.HasDefaultValue)
+				if (!temp.IsEmpty)
 				{
-					if (temp.ItemIndex == -1 || temp.ItemIndex == 0)
+					if (temp.SubItemIndex == -1 || temp.SubItemIndex == 0)
 					{
 						BetterListViewElementBase element = temp.Element;
 						BetterListViewGroup groupElement = (element as BetterListViewGroup);
@@ -298,7 +298,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					else
 					{
 						BetterListViewItem item = (BetterListViewItem)(temp.Element);
-						if (temp.ItemIndex >= item.SubItems.Count || !object.ReferenceEquals(item.SubItems[temp.ItemIndex].ListView, this))
+						if (temp.SubItemIndex >= item.SubItems.Count || !object.ReferenceEquals(item.SubItems[temp.SubItemIndex].ListView, this))
 						{
 							temp = SelectionTarget.Empty;
 						}
@@ -334,7 +334,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// it.
 			if (!object.ReferenceEquals(element, this.defaultGroup))
 			{
-				Guard.NotNull(collection, EmbeddedStrings.LookupString(28520));
+				Guard.RequireNotNull(collection, EmbeddedStrings.LookupString(28520));
 			}
 			
 			SelectionTarget temp = this.SelectionAnchor;
@@ -388,7 +388,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			else if (elementPropertyType == ElementProperty.GroupCollapse)
 			{
 				// Group collapse.
-				BetterListViewItem mouseHitElement = (!temp.HasDefaultValue ? (temp.Element as BetterListViewItem) : null);
+				BetterListViewItem mouseHitElement = (!temp.IsEmpty ? (temp.Element as BetterListViewItem) : null);
 				if (itemElement != null)
 				{
 					((IBetterListViewStateElement)(itemElement)).OnStateChanged(ViewAction.Remeasure);
@@ -588,7 +588,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					imageSize = this.LayoutItemsCurrent.ImageSize;
 					stateElement = itemElement;
 					itemElementDisplayable = itemElement;
-					itemElementImageFrameIsEmpty = (((BetterListViewItemBounds)(itemElementDisplayable.Bounds)).SubItemBounds[0].BoundsImageFrame.IsEmpty);
+					itemElementImageFrameIsEmpty = (((BetterListViewItemBounds)(itemElementDisplayable.LayoutBounds)).SubItemBounds[0].BoundsImageFrame.IsEmpty);
 				}
 				else if (subItemElement != null)
 				{
@@ -598,9 +598,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					itemElementDisplayable = subItemElement.Item;
 					// If the display index is beyond the measured sub-item bounds, the frame is
 					// treated as empty, which forces a remeasure below.
-					if (subItemDisplayIndex < ((BetterListViewItemBounds)(itemElementDisplayable.Bounds)).SubItemBounds.Count)
+					if (subItemDisplayIndex < ((BetterListViewItemBounds)(itemElementDisplayable.LayoutBounds)).SubItemBounds.Count)
 					{
-						itemElementImageFrameIsEmpty = (((BetterListViewItemBounds)(itemElementDisplayable.Bounds)).SubItemBounds[subItemDisplayIndex].BoundsImageFrame.IsEmpty);
+						itemElementImageFrameIsEmpty = (((BetterListViewItemBounds)(itemElementDisplayable.LayoutBounds)).SubItemBounds[subItemDisplayIndex].BoundsImageFrame.IsEmpty);
 					}
 					else
 					{
@@ -613,7 +613,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					imageSize = this.LayoutColumns.ImageSize;
 					stateElement = columnHeaderElement;
 					itemElementDisplayable = columnHeaderElement;
-					itemElementImageFrameIsEmpty = (((BetterListViewColumnHeaderBounds)(itemElementDisplayable.Bounds)).BoundsImageFrame.IsEmpty);
+					itemElementImageFrameIsEmpty = (((BetterListViewColumnHeaderBounds)(itemElementDisplayable.LayoutBounds)).BoundsImageFrame.IsEmpty);
 				}
 				else if (groupElement != null)
 				{
@@ -621,7 +621,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					imageSize = this.LayoutGroupsCurrent.ImageSize;
 					stateElement = groupElement;
 					itemElementDisplayable = groupElement;
-					itemElementImageFrameIsEmpty = (((BetterListViewGroupBounds)(itemElementDisplayable.Bounds)).BoundsImageFrame.IsEmpty);
+					itemElementImageFrameIsEmpty = (((BetterListViewGroupBounds)(itemElementDisplayable.LayoutBounds)).BoundsImageFrame.IsEmpty);
 				}
 				else
 				{
@@ -637,7 +637,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// Refresh.
 					if (stateElement.State == ViewState.Arranged)
 					{
-						Rectangle spacingInvalidationBounds = itemElementDisplayable.Bounds.BoundsSpacing;
+						Rectangle spacingInvalidationBounds = itemElementDisplayable.LayoutBounds.BoundsSpacing;
 						spacingInvalidationBounds.Offset(this.ItemPositionOffset);
 						this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw, spacingInvalidationBounds);
 					}
@@ -653,29 +653,29 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// Reposition element image.
 					if (itemElement != null)
 					{
-						BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)(itemElementDisplayable.Bounds)).SubItemBounds[0];
+						BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)(itemElementDisplayable.LayoutBounds)).SubItemBounds[0];
 						subItemBounds.BoundsImage = BetterListViewImageSize.GetLocation(subItemBounds.BoundsImageFrame, newImageSize, itemElement.AlignHorizontalImage, itemElement.AlignVerticalImage);
 					}
 					else if (subItemElement != null)
 					{
-						BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)(itemElementDisplayable.Bounds)).SubItemBounds[subItemDisplayIndex];
+						BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)(itemElementDisplayable.LayoutBounds)).SubItemBounds[subItemDisplayIndex];
 						subItemBounds.BoundsImage = BetterListViewImageSize.GetLocation(subItemBounds.BoundsImageFrame, newImageSize, subItemElement.AlignHorizontalImage, subItemElement.AlignVerticalImage);
 					}
 					else if (columnHeaderElement != null)
 					{
-						BetterListViewColumnHeaderBounds elementBounds = (BetterListViewColumnHeaderBounds)(itemElementDisplayable.Bounds);
+						BetterListViewColumnHeaderBounds elementBounds = (BetterListViewColumnHeaderBounds)(itemElementDisplayable.LayoutBounds);
 						elementBounds.BoundsImage = BetterListViewImageSize.GetLocation(elementBounds.BoundsImageFrame, newImageSize, columnHeaderElement.AlignHorizontalImage, columnHeaderElement.AlignVerticalImage);
 					}
 					else
 					{
-						BetterListViewGroupBounds elementBounds = (BetterListViewGroupBounds)(itemElementDisplayable.Bounds);
+						BetterListViewGroupBounds elementBounds = (BetterListViewGroupBounds)(itemElementDisplayable.LayoutBounds);
 						elementBounds.BoundsImage = BetterListViewImageSize.GetLocation(elementBounds.BoundsImageFrame, newImageSize, groupElement.HeaderAlignmentHorizontalImage, groupElement.HeaderAlignmentVerticalImage);
 					}
 					
 					// Refresh.
 					if (stateElement.State == ViewState.Arranged)
 					{
-						Rectangle spacingInvalidationBounds = itemElementDisplayable.Bounds.BoundsSpacing;
+						Rectangle spacingInvalidationBounds = itemElementDisplayable.LayoutBounds.BoundsSpacing;
 						spacingInvalidationBounds.Offset(this.ItemPositionOffset);
 						this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw, spacingInvalidationBounds);
 					}
@@ -766,7 +766,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		internal override void OnLayoutPropertyChanged(BetterListViewLayoutBase layout, LayoutProperty layoutPropertyType)
 		{
-			Guard.NotNull(layout, EmbeddedStrings.LookupString(28281));
+			Guard.RequireNotNull(layout, EmbeddedStrings.LookupString(28281));
 			
 			BetterListViewLayoutColumns layoutColumns = (layout as BetterListViewLayoutColumns);
 			BetterListViewLayoutItems layoutItems = (layout as BetterListViewLayoutItems);
@@ -871,7 +871,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 			if (selectionState.State == BetterListViewState.ItemSelection)
 			{
-				this.RaiseSelectedItemsChanged(selectionState.Selection.Items);
+				this.RaiseSelectedItemsChanged(selectionState.SelectionData.Items);
 			}
 			selectionState.State = BetterListViewState.Normal;
 			this.SetSelectionState(selectionState);
@@ -905,15 +905,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		internal object GetDataValue(int index, int subItemIndex)
 		{
-			Guard.IsTrue(this.Items.Count != 0, EmbeddedStrings.LookupString(27896));
-			Guard.InRange(index, 0, this.Items.Count - 1, EmbeddedStrings.LookupString(27799));
+			Guard.RequireBoolTrue(this.Items.Count != 0, EmbeddedStrings.LookupString(27896));
+			Guard.RequireInRange(index, 0, this.Items.Count - 1, EmbeddedStrings.LookupString(27799));
 			if (this.Columns.Count != 0)
 			{
-				Guard.InRange(subItemIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
+				Guard.RequireInRange(subItemIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
 			}
 			else
 			{
-				Guard.AreEqual(subItemIndex, 0, EmbeddedStrings.LookupString(27806), EmbeddedStrings.LookupString(32584));
+				Guard.RequireEqualValues(subItemIndex, 0, EmbeddedStrings.LookupString(27806), EmbeddedStrings.LookupString(32584));
 			}
 			
 			if (this.dataManager == null)

@@ -28,7 +28,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private Rectangle GetSelectionRectangle(Point newPosition)
         {
-            ColumnHeadersState dragSelection = this.SelectionState.DragSelection;
+            ColumnHeadersState dragSelection = this.SelectionState.SelectionData;
             Rectangle selectionBounds = this.BoundsContent;
             Point scrollOrigin = this.ScrollOrigin;
 
@@ -61,7 +61,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     bool isSelected;
                     bool isFocused;
-                    this.GetSelectionState(layoutHitTest, layoutHitTest.HitTestElement, out isSelected, out isFocused);
+                    GetSelectionState(layoutHitTest, layoutHitTest.HitTestElement, out isSelected, out isFocused);
 
                     if (isSelected)
                         hitTestTarget |= global::SelectionFlags.SelectionAdd;
@@ -77,7 +77,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 bool isSelected;
                 bool isFocused;
-                this.GetSelectionState(layoutHitTest, hit, out isSelected, out isFocused);
+                GetSelectionState(layoutHitTest, hit, out isSelected, out isFocused);
 
                 // Ctrl alone toggles the clicked element. The flags passed in are replaced here,
                 // not combined, so only the toggle action and FocusUpdate remain.
@@ -112,9 +112,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
             bool searchReset = (hitTestTarget & global::SelectionFlags.SearchReset) == global::SelectionFlags.SearchReset;
 
             // At most one of SelectionAdd, SelectionRemove and SelectionReset may be set.
-            Guard.AssertFalse(selectionAdd & selectionRemove, EmbeddedStrings.LookupString(26915));
-            Guard.AssertFalse(selectionAdd & selectionReset, EmbeddedStrings.LookupString(22262));
-            Guard.AssertFalse(selectionRemove & selectionReset, EmbeddedStrings.LookupString(22171));
+            Guard.RequireBoolFalse(selectionAdd & selectionRemove, EmbeddedStrings.LookupString(26915));
+            Guard.RequireBoolFalse(selectionAdd & selectionReset, EmbeddedStrings.LookupString(22262));
+            Guard.RequireBoolFalse(selectionRemove & selectionReset, EmbeddedStrings.LookupString(22171));
 
             BetterListViewItemSet selectedElements = new BetterListViewItemSet();
             BetterListViewElementBase hitTest = layoutHitTest.HitTestElement;
@@ -130,7 +130,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         hitTest = this.displayItems[0];
                 }
                 else
-                    hitTest = layoutHitTestShift.HitTestElement;
+                    hitTest = layoutHitTestShift.Element;
             }
 
             if (selectionRange)
@@ -244,7 +244,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             // The anchor changes only when a different element is hit. Any hit that is not an item
             // is taken to be a group.
-            if (updateAnchor && !object.ReferenceEquals(hit, layoutHitTestShift.HitTestElement))
+            if (updateAnchor && !object.ReferenceEquals(hit, layoutHitTestShift.Element))
             {
                 if (hit is BetterListViewItem)
                     layoutHitTestShift = new SelectionTarget((BetterListViewItem)hit, 0);
@@ -312,8 +312,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // scrolling brings the root's horizontal extent into view as well. With
                         // root 0..200 and child 40..180, the frame runs 0..200 at the child's
                         // vertical position.
-                        while (root.ParentItem != null)
-                            root = root.ParentItem;
+                        while (root.Parent != null)
+                            root = root.Parent;
 
                         if (object.ReferenceEquals(item, root))
                             currentSelectionFrame = ((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.BoundsOuterExtended;
@@ -425,9 +425,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         this.ScrollPositionVertical = Math.Min(Math.Max(this.ScrollPositionVertical - scrollCornerY, this.VScrollBar.Minimum), this.VScrollBar.Maximum);
 
                     if (scrollCornerX != 0 || scrollCornerY != 0)
-                        this.DoInvalidate(BetterListViewInvalidationLevel.Scroll, BetterListViewInvalidationFlags.Draw);
+                        this.Invalidate(BetterListViewInvalidationLevel.Scroll, BetterListViewInvalidationFlags.Draw);
                     else
-                        this.DoInvalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+                        this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
                 }
                 else
                     currentSelectionFrame = target.LayoutBounds;
@@ -447,7 +447,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     this.ScrollPositionVertical = Math.Min(Math.Max(this.ScrollPositionVertical - scrollCornerY, this.VScrollBar.Minimum), this.VScrollBar.Maximum);
 
                 if (scrollX || scrollY)
-                    this.DoInvalidate(BetterListViewInvalidationLevel.Scroll, BetterListViewInvalidationFlags.Draw);
+                    this.Invalidate(BetterListViewInvalidationLevel.Scroll, BetterListViewInvalidationFlags.Draw);
             }
             finally
             {
@@ -581,7 +581,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     BetterListViewGroup group = this.groupList[index];
                     // Collapsed groups, and groups with no displayed items, add all of their
                     // items, even items that are not displayed.
-                    if (expandableGroups && (!group.IsExpanded || group.LowerItemDisplayIndex == -1))
+                    if (expandableGroups && (!group.IsExpanded || group.FirstSelectableIndex == -1))
                     {
                         items.AddRange(group.GetItems(this));
                         continue;
@@ -590,8 +590,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     // The range is clamped to this group's display range. With group 0 at 0..4,
                     // group 1 at 5..9, lower 3 and upper 6, the result is 3..4 from group 0 and
                     // 5..6 from group 1.
-                    int start = lowerIndex >= group.LowerItemDisplayIndex && lowerIndex <= group.UpperItemDisplayIndex ? lowerIndex : group.LowerItemDisplayIndex;
-                    int end = upperIndex >= group.LowerItemDisplayIndex && upperIndex <= group.UpperItemDisplayIndex ? upperIndex : group.UpperItemDisplayIndex;
+                    int start = lowerIndex >= group.FirstSelectableIndex && lowerIndex <= group.LastSelectableIndex ? lowerIndex : group.FirstSelectableIndex;
+                    int end = upperIndex >= group.FirstSelectableIndex && upperIndex <= group.LastSelectableIndex ? upperIndex : group.LastSelectableIndex;
 
                     for (int i = start; i <= end; i++)
                         items.Add(this.displayItems[i]);
@@ -651,10 +651,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 BetterListViewLayoutItems layout = this.LayoutItemsCurrent;
                 int[] rows = {
-                    ((IBetterListViewLayoutElementSelectable)layout.GetItemAt(this.displayItems, pl1)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.GetItemAt(this.displayItems, pl2)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.GetItemAt(this.displayItems, pl3)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.GetItemAt(this.displayItems, pl4)).SelectionIndex };
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl1)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl2)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl3)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl4)).SelectionIndex };
                 startRow = Math.Min(Math.Min(rows[0], rows[1]), Math.Min(rows[2], rows[3]));
                 endRow = Math.Max(Math.Max(rows[0], rows[1]), Math.Max(rows[2], rows[3]));
             }
@@ -697,7 +697,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
                 }
 
-                foreach (BetterListViewItem item in dragSelection.Items)
+                foreach (BetterListViewItem item in dragSelection.Items.Keys)
                 {
                     // Items from the drag-start selection that were removed from the list since
                     // then are skipped.
@@ -744,7 +744,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
                 }
 
-                foreach (BetterListViewItem item in dragSelection.Items)
+                foreach (BetterListViewItem item in dragSelection.Items.Keys)
                 {
                     if (item != null && ((IBetterListViewStateElement)item).State == ViewState.Removed)
                         continue;
@@ -807,8 +807,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
             if (hitTest != null)
                 selection.HitTestElement = hitTest;
 
-            selection.Update(this.CollectGroups(selectedElements), selectedElements);
-            this.DoInvalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+            selection.SetItemSelection(this.CollectGroups(selectedElements), selectedElements);
+            this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 
         }
 
@@ -872,10 +872,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             // Ending an item selection invalidates the whole control, so no part of the old
             // selection frame remains.
-            if (previous.SelectionProcess == BetterListViewState.ItemSelection &&
-                a.SelectionProcess == BetterListViewState.Normal)
+            if (previous.State == BetterListViewState.ItemSelection &&
+                a.State == BetterListViewState.Normal)
             {
-                this.DoInvalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+                this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
                 return;
             }
 

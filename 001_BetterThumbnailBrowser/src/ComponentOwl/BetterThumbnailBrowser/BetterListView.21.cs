@@ -62,7 +62,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     // Sorting keys and values together keeps each item paired with its address and
                     // flag. Item events are raised in ItemComparer order, with removals and
                     // additions interleaved.
-                    Array.Sort(selChanged, changedSelections, ItemComparer.Instance);
+                    Array.Sort(selChanged, changedSelections, BetterListViewItemComparer.Instance);
                     int index;
                     for (index = 0; index < selChangedCount; index++)
                     {
@@ -75,8 +75,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                 var oldSelItems = new BetterListViewItemCollection(oldValue.SelectedItems.Keys);
                 var newSelItems = new BetterListViewItemCollection(value.SelectedItems.Keys);
-                oldSelItems.Sort(ItemComparer.Instance);
-                newSelItems.Sort(ItemComparer.Instance);
+                oldSelItems.Sort(BetterListViewItemComparer.Instance);
+                newSelItems.Sort(BetterListViewItemComparer.Instance);
                 this.OnSelectedItemsChanged(new BetterListViewSelectedItemsChangedEventArgs(selectionChangeMode, newSelItems, oldSelItems));
                 this.OnSelectedIndexChanged(this, EventArgs.Empty);
 
@@ -89,7 +89,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     int maxRight = int.MinValue;
                     foreach (var item in selChanged)
                     {
-                        var bounds = ((IBetterListViewLayoutElementDisplayable)item).Layout.BoundsOuterExtended;
+                        var bounds = ((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.BoundsOuterExtended;
                         minTop = Math.Min(minTop, bounds.Top);
                         maxBottom = Math.Max(maxBottom, bounds.Bottom);
                         minLeft = Math.Min(minLeft, bounds.Left);
@@ -175,19 +175,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // element is repainted whenever it exists.
             if (oldFocusedGroup != null && ReferenceEquals(oldFocusedGroup.ListView, this))
             {
-                var b = ((IBetterListViewLayoutElementDisplayable)oldFocusedGroup).Layout.BoundsOuterExtended;
+                var b = ((IBetterListViewLayoutElementDisplayable)oldFocusedGroup).LayoutBounds.BoundsOuterExtended;
                 b.Offset(this.ItemPositionOffset);
                 this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw, b);
             }
             if (newFocusedGroup != null)
             {
-                var b = ((IBetterListViewLayoutElementDisplayable)newFocusedGroup).Layout.BoundsOuterExtended;
+                var b = ((IBetterListViewLayoutElementDisplayable)newFocusedGroup).LayoutBounds.BoundsOuterExtended;
                 b.Offset(this.ItemPositionOffset);
                 this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw, b);
             }
             if (oldFocusedItem != null && ReferenceEquals(oldFocusedItem.ListView, this))
             {
-                var b = ((IBetterListViewLayoutElementDisplayable)oldFocusedItem).Layout.BoundsOuterExtended;
+                var b = ((IBetterListViewLayoutElementDisplayable)oldFocusedItem).LayoutBounds.BoundsOuterExtended;
                 b.Offset(this.ItemPositionOffset);
                 if (singleBoundary)
                     b = new Rectangle(b.Left, b.Top - 1, b.Width, b.Height + 2);
@@ -195,7 +195,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             if (newFocusedItem != null)
             {
-                var b = ((IBetterListViewLayoutElementDisplayable)newFocusedItem).Layout.BoundsOuterExtended;
+                var b = ((IBetterListViewLayoutElementDisplayable)newFocusedItem).LayoutBounds.BoundsOuterExtended;
                 b.Offset(this.ItemPositionOffset);
                 if (singleBoundary)
                     b = new Rectangle(b.Left, b.Top - 1, b.Width, b.Height + 2);
@@ -261,7 +261,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     Rectangle newColumnHeaderBounds;
                     if (oldColumnHeader != null)
                     {
-                        oldColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)oldColumnHeader).Layout.BoundsOuter;
+                        oldColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)oldColumnHeader).LayoutBounds.BoundsOuter;
                         // Column headers are offset by ContentOrigin, while items and groups below
                         // use ItemPositionOffset.
                         oldColumnHeaderBounds.Offset(offset1);
@@ -272,7 +272,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
                     if (newColumnHeader != null)
                     {
-                        newColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)newColumnHeader).Layout.BoundsOuter;
+                        newColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)newColumnHeader).LayoutBounds.BoundsOuter;
                         newColumnHeaderBounds.Offset(offset1);
 
                     }
@@ -388,7 +388,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         // A group's layout must be a BetterListViewGroupBounds, or the cast throws
                         // an InvalidCastException.
-                        oldGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)oldGroup).Layout).BoundsSelection;
+                        oldGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)oldGroup).LayoutBounds).BoundsSelection;
                         oldGroupBounds.Offset(offset2);
                     }
                     else
@@ -397,7 +397,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
                     if (newGroup != null)
                     {
-                        newGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)newGroup).Layout).BoundsSelection;
+                        newGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)newGroup).LayoutBounds).BoundsSelection;
                         newGroupBounds.Offset(offset2);
                     }
                     else
@@ -452,7 +452,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // If the anchor element's Selection flag is false, focus is cleared as if by user
             // code.
             if (ele != null && !ele.Selection)
-                this.UpdateFocusedItem(ColumnTemplate.NoTarget, BetterListViewSelectionChangeMode.UserCode);
+                this.UpdateFocusedItem(SelectionTarget.Empty, BetterListViewSelectionChangeMode.UserCode);
             // Calculate layout.
             while (true)
             {
@@ -577,12 +577,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 case BetterListViewState.ColumnSelection:
                     {
-                        bounds = ((IBetterListViewLayoutElementDisplayable)state.ColumnSelectionInfo.ColumnHeader).Layout.BoundsOuter;
+                        bounds = ((IBetterListViewLayoutElementDisplayable)state.ColumnTracking.ColumnHeader).LayoutBounds.BoundsOuter;
                         break;
                     }
                 case BetterListViewState.ColumnBeforeResize:
                     {
-                        bounds = ((IBetterListViewLayoutElementDisplayable)state.ColumnResizeInfo.ColumnHeader).Layout.BoundsOuter;
+                        bounds = ((IBetterListViewLayoutElementDisplayable)state.ColumnResize.ColumnHeader).LayoutBounds.BoundsOuter;
                         break;
                     }
                 case BetterListViewState.ColumnReorder:
@@ -594,14 +594,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 case BetterListViewState.ItemBeforeCheckKeyboard:
                 case BetterListViewState.ItemBeforeCheckMouse:
                     {
-                        bounds = this.GetBoundsCurrent(state.CheckInfo.Target.Item);
+                        bounds = this.GetBoundsCurrent(state.CheckData.SubItem.Item);
                         break;
                     }
                 case BetterListViewState.ItemBeforeDrag:
                 case BetterListViewState.ItemDrag:
                     {
                         // Only dragged items whose Selection flag is set contribute to the area.
-                        foreach (var i in state.DragInfo.Items)
+                        foreach (var i in state.DragDropData.Items)
                         {
                             if (((IBetterListViewStateElement)i).Selection)
                             {
@@ -617,15 +617,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 case BetterListViewState.ItemBeforeSelection:
                 case BetterListViewState.ItemSelection:
                     {
-                        foreach (var i in state.SelectionInfo.CurrentlySelectedItemContainers)
+                        foreach (var i in state.SelectionData.CurrentlySelectedItemContainers)
                         {
                             if (((IBetterListViewStateElement)i).Selection)
                             {
-                                var elementBounds = ((IBetterListViewLayoutElementDisplayable)i).Layout.BoundsOuterExtended;
+                                var elementBounds = ((IBetterListViewLayoutElementDisplayable)i).LayoutBounds.BoundsOuterExtended;
                                 bounds = bounds.IsEmpty ? elementBounds : Rectangle.Union(bounds, elementBounds);
                             }
                         }
-                        foreach (var i in state.SelectionInfo.CurrentlySelectedItems)
+                        foreach (var i in state.SelectionData.Items.Keys)
                         {
                             if (((IBetterListViewStateElement)i).Selection)
                             {

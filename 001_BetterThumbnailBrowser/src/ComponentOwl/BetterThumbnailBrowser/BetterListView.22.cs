@@ -47,10 +47,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22452), HScrollBarVisible));
             // Only the left and right edges of each area are recorded. An empty area is written as
             // the placeholder text.
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22445), (clientArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), clientArea.Left, clientArea.Right))));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22348), (columnMetrics.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), columnMetrics.Left, columnMetrics.Right))));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22372), (headerArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), headerArea.Left, headerArea.Right))));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22278), (groupArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), groupArea.Left, groupArea.Right))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22445), (clientArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), clientArea.First, clientArea.Last))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22348), (columnMetrics.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), columnMetrics.First, columnMetrics.Last))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22372), (headerArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), headerArea.First, headerArea.Last))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22278), (groupArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), groupArea.First, groupArea.Last))));
             debugInformation.AppendLine(EmbeddedStrings.LookupString(22310));
             // One line per entry of itemList, then the Columns and Items collections formatted
             // with ToString(true).

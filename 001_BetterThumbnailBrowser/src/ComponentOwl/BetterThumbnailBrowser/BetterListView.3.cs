@@ -22,16 +22,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		internal string SetCellValue(int itemIndex, int subItemIndex, object value)
 		{
 			// Check conditions
-			Guard.Assert(this.Items.Count != 0, EmbeddedStrings.LookupString(27896));
-			Guard.ArgumentInRange(itemIndex, 0, this.Items.Count - 1, EmbeddedStrings.LookupString(27799));
+			Guard.RequireBoolTrue(this.Items.Count != 0, EmbeddedStrings.LookupString(27896));
+			Guard.RequireInRange(itemIndex, 0, this.Items.Count - 1, EmbeddedStrings.LookupString(27799));
 			// With no columns each item has a single cell, so only subitem 0 is accepted.
 			if (this.Columns.Count == 0)
 			{
-				Guard.ArgumentEquals(subItemIndex, 0, EmbeddedStrings.LookupString(27806), EmbeddedStrings.LookupString(32584));
+				Guard.RequireEqualValues(subItemIndex, 0, EmbeddedStrings.LookupString(27806), EmbeddedStrings.LookupString(32584));
 			}
 			else
 			{
-				Guard.ArgumentInRange(subItemIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
+				Guard.RequireInRange(subItemIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
 			}
 			if (this.dataManager == null)
 			{
@@ -807,7 +807,7 @@ Return value: BetterListView group that starts at specified address.
 		*/
 		public BetterListViewGroup GetGroupFromAddress(BetterListViewAddress address)
 		{
-			Guard.ArgumentNotNull(address, EmbeddedStrings.LookupString(27931));
+			Guard.RequireNotNull(address, EmbeddedStrings.LookupString(27931));
 			return GetGroupFromAddress2(address, false);
 		}
 
@@ -821,7 +821,7 @@ Return value: BetterListView item at specified address.
 		public BetterListViewItem GetItemFromAddress(BetterListViewAddress address)
 		{
 			// Check parameter
-			Guard.ArgumentNotNull(address, EmbeddedStrings.LookupString(27931));
+			Guard.RequireNotNull(address, EmbeddedStrings.LookupString(27931));
 			if (address.IsGroup)
 			{
 				return null;
@@ -1069,7 +1069,7 @@ Called when the object is dragged over BetterListView.
 					// Save dragged over element
 					var state = this.SelectionState;
 					state.DragDropData = new DragInfo(
-						state.DragDropData.DragDropOperation, state.DragDropData.Data, hitElement);
+						state.DragDropData.Mode, state.DragDropData.Items, hitElement);
 					this.SetSelectionState(state);
 					this.RestartAutoExpandTimer();
 				}

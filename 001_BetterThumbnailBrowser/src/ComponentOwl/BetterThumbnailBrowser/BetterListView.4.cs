@@ -18,7 +18,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 			try
 			{
-				SelectionSnapshot state = SelectionResult;
+				SelectionState state = SelectionResult;
 				// The first pass ignores the insertion flag and only finds the item under the
 				// cursor. That item can override the drop display, so the second pass recomputes
 				// dropInfo with the display it chose.
@@ -38,7 +38,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					{
 						// Only InternalItems drags reorder. External and Internal drags raise
 						// ItemDrop instead.
-						if (SelectionState.Drag.Mode == DragMode.InternalItems)
+						if (SelectionState.DragDropData.Mode == DragMode.InternalItems)
 						{
 							BetterListViewItemDragData drag = (BetterListViewItemDragData)drgevent.Data.GetData(typeof(BetterListViewItemDragData));
 
@@ -90,7 +90,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								{
 									ReadOnlyCollection<BetterListViewItem> groupItems = dropGroup.GetItems(this);
 									if (groupItems.Count != 0)
-										startAddress = new BetterListViewAddress(0, groupItems[0].Owner.Address);
+										startAddress = new BetterListViewAddress(0, groupItems[0].Parent.Address);
 									else
 										startAddress = new BetterListViewAddress(0, (BetterListViewAddress)null);
 									targetCollection = Items;
@@ -192,7 +192,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 										if (Contains(item))
 											newItemStates.Add(item);
 									}
-									state = new SelectionSnapshot(CollectGroups(newItemStates), newItemStates, null);
+									state = new SelectionState(CollectGroups(newItemStates), newItemStates, null);
 								}
 
 								// Address map
@@ -238,13 +238,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					state_2.State = BetterListViewState.Normal;
 					BetterListViewItem item_1 = null;
 					// The first enumerated selected item becomes the focused item. With no
-					// selection the focus target is ColumnTemplate.Empty.
+					// selection the focus target is SelectionTarget.Empty.
 					foreach (BetterListViewItem overItem in state.ItemStates.Keys)
 					{
 						item_1 = overItem;
 						break;
 					}
-					ColumnTemplate hitInfo = (item_1 != null ? new ColumnTemplate(item_1, 0) : ColumnTemplate.Empty);
+					SelectionTarget hitInfo = (item_1 != null ? new SelectionTarget(item_1, 0) : SelectionTarget.Empty);
 					SetSelectionState(state_2);
 					UpdateFocusedItem(hitInfo, BetterListViewSelectionChangeMode.DragDrop);
 					UpdateSelection(state, BetterListViewSelectionChangeMode.DragDrop);
@@ -422,7 +422,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			switch (SelectionState.State)
 			{
 			case BetterListViewState.ItemDrag:
-				switch (SelectionState.Drag.Mode)
+				switch (SelectionState.DragDropData.Mode)
 				{
 				case DragMode.External:
 					if (hotItem == null || hotItem.CustomDropDisplayExternal == BetterListViewDragDropDisplay.Default)
@@ -438,7 +438,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						return hotItem.CustomDropDisplayInternal;
 
 				default:
-					throw new ApplicationException(string.Format("ItemDragType.{0} is not valid", SelectionState.Drag.Mode));
+					throw new ApplicationException(string.Format("ItemDragType.{0} is not valid", SelectionState.DragDropData.Mode));
 				}
 
 			default:
@@ -463,7 +463,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		void UpdateDragOver(DragEventArgs a)
 		{
 			InteractionState state = SelectionState;
-			DragInfo drag = state.Drag;
+			DragInfo drag = state.DragDropData;
 			bool isItemDrag = drag.Mode == DragMode.InternalItems;
 
 			BetterListViewDragDropEffectSettingEventArgs e = new BetterListViewDragDropEffectSettingEventArgs(
@@ -563,7 +563,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			{
 				// The group expands only if the cursor is still over the hot group when the timer
 				// fires.
-				if (object.ReferenceEquals(group, SelectionState.Drag.HotGroup))
+				if (object.ReferenceEquals(group, SelectionState.DragDropData.HotGroup))
 					group.IsExpanded = true;
 			}
 		}

@@ -41,7 +41,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (sortList.Count > 0) {
 						BetterListViewColumnHeader headerForHighlight = Columns[sortList[0].ColumnIndex];
 						if (headerForHighlight != null) {
-							headerBoundsForHighlight = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)headerForHighlight).BoundsDisplayable;
+							headerBoundsForHighlight = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)headerForHighlight).LayoutBounds;
 						}
 					}
 					break;
@@ -49,7 +49,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (sortList.Count > 1) {
 						BetterListViewColumnHeader headerForHighlight = Columns[sortList[0].ColumnIndex];
 						if (headerForHighlight != null) {
-							headerBoundsForHighlight = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)headerForHighlight).BoundsDisplayable;
+							headerBoundsForHighlight = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)headerForHighlight).LayoutBounds;
 						}
 					}
 					break;
@@ -92,11 +92,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// item backgrounds are skipped while disabled, but items and group headers are still
 			// drawn.
 			if (HasVisibleGroups && Enabled) {
-				for (int visualGroupIndex = columnMetrics.Low; visualGroupIndex <= columnMetrics.High; visualGroupIndex++) {
+				for (int visualGroupIndex = columnMetrics.First; visualGroupIndex <= columnMetrics.Last; visualGroupIndex++) {
 					BetterListViewGroup group = groupList[visualGroupIndex];
 					if (ReferenceEquals(group, defaultGroup) && !ShowDefaultGroupHeader)
 						continue;
-					BetterListViewGroupBounds groupBounds = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).BoundsDisplayable.Clone();
+					BetterListViewGroupBounds groupBounds = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.Clone();
 					groupBounds.Offset(itemOffset);
 					if (!clipBounds.IntersectsWith(groupBounds.BoundsSpacing))
 						continue;
@@ -105,9 +105,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 			if (HasVisibleItems) {
 				if (Enabled) {
-					for (int visualItemIndex = headerArea.Low; visualItemIndex <= headerArea.High; visualItemIndex++) {
+					for (int visualItemIndex = headerArea.First; visualItemIndex <= headerArea.Last; visualItemIndex++) {
 						BetterListViewItem item = itemList[visualItemIndex];
-						BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).BoundsDisplayable.Clone();
+						BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.Clone();
 						itemBounds.Offset(itemOffset);
 						if (!clipBounds.IntersectsWith(itemBounds.BoundsOuterExtended))
 							continue;
@@ -118,12 +118,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 				// Grid lines appear only in Details view. They are drawn on top of item
 				// backgrounds and beneath item content.
-				if ((GridLines != BetterListViewGridLineDrawModes.None) && (View == BetterListViewView.Details) && realBoundsContent.Width > 0 && realBoundsContent.Height > 0) {
+				if ((GridLines != BetterListViewGridLines.None) && (View == BetterListViewView.Details) && realBoundsContent.Width > 0 && realBoundsContent.Height > 0) {
 					DragImageFactory.DrawGridLines(graphics, GridLines, columnHeaders, clientArea, displayItems, groupArea, realBoundsContent, ItemPositionOffset, ColorGridLines);
 				}
 
 				// Items whose ListView is another control are skipped.
-				for (int visualItemIndex = headerArea.Low; visualItemIndex <= headerArea.High; visualItemIndex++) {
+				for (int visualItemIndex = headerArea.First; visualItemIndex <= headerArea.Last; visualItemIndex++) {
 
 					BetterListViewItem item = itemList[visualItemIndex];
 
@@ -131,7 +131,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (!ReferenceEquals(item.ListView, this))
 						continue;
 
-					BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).BoundsDisplayable.Clone();
+					BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.Clone();
 					itemBounds.Offset(itemOffset);
 					if (!clipBounds.IntersectsWith(itemBounds.BoundsOuterExtended))
 						continue;
@@ -141,12 +141,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 
 			if (HasVisibleGroups) {
-				for (int visualGroupIndex = columnMetrics.Low; visualGroupIndex <= columnMetrics.High; visualGroupIndex++) {
+				for (int visualGroupIndex = columnMetrics.First; visualGroupIndex <= columnMetrics.Last; visualGroupIndex++) {
 
 					BetterListViewGroup group = groupList[visualGroupIndex];
 					if (ReferenceEquals(group, defaultGroup) && !ShowDefaultGroupHeader)
 						continue;
-					BetterListViewGroupBounds groupBounds = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).BoundsDisplayable.Clone();
+					BetterListViewGroupBounds groupBounds = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.Clone();
 					groupBounds.Offset(itemOffset);
 
 					DrawGroup2(graphics, group, groupBounds);
@@ -171,10 +171,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				graphics.FillRectangle(backgroundBrush, cols);
 				backgroundBrush.Dispose();
 
-				for (int visualColumnIndex = clientArea.Low; visualColumnIndex <= clientArea.High; visualColumnIndex++) {
+				for (int visualColumnIndex = clientArea.First; visualColumnIndex <= clientArea.Last; visualColumnIndex++) {
 					BetterListViewColumnHeader header = columnHeaders[visualColumnIndex];
 
-					BetterListViewColumnHeaderBounds headerBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)header).BoundsDisplayable.Clone();
+					BetterListViewColumnHeaderBounds headerBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)header).LayoutBounds.Clone();
 					headerBounds.Offset(scrollPosition);
 
 
@@ -186,7 +186,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 				// With no visible columns the filler starts at 0. Example: cols.Width 500 and last
 				// column right at 320 after scrolling give a filler width of 500 - 320 + 2 = 182.
-				int columnRightMostRight = clientArea.IsEmpty ? 0 : ((IBetterListViewLayoutElementDisplayable)columnHeaders[clientArea.High]).BoundsDisplayable.BoundsOuter.Right;
+				int columnRightMostRight = clientArea.IsEmpty ? 0 : ((IBetterListViewLayoutElementDisplayable)columnHeaders[clientArea.Last]).LayoutBounds.BoundsOuter.Right;
 				columnRightMostRight += scrollPosition.X;
 				if (columnRightMostRight < cols.Right) {
 					Rectangle boundsDbg = new Rectangle(columnRightMostRight, cols.Top, cols.Width - columnRightMostRight + 2, cols.Height);
@@ -199,8 +199,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 			#region Drawing: Column Reorder
 			if (SelectionState.State == BetterListViewState.ColumnReorder) {
-				ColumnReorderState columnActionInfo = SelectionState.ColumnReorderInfo;
-				BetterListViewColumnHeaderBounds captionBoundsOriginal = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnActionInfo.HeaderOnClickDown).BoundsDisplayable.Clone();
+				ColumnReorderState columnActionInfo = SelectionState.ColumnReorder;
+				BetterListViewColumnHeaderBounds captionBoundsOriginal = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnActionInfo.HeaderOnClickDown).LayoutBounds.Clone();
 				captionBoundsOriginal.Offset(scrollPosition);
 
 				// The captured header image follows the mouse and any scroll change since the
@@ -211,7 +211,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					+ (mousePositionClient.X - columnActionInfo.ClickPosition.X), captionBoundsOriginal.BoundsOuter.Top, captionBoundsOriginal.BoundsOuter.Width,
 					captionBoundsOriginal.BoundsOuter.Height);
 
-				Bitmap image = SelectionState.ColumnReorderInfo.HeaderImage;
+				Bitmap image = SelectionState.ColumnReorder.HeaderImage;
 				graphics.DrawImage(image, captionBoundsCurrent, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
 
 				BetterListViewColumnHeader columnAtMousePosition;
@@ -219,7 +219,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// X is clamped into cols.Left .. cols.Left + columnLayout.High - 1 and Y is pinned
 				// to the header top. This keeps the hit test in the header row even while the
 				// mouse is above, below or beside it.
-				GetColumnHeaderAt(new Point(Math.Min(Math.Max(mousePositionClient.X, cols.Left), cols.Left + columnLayout.High - 1), cols.Top), out columnAtMousePosition, out hitPart);
+				GetColumnHeaderAt(new Point(Math.Min(Math.Max(mousePositionClient.X, cols.Left), cols.Left + columnLayout.Width - 1), cols.Top), out columnAtMousePosition, out hitPart);
 
 				// When nothing is hit, the code acts as if the mouse were on the right part of the
 				// last column, so the marker goes after it.
@@ -228,7 +228,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					hitPart = BetterListViewHitPart.Right;
 				}
 
-				BetterListViewColumnHeaderBounds captionBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnAtMousePosition).BoundsDisplayable.Clone();
+				BetterListViewColumnHeaderBounds captionBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnAtMousePosition).LayoutBounds.Clone();
 				int lineX = -1;
 				// Marker position: the right edge of the last column minus 1 when dropping after
 				// it; the hit column's left edge when the Right part is not hit; otherwise the
@@ -242,7 +242,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						lineX = captionBounds.BoundsOuter.Left + scrollPosition.X;
 					}
 					else if ((columnAtMousePosition.Index < (Columns.Count - 1)) && ((IBetterListViewStateElement)Columns[columnAtMousePosition.Index + 1]).IsVisible) {
-						lineX = ((IBetterListViewLayoutElementDisplayable)Columns[columnAtMousePosition.Index + 1]).BoundsDisplayable.BoundsOuter.Left + scrollPosition.X;
+						lineX = ((IBetterListViewLayoutElementDisplayable)Columns[columnAtMousePosition.Index + 1]).LayoutBounds.BoundsOuter.Left + scrollPosition.X;
 					}
 				}
 
@@ -259,13 +259,13 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			#region Drawing: Column Resize
 			if (SelectionState.State == BetterListViewState.ColumnResize) {
 
-				ColumnResizeState columnActionInfo = SelectionState.ColumnResizeInfo;
-				// AlternativeDisplay suppresses the line.
-				if (!columnActionInfo.AlternativeDisplay) {
-					// X is the clicked header's left edge plus the scroll X plus MouseOffsetX,
+				ColumnResizeState columnActionInfo = SelectionState.ColumnResize;
+				// SmoothResize (the column resizes live) suppresses the line.
+				if (!columnActionInfo.SmoothResize) {
+					// X is the clicked header's left edge plus the scroll X plus the new Width,
 					// minus 1.
-					int resizeLineX = ((IBetterListViewLayoutElementDisplayable)columnActionInfo.HeaderOnClickDown).BoundsDisplayable.BoundsOuter.Left + scrollPosition.X +
-						columnActionInfo.MouseOffsetX - 1;
+					int resizeLineX = ((IBetterListViewLayoutElementDisplayable)columnActionInfo.ColumnHeader).LayoutBounds.BoundsOuter.Left + scrollPosition.X +
+						columnActionInfo.Width - 1;
 
 					Pen penResize = new Pen(ColorColumnResizeLine);
 
@@ -275,7 +275,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						graphics.DrawLine(penResize, resizeLineX, bounds.Top, resizeLineX, realBoundsContent.Bottom - 1);
 					}
 					else {
-						graphics.DrawLine(penResize, resizeLineX, bounds.Top, resizeLineX, ((IBetterListViewLayoutElementDisplayable)columnActionInfo.HeaderOnClickDown).BoundsDisplayable.BoundsOuter.Bottom - 1);
+						graphics.DrawLine(penResize, resizeLineX, bounds.Top, resizeLineX, ((IBetterListViewLayoutElementDisplayable)columnActionInfo.ColumnHeader).LayoutBounds.BoundsOuter.Bottom - 1);
 					}
 					penResize.Dispose();
 				}
@@ -317,7 +317,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			set {
 				if (isPostponed != value) {
 					isPostponed = value;
-					InvalidationAdd(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+					Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				}
 			}
 		}
@@ -346,7 +346,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			if ((Items.Count == 0) && (Groups.Count == 0)) {
 				return;
 			}
-			InvalidationAdd(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+			Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			RefreshView();
 		}
 
@@ -389,10 +389,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// if imagelist has changed, reset image sizes of items
 					if ((item.Image == null) && ((item.ImageIndex != -1) || (item.ImageKey.Length > 0))) {
 						item.ResetCachedSize();
-						((IBetterListViewStateElement)item).InvalidationAdd(ViewAction.MeasureElement);
+						((IBetterListViewStateElement)item).OnStateChanged(ViewAction.MeasureElement);
 					}
 				}
-				InvalidationAdd(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+				Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
 		}
@@ -400,14 +400,14 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[SuppressMessage("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
 		protected override void OnBackColorChanged(EventArgs e) {
 			base.OnBackColorChanged(e);
-			InvalidationAdd(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+			Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			RefreshView();
 		}
 
 		protected override void OnEnabledChanged(EventArgs e) {
 			// The label edit is cancelled and the redraw queued before base raises EnabledChanged.
 			CancelLabelEdit(true);
-			InvalidationAdd(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+			Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			RefreshView();
 			base.OnEnabledChanged(e);
 		}
@@ -438,16 +438,16 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				}
 			}
 			foreach (BetterListViewItem item in this) {
-				((IBetterListViewStateElement)item).InvalidationAdd(ViewAction.MeasureElement);
+				((IBetterListViewStateElement)item).OnStateChanged(ViewAction.MeasureElement);
 			}
-			InvalidationAdd(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+			Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 			RefreshView();
 		}
 
 		[SuppressMessage("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
 		protected override void OnForeColorChanged(EventArgs e) {
 			base.OnForeColorChanged(e);
-			InvalidationAdd(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+			Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			RefreshView();
 		}
 
@@ -457,9 +457,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// without calling base.OnPaint. Painting is left to the RefreshView call.
 			if (DragImageFactory.IsMono() || ImageHelper.RequiresRemeasure()) {
 				foreach (BetterListViewItem item in this) {
-					((IBetterListViewStateElement)item).InvalidationAdd(ViewAction.MeasureElement);
+					((IBetterListViewStateElement)item).OnStateChanged(ViewAction.MeasureElement);
 				}
-				InvalidationAdd(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+				Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 				return;
 			}
@@ -490,7 +490,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			bool focused = (print.GroupState & BetterListViewGroupState.Focused) == BetterListViewGroupState.Focused;
 			bool highlighted = (print.GroupState & BetterListViewGroupState.Hot) == BetterListViewGroupState.Hot;
 			bool groupExpanded = !LayoutGroupsCurrent.AllowsExpandableGroups || group.IsExpanded;
-			bool isExpandButton = SelectionResult.ExpandedState.Contains(group);
+			bool isExpandButton = SelectionResult.SelectedGroups.Contains(group);
 			bool enabled = Enabled;
 
 			elementStyle = GroupTextStyle.Normal;
@@ -580,7 +580,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			bool vertical;
 			if (mark.InsertionLocation.Address.IsGroup) {
 				BetterListViewGroup group = GetGroupFromAddress2(mark.InsertionLocation.Address, true);
-				BetterListViewGroupBounds boundsDisplayable = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).BoundsDisplayable.Clone();
+				BetterListViewGroupBounds boundsDisplayable = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.Clone();
 				//Move the insertion mark to the scrolling position
 				boundsDisplayable.Offset(ItemPositionOffset);
 
@@ -604,7 +604,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 				Point displayBoundsLocationsInner = ItemPositionOffset;
 
-				BetterListViewItemBounds boundsDisplayable = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).BoundsDisplayable.Clone();
+				BetterListViewItemBounds boundsDisplayable = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.Clone();
 				boundsDisplayable.Offset(displayBoundsLocationsInner);
 
 				bool viewdetails = (View == BetterListViewView.Details);
@@ -613,14 +613,14 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// starts at the ancestor at that level and takes its width. The vertical position
 				// still comes from the item itself. Example: a level 1 target on a level 3 item
 				// walks up two parents.
-				if (viewdetails && mark.InsertionLocation.Level != -1 && mark.InsertionLocation.Level < item.LevelInternal) {
+				if (viewdetails && mark.InsertionLocation.Level != -1 && mark.InsertionLocation.Level < item.Level) {
 					BetterListViewItem itemSub = item;
 					if (mark.InsertionLocation.Level != -1) {
-						while (itemSub.Parent != null && mark.InsertionLocation.Level < itemSub.LevelInternal) {
+						while (itemSub.Parent != null && mark.InsertionLocation.Level < itemSub.Level) {
 							itemSub = itemSub.Parent;
 						}
 					}
-					BetterListViewItemBounds boundsDisplayableSub = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)itemSub).BoundsDisplayable.Clone();
+					BetterListViewItemBounds boundsDisplayableSub = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)itemSub).LayoutBounds.Clone();
 					boundsDisplayableSub.Offset(displayBoundsLocationsInner);
 
 					point = new Point(boundsDisplayableSub.BoundsOuterExtended.Left, mark.ShowAfterItem ? boundsDisplayable.BoundsSpacing.Bottom : boundsDisplayable.BoundsOuterExtended.Top);
@@ -630,7 +630,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// Dropping inside an item indents the line to the child offset for the next
 					// level. The width is clamped so it never goes negative.
 					if (viewdetails && mark.InsertionLocation.DropPart == BetterListViewDropPart.Inside) {
-						int defaultLevelOffset = LayoutItemsCurrent.GetChildItemOffset(a, ItemSpacing, item.LevelInternal + 1);
+						int defaultLevelOffset = LayoutItemsCurrent.GetChildItemOffset(a, ItemSpacing, item.Level + 1);
 
 						point = new Point(defaultLevelOffset, boundsDisplayable.BoundsSpacing.Bottom);
 						minimum = Math.Max(boundsDisplayable.BoundsOuterExtended.Width - defaultLevelOffset, 0);
@@ -694,7 +694,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				subItem = hitInfo.SubItem;
 				hitLocation = hitInfo.Locations;
 			}
-			else if ((hitInfo.ItemSelection != null) && ReferenceEquals(hitInfo.ItemSelection, item.SelectionInternal) && (hitInfo.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
+			else if ((hitInfo.ItemSelection != null) && ReferenceEquals(hitInfo.ItemSelection, item.SelectableItem) && (hitInfo.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
 				subItem = hitInfo.SubItem;
 				hitLocation = BetterListViewHitTestLocations.ItemSelection;
 			}

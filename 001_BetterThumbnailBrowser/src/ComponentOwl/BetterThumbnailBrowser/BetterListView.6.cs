@@ -125,7 +125,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			// A Suppressed header style skips the built-in header drawing, but the
 			// DrawColumnHeader handler is still raised.
-			BetterListViewColumnHeaderStyle style = eventArgs.ColumnHeader.h(this);
+			BetterListViewColumnHeaderStyle style = eventArgs.ColumnHeader.GetColumnHeaderStyle(this);
 			if (style != BetterListViewColumnHeaderStyle.Suppressed)
 			{
 				// While the control is disabled, the sort order is passed as None, whatever the
@@ -154,7 +154,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				ColumnHeaderDrawState drawState;
 				// The draw state depends only on the column index and the header state info.
 				this.GetColumnHeaderPart(columnIndex, stateInfo, out drawState);
-				global::DragImageFactory.c(eventArgs.Graphics, eventArgs.ColumnHeaderBounds.BoundsOuter, drawState);
+				global::DragImageFactory.DrawColumnHeaderSub(eventArgs.Graphics, eventArgs.ColumnHeaderBounds.BoundsOuter, drawState);
 				if (drawColumnHeaderBackgroundHandler != null)
 				{
 					drawColumnHeaderBackgroundHandler(this, eventArgs);
@@ -257,7 +257,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			Boolean isEnabled = eventArgs.IsEnabled;
 			do
 			{
-				ImageHelper.o(graphics, location, length, isHorizontal, color, isEnabled);
+				ImageHelper.DrawChisel(graphics, location, length, isHorizontal, color, isEnabled);
 				if (drawInsertionMarkHandler != null)
 				{
 					drawInsertionMarkHandler(this, eventArgs);

@@ -35,7 +35,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			{
 				// Only an item that is its own MasterItem (reference equality) gets a selection
 				// frame. Any other item skips this step but is still drawn below.
-				if(object.ReferenceEquals(eventArgs.Item, eventArgs.Item.MasterItem))
+				if(object.ReferenceEquals(eventArgs.Item, eventArgs.Item.SelectableItem))
 				{
 					DrawFlags drawFlags = DrawFlags.None;
 					if(FocusRectangleShown)

@@ -515,10 +515,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             // The empty-columns check comes first. Otherwise the range check below would test
             // against 0 to -1.
-            Guard.CheckArgument(!(this.Columns.Count == 0), EmbeddedStrings.LookupString(27190));
+            Guard.RequireBoolTrue(!(this.Columns.Count == 0), EmbeddedStrings.LookupString(27190));
             // Valid indices are 0 to Count - 1. For example, with 3 columns only 0, 1 and 2 are
             // accepted.
-            Guard.CheckArgumentRange(columnIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
+            Guard.RequireInRange(columnIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
             // Any current sort order other than Descending sorts ascending, so a column that is
             // not yet sorted sorts ascending.
             bool ascending = this.Columns[columnIndex].SortOrder != BetterListViewSortOrder.Descending;
@@ -542,8 +542,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             // Same checks as Sort(int), in the same order. Here the caller gives the direction
             // instead of reading it from the column.
-            Guard.CheckArgument(!(this.Columns.Count == 0), EmbeddedStrings.LookupString(27190));
-            Guard.CheckArgumentRange(columnIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
+            Guard.RequireBoolTrue(!(this.Columns.Count == 0), EmbeddedStrings.LookupString(27190));
+            Guard.RequireInRange(columnIndex, 0, this.Columns.Count - 1, EmbeddedStrings.LookupString(27806));
             this.ApplyColumnSort(columnIndex, BetterListViewSortOptions.None, ascendingOrder);
             this.RefreshView();
         }
@@ -556,7 +556,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             isorting.Clear();
             // Drawing is invalidated before RefreshView so the refreshed view is redrawn without
             // the old sort.
-            this.UpdateView(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+            this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
             this.RefreshView();
         }
 
@@ -564,8 +564,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             // The item must be non-null and must belong to this control. An item owned by another
             // list view is rejected before ItemActivate is raised.
-            Guard.CheckArgumentNotNull(item, EmbeddedStrings.LookupString(31992));
-            Guard.CheckArgument(object.ReferenceEquals(item.ListView, this), EmbeddedStrings.LookupString(27182));
+            Guard.RequireNotNull(item, EmbeddedStrings.LookupString(31992));
+            Guard.RequireBoolTrue(object.ReferenceEquals(item.ListView, this), EmbeddedStrings.LookupString(27182));
             // Accessibility is reported as the activation source, so ItemActivate handlers can
             // tell this path apart from other activations.
             this.OnItemActivate(new BetterListViewItemActivateEventArgs(item, BetterListViewItemActivationSource.Accessibility));

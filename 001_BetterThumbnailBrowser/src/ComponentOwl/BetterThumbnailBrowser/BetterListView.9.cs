@@ -103,8 +103,8 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
     /// </summary>
     private void SortByColumn(int column, BetterListViewSortOptions options)
     {
-        Guard.IsTrue(Columns.Count != 0, "Cannot set sort column if there are no columns");
-        Guard.InRange(column, 0, Columns.Count - 1, "column");
+        Guard.RequireBoolTrue(Columns.Count != 0, "Cannot set sort column if there are no columns");
+        Guard.RequireInRange(column, 0, Columns.Count - 1, "column");
         // A column currently in Ascending order yields false and any other sort order yields true,
         // so repeated calls alternate the value.
         bool order = Columns[column].SortOrder != BetterListViewSortOrder.Ascending;
@@ -489,7 +489,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                     if (!keyboard.IsEmpty)
                     {
                         locItem = keyboard.Element as BetterListViewItem;
-                        locSubItem = locItem != null && keyboard.ColumnIndex != 0 ? locItem.SubItems[keyboard.ColumnIndex] : null;
+                        locSubItem = locItem != null && keyboard.SubItemIndex != 0 ? locItem.SubItems[keyboard.SubItemIndex] : null;
                     }
                     else
                     {
@@ -626,7 +626,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                     if (e.KeyCode == Keys.Space)
                     {
                         var items = new BetterListViewItemCollection();
-                        foreach (var i in b.Items)
+                        foreach (var i in b.Items.Keys)
                             items.Add(i);
                         try
                         {
@@ -690,13 +690,13 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Up);
                 // True when the target is a sub item past the first column. EnsureElementVisible
                 // uses this to scroll to that column.
-                wasPrimary = keyboard.ColumnIndex > 0;
+                wasPrimary = keyboard.SubItemIndex > 0;
                 scroll = true;
             }
             else if (keyData1 == Keys.Down)
             {
                 keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Down);
-                wasPrimary = keyboard.ColumnIndex > 0;
+                wasPrimary = keyboard.SubItemIndex > 0;
                 scroll = true;
             }
             else if (keyData1 == Keys.Left)
@@ -747,11 +747,11 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 var item = keyboard.Element as BetterListViewItem;
                 if (!scroll && item != null && View == BetterListViewView.Details)
                 {
-                    if (keyboard.ColumnIndex != 0)
+                    if (keyboard.SubItemIndex != 0)
                     {
                         // Allocate column not at right side -> shift left
                         var _item = (BetterListViewItem)keyboard.Element;
-                        int _focusSubIndex = keyboard.ColumnIndex - 1;
+                        int _focusSubIndex = keyboard.SubItemIndex - 1;
                         bool focusSubItems;
                         switch (SubItemFocusBehavior)
                         {
@@ -868,11 +868,11 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                     {
                         // The last reachable column is bounded by the number of laid-out sub item
                         // bounds, not by the column count.
-                        if (keyboard.ColumnIndex < ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds).SubItemBounds.Count - 1)
+                        if (keyboard.SubItemIndex < ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds).SubItemBounds.Count - 1)
                         {
                             // Allocate column not at right side -> shift right
                             var _item = (BetterListViewItem)keyboard.Element;
-                            int _focusSubIndex = keyboard.ColumnIndex + 1;
+                            int _focusSubIndex = keyboard.SubItemIndex + 1;
                             bool focusSubItems;
                             switch (SubItemFocusBehavior)
                             {

@@ -173,12 +173,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 // Level 1 walk o_ twice, while n_ 1 and Level 2 do not walk at
                                 // all.
                                 var Item = GetItemFromAddress( eventArgs.InsertionLocation.Address );
-                                int LevelsToPop = Math.Max( Item.n_ - eventArgs.InsertionLocation.Level, 0 );
-                                for (int i = 0; i < LevelsToPop; i++) Item = Item.o_;
+                                int LevelsToPop = Math.Max( Item.Level - eventArgs.InsertionLocation.Level, 0 );
+                                for (int i = 0; i < LevelsToPop; i++) Item = Item.Parent;
 
                                 // Dropping Inside or On the item makes the item itself the insert
                                 // parent. Any other drop part uses its o_.
-                                var InsertParent = eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.Inside || eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.On ? Item : Item.o_;
+                                var InsertParent = eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.Inside || eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.On ? Item : Item.Parent;
 
                                 // The level rule below applies only when a data source is bound.
                                 if ( dataSource != null )
@@ -186,12 +186,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                                     // A null insert parent counts as 0, as does a source item
                                     // whose o_ is null.
-                                    int InsertParentLevel = InsertParent?.n_ ?? 0;
+                                    int InsertParentLevel = InsertParent?.Level ?? 0;
 
                                     foreach ( var SourceItem in eventArgs.SourceItems )
                                     {
 
-                                        int SourceLevel = SourceItem.o_?.n_ ?? 0;
+                                        int SourceLevel = SourceItem.Parent?.Level ?? 0;
 
                                         // Differing values are rejected only when one side is 0.
                                         // For example, 0 against 2 is flagged, but 1 against 2

@@ -18,27 +18,6 @@ namespace ComponentOwl.BetterThumbnailBrowser {
     
     public partial class BetterListView : BetterListViewBase, IEnumerable<BetterListViewItem> {
         
-        #region  NativeMethods 
-        
-        internal static class NativeMethods {
-            
-            /// <summary>
-            /// This is the standard Win32 resource id of the system hand cursor, used with
-            /// LoadCursor.
-            /// </summary>
-            public const int IDC_HAND = 32649;
-
-            [DllImport("user32.dll", ExactSpelling = true, CharSet = CharSet.Auto)]
-            public static extern IntPtr GetCapture();
-
-            [DllImport("user32.dll")]
-            public static extern int LoadCursor(int hInstance, int lpCursorName);
-
-            [DllImport("user32.dll")]
-            public static extern int SetCursor(int hCursor);
-        }
-        #endregion
-        
         #region  delegates 
         
         private delegate void KeepColumnAutoResizeCoreDelegate(Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle> columns, int extraPadding, bool userCode);
@@ -86,10 +65,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             // Another window holding the mouse capture makes the result empty. During an item drag
             // this check is skipped, so hit testing continues while the capture may be elsewhere.
             if (stateCurrentReal1 != BetterListViewState.ItemDrag) {
-                // GetCapture returns the window that captured the mouse on the calling thread, or
-                // zero if none did.
-                IntPtr capture = NativeMethods.GetCapture();
-                if ((capture != IntPtr.Zero) && (capture != Handle)) {
+                // WinForms captures the mouse for the control a button was pressed on, so a pressed
+                // button while this control has no capture means another window holds it.
+                if ((Control.MouseButtons != MouseButtons.None) && !this.Capture) {
                     return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
                 }
             }
@@ -108,7 +86,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             // wherever the pointer is. This keeps the resize target even after the cursor leaves
             // that header.
             if ((stateCurrentReal1 == BetterListViewState.ColumnBeforeResize) || (stateCurrentReal1 == BetterListViewState.ColumnResize)) {
-                columnHeader = SelectionState.ColumnResizeData.ColumnHeader;
+                columnHeader = SelectionState.ColumnResize.ColumnHeader;
                 columnHeaderPart = BetterListViewHitPart.Right;
             } else {
                 GetColumnHeaderAt(ptMouse, true, out columnHeader, out columnHeaderPart);

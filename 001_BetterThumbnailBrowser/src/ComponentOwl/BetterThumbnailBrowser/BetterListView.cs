@@ -334,26 +334,26 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			bool flag2 = (columnReorderOptions & BetterListViewColumnReorderOptions.ReorderItems) == BetterListViewColumnReorderOptions.ReorderItems;
 			// Reordering is refused while DataBindColumns is set. This and the range checks run
 			// before BeginUpdate, so a rejected call leaves the update state untouched.
-			Guard.ThrowIfInvalidOperation(DataBindColumns, EmbeddedStrings.LookupString(28200), EmbeddedStrings.LookupString(28632));
-			Guard.Assert(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
+			Guard.RequireBoolFalseWithMessage(DataBindColumns, EmbeddedStrings.LookupString(28200), EmbeddedStrings.LookupString(28632));
+			Guard.RequireBoolTrue(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
 			// With VisibleIndices, both indices refer to positions in columnHeaders. They are
 			// turned into Columns indices here, and the target may equal the count, which means
 			// after the last one.
 			if (flag)
 			{
-				Guard.Assert(this.columnHeaders.Count != 0, EmbeddedStrings.LookupString(28560));
-				Guard.AssertInRange<int>(indexSource, 0, this.columnHeaders.Count - 1, EmbeddedStrings.LookupString(28602));
-				Guard.AssertInRange<int>(indexTarget, 0, this.columnHeaders.Count, EmbeddedStrings.LookupString(28590));
+				Guard.RequireBoolTrue(this.columnHeaders.Count != 0, EmbeddedStrings.LookupString(28560));
+				Guard.RequireInRange<int>(indexSource, 0, this.columnHeaders.Count - 1, EmbeddedStrings.LookupString(28602));
+				Guard.RequireInRange<int>(indexTarget, 0, this.columnHeaders.Count, EmbeddedStrings.LookupString(28590));
 				indexSource = this.columnHeaders[indexSource].Index;
 				// A target just past the end of columnHeaders maps to Columns.Count, so the column
 				// is appended after every column, not only after the last one in columnHeaders.
 				indexTarget = ((indexTarget == this.columnHeaders.Count) ? Columns.Count : this.columnHeaders[indexTarget].Index);
 			}
-			Guard.Assert(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
-			Guard.AssertInRange<int>(indexSource, 0, Columns.Count - 1, EmbeddedStrings.LookupString(28602));
+			Guard.RequireBoolTrue(Columns.Count != 0, EmbeddedStrings.LookupString(28643));
+			Guard.RequireInRange<int>(indexSource, 0, Columns.Count - 1, EmbeddedStrings.LookupString(28602));
 			// The target may equal Columns.Count, meaning the column is placed after the last
 			// column. The source must point at an existing column.
-			Guard.AssertInRange<int>(indexTarget, 0, Columns.Count, EmbeddedStrings.LookupString(28590));
+			Guard.RequireInRange<int>(indexTarget, 0, Columns.Count, EmbeddedStrings.LookupString(28590));
 			// Inserting a column just before itself (target == source) or just after itself
 			// (target == source + 1) leaves the order unchanged. For example, source 2 and target
 			// 3 removes index 2 and inserts back at 2, so the method returns without touching
@@ -447,10 +447,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		protected internal virtual void DoDefaultAction(BetterListViewColumnHeader columnHeader, bool middleButton)
 		{
-			Guard.ThrowIfNull(columnHeader, EmbeddedStrings.LookupString(28498));
+			Guard.RequireNotNull(columnHeader, EmbeddedStrings.LookupString(28498));
 			// The header must belong to this control, because its Index is used against this
 			// control's sort list.
-			Guard.Assert(object.ReferenceEquals(columnHeader.ListView, this), EmbeddedStrings.LookupString(28485));
+			Guard.RequireBoolTrue(object.ReferenceEquals(columnHeader.ListView, this), EmbeddedStrings.LookupString(28485));
 			try
 			{
 				BeginUpdate();
@@ -459,7 +459,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				// A cancelled ColumnClick skips both the sorting and ColumnClicked.
 				if (!betterListViewColumnClickEventArgs.Cancel)
 				{
-					BetterListViewColumnHeaderStyle betterListViewColumnHeaderStyle = columnHeader.GetCurrentStyle(this);
+					BetterListViewColumnHeaderStyle betterListViewColumnHeaderStyle = columnHeader.GetColumnHeaderStyle(this);
 					// Only the Sortable and Unsortable header styles change sorting. Other styles
 					// still raise ColumnClicked.
 					if (betterListViewColumnHeaderStyle == BetterListViewColumnHeaderStyle.Sortable || betterListViewColumnHeaderStyle == BetterListViewColumnHeaderStyle.Unsortable)
@@ -563,10 +563,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.lastLayoutResult = ListViewDefaults.Empty;
 			// Holds a single width of 0, not an empty list.
 			this.columnWidths = new ReadOnlyCollection<int>(new int[1]);
-			this.clientArea = IndexBounds.Empty;
-			this.columnMetrics = IndexBounds.Empty;
-			this.headerArea = IndexBounds.Empty;
-			this.groupArea = IndexBounds.Empty;
+			this.clientArea = VisibleRange.Empty;
+			this.columnMetrics = VisibleRange.Empty;
+			this.headerArea = VisibleRange.Empty;
+			this.groupArea = VisibleRange.Empty;
 			this.lastHitTest = BetterListViewHitTestInfo.Empty;
 			this.lastClickTime = DateTime.MinValue;
 			this.backgroundImageAlignment = ContentAlignment.BottomRight;
@@ -636,8 +636,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.dataSourceName = string.Empty;
 			this.lastKeyTime = DateTime.MinValue;
 			this.defaultTemplateA = InteractionState.Empty;
-			this.defaultTemplateB = SelectionSnapshot.Empty;
-			this.defaultTemplateC = ColumnTemplate.Empty;
+			this.defaultTemplateB = ComponentOwl.BetterThumbnailBrowser.SelectionState.Empty;
+			this.defaultTemplateC = SelectionTarget.Empty;
 			this.hitTestInfo = BetterListViewHitTestInfo.Empty;
 			// The capacity is the number of BetterListViewPostponedCallType names, so there is
 			// room for one postponed call of each kind.

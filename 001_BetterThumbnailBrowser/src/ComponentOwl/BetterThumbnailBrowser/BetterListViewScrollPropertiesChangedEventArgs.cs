@@ -18,7 +18,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get { return this.scrollProperties; }
             // The scroll properties can never be null, even when set through the constructor.
-            set { Assert.ArgumentNotNull(value, "value"); this.scrollProperties = value; }
+            set { Guard.RequireNotNull(value, "value"); this.scrollProperties = value; }
         }
 
 

@@ -207,7 +207,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// <param name="thumbnailSize">Thumbnail size.</param>
     public void SetThumbnailSize(BetterListViewView view, Size thumbnailSize)
     {
-      ArgumentValidator.ValidateSize(thumbnailSize, EmbeddedStrings.LookupString(20641));
+      Guard.RequireNonNegativeSize(thumbnailSize, EmbeddedStrings.LookupString(20641));
 
       Size minimumSize;
       switch (view)
@@ -299,7 +299,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// <param name="thumbnailSpacing">Thumbnail spacing.</param>
     public void SetThumbnailSpacing(BetterListViewView view, Size thumbnailSpacing)
     {
-      ArgumentValidator.ValidateSize(thumbnailSpacing, EmbeddedStrings.LookupString(20563));
+      Guard.RequireNonNegativeSize(thumbnailSpacing, EmbeddedStrings.LookupString(20563));
 
       switch (view)
       {

@@ -176,7 +176,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                         set {
                                 // A pass index must be zero or more. Zero is the first pass, the
                                 // value that Initialize sets.
-                                Duty.Assert(value >= 0, EmbeddedStrings.LookupString(25503));
+                                Guard.RequireBoolTrue(value >= 0, EmbeddedStrings.LookupString(25503));
                                 this.passIndex = value;
                         }
                 }
@@ -192,7 +192,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                                 return maxImageSize;
                         }
                         set {
-                                Duty.AssertNotNull(value, EmbeddedStrings.LookupString(31908));
+                                Guard.RequireNonNegativeSize(value, EmbeddedStrings.LookupString(31908));
                                 this.maxImageSize = value;
                         }
                 }
@@ -207,7 +207,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                                 // The assertion is reached only for null or empty input, so a
                                 // normal path skips it entirely.
                                 if (string.IsNullOrEmpty(value)) {
-                                        Duty.AssertNotNullOrEmpty(value, EmbeddedStrings.LookupString(31908));
+                                        Guard.RequireNonEmpty(value, EmbeddedStrings.LookupString(31908));
                                 }
                                 // A null value is stored as an empty string, so Path never returns
                                 // null, even when the assertion above lets the call continue.

@@ -23,7 +23,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 // Setting a property rather than the field keeps the same checks whether values
                 // come through the constructor or later.
-                global::a.aw(value, EmbeddedStrings.LookupString(31908));
+                Guard.RequireNotNull(value, EmbeddedStrings.LookupString(31908));
                 this.item = value;
             }
         }
@@ -37,7 +37,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 // Pass index is zero-based, so zero is valid; the pass count below must be at
                 // least one.
-                global::a.g(value >= 0, EmbeddedStrings.LookupString(25503));
+                Guard.RequireBoolTrue(value >= 0, EmbeddedStrings.LookupString(25503));
                 this.passIndex = value;
             }
         }
@@ -49,7 +49,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             set
             {
-                global::a.g(value >= 1, EmbeddedStrings.LookupString(20937));
+                Guard.RequireBoolTrue(value >= 1, EmbeddedStrings.LookupString(20937));
                 this.passCount = value;
             }
         }
@@ -63,7 +63,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 // Item order is the zero-based position of the item within its pass's sorted list;
                 // item count is that list's length, at least one.
-                global::a.g(value >= 0, EmbeddedStrings.LookupString(25503));
+                Guard.RequireBoolTrue(value >= 0, EmbeddedStrings.LookupString(25503));
                 this.itemOrder = value;
             }
         }
@@ -75,7 +75,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             set
             {
-                global::a.g(value >= 1, EmbeddedStrings.LookupString(20937));
+                Guard.RequireBoolTrue(value >= 1, EmbeddedStrings.LookupString(20937));
                 this.itemCount = value;
             }
         }

@@ -111,7 +111,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             #region Constructors
             public StoredItem(BetterThumbnailBrowserItem item, ILoadingProviderData data)
             {
-                global::a.aw(item, EmbeddedStrings.LookupString(31992));
+                Guard.RequireNotNull(item, EmbeddedStrings.LookupString(31992));
                 this.item = item;
                 this.data = data;
             }

@@ -28,7 +28,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         public InterpolationMode InterpolationMode
         {
             get { return this.interpolationMode; }
-            set { Assert.ArgumentDeclared(value, InterpolationMode.Invalid, "value", "The interpolation mode is not valid."); this.interpolationMode = value; }
+            set { Guard.RequireNotEqualValues(value, InterpolationMode.Invalid, "value", "The interpolation mode is not valid."); this.interpolationMode = value; }
         }
 
         /// <summary>

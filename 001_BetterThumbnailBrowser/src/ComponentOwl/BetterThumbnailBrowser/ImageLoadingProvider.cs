@@ -41,7 +41,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             public StoredItem(BetterThumbnailBrowserItem item, Image image, Size maximumImageSize, ILoadingProviderData data)
             {
-                Assert.ArgumentNotNull(item, "item");
+                Guard.RequireNotNull(item, "item");
 
                 this._item = item;
                 this._image = image;
@@ -88,8 +88,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// <see cref="BetterThumbnailBrowser"/>; otherwise it is stored until <see cref="LoadItems"/> is called.</param>
         public override void LoadItem(BetterThumbnailBrowserItem item, Size targetImageSize, bool synchronize)
         {
-            Assert.ArgumentNotNull(item, "item");
-            Assert.ArgumentFulfills(targetImageSize.Width > 0 && targetImageSize.Height > 0, "The size must be bigger than zero in width and height.");
+            Guard.RequireNotNull(item, "item");
+            Guard.RequireBoolTrue(targetImageSize.Width > 0 && targetImageSize.Height > 0, "The size must be bigger than zero in width and height.");
 
             Image image;
             Size maximumImageSize;

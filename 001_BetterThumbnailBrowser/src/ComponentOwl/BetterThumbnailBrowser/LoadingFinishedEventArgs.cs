@@ -32,7 +32,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 // Undefined is passed to the check alongside the value, so a real finish reason is
                 // expected here.
-                global::a.r(value, LoadingFinishReason.Undefined, EmbeddedStrings.LookupString(31908), EmbeddedStrings.LookupString(20990));
+                Guard.RequireNotEqualValues(value, LoadingFinishReason.Undefined, EmbeddedStrings.LookupString(31908), EmbeddedStrings.LookupString(20990));
                 this.reason = value;
             }
         }

@@ -55,7 +55,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         #region Constructors
         protected LoadingProvider(BetterThumbnailBrowser thumbnailBrowser)
         {
-            global::a.aw(thumbnailBrowser, EmbeddedStrings.LookupString(20756));
+            Guard.RequireNotNull(thumbnailBrowser, EmbeddedStrings.LookupString(20756));
             this.thumbnailBrowser = thumbnailBrowser;
         }
         #endregion

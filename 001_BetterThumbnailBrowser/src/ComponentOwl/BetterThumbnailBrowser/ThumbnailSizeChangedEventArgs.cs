@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using ComponentOwl.BetterListView;
 namespace ComponentOwl.BetterThumbnailBrowser
 {
     #region Class ThumbnailSizeChangedEventArgs : EventArgs
@@ -35,7 +34,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 // Both sizes go through the same check as the constructor, which assigns through
                 // these setters.
-                global::a.o(value, EmbeddedStrings.LookupString(31908));
+                Guard.RequireNonNegativeSize(value, EmbeddedStrings.LookupString(31908));
                 this.currentSize = value;
             }
         }
@@ -47,7 +46,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             set
             {
-                global::a.o(value, EmbeddedStrings.LookupString(31908));
+                Guard.RequireNonNegativeSize(value, EmbeddedStrings.LookupString(31908));
                 this.newSize = value;
             }
         }

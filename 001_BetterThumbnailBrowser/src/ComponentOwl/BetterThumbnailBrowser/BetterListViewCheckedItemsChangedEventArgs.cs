@@ -1,0 +1,42 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Windows.Forms;
+
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    /// <summary>
+    /// Data for the CheckedItemsChanged event.
+    /// </summary>
+    public class BetterListViewCheckedItemsChangedEventArgs : EventArgs
+    {
+        public BetterListViewCheckedItemsChangedEventArgs(BetterListViewItem item, BetterListViewSubItem subItem, BetterListViewItemCollection items, ReadOnlyCollection<CheckState> checkStatesOld, CheckState checkStateNew, BetterListViewCheckStateChangeMode checkStateChangeMode)
+        {
+            this.Item = item;
+            this.SubItem = subItem;
+            this.Items = items;
+            this.CheckStatesOld = checkStatesOld;
+            this.CheckStateNew = checkStateNew;
+            this.CheckStateChangeMode = checkStateChangeMode;
+        }
+
+        // The item whose check box was clicked.
+        public BetterListViewItem Item { get; private set; }
+
+        // The sub-item whose check box was clicked.
+        public BetterListViewSubItem SubItem { get; private set; }
+
+        // The items whose check state changes.
+        public BetterListViewItemCollection Items { get; private set; }
+
+        // Check states before the change, one for each item.
+        public ReadOnlyCollection<CheckState> CheckStatesOld { get; private set; }
+
+        // The check state every item gets.
+        public CheckState CheckStateNew { get; private set; }
+
+        // What changed the check state.
+        public BetterListViewCheckStateChangeMode CheckStateChangeMode { get; private set; }
+    }
+
+    public delegate void BetterListViewCheckedItemsChangedEventHandler(object sender, BetterListViewCheckedItemsChangedEventArgs e);
+}

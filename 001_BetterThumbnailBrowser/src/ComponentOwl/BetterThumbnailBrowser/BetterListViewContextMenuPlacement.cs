@@ -1,0 +1,13 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    /// <summary>
+    /// Where a context menu opens.
+    /// </summary>
+    public enum BetterListViewContextMenuPlacement
+    {
+        Default,
+        Mouse,
+        TopLeft,
+        Explorer
+    }
+}

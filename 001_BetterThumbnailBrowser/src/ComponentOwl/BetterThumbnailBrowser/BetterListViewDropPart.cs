@@ -1,0 +1,13 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    /// <summary>
+    /// Where, relative to an item, a drop lands.
+    /// </summary>
+    public enum BetterListViewDropPart
+    {
+        On,
+        Before,
+        After,
+        Inside
+    }
+}

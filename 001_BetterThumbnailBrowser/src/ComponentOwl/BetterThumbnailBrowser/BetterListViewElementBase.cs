@@ -1,0 +1,207 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    using System;
+    using System.ComponentModel;
+
+    /// <summary>
+    /// Common part of items, sub-items, groups and column headers: the owning collection and
+    /// index, name and tag, and the view state and layout position the control keeps for it.
+    /// </summary>
+    public abstract class BetterListViewElementBase
+    {
+        private BetterListViewElementCollectionBase ownerCollection;
+        private int index = -1;
+        private string name = string.Empty;
+        private object tag;
+
+        // Where the element is in the control's layout pass (see ApplyViewAction).
+        private ViewState viewState = ViewState.Normal;
+        private int layoutIndex = -1;
+        private int selectionIndex = -1;
+
+        /// <summary>
+        /// The collection that holds this element; null while it is in none.
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public BetterListViewElementCollectionBase OwnerCollection
+        {
+            get { return this.ownerCollection; }
+        }
+
+        /// <summary>
+        /// Index in the owner collection; -1 while in none.
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public int Index
+        {
+            get { return this.index; }
+        }
+
+        /// <summary>
+        /// The control showing this element, or null.
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public virtual BetterListView ListView
+        {
+            get { return (this.ownerCollection != null ? this.ownerCollection.OwnerControl as BetterListView : null); }
+        }
+
+        [DefaultValue("")]
+        public string Name
+        {
+            get { return this.name; }
+            set { this.name = (value ?? string.Empty); }
+        }
+
+        [DefaultValue(null)]
+        [TypeConverter(typeof(StringConverter))]
+        public object Tag
+        {
+            get { return this.tag; }
+            set { this.tag = value; }
+        }
+
+        internal ViewState ViewState
+        {
+            get { return this.viewState; }
+        }
+
+        internal int LayoutIndex
+        {
+            get { return this.layoutIndex; }
+            set { this.layoutIndex = value; }
+        }
+
+        internal int SelectionIndex
+        {
+            get { return this.selectionIndex; }
+            set { this.selectionIndex = value; }
+        }
+
+        /// <summary>
+        /// Included in the current layout (so it can be focused or selected).
+        /// </summary>
+        internal bool IsIncluded
+        {
+            get { return this.viewState != ViewState.Normal && this.viewState != ViewState.Removed; }
+        }
+
+        /// <summary>
+        /// Shown in the visible part of the control.
+        /// </summary>
+        internal bool IsShown
+        {
+            get
+            {
+                switch (this.viewState)
+                {
+                    case ViewState.Shown:
+                    case ViewState.Arranged:
+                    case ViewState.d:
+                    case ViewState.e:
+                    case ViewState.f:
+                    case ViewState.g:
+                        return true;
+                    default:
+                        return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Called by the owning collection when the element is added (or moved) and removed.
+        /// </summary>
+        internal void SetOwner(BetterListViewElementCollectionBase collection, int index)
+        {
+            this.ownerCollection = collection;
+            this.index = index;
+        }
+
+        /// <summary>
+        /// Steps the element through the layout pass: Attach/Exclude/Reset drop it from the
+        /// layout (Normal), Include adds it, Measure measures it, Show marks it visible and due to
+        /// be arranged (d), the layouts then arrange items (e) and groups and headers (f).
+        /// Remeasure-like actions send a measured element back to Included, Hide back to Measured,
+        /// PerformLayout an arranged one back to d.
+        /// </summary>
+        internal void ApplyViewAction(ViewAction action)
+        {
+            switch (action)
+            {
+                case ViewAction.Reset:
+                case ViewAction.Attach:
+                case ViewAction.Exclude:
+                    this.viewState = ViewState.Normal;
+                    break;
+                case ViewAction.Include:
+                    this.viewState = ViewState.Included;
+                    break;
+                case ViewAction.Measure:
+                    this.viewState = ViewState.Measured;
+                    break;
+                case ViewAction.Remeasure:
+                case ViewAction.MeasureElement:
+                case ViewAction.Invalidate:
+                case ViewAction.b:
+                    if (this.viewState == ViewState.Measured || this.IsShown)
+                    {
+                        this.viewState = ViewState.Included;
+                    }
+                    break;
+                case ViewAction.Show:
+                    if (this.viewState == ViewState.Measured)
+                    {
+                        this.viewState = ViewState.d;
+                    }
+                    break;
+                case ViewAction.Hide:
+                    if (this.IsShown)
+                    {
+                        this.viewState = ViewState.Measured;
+                    }
+                    break;
+                case ViewAction.e:
+                    this.viewState = ViewState.e;
+                    break;
+                case ViewAction.f:
+                    this.viewState = ViewState.f;
+                    break;
+                case ViewAction.PerformLayout:
+                    if (this.viewState == ViewState.e || this.viewState == ViewState.f || this.viewState == ViewState.g || this.viewState == ViewState.Arranged)
+                    {
+                        this.viewState = ViewState.d;
+                    }
+                    break;
+                default:
+                    // The view-level actions (Enter, Leave, Request...) do not apply to elements.
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Reports a property change to the control through the owner collection. An element
+        /// without one (the default group) reports to its control directly.
+        /// </summary>
+        internal void OnPropertyChanged(ElementProperty property, object oldValue, EventArgs eventArgs)
+        {
+            if (this.ownerCollection != null)
+            {
+                this.ownerCollection.OnElementPropertyChanged(property, this, oldValue, eventArgs);
+                return;
+            }
+            BetterListView listView = this.ListView;
+            if (listView != null)
+            {
+                listView.OnElementPropertyChanged(null, property, this, oldValue, eventArgs);
+            }
+        }
+
+        internal void OnPropertyChanged(ElementProperty property, object oldValue)
+        {
+            this.OnPropertyChanged(property, oldValue, EventArgs.Empty);
+        }
+    }
+}

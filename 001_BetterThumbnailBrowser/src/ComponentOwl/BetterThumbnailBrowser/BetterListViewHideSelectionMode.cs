@@ -1,0 +1,12 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    /// <summary>
+    /// How the selection looks while the control has no focus.
+    /// </summary>
+    public enum BetterListViewHideSelectionMode
+    {
+        Hide,
+        KeepSelection,
+        AlwaysHighlight
+    }
+}

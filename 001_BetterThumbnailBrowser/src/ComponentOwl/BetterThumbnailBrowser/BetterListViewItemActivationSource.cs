@@ -1,0 +1,12 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    /// <summary>
+    /// What activated an item.
+    /// </summary>
+    public enum BetterListViewItemActivationSource
+    {
+        Mouse,
+        Keyboard,
+        Accessibility
+    }
+}

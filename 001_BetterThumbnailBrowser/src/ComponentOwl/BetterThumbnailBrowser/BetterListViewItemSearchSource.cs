@@ -1,0 +1,11 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    /// <summary>
+    /// What started an item search.
+    /// </summary>
+    public enum BetterListViewItemSearchSource
+    {
+        User,
+        Keyboard
+    }
+}

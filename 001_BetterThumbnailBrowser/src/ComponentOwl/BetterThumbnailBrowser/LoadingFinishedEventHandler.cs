@@ -1,0 +1,5 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+    // Handler of the LoadingFinished event.
+    public delegate void LoadingFinishedEventHandler(object sender, LoadingFinishedEventArgs e);
+}

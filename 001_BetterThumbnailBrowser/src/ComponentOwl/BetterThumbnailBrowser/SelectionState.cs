@@ -1,0 +1,137 @@
+namespace ComponentOwl.BetterThumbnailBrowser
+{
+	using System;
+	using System.Collections.Generic;
+
+	using ComponentOwl.BetterThumbnailBrowser.Collections;
+
+	/// <summary>
+	/// Selected groups and items plus the focused element. A value type: callers change a copy and
+	/// hand it back, and == tells whether anything was replaced.
+	/// </summary>
+	internal struct SelectionState
+	{
+		private static readonly SelectionState empty = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], null);
+
+		private BetterListViewReadOnlyGroupSet selectedGroups;
+		private Dictionary<BetterListViewItem, int> layoutSelectedItems;
+		private Dictionary<BetterListViewItem, BetterListViewItemState> itemStates;
+		private BetterListViewReadOnlyItemSet selectedItems;
+		private BetterListViewElementBase hitTestElement;
+		private object elementCache;
+
+		public SelectionState(IEnumerable<BetterListViewGroup> groups, IEnumerable<BetterListViewItem> items, BetterListViewElementBase hitTestElement)
+			: this()
+		{
+			this.hitTestElement = hitTestElement;
+			this.SetItemSelection(groups, items);
+		}
+
+		public static SelectionState Empty
+		{
+			get { return empty; }
+		}
+
+		public bool IsEmpty
+		{
+			get { return this.layoutSelectedItems == null || (this.layoutSelectedItems.Count == 0 && this.selectedGroups.Count == 0 && this.hitTestElement == null); }
+		}
+
+		public BetterListViewReadOnlyGroupSet SelectedGroups
+		{
+			get { return this.selectedGroups; }
+		}
+
+		public BetterListViewReadOnlyItemSet SelectedItems
+		{
+			get { return this.selectedItems; }
+		}
+
+		// Selected items with their position in the selection order.
+		public Dictionary<BetterListViewItem, int> LayoutSelectedItems
+		{
+			get { return this.layoutSelectedItems; }
+		}
+
+		public Dictionary<BetterListViewItem, BetterListViewItemState> ItemStates
+		{
+			get { return this.itemStates; }
+		}
+
+		// Focused element (item or group); null when nothing has focus.
+		public BetterListViewElementBase HitTestElement
+		{
+			get { return this.hitTestElement; }
+			set { this.hitTestElement = value; }
+		}
+
+		// Cached data derived from the selection; the control clears it when elements change.
+		public object ElementCache
+		{
+			get { return this.elementCache; }
+			set { this.elementCache = value; }
+		}
+
+		public BetterListViewAddressCollection Addresses
+		{
+			get { throw new NotImplementedException(); }
+		}
+
+		public IEnumerable<KeyValuePair<BetterListViewItem, BetterListViewAddress>> FocusedAddresses
+		{
+			get
+			{
+				BetterListViewItem item = this.hitTestElement as BetterListViewItem;
+				if (item != null)
+					yield return new KeyValuePair<BetterListViewItem, BetterListViewAddress>(item, item.Address);
+			}
+		}
+
+		public bool SuspendFocusEvents
+		{
+			get { return false; }
+		}
+
+		// Replaces the selected groups and items; the focused element stays. New collections are made,
+		// so copies taken before still compare unequal.
+		public void SetItemSelection(IEnumerable<BetterListViewGroup> groups, IEnumerable<BetterListViewItem> items)
+		{
+			this.selectedGroups = new BetterListViewReadOnlyGroupSet(groups);
+			this.layoutSelectedItems = new Dictionary<BetterListViewItem, int>();
+			this.itemStates = new Dictionary<BetterListViewItem, BetterListViewItemState>();
+			foreach (BetterListViewItem item in items)
+			{
+				if (this.layoutSelectedItems.ContainsKey(item))
+					continue;
+
+				this.layoutSelectedItems.Add(item, this.layoutSelectedItems.Count);
+				this.itemStates.Add(item, BetterListViewItemState.Selected);
+			}
+
+			this.selectedItems = new BetterListViewReadOnlyItemSet(this.layoutSelectedItems.Keys);
+			this.elementCache = null;
+		}
+
+		public static bool operator ==(SelectionState left, SelectionState right)
+		{
+			return object.ReferenceEquals(left.layoutSelectedItems, right.layoutSelectedItems) &&
+				object.ReferenceEquals(left.selectedGroups, right.selectedGroups) &&
+				object.ReferenceEquals(left.hitTestElement, right.hitTestElement);
+		}
+
+		public static bool operator !=(SelectionState left, SelectionState right)
+		{
+			return !(left == right);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is SelectionState && this == (SelectionState)obj;
+		}
+
+		public override int GetHashCode()
+		{
+			return this.layoutSelectedItems == null ? 0 : this.layoutSelectedItems.GetHashCode();
+		}
+	}
+}

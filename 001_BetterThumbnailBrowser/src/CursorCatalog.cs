@@ -1,0 +1,10 @@
+/// <summary>
+/// Cursors the control shows.
+/// </summary>
+internal enum CursorCatalog
+{
+    Default,
+    Arrow,
+    VSplit,
+    Hand
+}

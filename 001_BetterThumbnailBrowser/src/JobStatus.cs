@@ -1,0 +1,12 @@
+/// <summary>
+/// Status of a background job.
+/// </summary>
+internal enum JobStatus
+{
+    // The job never ran, or runs and has not finished.
+    None,
+    a = None,
+    Completed,
+    Failed,
+    Cancelled
+}

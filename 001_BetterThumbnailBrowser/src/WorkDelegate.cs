@@ -1,0 +1,2 @@
+// Asked by a synchronous background job between units of work; returns true to cancel the job.
+internal delegate bool WorkDelegate();

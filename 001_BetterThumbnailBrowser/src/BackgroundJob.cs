@@ -142,6 +142,9 @@ internal abstract class BackgroundJob
     {
         // Stop throws when CanStart is false.
         if (!this.canStart) throw new JobException(EmbeddedStrings.LookupString(20870));
+        // With no worker running there is nothing to stop, and a run that already ended has
+        // reported its own result.
+        if (!this.IsThreadAlive) return;
         // While isStopping is set, Finish stores the result but raises no Finished event, so a
         // stop reports only the stop result.
         this.isStopping = true;

@@ -10,6 +10,7 @@ namespace ComponentOwl.BetterSplitButton.Samples
     public class BasicSampleControl : SampleControl
     {
         private readonly BetterSplitButton splitButton;
+        private readonly CheckBox checkBoxAlwaysDropDown;
 
         public BasicSampleControl()
         {
@@ -25,6 +26,16 @@ namespace ComponentOwl.BetterSplitButton.Samples
             this.splitButton.ContextMenuStrip = menu;
 
             this.Controls.Add(this.splitButton);
+
+            this.checkBoxAlwaysDropDown = new CheckBox();
+            this.checkBoxAlwaysDropDown.Text = "Always drop down";
+            this.checkBoxAlwaysDropDown.AutoSize = true;
+            this.checkBoxAlwaysDropDown.CheckedChanged += (sender, eventArgs) => this.splitButton.AlwaysDropDown = this.checkBoxAlwaysDropDown.Checked;
+        }
+
+        public override Control OptionsControl
+        {
+            get { return this.checkBoxAlwaysDropDown; }
         }
 
         public override object Component

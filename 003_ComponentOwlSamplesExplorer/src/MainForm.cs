@@ -494,8 +494,8 @@ namespace ComponentOwl.SamplesExplorer {
             this.Invalidate();
             this.Update();
 
-            // Only top-level items are scanned; a default sample placed inside a named group is
-            // never auto selected.
+            // Items holds every sample, those of the named groups too (a group's items join Items
+            // when the group is added), so a default sample is found in whichever group it is.
             foreach ( BetterListViewItem item in this.thumbnailBrowserSamples.Items ) {
                 SampleItem sampleItem = ( SampleItem )item.Tag;
 

@@ -48,7 +48,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// A null ValueMember is stored as an empty member, so the getter never returns
 				// null.
 				secondaryBindingMember = new BindingMemberInfo( value ?? string.Empty );
-				RebindData( dataSource, new BindingMemberInfo( value ), false );
+				// The displayed member stays; values are read through ValueMember when asked for.
+				RebindData( dataSource, dataBindingMemberInfo, false );
 			}
 		}
 

@@ -28,6 +28,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 				// Stopped first so a pending tick cannot expand a group after the drop.
 				StopAutoExpandTimer();
+				AutoScrollStop();
+				// Raised as ItemReordered once the update has ended, as for columns.
+				BetterListViewItemReorderEventArgs reorderedArgs = null;
 
 				try
 				{
@@ -214,6 +217,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								{
 									state = SelectionResult;
 								}
+								else
+								{
+									reorderedArgs = new BetterListViewItemReorderEventArgs(drgevent.Data, drgevent.KeyState, drgevent.X, drgevent.Y, drgevent.AllowedEffect,
+										drgevent.Effect, new ComponentOwl.BetterThumbnailBrowser.Collections.ReadOnlyDictionary<BetterListViewAddress, BetterListViewAddress>(addressMap), items, dropAddress, startAddress);
+								}
 
 							} // if check passed
 
@@ -256,6 +264,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					EndUpdate();
 				}
 
+				if (reorderedArgs != null)
+				{
+					OnItemReordered(reorderedArgs);
+				}
+
 				// This runs after EndUpdate, even when dropInfo is empty. The early return above
 				// means the DragDrop event is never raised in design mode or when ReadOnly.
 				base.OnDragDrop(drgevent);
@@ -282,6 +295,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			try
 			{
 				StopAutoExpandTimer();
+				AutoScrollStop();
 				// GetDefaultDropDisplay ignores per-item overrides. The mark is cleared only when
 				// the control-wide display is InsertionMark.
 				if (GetDefaultDropDisplay() == BetterListViewDragDropDisplay.InsertionMark)

@@ -455,12 +455,21 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		protected override void OnPaint(PaintEventArgs eventArgs) {
 			// When either check holds, every item is queued for remeasure and the method returns
 			// without calling base.OnPaint. Painting is left to the RefreshView call.
+			if ((DragImageFactory.IsMono() || ImageHelper.RequiresRemeasure()) && SelectionState.State == BetterListViewState.LabelEdit) {
+				// The remeasure would lay out again, which closes an open label editor: redraw only.
+				Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
+				RefreshView();
+				DrawingRedrawCopy(eventArgs.Graphics);
+				return;
+			}
 			if (DragImageFactory.IsMono() || ImageHelper.RequiresRemeasure()) {
 				foreach (BetterListViewItem item in this) {
 					((IBetterListViewStateElement)item).OnStateChanged(ViewAction.MeasureElement);
 				}
 				Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
+				// the frame RefreshView drew also goes to this paint's surface (DrawToBitmap)
+				DrawingRedrawCopy(eventArgs.Graphics);
 				return;
 			}
 			base.OnPaint(eventArgs);
@@ -539,8 +548,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			state = GroupExpandButtonVisual.None;
 
 			BetterListViewGroupExpandButtonState expandButtonState = print.ExpandButtonState;
-			// Only collapsed states have Active variants, chosen when the group is in
-			// SelectionResult.ExpandedState. An unknown state throws ApplicationException.
+			// Only collapsed states have Active variants, chosen when the group holds selected
+			// items (SelectionResult.SelectedGroups). An unknown state throws ApplicationException.
 			switch (expandButtonState) {
 				case BetterListViewGroupExpandButtonState.CollapsedNormal:
 					state = isExpandButton ? GroupExpandButtonVisual.CollapsedActive : GroupExpandButtonVisual.Collapsed;

@@ -306,7 +306,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					TextAlignmentHorizontal textAlignment = eventArgs.SubItem.AlignHorizontal == TextAlignmentHorizontal.Default ? LayoutItemsCurrent.DefaultTextAlignmentHorizontal : eventArgs.SubItem.AlignHorizontal;
 					if (textAlignment == TextAlignmentHorizontal.Center)
 					{
-						alignment = ContentAlignment.MiddleLeft;
+						alignment = ContentAlignment.MiddleCenter;
 					}
 					else if (textAlignment == TextAlignmentHorizontal.Right)
 					{

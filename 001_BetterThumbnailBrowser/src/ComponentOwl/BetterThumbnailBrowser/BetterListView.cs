@@ -584,6 +584,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.groupHeaderColor = Color.Empty;
 			this.groupHeaderBackColor = Color.Empty;
 			this.allowLabelEdit = true;
+			this.labelEditActivation = BetterListViewLabelEditActivation.Default;
 			this.gridLines = BetterListViewGridLines.Vertical;
 			this.scrollBarMode = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
 			this.horizontalScrollHeight = SystemInformation.HorizontalScrollBarHeight;

@@ -359,6 +359,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 
 		/// <summary>
+		/// Copies the last frame drawn by DrawingRedraw onto the graphics: on Mono the control
+		/// paints through RefreshView, and a paint into another surface (DrawToBitmap) takes it from here.
+		/// </summary>
+		internal void DrawingRedrawCopy(Graphics graphics)
+		{
+			if (this.backBuffer != null)
+			{
+				graphics.DrawImageUnscaled(this.backBuffer, 0, 0);
+			}
+		}
+
+		/// <summary>
 		/// Draws the whole control on the given graphics.
 		/// </summary>
 		protected virtual void DrawingRedrawCore(Graphics graphics)

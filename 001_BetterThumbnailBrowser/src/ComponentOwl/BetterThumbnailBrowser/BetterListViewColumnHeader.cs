@@ -352,18 +352,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private object ImageSource
         {
-            get
-            {
-                if (this.image != null)
-                {
-                    return this.image;
-                }
-                if (this.imageIndex != -1)
-                {
-                    return this.imageIndex;
-                }
-                return (this.imageKey.Length != 0 ? this.imageKey : null);
-            }
+            get { return GetImageSource(this.image, this.imageIndex, this.imageKey); }
         }
 
         /// <summary>
@@ -394,18 +383,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
             this.width = width;
             EventArgs eventArgs = (raiseEvent ? new BetterListViewColumnWidthChangedEventArgs(this, source) : EventArgs.Empty);
             this.OnPropertyChanged(ElementProperty.ItemLayout, oldValue, eventArgs);
-        }
-
-        /// <summary>
-        /// Redraws the column header.
-        /// </summary>
-        internal void Invalidate()
-        {
-            BetterListView listView = this.ListView;
-            if (listView != null)
-            {
-                listView.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
-            }
         }
 
         /// <summary>

@@ -357,18 +357,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private object ImageSource
         {
-            get
-            {
-                if (this.image != null)
-                {
-                    return this.image;
-                }
-                if (this.imageIndex != -1)
-                {
-                    return this.imageIndex;
-                }
-                return (this.imageKey.Length != 0 ? this.imageKey : null);
-            }
+            get { return GetImageSource(this.image, this.imageIndex, this.imageKey); }
         }
 
         /// <summary>
@@ -418,18 +407,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
             }
             return result.AsReadOnly();
-        }
-
-        /// <summary>
-        /// Redraws the group.
-        /// </summary>
-        internal void Invalidate()
-        {
-            BetterListView listView = this.ListView;
-            if (listView != null)
-            {
-                listView.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
-            }
         }
 
         /// <summary>

@@ -325,7 +325,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
         [TypeConverter(typeof(StringConverter))]
         public object Value
         {
-            get { return this.value; }
+            get
+            {
+                // An item of a bound list without a value of its own reads it through ValueMember
+                // (without one, the value is the bound object itself).
+                BetterListView listView = this.ListView;
+                return (this.value == null && listView != null && listView.DataSource != null) ? listView.GetDataValue(this.Index, 0) : this.value;
+            }
             set { this.value = value; }
         }
 
@@ -704,18 +710,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
         }
 
         /// <summary>
-        /// Redraws the item.
-        /// </summary>
-        internal void Invalidate()
-        {
-            BetterListView listView = this.ListView;
-            if (listView != null)
-            {
-                listView.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
-            }
-        }
-
-        /// <summary>
         /// Gives a newly added item (or one entering a new view) empty layout data.
         /// </summary>
         internal void LayoutInitialize()
@@ -760,9 +754,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             get { return this.ViewState; }
         }
 
+        // Laid out in the display list (scrolled into view or not); EnsureVisible scrolls to such items.
         bool IBetterListViewStateElement.IsDisplayed
         {
-            get { return this.IsShown; }
+            get { return this.IsIncluded; }
         }
 
         bool IBetterListViewStateElement.IsVisible

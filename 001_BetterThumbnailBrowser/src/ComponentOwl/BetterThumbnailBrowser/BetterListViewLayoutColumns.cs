@@ -12,6 +12,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 	{
 		// Space around the header text.
 		private const int TextPadding = 4;
+		// Half the width of the strip at a header's right edge that resizes the column.
+		private const int BorderWidth = 4;
+
+		// Height of the header row found by b(); 0 when the headers are not shown.
+		private int headerHeight;
 
 		internal BetterListViewLayoutColumns(BetterListView listView)
 			: base(listView)
@@ -45,7 +50,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		internal void MeasureElements(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, int first, int last)
 		{
-			throw new NotImplementedException();
+			int x = (first > 0) ? ((IBetterListViewLayoutElementDisplayable)columnHeaders[first - 1]).LayoutBounds.BoundsOuter.Right : 0;
+			for (int index = first; index <= last; index++)
+			{
+				BetterListViewElementBoundsBase bounds = ((IBetterListViewLayoutElementDisplayable)columnHeaders[index]).LayoutBounds;
+				Rectangle outer = bounds.BoundsOuter;
+				bounds.Offset(new Point(x - outer.X, -outer.Y));
+				x += outer.Width;
+			}
 		}
 
 		/// <summary>
@@ -72,7 +84,21 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		internal ColumnLayoutResult b(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, Graphics graphics, BetterListViewSortList sortList, ImageList imageList, bool allColumnHeadersVisible)
 		{
-			throw new NotImplementedException();
+			if (graphics == null)
+			{
+				return new ColumnLayoutResult(true);
+			}
+			// The flag is set when every header has the None style (HeaderStyle None): the row is not shown.
+			if (allColumnHeadersVisible)
+			{
+				this.headerHeight = 0;
+			}
+			else
+			{
+				int textHeight = (this.AutoSizeText && this.MinimumTextHeight > 0) ? this.MinimumTextHeight : global::dm.a(graphics, this.ListView.FontColumns, 1);
+				this.headerHeight = Math.Max(textHeight, this.ImageSize.MaximumSize.Height) + 2 * TextPadding;
+			}
+			return new ColumnLayoutResult(false);
 		}
 
 		/// <summary>
@@ -80,7 +106,43 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		internal void c(BetterListViewColumnHeader columnHeader, Graphics graphics, ImageList imageList, BetterListViewSortList sortList, ColumnLayoutResult columnLayoutResult)
 		{
-			throw new NotImplementedException();
+			BetterListViewColumnHeaderBounds bounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnHeader).LayoutBounds;
+			// Placed after the header before it; MeasureElements places them all again.
+			int layoutIndex = ((IBetterListViewLayoutElementDisplayable)columnHeader).LayoutIndex;
+			ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders = this.ListView.ColumnHeaders;
+			int x = (layoutIndex > 0 && layoutIndex <= columnHeaders.Count) ? ((IBetterListViewLayoutElementDisplayable)columnHeaders[layoutIndex - 1]).LayoutBounds.BoundsOuter.Right : 0;
+			Rectangle outer = new Rectangle(x, 0, columnHeader.Visible ? columnHeader.Width : 0, this.headerHeight);
+			bounds.Reset();
+			bounds.BoundsSpacing = outer;
+			bounds.BoundsOuter = outer;
+			bounds.BoundsOuterExtended = outer;
+			Rectangle inner = new Rectangle(outer.Left + TextPadding, outer.Top, Math.Max(0, outer.Width - 2 * TextPadding), outer.Height);
+			bounds.BoundsInner = inner;
+			bounds.BoundsBorder = new Rectangle(outer.Right - BorderWidth, outer.Top, 2 * BorderWidth, outer.Height);
+			int left = inner.Left;
+			int right = inner.Right;
+			if (sortList != null && sortList.Contains(columnHeader.Index))
+			{
+				int glyphWidth = SystemInformation.VerticalScrollBarWidth / 2;
+				Rectangle glyph = new Rectangle(Math.Max(left, right - glyphWidth), outer.Top + (outer.Height - glyphWidth / 2) / 2, glyphWidth, glyphWidth / 2);
+				bounds.BoundsSortGlyph = glyph;
+				right = Math.Max(left, glyph.Left - TextPadding);
+			}
+			Size frame = this.ImageSize.MaximumSize;
+			if (frame.Width > 0 && frame.Height > 0)
+			{
+				Rectangle imageFrame = new Rectangle(left, outer.Top + (outer.Height - frame.Height) / 2, frame.Width, frame.Height);
+				bounds.BoundsImageFrame = imageFrame;
+				Image image = ImageHelper.GetElementImage(columnHeader, imageList);
+				bounds.BoundsImage = (image != null) ? BetterListViewImageSize.GetLocation(imageFrame, image.Size, columnHeader.AlignHorizontalImage, columnHeader.AlignVerticalImage) : Rectangle.Empty;
+				left = imageFrame.Right + TextPadding;
+			}
+			Rectangle text = new Rectangle(left, inner.Top, Math.Max(0, right - left), inner.Height);
+			bounds.BoundsText = text;
+			if (graphics != null && !string.IsNullOrEmpty(columnHeader.Text))
+			{
+				bounds.IsTextShrunk = TextRenderer.MeasureText(graphics, columnHeader.Text, columnHeader.Font, Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine).Width > text.Width;
+			}
 		}
 
 		/// <summary>
@@ -88,7 +150,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		internal GroupLayout o(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, int first, int last, int width)
 		{
-			throw new NotImplementedException();
+			if (last < first)
+			{
+				return GroupLayout.Empty;
+			}
+			int left = ((IBetterListViewLayoutElementDisplayable)columnHeaders[first]).LayoutBounds.BoundsOuter.Left;
+			int right = ((IBetterListViewLayoutElementDisplayable)columnHeaders[last]).LayoutBounds.BoundsOuter.Right;
+			return new GroupLayout(last - first + 1, right - left, this.headerHeight, this.MaximumTextLines);
 		}
 	}
 }

@@ -326,18 +326,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         internal object ImageSource
         {
-            get
-            {
-                if (this.image != null)
-                {
-                    return this.image;
-                }
-                if (this.imageIndex != -1)
-                {
-                    return this.imageIndex;
-                }
-                return (this.imageKey.Length != 0 ? this.imageKey : null);
-            }
+            get { return GetImageSource(this.image, this.imageIndex, this.imageKey); }
         }
 
         /// <summary>

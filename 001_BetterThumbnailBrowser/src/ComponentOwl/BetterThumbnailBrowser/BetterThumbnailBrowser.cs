@@ -477,6 +477,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
       if (this.orchestrationContext.IsThreadAlive)
       {
+        // The restarted job reads the request again, so it gets the current items with the
+        // visible ones (after a scroll, say) first; items already loaded are past their passes.
+        lock (this.loadingContext)
+        {
+          this.loadingContext.Items = this.GetLoadableItems().AsReadOnly();
+        }
         this.orchestrationContext.RequestCancel();
         return;
       }
@@ -528,14 +534,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
     /// <summary>
     /// Resets every item to pass 0 under its own SyncRoot, because the loader thread reads
-    /// PassIndex. Null entries, which the typed foreach produces for items that are not
-    /// BetterThumbnailBrowserItem, are skipped. Items and ItemSize are published to the shared
+    /// PassIndex. Items that are not BetterThumbnailBrowserItem are left out by
+    /// GetLoadableItems. Items and ItemSize are published to the shared
     /// request under the loadingContext lock before the job starts.
     /// </summary>
     void StartLoadingInternal()
     {
       List<BetterThumbnailBrowserItem> loadableItems = new List<BetterThumbnailBrowserItem>();
-      foreach (BetterThumbnailBrowserItem item in this.Items)
+      foreach (BetterThumbnailBrowserItem item in this.GetLoadableItems())
       {
         if (item == null)
           continue;
@@ -557,6 +563,33 @@ namespace ComponentOwl.BetterThumbnailBrowser
         }
         this.orchestrationContext.RunAsync(this.loadingContext);
       }
+    }
+
+    /// <summary>
+    /// The browser's thumbnail items in loading order: the visible ones first, so what the user
+    /// sees gets its thumbnail before the rest, then the others in index order.
+    /// </summary>
+    List<BetterThumbnailBrowserItem> GetLoadableItems()
+    {
+      List<BetterThumbnailBrowserItem> items = new List<BetterThumbnailBrowserItem>(this.Items.Count);
+      HashSet<BetterListViewItem> visibleItems = new HashSet<BetterListViewItem>(this.VisibleItems);
+      foreach (BetterListViewItem visibleItem in this.VisibleItems)
+      {
+        BetterThumbnailBrowserItem item = visibleItem as BetterThumbnailBrowserItem;
+        if (item != null)
+        {
+          items.Add(item);
+        }
+      }
+      foreach (BetterListViewItem listItem in this.Items)
+      {
+        BetterThumbnailBrowserItem item = listItem as BetterThumbnailBrowserItem;
+        if (item != null && !visibleItems.Contains(item))
+        {
+          items.Add(item);
+        }
+      }
+      return items;
     }
 
     /// <summary>

@@ -65,8 +65,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
                 else
                 {
-                    // The stored list is applied as a batch while still locked.
+                    // The stored list is applied as a batch while still locked, then emptied so
+                    // the next flush hands over only newer results.
                     this.LoadItemsSync(this.storedItems);
+                    this.storedItems.Clear();
                 }
             }
         }

@@ -24,7 +24,26 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		internal int MeasureSubItem(Graphics graphics, BetterListViewItem item, ImageList imageList, int columnIndex, bool showExpandButtonSpace, bool checkBoxesVisible, int maximumWidth)
 		{
-			throw new NotImplementedException();
+			BetterListViewSubItem subItem = item.SubItems[columnIndex];
+			int width = this.ElementInnerPadding.Horizontal + this.TextPadding.Horizontal;
+			if (columnIndex == 0)
+			{
+				if (showExpandButtonSpace)
+				{
+					width += ExpandButtonSpace;
+				}
+				if (checkBoxesVisible && item.CheckBoxAppearance != BetterListViewCheckBoxAppearance.Hide)
+				{
+					width += CheckBoxSpace;
+				}
+			}
+			Size frame = this.GetImageSize(columnIndex).MaximumSize;
+			if (frame.Width > 0 && frame.Height > 0)
+			{
+				width += frame.Width + this.ImagePadding.Horizontal;
+			}
+			width += TextRenderer.MeasureText(graphics, subItem.Text, subItem.Font, Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine).Width;
+			return Math.Min(width, maximumWidth);
 		}
 	}
 }

@@ -1,3 +1,5 @@
+using System.Drawing;
+
 namespace ComponentOwl.BetterThumbnailBrowser
 {
 	/// <summary>
@@ -18,6 +20,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		public override bool DirectionVertical
 		{
 			get { return true; }
+		}
+
+		// Rows touch each other.
+		public override Size DefaultElementOuterPadding
+		{
+			get { return Size.Empty; }
 		}
 	}
 }

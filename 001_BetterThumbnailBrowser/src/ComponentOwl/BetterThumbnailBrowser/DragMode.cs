@@ -8,6 +8,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         External,
         Internal,
         InternalItems,
-        Reorder
+        // Items of this same control dragged for reordering: the drop code tests InternalItems.
+        Reorder = InternalItems
     }
 }

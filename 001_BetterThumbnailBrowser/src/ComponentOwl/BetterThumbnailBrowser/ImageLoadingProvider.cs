@@ -135,7 +135,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 if (this.ThumbnailBrowser.InvokeRequired)
                     this.ThumbnailBrowser.BeginInvoke(new LoadItemsDelegate(this.LoadItems));
                 else
+                {
                     this.LoadItemsSync(this.loadedItems);
+                    // Applied results are dropped, so the next flush hands over only newer ones.
+                    this.loadedItems.Clear();
+                }
             }
         }       
 

@@ -19,7 +19,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			LabelEditInfo = LabelEditContext.aau,
 			DragDropData = DragInfo.Empty,
 			SelectionData = ColumnHeadersState.Empty,
-			MouseDownAt = MouseDownInfo.Empty,
 			MouseDragAt = MouseDragInfo.Empty,
 			MouseUpAt = MouseUpInfo.Empty,
 			ClickedLastAt = ClickInfo.Empty,
@@ -55,7 +54,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		public Point MovedTo { get; set; }
 
-		public MouseDownInfo MouseDownAt { get; set; }
+		// The check box pressed (by the mouse or by Space) with the items it checks: the item state
+		// reads its sub-item in both ItemBeforeCheck states, so it is the check data itself.
+		public ItemCheckData MouseDownAt
+		{
+			get { return this.CheckData; }
+		}
 
 		public MouseDragInfo MouseDragAt { get; set; }
 
@@ -81,7 +85,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				object.ReferenceEquals(left.SelectionData, right.SelectionData) &&
 				left.WasUnfocused == right.WasUnfocused &&
 				left.MovedTo == right.MovedTo &&
-				object.ReferenceEquals(left.MouseDownAt, right.MouseDownAt) &&
 				object.ReferenceEquals(left.MouseDragAt, right.MouseDragAt) &&
 				object.ReferenceEquals(left.MouseUpAt, right.MouseUpAt) &&
 				object.ReferenceEquals(left.ClickedLastAt, right.ClickedLastAt) &&

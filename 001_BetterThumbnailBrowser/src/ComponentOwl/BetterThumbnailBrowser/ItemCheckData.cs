@@ -18,6 +18,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			get { return empty; }
 		}
 
+		public bool IsEmpty
+		{
+			get { return object.ReferenceEquals(this, empty); }
+		}
+
 		public BetterListViewSubItem SubItem { get; private set; }
 
 		public BetterListViewReadOnlyItemSet Items { get; private set; }

@@ -19,5 +19,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			get { return false; }
 		}
+
+		public override TextAlignmentHorizontal DefaultTextAlignmentHorizontal
+		{
+			get { return TextAlignmentHorizontal.Center; }
+		}
+
+		internal override bool ImageAboveText
+		{
+			get { return true; }
+		}
 	}
 }

@@ -1,6 +1,5 @@
 namespace ComponentOwl.BetterThumbnailBrowser
 {
-	using System;
 	using System.Collections.Generic;
 
 	using ComponentOwl.BetterThumbnailBrowser.Collections;
@@ -72,9 +71,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			set { this.elementCache = value; }
 		}
 
+		// Addresses of the selected items as they were when the selection was made, in selection order.
 		public BetterListViewAddressCollection Addresses
 		{
-			get { throw new NotImplementedException(); }
+			get
+			{
+				BetterListViewAddressCollection addresses = new BetterListViewAddressCollection();
+				if (this.selectedItems == null)
+					return addresses;
+
+				foreach (KeyValuePair<BetterListViewItem, BetterListViewAddress> pair in this.selectedItems)
+					addresses.Add(pair.Value);
+
+				return addresses;
+			}
 		}
 
 		public IEnumerable<KeyValuePair<BetterListViewItem, BetterListViewAddress>> FocusedAddresses
@@ -87,6 +97,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 		}
 
+		// Only shown in the debug text: focus changes always raise FocusedItemChanged (only the
+		// selection events can be suppressed, by the control's own counter).
 		public bool SuspendFocusEvents
 		{
 			get { return false; }

@@ -8,6 +8,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		internal TileLayoutItems(BetterListView listView)
 			: base(listView)
 		{
+			// The default TileSize of the control.
+			this.ItemWidth = 216;
+			this.ItemHeight = 48;
 		}
 
 		public override bool OrientationVertical

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+using ComponentOwl.BetterThumbnailBrowser;
+using Xunit;
+
+namespace ComponentOwl.Tests.BetterListView
+{
+    public class DataBindingTests
+    {
+        public sealed class Fruit
+        {
+            public Fruit(int id, string name)
+            {
+                this.Id = id;
+                this.Name = name;
+            }
+
+            public int Id { get; set; }
+
+            public string Name { get; set; }
+        }
+
+        private static string[] GetTexts(ComponentOwl.BetterThumbnailBrowser.BetterListView listView)
+        {
+            List<string> texts = new List<string>();
+            foreach (BetterListViewItem item in listView.Items)
+            {
+                texts.Add(item.Text);
+            }
+
+            return texts.ToArray();
+        }
+
+        [Fact]
+        public void ABoundListFillsItemsAndSelectedValueFollowsTheSelection()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                List<Fruit> fruits = new List<Fruit> { new Fruit(7, "Apple"), new Fruit(8, "Pear"), new Fruit(9, "Plum") };
+                int sourceChanges = 0;
+                listView.DataSourceChanged += (s, e) => sourceChanges++;
+                using (UiThread.Show(listView))
+                {
+                    listView.DisplayMember = "Name";
+                    listView.ValueMember = "Id";
+                    listView.DataSource = fruits;
+
+                    Assert.Equal(new[] { "Apple", "Pear", "Plum" }, GetTexts(listView));
+                    Assert.Equal(1, sourceChanges);
+
+                    listView.SelectedItems.Set(new[] { listView.Items[2] });
+                    Assert.Equal(9, listView.SelectedValue);
+
+                    listView.SelectedItems.Set(new[] { listView.Items[1] });
+                    Assert.Equal(8, listView.SelectedValue);
+                }
+            });
+        }
+
+        [Fact]
+        public void ABindingListKeepsTheItemsInStepWithItsChanges()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                BindingList<Fruit> fruits = new BindingList<Fruit> { new Fruit(1, "Apple"), new Fruit(2, "Pear") };
+                using (UiThread.Show(listView))
+                {
+                    listView.DisplayMember = "Name";
+                    listView.DataSource = fruits;
+
+                    fruits.Add(new Fruit(3, "Plum"));
+                    fruits[0].Name = "Quince";
+                    fruits.ResetItem(0);
+                    fruits.RemoveAt(1);
+
+                    Assert.Equal(new[] { "Quince", "Plum" }, GetTexts(listView));
+                    // without a ValueMember the value is the bound object itself
+                    listView.SelectedItems.Set(new[] { listView.Items[1] });
+                    Assert.Same(fruits[1], listView.SelectedValue);
+                }
+            });
+        }
+
+        [Fact]
+        public void DataSourceRejectsAnObjectThatIsNoList()
+        {
+            ComponentOwl.BetterThumbnailBrowser.BetterListView listView = null;
+            UiThread.Run(() => listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView());
+
+            Assert.ThrowsAny<System.ArgumentException>(() => UiThread.Run(() => listView.DataSource = new object()));
+        }
+    }
+}

@@ -1,0 +1,401 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using ComponentOwl.BetterThumbnailBrowser;
+using Xunit;
+
+namespace ComponentOwl.Tests.BetterListView
+{
+    public class InteractionTests
+    {
+        // Sends mouse and key events the way WinForms would deliver them
+        private sealed class TestListView : ComponentOwl.BetterThumbnailBrowser.BetterListView
+        {
+            public void Press(Point point)
+            {
+                this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+            }
+
+            public void Move(Point point)
+            {
+                this.OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, point.X, point.Y, 0));
+            }
+
+            public void Release(Point point)
+            {
+                this.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+            }
+
+            public void ClickAt(Point point)
+            {
+                this.Press(point);
+                this.Release(point);
+            }
+
+            // Navigation keys arrive through ProcessCmdKey, the rest through OnKeyDown
+            public void Key(Keys keyData)
+            {
+                Message message = Message.Create(this.Handle, 0x0100, (IntPtr)(int)(keyData & Keys.KeyCode), IntPtr.Zero);
+                if (!this.ProcessCmdKey(ref message, keyData))
+                {
+                    this.OnKeyDown(new KeyEventArgs(keyData));
+                    this.OnKeyUp(new KeyEventArgs(keyData));
+                }
+            }
+        }
+
+        // Holds a modifier key down as far as Control.ModifierKeys is concerned (Mono keeps the
+        // key state in its X11 keyboard driver)
+        private sealed class HeldKey : IDisposable
+        {
+            private readonly byte[] table;
+            private readonly int index;
+
+            public HeldKey(Keys key)
+            {
+                Assembly forms = typeof(Control).Assembly;
+                object driver = forms.GetType("System.Windows.Forms.XplatUI").GetField("driver", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                FieldInfo keyboardField = driver.GetType().GetField("Keyboard", BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic);
+                object keyboard = keyboardField.GetValue(keyboardField.IsStatic ? null : driver);
+                this.table = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+                this.index = key == Keys.Shift ? 0x10 : 0x11;
+                this.table[this.index] |= 0x80;
+            }
+
+            public void Dispose()
+            {
+                this.table[this.index] = 0;
+            }
+        }
+
+        private static TestListView CreateList(int count)
+        {
+            TestListView listView = new TestListView();
+            listView.Dock = DockStyle.Fill;
+            listView.View = BetterListViewView.Details;
+            listView.Columns.Add(new BetterListViewColumnHeader("Name", 120));
+            listView.Columns.Add(new BetterListViewColumnHeader("Size", 80));
+            for (int i = 0; i < count; i++)
+            {
+                listView.Items.Add(new BetterListViewItem(new string[] { "Item " + i, (i * 10).ToString() }));
+            }
+
+            return listView;
+        }
+
+        private static Point Centre(Rectangle bounds)
+        {
+            return new Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2);
+        }
+
+        // Centre of the item's text in the first column
+        private static Point ItemPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
+        {
+            return Centre(listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText);
+        }
+
+        private static Point HeaderPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
+        {
+            return Centre(listView.GetColumnHeaderBounds(listView.Columns[index]).BoundsOuter);
+        }
+
+        [Fact]
+        public void ClickSelectsOneItemAndRaisesSelectedItemsChangedOnce()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(5);
+                using (UiThread.Show(listView))
+                {
+                    listView.SelectedItems.Set(new[] { listView.Items[0] });
+                    int raised = 0;
+                    listView.SelectedItemsChanged += (sender, e) => raised++;
+
+                    listView.ClickAt(ItemPoint(listView, 2));
+
+                    Assert.Equal(new[] { listView.Items[2] }, listView.SelectedItems);
+                    Assert.Same(listView.Items[2], listView.FocusedItem);
+                    Assert.Equal(1, raised);
+                }
+            });
+        }
+
+        [Fact]
+        public void ShiftClickSelectsTheRange()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(6);
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(ItemPoint(listView, 1));
+                    using (new HeldKey(Keys.Shift))
+                    {
+                        listView.ClickAt(ItemPoint(listView, 4));
+                    }
+
+                    Assert.Equal(new[] { 1, 2, 3, 4 }, Indices(listView.SelectedItems));
+                }
+            });
+        }
+
+        [Fact]
+        public void DownArrowMovesFocusAndSelection()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(4);
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(ItemPoint(listView, 1));
+
+                    listView.Key(Keys.Down);
+
+                    Assert.Same(listView.Items[2], listView.FocusedItem);
+                    Assert.Equal(new[] { 2 }, Indices(listView.SelectedItems));
+                }
+            });
+        }
+
+        [Fact]
+        public void CtrlAWithoutMultiSelectKeepsOneItemSelected()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(4);
+                listView.MultiSelect = false;
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(ItemPoint(listView, 1));
+
+                    listView.Key(Keys.Control | Keys.A);
+
+                    Assert.Equal(new[] { 1 }, Indices(listView.SelectedItems));
+                }
+            });
+        }
+
+        [Fact]
+        public void CheckBoxClickChecksTheItemAndRaisesItemChecked()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
+                using (UiThread.Show(listView))
+                {
+                    List<BetterListViewItem> checkedItems = new List<BetterListViewItem>();
+                    listView.ItemChecked += (sender, e) => checkedItems.Add(e.Item);
+
+                    listView.ClickAt(Centre(listView.GetItemBounds(listView.Items[1]).SubItemBounds[0].BoundsCheckBox));
+
+                    Assert.Equal(CheckState.Checked, listView.Items[1].CheckState);
+                    Assert.Equal(new[] { listView.Items[1] }, checkedItems);
+                }
+            });
+        }
+
+        [Fact]
+        public void GroupHeaderClickCollapsesTheGroupAndHidesItsItems()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(0);
+                BetterListViewGroup first = new BetterListViewGroup("First");
+                BetterListViewGroup second = new BetterListViewGroup("Second");
+                listView.Groups.Add(first);
+                listView.Groups.Add(second);
+                listView.Items.Add(new BetterListViewItem("a", first));
+                listView.Items.Add(new BetterListViewItem("b", first));
+                listView.Items.Add(new BetterListViewItem("c", second));
+                listView.ShowGroups = true;
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(Centre(listView.GetGroupBounds(first).BoundsExpandButton));
+
+                    Assert.False(first.IsExpanded);
+                    Assert.Equal(new[] { listView.Items[2] }, listView.VisibleItems);
+                }
+            });
+        }
+
+        [Fact]
+        public void DraggingAColumnDividerChangesItsWidth()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                using (UiThread.Show(listView))
+                {
+                    Rectangle border = listView.GetColumnHeaderBounds(listView.Columns[0]).BoundsBorder;
+                    Point start = Centre(border);
+                    Point end = new Point(start.X + 40, start.Y);
+
+                    listView.Press(start);
+                    listView.Move(end);
+                    listView.Release(end);
+
+                    Assert.Equal(160, listView.Columns[0].Width);
+                }
+            });
+        }
+
+        [Fact]
+        public void HeaderClickSortsByTheColumnAndASecondClickReverses()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(0);
+                listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
+                foreach (string size in new[] { "b", "c", "a" })
+                {
+                    listView.Items.Add(new BetterListViewItem(new string[] { "x" + size, size }));
+                }
+
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(HeaderPoint(listView, 1));
+                    Assert.Equal(new[] { "a", "b", "c" }, Texts(listView, 1));
+
+                    listView.ClickAt(HeaderPoint(listView, 1));
+                    Assert.Equal(new[] { "c", "b", "a" }, Texts(listView, 1));
+                }
+            });
+        }
+
+        [Fact]
+        public void HitTestAtASubItemCentreNamesThatSubItem()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                using (UiThread.Show(listView))
+                {
+                    BetterListViewSubItem subItem = listView.Items[1].SubItems[1];
+                    Point point = Centre(listView.GetSubItemBounds(subItem).BoundsCell);
+
+                    BetterListViewHitTestInfo info = listView.HitTest(point);
+
+                    Assert.Same(subItem, info.SubItem);
+                    Assert.Same(listView.Items[1], info.ItemDisplay);
+                    Assert.Equal(BetterListViewHitTestLocations.SubItem, info.Locations & BetterListViewHitTestLocations.SubItem);
+                }
+            });
+        }
+
+        [Fact]
+        public void CtrlClickOnASelectedItemUnselectsOnlyThatItem()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(4);
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(ItemPoint(listView, 0));
+                    using (new HeldKey(Keys.Shift))
+                    {
+                        listView.ClickAt(ItemPoint(listView, 2));
+                    }
+
+                    using (new HeldKey(Keys.Control))
+                    {
+                        listView.ClickAt(ItemPoint(listView, 1));
+                    }
+
+                    Assert.Equal(new[] { 0, 2 }, Indices(listView.SelectedItems));
+                }
+            });
+        }
+
+        [Fact]
+        public void ClickOnEmptySpaceClearsTheSelection()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(2);
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(ItemPoint(listView, 1));
+                    Rectangle last = listView.GetItemBounds(listView.Items[1]).BoundsOuterExtended;
+
+                    listView.ClickAt(new Point(last.Left + 10, last.Bottom + 40));
+
+                    Assert.Empty(listView.SelectedItems);
+                }
+            });
+        }
+
+        [Fact]
+        public void CancelledItemCheckLeavesTheItemUnchecked()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(2);
+                listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
+                using (UiThread.Show(listView))
+                {
+                    int checkedRaised = 0;
+                    listView.ItemCheck += (sender, e) => e.Cancel = true;
+                    listView.ItemChecked += (sender, e) => checkedRaised++;
+
+                    listView.ClickAt(Centre(listView.GetItemBounds(listView.Items[0]).SubItemBounds[0].BoundsCheckBox));
+
+                    Assert.Equal(CheckState.Unchecked, listView.Items[0].CheckState);
+                    Assert.Equal(0, checkedRaised);
+                }
+            });
+        }
+
+        [Fact]
+        public void ReleaseOverAnotherHeaderDoesNotSort()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(0);
+                listView.Columns[0].Style = BetterListViewColumnHeaderStyle.Sortable;
+                listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
+                foreach (string name in new[] { "b", "a" })
+                {
+                    listView.Items.Add(new BetterListViewItem(new string[] { name, "1" }));
+                }
+
+                using (UiThread.Show(listView))
+                {
+                    int clicks = 0;
+                    listView.ColumnClick += (sender, e) => clicks++;
+
+                    listView.Press(HeaderPoint(listView, 0));
+                    listView.Release(HeaderPoint(listView, 1));
+
+                    Assert.Equal(0, clicks);
+                    Assert.Equal(new[] { "b", "a" }, Texts(listView, 0));
+                }
+            });
+        }
+
+        private static int[] Indices(IEnumerable<BetterListViewItem> items)
+        {
+            List<int> indices = new List<int>();
+            foreach (BetterListViewItem item in items)
+            {
+                indices.Add(item.Index);
+            }
+
+            indices.Sort();
+            return indices.ToArray();
+        }
+
+        private static string[] Texts(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int column)
+        {
+            List<string> texts = new List<string>();
+            foreach (BetterListViewItem item in listView.Items)
+            {
+                texts.Add(item.SubItems[column].Text);
+            }
+
+            return texts.ToArray();
+        }
+    }
+}

@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using ComponentOwl.BetterThumbnailBrowser;
+using Xunit;
+using Browser = ComponentOwl.BetterThumbnailBrowser.BetterThumbnailBrowser;
+
+namespace ComponentOwl.Tests.BetterThumbnailBrowser
+{
+    public class LoadingTests
+    {
+        // counts what the loading job hands to it; a gate can hold the worker inside an item
+        private sealed class CountingProvider : CustomLoadingProvider
+        {
+            public readonly Dictionary<BetterThumbnailBrowserItem, int> Loaded = new Dictionary<BetterThumbnailBrowserItem, int>();
+            public readonly Dictionary<BetterThumbnailBrowserItem, int> Applied = new Dictionary<BetterThumbnailBrowserItem, int>();
+            public readonly List<BetterThumbnailBrowserItem> Order = new List<BetterThumbnailBrowserItem>();
+            public readonly ManualResetEvent Entered = new ManualResetEvent(false);
+            public ManualResetEvent Gate;
+
+            public CountingProvider(Browser browser)
+                : base(browser)
+            {
+            }
+
+            protected override void LoadItemAsync(BetterThumbnailBrowserItem item, Size targetImageSize, out ILoadingProviderData data)
+            {
+                lock (this.Loaded)
+                {
+                    int count;
+                    this.Loaded.TryGetValue(item, out count);
+                    this.Loaded[item] = count + 1;
+                    this.Order.Add(item);
+                }
+                this.Entered.Set();
+                if (this.Gate != null)
+                {
+                    this.Gate.WaitOne(2000);
+                }
+                data = null;
+            }
+
+            protected override void LoadItemSync(BetterThumbnailBrowserItem item, ILoadingProviderData data)
+            {
+                int count;
+                this.Applied.TryGetValue(item, out count);
+                this.Applied[item] = count + 1;
+            }
+        }
+
+        private static void PumpUntil(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+        }
+
+        private static string CreateFolder()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tbloading_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Size[] sizes = { new Size(300, 150), new Size(20, 20), new Size(40, 60) };
+            for (int i = 0; i < sizes.Length; i++)
+            {
+                using (Bitmap bitmap = new Bitmap(sizes[i].Width, sizes[i].Height))
+                {
+                    using (Graphics graphics = Graphics.FromImage(bitmap))
+                    {
+                        graphics.Clear(Color.SteelBlue);
+                    }
+                    bitmap.Save(System.IO.Path.Combine(folder, "image" + i + ".png"), ImageFormat.Png);
+                }
+            }
+            File.WriteAllText(System.IO.Path.Combine(folder, "notes.txt"), "not an image");
+
+            return folder;
+        }
+
+        [Fact]
+        public void PathListsTheFolderImagesAndLoadsThemAsThumbnails()
+        {
+            string folder = CreateFolder();
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    Browser browser = new Browser();
+                    browser.Dock = DockStyle.Fill;
+                    browser.SupportedExtensions = "png";
+                    int loaded = 0;
+                    List<LoadingFinishReason> finished = new List<LoadingFinishReason>();
+                    browser.ItemLoaded += (s, e) => loaded++;
+                    browser.LoadingFinished += (s, e) => finished.Add(e.Reason);
+                    using (UiThread.Show(browser))
+                    {
+                        browser.Path = folder;
+                        PumpUntil(() => finished.Count != 0);
+                        // a late second report would show up here
+                        for (int i = 0; i < 20; i++)
+                        {
+                            Application.DoEvents();
+                            Thread.Sleep(5);
+                        }
+
+                        Assert.Equal(new[] { "image0.png", "image1.png", "image2.png" }, GetTexts(browser));
+                        Assert.Equal(3, loaded);
+                        Assert.Equal(new[] { LoadingFinishReason.Succeeded }, finished.ToArray());
+                        Size thumbnailSize = browser.ThumbnailSize;
+                        foreach (BetterListViewItem item in browser.Items)
+                        {
+                            Image image = ((BetterThumbnailBrowserItem)item).Image;
+                            Assert.NotNull(image);
+                            Assert.True(image.Width <= thumbnailSize.Width && image.Height <= thumbnailSize.Height, image.Size + " exceeds " + thumbnailSize);
+                        }
+                        // the wide image is scaled down keeping its aspect ratio, a small one keeps its size
+                        Assert.Equal(new Size(thumbnailSize.Width, thumbnailSize.Width / 2), FindImage(browser, "image0.png").Size);
+                        Assert.Equal(new Size(20, 20), FindImage(browser, "image1.png").Size);
+                    }
+                });
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private static Image FindImage(Browser browser, string text)
+        {
+            foreach (BetterListViewItem item in browser.Items)
+            {
+                if (item.Text == text)
+                {
+                    return ((BetterThumbnailBrowserItem)item).Image;
+                }
+            }
+
+            return null;
+        }
+
+        private static string[] GetTexts(Browser browser)
+        {
+            List<string> texts = new List<string>();
+            foreach (BetterListViewItem item in browser.Items)
+            {
+                texts.Add(item.Text);
+            }
+            texts.Sort(StringComparer.Ordinal);
+
+            return texts.ToArray();
+        }
+
+        [Fact]
+        public void StopLoadingDuringALoadFinishesAsCancelled()
+        {
+            UiThread.Run(() =>
+            {
+                Browser browser = new Browser();
+                CountingProvider provider = new CountingProvider(browser);
+                provider.Gate = new ManualResetEvent(false);
+                browser.LoadingProviders = new LoadingProvider[] { provider };
+                List<LoadingFinishReason> finished = new List<LoadingFinishReason>();
+                browser.LoadingFinished += (s, e) => finished.Add(e.Reason);
+                using (UiThread.Show(browser))
+                {
+                    for (int i = 0; i < 5; i++)
+                    {
+                        browser.Items.Add(new BetterThumbnailBrowserItem("item" + i));
+                    }
+                    browser.StartLoading();
+                    Assert.True(provider.Entered.WaitOne(5000));
+
+                    provider.Gate.Set();
+                    browser.StopLoading();
+                    for (int i = 0; i < 20; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(5);
+                    }
+
+                    Assert.Equal(new[] { LoadingFinishReason.Cancelled }, finished.ToArray());
+                    Assert.True(provider.Loaded.Count < 5);
+                }
+            });
+        }
+
+        [Fact]
+        public void ACustomProviderSeesEveryItemOnce()
+        {
+            UiThread.Run(() =>
+            {
+                Browser browser = new Browser();
+                CountingProvider provider = new CountingProvider(browser);
+                browser.LoadingProviders = new LoadingProvider[] { provider };
+                int finished = 0;
+                browser.LoadingFinished += (s, e) => finished++;
+                using (UiThread.Show(browser))
+                {
+                    List<BetterThumbnailBrowserItem> items = new List<BetterThumbnailBrowserItem>();
+                    for (int i = 0; i < 4; i++)
+                    {
+                        items.Add(new BetterThumbnailBrowserItem("item" + i));
+                        browser.Items.Add(items[i]);
+                    }
+                    browser.StartLoading();
+                    PumpUntil(() => finished != 0);
+                    // timer flushes left queued after the finish
+                    for (int i = 0; i < 60; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(10);
+                    }
+
+                    Assert.Equal(1, finished);
+                    foreach (BetterThumbnailBrowserItem item in items)
+                    {
+                        Assert.Equal(1, provider.Loaded[item]);
+                        Assert.Equal(1, provider.Applied[item]);
+                        // the item moved past the provider's pass
+                        Assert.Equal(1, item.PassIndex);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void TheVisibleItemsLoadFirst()
+        {
+            UiThread.Run(() =>
+            {
+                Browser browser = new Browser();
+                browser.Dock = DockStyle.Fill;
+                CountingProvider provider = new CountingProvider(browser);
+                browser.LoadingProviders = new LoadingProvider[] { provider };
+                int finished = 0;
+                browser.LoadingFinished += (s, e) => finished++;
+                using (UiThread.Show(browser))
+                {
+                    for (int i = 0; i < 40; i++)
+                    {
+                        browser.Items.Add(new BetterThumbnailBrowserItem("item" + i));
+                    }
+                    browser.EnsureVisible(39);
+                    Application.DoEvents();
+                    List<BetterListViewItem> visible = new List<BetterListViewItem>(browser.VisibleItems);
+                    Assert.NotEmpty(visible);
+                    Assert.DoesNotContain(browser.Items[0], visible);
+
+                    browser.StartLoading();
+                    PumpUntil(() => finished != 0);
+
+                    Assert.Equal(40, provider.Order.Count);
+                    Assert.Equal(visible, provider.Order.GetRange(0, visible.Count));
+                }
+            });
+        }
+
+        [Fact]
+        public void ZoomInStepsToTheNextThumbnailSize()
+        {
+            UiThread.Run(() =>
+            {
+                Browser browser = new Browser();
+                List<ThumbnailSizeChangedEventArgs> changes = new List<ThumbnailSizeChangedEventArgs>();
+                browser.ThumbnailSizeChanged += (s, e) => changes.Add(e);
+                using (UiThread.Show(browser))
+                {
+                    Size before = browser.ThumbnailSize;
+
+                    Assert.True(browser.ZoomIn());
+
+                    Assert.Equal(new Size(160, 160), browser.ThumbnailSize);
+                    ThumbnailSizeChangedEventArgs change = Assert.Single(changes);
+                    Assert.Equal(BetterListViewView.Thumbnails, change.View);
+                    Assert.Equal(before, change.CurrentSize);
+                    Assert.Equal(new Size(160, 160), change.NewSize);
+                }
+            });
+        }
+
+        [Fact]
+        public void ZoomStopsAtTheEndsOfTheSizeList()
+        {
+            UiThread.Run(() =>
+            {
+                Browser browser = new Browser();
+                browser.ThumbnailSizesMouseWheel = new[] { new Size(48, 48), new Size(96, 96) };
+                int changes = 0;
+                browser.ThumbnailSizeChanged += (s, e) => changes++;
+                using (UiThread.Show(browser))
+                {
+                    // 128 snaps to 96, the nearest entry, and steps down from there
+                    Assert.True(browser.ZoomOut());
+                    Assert.Equal(new Size(48, 48), browser.ThumbnailSize);
+                    Assert.False(browser.ZoomOut());
+                    Assert.True(browser.ZoomIn());
+                    Assert.False(browser.ZoomIn());
+                    Assert.Equal(new Size(96, 96), browser.ThumbnailSize);
+                    Assert.Equal(2, changes);
+                }
+            });
+        }
+
+        [Fact]
+        public void AFileThatIsNoImageEndsTheLoadAsFailed()
+        {
+            string folder = CreateFolder();
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    Browser browser = new Browser();
+                    browser.SupportedExtensions = "png;txt";
+                    List<LoadingFinishedEventArgs> finished = new List<LoadingFinishedEventArgs>();
+                    browser.LoadingFinished += (s, e) => finished.Add(e);
+                    using (UiThread.Show(browser))
+                    {
+                        browser.Path = folder;
+                        PumpUntil(() => finished.Count != 0);
+
+                        // the text file comes last and can't be read as an image
+                        LoadingFinishedEventArgs finish = Assert.Single(finished);
+                        Assert.Equal(LoadingFinishReason.Failed, finish.Reason);
+                        Assert.NotNull(finish.Exception);
+                        Assert.Equal("notes.txt", finish.LastLoadedItem.Text);
+                    }
+                });
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void UnlockWithAWrongKeyReturnsFalseAndLeavesTheControlUnlicensed()
+        {
+            Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock("not-the-key"));
+            Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock(string.Empty));
+            Assert.False(LicenseManager.IsValid(typeof(Browser)));
+        }
+    }
+}

@@ -85,6 +85,31 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void ABoundThumbnailBrowserMakesThumbnailItemsWithEveryColumn()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterThumbnailBrowser browser = new ComponentOwl.BetterThumbnailBrowser.BetterThumbnailBrowser();
+                List<Fruit> fruits = new List<Fruit> { new Fruit(1, "Apple"), new Fruit(2, "Pear") };
+                using (UiThread.Show(browser))
+                {
+                    browser.DataBindColumns = true;
+                    browser.DataSource = fruits;
+
+                    Assert.Equal(2, browser.Columns.Count);
+                    Assert.Equal(2, browser.Items.Count);
+                    BetterThumbnailBrowserItem item = Assert.IsType<BetterThumbnailBrowserItem>(browser.Items[1]);
+                    string[] texts = new string[item.SubItems.Count];
+                    for (int i = 0; i < texts.Length; i++)
+                    {
+                        texts[i] = item.SubItems[i].Text;
+                    }
+                    Assert.Equal(new[] { "2", "Pear" }, texts);
+                }
+            });
+        }
+
+        [Fact]
         public void DataSourceRejectsAnObjectThatIsNoList()
         {
             ComponentOwl.BetterThumbnailBrowser.BetterListView listView = null;

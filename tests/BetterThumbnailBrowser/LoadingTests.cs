@@ -340,6 +340,48 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
         }
 
         [Fact]
+        public void TheOfflineActivationDialogPassesTheKeyOnAndTellsTheAnswer()
+        {
+            UiThread.Run(() =>
+            {
+                List<string> seen = new List<string>();
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+                {
+                    timer.Interval = 200;
+                    timer.Tick += (s, e) =>
+                    {
+                        Form top = Application.OpenForms[Application.OpenForms.Count - 1];
+                        seen.Add(top.GetType().Name);
+                        TextBox keyBox = null;
+                        foreach (Control control in top.Controls)
+                        {
+                            keyBox = keyBox ?? control as TextBox;
+                        }
+                        if (keyBox != null && seen.Count == 1)
+                        {
+                            keyBox.Text = "not-the-key";
+                            ((Button)top.AcceptButton).PerformClick();
+                        }
+                        else
+                        {
+                            // the answer, or anything left open when something went wrong
+                            top.Close();
+                        }
+                    };
+                    timer.Start();
+
+                    Browser.ShowOfflineActivationDialog();
+                    timer.Stop();
+                }
+
+                // the dialog, then the message telling the key wasn't accepted
+                Assert.Equal(2, seen.Count);
+                Assert.NotEqual(seen[0], seen[1]);
+                Assert.False(LicenseManager.IsValid(typeof(Browser)));
+            });
+        }
+
+        [Fact]
         public void UnlockWithAWrongKeyReturnsFalseAndLeavesTheControlUnlicensed()
         {
             Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock("not-the-key"));

@@ -207,6 +207,42 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void DetailsViewWithoutColumnsDrawsTheItemText()
+        {
+            UiThread.Run(() =>
+            {
+                // set up as the Samples Explorer's list: no columns, items sized to the client, a named group
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                listView.Dock = DockStyle.Fill;
+                listView.BackColor = Color.White;
+                listView.View = BetterListViewView.Details;
+                listView.AutoSizeItemsInDetailsView = true;
+                listView.ShowGroups = true;
+                listView.ShowDefaultGroupHeader = false;
+                listView.HideSelectionMode = BetterListViewHideSelectionMode.KeepSelection;
+                listView.LayoutItemsDetails.AutoSizeImages = false;
+                listView.LayoutItemsDetails.SubItemImageSizes = new[] { new BetterListViewImageSize(16) };
+                BetterListViewGroup group = new BetterListViewGroup("Samples");
+                listView.Groups.Add(group);
+                group.Items.Add(new BetterListViewItem("Pictures"));
+                listView.Items.Add(new BetterListViewItem("Loose"));
+                using (UiThread.Show(listView, 250, 200))
+                using (Bitmap bitmap = Snapshot(listView))
+                {
+                    foreach (BetterListViewItem item in listView.Items)
+                    {
+                        Rectangle text = listView.GetSubItemBounds(item.SubItems[0]).BoundsText;
+                        Assert.False(text.IsEmpty);
+                        Assert.True(HasOtherColor(bitmap, text, Color.White), "no text drawn for " + item.Text);
+                    }
+                    Rectangle header = listView.GetGroupBounds(group).BoundsText;
+                    Assert.False(header.IsEmpty);
+                    Assert.True(HasOtherColor(bitmap, header, Color.White), "no text drawn for the group header");
+                }
+            });
+        }
+
+        [Fact]
         public void AnEmptyListShowsItsEmptyText()
         {
             UiThread.Run(() =>

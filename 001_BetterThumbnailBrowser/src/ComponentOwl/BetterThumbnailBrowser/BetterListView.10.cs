@@ -1066,9 +1066,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
          BetterListViewLabelEditCancelEventArgs beforeArgs = 
             new BetterListViewLabelEditCancelEventArgs(false, iPrecondition.SubItem.Text, iPrecondition.SubItem);
          OnBeforeLabelEdit(beforeArgs);
-         // A BeforeLabelEdit handler can veto the edit; the editor is then never created.
+         // A BeforeLabelEdit handler can veto the edit; the editor is then never created, and
+         // the edit is ended so the LabelEditInit state does not linger.
          if (beforeArgs.CancelEdit == true)
          {
+            CancelLabelEdit(true);
             return;
          }
          // Default alignment resolves to the layout's default. Only the horizontal part is carried

@@ -382,7 +382,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						// vertical bar's presence is known, because their width depends on it.
 						if (this.columnHeaders.Count == 0 && this.itemList.Count != 0 && this.View == BetterListViewView.Details && this.AutoSizeItemsInDetailsView) {
 							foreach (BetterListViewItem current in this.itemList) {
-								((IBetterListViewStateElement)current).OnStateChanged(ViewAction.Measure);
+								((IBetterListViewStateElement)current).OnStateChanged(ViewAction.Remeasure);
 							}
 							this.RecalculateLayout(false, newVScrollBarVisible || newVScrollBarVisibleForced);
 						}
@@ -401,7 +401,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 				} else if (this.columnHeaders.Count == 0 && this.itemList.Count != 0 && this.View == BetterListViewView.Details && this.AutoSizeItemsInDetailsView) {
 					foreach (BetterListViewItem current2 in this.itemList) {
-						((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Measure);
+						((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Remeasure);
 					}
 					this.RecalculateLayout(false, newVScrollBarVisible || newVScrollBarVisibleForced);
 				}

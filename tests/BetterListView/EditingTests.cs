@@ -1,0 +1,399 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ComponentOwl.BetterThumbnailBrowser;
+using ComponentOwl.BetterThumbnailBrowser.Collections;
+using Xunit;
+
+namespace ComponentOwl.Tests.BetterListView
+{
+    public class EditingTests
+    {
+        // Sends key, mouse and drag events the way WinForms would deliver them
+        private sealed class TestListView : ComponentOwl.BetterThumbnailBrowser.BetterListView
+        {
+            public void Key(Keys keyData)
+            {
+                this.OnKeyDown(new KeyEventArgs(keyData));
+                this.OnKeyUp(new KeyEventArgs(keyData));
+            }
+
+            public void Type(string text)
+            {
+                foreach (char chr in text)
+                {
+                    this.OnKeyPress(new KeyPressEventArgs(chr));
+                }
+            }
+
+            public void Press(Point point)
+            {
+                this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+            }
+
+            public void Move(Point point, MouseButtons buttons)
+            {
+                this.OnMouseMove(new MouseEventArgs(buttons, 0, point.X, point.Y, 0));
+            }
+
+            public void Release(Point point)
+            {
+                this.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+            }
+
+            // Drags the data in at the client point, over it and drops it there
+            public void DragAndDrop(IDataObject data, Point point)
+            {
+                Point screen = this.PointToScreen(point);
+                this.OnDragEnter(new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Move | DragDropEffects.Scroll, DragDropEffects.None));
+                DragEventArgs over = new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Move | DragDropEffects.Scroll, DragDropEffects.None);
+                this.OnDragOver(over);
+                this.OnDragDrop(new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Move | DragDropEffects.Scroll, over.Effect));
+            }
+        }
+
+        private static TestListView CreateList(params string[] names)
+        {
+            TestListView listView = new TestListView();
+            listView.Dock = DockStyle.Fill;
+            listView.View = BetterListViewView.Details;
+            listView.Columns.Add(new BetterListViewColumnHeader("Name", 120));
+            listView.Columns.Add(new BetterListViewColumnHeader("Size", 80));
+            for (int i = 0; i < names.Length; i++)
+            {
+                listView.Items.Add(new BetterListViewItem(new string[] { names[i], (i * 10).ToString() }));
+            }
+
+            return listView;
+        }
+
+        private static Point Centre(Rectangle bounds)
+        {
+            return new Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2);
+        }
+
+        private static Point ItemPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
+        {
+            return Centre(listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText);
+        }
+
+        // The open label editor, or null
+        private static TextBox Editor(Control listView)
+        {
+            foreach (Control control in listView.Controls)
+            {
+                if (control is TextBox)
+                {
+                    return (TextBox)control;
+                }
+            }
+
+            return null;
+        }
+
+        // Types into the control through the window message queue, as the keyboard would (SendKeys
+        // needs an active window, which Xvfb without a window manager never has)
+        private static void TypeKeys(Control target, string text, Keys key)
+        {
+            Type xplatUI = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+            Type msg = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
+            MethodInfo post = xplatUI.GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null);
+            foreach (char chr in text)
+            {
+                post.Invoke(null, new object[] { target.Handle, Enum.ToObject(msg, 0x0102), (IntPtr)chr, IntPtr.Zero });
+            }
+
+            post.Invoke(null, new object[] { target.Handle, Enum.ToObject(msg, 0x0100), (IntPtr)(int)key, IntPtr.Zero });
+            post.Invoke(null, new object[] { target.Handle, Enum.ToObject(msg, 0x0101), (IntPtr)(int)key, IntPtr.Zero });
+            Application.DoEvents();
+        }
+
+        // Starts an item drag with the mouse and takes the control's own drag data from BeforeDrag
+        // (cancelled there, as a real OLE drag loop needs a desktop)
+        private static IDataObject TakeDragData(TestListView listView, int index)
+        {
+            IDataObject data = null;
+            BetterListViewBeforeDragEventHandler handler = (sender, e) =>
+            {
+                data = e.Data;
+                e.Cancel = true;
+            };
+            listView.BeforeDrag += handler;
+            // on the item's text, where a press selects the item and can start dragging it
+            Rectangle text = listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText;
+            Point start = new Point(text.Left + 2, text.Top + text.Height / 2);
+            Point end = new Point(start.X, start.Y + SystemInformation.DragSize.Height + 4);
+            listView.Press(start);
+            listView.Move(end, MouseButtons.Left);
+            listView.Release(end);
+            listView.BeforeDrag -= handler;
+            Assert.NotNull(data);
+
+            return data;
+        }
+
+        private static string[] Names(ComponentOwl.BetterThumbnailBrowser.BetterListView listView)
+        {
+            List<string> names = new List<string>();
+            foreach (BetterListViewItem item in listView.Items)
+            {
+                names.Add(item.Text);
+            }
+
+            return names.ToArray();
+        }
+
+        [Fact]
+        public void F2OpensTheEditorAndEnterChangesTheTextAndRaisesAfterLabelEdit()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta", "gamma");
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    List<string> labels = new List<string>();
+                    listView.AfterLabelEdit += (sender, e) => labels.Add(e.Label);
+                    listView.FocusedItem = listView.Items[1];
+
+                    listView.Key(Keys.F2);
+                    TextBox editor = Editor(listView);
+                    Assert.NotNull(editor);
+                    Assert.Equal("beta", editor.Text);
+
+                    TypeKeys(editor, "delta", Keys.Enter);
+
+                    Assert.Equal("delta", listView.Items[1].Text);
+                    Assert.Equal(new[] { "delta" }, labels);
+                    Assert.Null(Editor(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void EscapeCancelsTheEditAndRaisesAfterLabelEditCancel()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta", "gamma");
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    List<bool> cancels = new List<bool>();
+                    listView.AfterLabelEditCancel += (sender, e) => cancels.Add(e.CancelEdit);
+                    listView.FocusedItem = listView.Items[0];
+
+                    listView.Key(Keys.F2);
+                    TypeKeys(Editor(listView), "omega", Keys.Escape);
+
+                    Assert.Equal("alpha", listView.Items[0].Text);
+                    Assert.Equal(new[] { true }, cancels);
+                    Assert.Null(Editor(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void AHandlerThatCancelsTheAcceptedEditKeepsTheOldText()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta", "gamma");
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    // AfterLabelEditCancel is the AfterLabelEdit step that can still cancel
+                    listView.AfterLabelEditCancel += (sender, e) => e.CancelEdit = true;
+                    listView.FocusedItem = listView.Items[2];
+
+                    listView.Key(Keys.F2);
+                    TypeKeys(Editor(listView), "omega", Keys.Enter);
+
+                    Assert.Equal("gamma", listView.Items[2].Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void ARepaintWhileEditingKeepsTheEditorOpen()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta");
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    listView.FocusedItem = listView.Items[0];
+                    listView.Key(Keys.F2);
+
+                    // as when a window over the list moves away
+                    listView.Refresh();
+                    Application.DoEvents();
+
+                    Assert.NotNull(Editor(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void ABeforeLabelEditHandlerThatCancelsOpensNoEditorAndTheNextF2Edits()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta");
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    BetterListViewLabelEditCancelEventHandler veto = (sender, e) => e.CancelEdit = true;
+                    listView.BeforeLabelEdit += veto;
+                    listView.FocusedItem = listView.Items[0];
+
+                    listView.Key(Keys.F2);
+                    Assert.Null(Editor(listView));
+
+                    listView.BeforeLabelEdit -= veto;
+                    listView.Key(Keys.F2);
+                    Assert.NotNull(Editor(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void TypingSelectsTheFirstItemStartingWithTheTextAndAPauseStartsAfresh()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "bravo", "beta", "bell", "gamma");
+                listView.SearchTimeoutDelay = 200;
+                using (Form form = UiThread.Show(listView))
+                {
+                    listView.FocusedItem = listView.Items[0];
+
+                    listView.Type("be");
+                    Assert.Equal(new[] { listView.Items[2] }, listView.SelectedItems);
+
+                    Thread.Sleep(300);
+                    listView.Type("g");
+                    Assert.Equal(new[] { listView.Items[4] }, listView.SelectedItems);
+                }
+            });
+        }
+
+        [Fact]
+        public void FindItemsWithTextFindsByPrefixFromTheStartIndex()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta", "abel", "bell", "gamma");
+                using (Form form = UiThread.Show(listView))
+                {
+                    BetterListViewSearchSettings prefix = new BetterListViewSearchSettings(BetterListViewSearchMode.Prefix, 0, new ReadOnlySet<int>(new[] { 0 }));
+
+                    BetterListViewItemCollection found = listView.FindItemsWithText("be", 2, prefix);
+
+                    Assert.Equal(new[] { listView.Items[3], listView.Items[1] }, found);
+                    Assert.Same(listView.Items[1], listView.FindItemWithText("BE", prefix));
+                }
+            });
+        }
+
+        [Fact]
+        public void DraggingAnItemBelowAnotherReordersItAndRaisesItemReordered()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("a", "b", "c", "d", "e");
+                listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                using (Form form = UiThread.Show(listView))
+                {
+                    List<BetterListViewItemReorderEventArgs> reordered = new List<BetterListViewItemReorderEventArgs>();
+                    listView.ItemReordered += (sender, e) => reordered.Add(e);
+                    IDataObject data = TakeDragData(listView, 0);
+
+                    // lower edge of "d": dropped after it
+                    Rectangle target = listView.GetItemBounds(listView.Items[3]).BoundsOuter;
+                    listView.DragAndDrop(data, new Point(target.Left + 10, target.Bottom - 2));
+
+                    Assert.Equal(new[] { "b", "c", "d", "a", "e" }, Names(listView));
+                    Assert.Single(reordered);
+                    Assert.Equal(3, reordered[0].StartAddress.Index);
+                }
+            });
+        }
+
+        [Fact]
+        public void AReorderRejectedByCheckItemReorderMovesNothing()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("a", "b", "c", "d");
+                listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                using (Form form = UiThread.Show(listView))
+                {
+                    int reordered = 0;
+                    listView.ItemReordered += (sender, e) => reordered++;
+                    listView.CheckItemReorder += (sender, e) => e.InvalidationReasons |= BetterListViewItemReorderInvalidationReasons.AnotherGroup;
+                    IDataObject data = TakeDragData(listView, 0);
+
+                    Rectangle target = listView.GetItemBounds(listView.Items[2]).BoundsOuter;
+                    listView.DragAndDrop(data, new Point(target.Left + 10, target.Bottom - 2));
+
+                    Assert.Equal(new[] { "a", "b", "c", "d" }, Names(listView));
+                    Assert.Equal(0, reordered);
+                }
+            });
+        }
+
+        [Fact]
+        public void DataFromOutsideIsDroppedOnTheItemWithoutReordering()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("a", "b", "c");
+                listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                using (Form form = UiThread.Show(listView))
+                {
+                    List<BetterListViewItemDropEventArgs> drops = new List<BetterListViewItemDropEventArgs>();
+                    listView.ItemDrop += (sender, e) => drops.Add(e);
+                    int reordered = 0;
+                    listView.ItemReorder += (sender, e) => reordered++;
+                    // the receiving application accepts the data it understands
+                    listView.DragDropEffectSetting += (sender, e) => e.Effect = DragDropEffects.Copy;
+
+                    listView.DragAndDrop(new DataObject(DataFormats.Text, "dropped"), ItemPoint(listView, 1));
+
+                    Assert.Single(drops);
+                    Assert.Same(listView.Items[1], drops[0].Item);
+                    Assert.Equal(0, reordered);
+                    Assert.Equal(new[] { "a", "b", "c" }, Names(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void TheToolTipOverAClippedItemGivesItsFullText()
+        {
+            UiThread.Run(() =>
+            {
+                const string longName = "A very long item name that cannot fit in its column";
+                TestListView listView = CreateList("short", longName);
+                listView.Columns[0].Width = 60;
+                listView.ShowToolTips = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    Point point = ItemPoint(listView, 1);
+                    Cursor.Position = listView.PointToScreen(point);
+                    listView.Move(point, MouseButtons.None);
+
+                    // the control's one ToolTip holds the text it shows
+                    ToolTip toolTip = (ToolTip)typeof(ComponentOwl.BetterThumbnailBrowser.BetterListView)
+                        .GetField("toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listView);
+                    Assert.Equal(longName, toolTip.GetToolTip(listView));
+                }
+            });
+        }
+    }
+}

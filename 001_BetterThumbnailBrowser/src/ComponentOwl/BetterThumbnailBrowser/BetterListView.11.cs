@@ -213,12 +213,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// A Measure-level change invalidates the default group, every group and every
 					// item, so sizes are measured again and not reused.
 					if (betterListViewInvalidationLevel >= BetterListViewInvalidationLevel.Measure) {
-						((IBetterListViewStateElement)this.defaultGroup).OnStateChanged(ViewAction.Measure);
+						((IBetterListViewStateElement)this.defaultGroup).OnStateChanged(ViewAction.Remeasure);
 						foreach (BetterListViewGroup current in this.Groups) {
-							((IBetterListViewStateElement)current).OnStateChanged(ViewAction.Measure);
+							((IBetterListViewStateElement)current).OnStateChanged(ViewAction.Remeasure);
 						}
 						foreach (BetterListViewItem current2 in this) {
-							((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Measure);
+							((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Remeasure);
 						}
 					}
 					this.Invalidate(betterListViewInvalidationLevel, betterListViewInvalidationFlags);

@@ -76,7 +76,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// Every item's cached size depends on this setting, so all of them are
 					// re-measured and repositioned.
 					foreach ( var item in this ) {
-						( (IBetterListViewStateElement)item ).OnStateChanged( ViewAction.Measure );
+						( (IBetterListViewStateElement)item ).OnStateChanged( ViewAction.Remeasure );
 					}
 
 					Invalidate( BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw );

@@ -26,9 +26,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         private TextAlignmentHorizontal alignHorizontal = TextAlignmentHorizontal.Default;
         private TextAlignmentHorizontal alignHorizontalImage = TextAlignmentHorizontal.Default;
         private VerticalAlignment alignVerticalImage = VerticalAlignment.Center;
-        private Image image;
-        private int imageIndex = -1;
-        private string imageKey = string.Empty;
+        private readonly ElementImage image = new ElementImage();
         private Font font;
         private string displayMember = string.Empty;
         private string valueMember = string.Empty;
@@ -234,53 +232,22 @@ namespace ComponentOwl.BetterThumbnailBrowser
         [DefaultValue(null)]
         public Image Image
         {
-            get { return this.image; }
-            set
-            {
-                if (object.ReferenceEquals(this.image, value))
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.image = value;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Image; }
+            set { this.image.SetImage(this, value); }
         }
 
         [DefaultValue(-1)]
         public int ImageIndex
         {
-            get { return this.imageIndex; }
-            set
-            {
-                Guard.RequireBoolTrue(value >= -1, "value");
-                if (this.imageIndex == value && this.imageKey.Length == 0)
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.imageIndex = value;
-                this.imageKey = string.Empty;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Index; }
+            set { this.image.SetIndex(this, value); }
         }
 
         [DefaultValue("")]
         public string ImageKey
         {
-            get { return this.imageKey; }
-            set
-            {
-                value = (value ?? string.Empty);
-                if (this.imageKey == value && this.imageIndex == -1)
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.imageKey = value;
-                this.imageIndex = -1;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Key; }
+            set { this.image.SetKey(this, value); }
         }
 
         /// <summary>
@@ -348,11 +315,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
         public BetterListViewToolTipInfoCollection ToolTips
         {
             get { return this.toolTips; }
-        }
-
-        private object ImageSource
-        {
-            get { return GetImageSource(this.image, this.imageIndex, this.imageKey); }
         }
 
         /// <summary>

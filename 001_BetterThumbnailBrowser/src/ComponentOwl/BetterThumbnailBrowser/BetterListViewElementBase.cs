@@ -2,7 +2,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
 {
     using System;
     using System.ComponentModel;
-    using System.Drawing;
 
     /// <summary>
     /// Common part of items, sub-items, groups and column headers: the owning collection and
@@ -215,23 +214,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 listView.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
             }
-        }
-
-        /// <summary>
-        /// The image of an element as last set (its ImageSource, the old value of an Image
-        /// change): the Image, else the image index, else the image key, else null.
-        /// </summary>
-        internal static object GetImageSource(Image image, int imageIndex, string imageKey)
-        {
-            if (image != null)
-            {
-                return image;
-            }
-            if (imageIndex != -1)
-            {
-                return imageIndex;
-            }
-            return (imageKey.Length != 0 ? imageKey : null);
         }
     }
 }

@@ -20,9 +20,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         private TextAlignmentHorizontal headerAlignment = TextAlignmentHorizontal.Default;
         private TextAlignmentHorizontal headerAlignmentHorizontalImage = TextAlignmentHorizontal.Default;
         private VerticalAlignment headerAlignmentVerticalImage = VerticalAlignment.Center;
-        private Image image;
-        private int imageIndex = -1;
-        private string imageKey = string.Empty;
+        private readonly ElementImage image = new ElementImage();
         private Font font;
         private Color foreColor = Color.Empty;
         private bool isExpanded = true;
@@ -155,53 +153,22 @@ namespace ComponentOwl.BetterThumbnailBrowser
         [DefaultValue(null)]
         public Image Image
         {
-            get { return this.image; }
-            set
-            {
-                if (object.ReferenceEquals(this.image, value))
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.image = value;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Image; }
+            set { this.image.SetImage(this, value); }
         }
 
         [DefaultValue(-1)]
         public int ImageIndex
         {
-            get { return this.imageIndex; }
-            set
-            {
-                Guard.RequireBoolTrue(value >= -1, "value");
-                if (this.imageIndex == value && this.imageKey.Length == 0)
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.imageIndex = value;
-                this.imageKey = string.Empty;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Index; }
+            set { this.image.SetIndex(this, value); }
         }
 
         [DefaultValue("")]
         public string ImageKey
         {
-            get { return this.imageKey; }
-            set
-            {
-                value = (value ?? string.Empty);
-                if (this.imageKey == value && this.imageIndex == -1)
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.imageKey = value;
-                this.imageIndex = -1;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Key; }
+            set { this.image.SetKey(this, value); }
         }
 
         /// <summary>
@@ -353,11 +320,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
         private bool IsDefaultGroup
         {
             get { return this.defaultGroupOwner != null; }
-        }
-
-        private object ImageSource
-        {
-            get { return GetImageSource(this.image, this.imageIndex, this.imageKey); }
         }
 
         /// <summary>

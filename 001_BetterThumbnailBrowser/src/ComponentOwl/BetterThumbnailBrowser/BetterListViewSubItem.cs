@@ -13,9 +13,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     public class BetterListViewSubItem : BetterListViewElementBase
     {
         private string text = string.Empty;
-        private Image image;
-        private int imageIndex = -1;
-        private string imageKey = string.Empty;
+        private readonly ElementImage image = new ElementImage();
         private Font font;
         private Color foreColor = Color.Empty;
         private Color backColor = Color.Empty;
@@ -39,7 +37,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         public BetterListViewSubItem(Image image, string text)
             : this(text)
         {
-            this.image = image;
+            // A new sub-item is in no collection, so the change is reported to no one.
+            this.image.SetImage(this, image);
         }
 
         public BetterListViewSubItem(string text, Color foreColor, Color backColor, Font font)
@@ -87,17 +86,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         [DefaultValue(null)]
         public Image Image
         {
-            get { return this.image; }
-            set
-            {
-                if (object.ReferenceEquals(this.image, value))
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.image = value;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Image; }
+            set { this.image.SetImage(this, value); }
         }
 
         /// <summary>
@@ -106,19 +96,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         [DefaultValue(-1)]
         public int ImageIndex
         {
-            get { return this.imageIndex; }
-            set
-            {
-                Guard.RequireBoolTrue(value >= -1, "value");
-                if (this.imageIndex == value && this.imageKey.Length == 0)
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.imageIndex = value;
-                this.imageKey = string.Empty;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Index; }
+            set { this.image.SetIndex(this, value); }
         }
 
         /// <summary>
@@ -128,19 +107,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         [DefaultValue("")]
         public string ImageKey
         {
-            get { return this.imageKey; }
-            set
-            {
-                value = (value ?? string.Empty);
-                if (this.imageKey == value && this.imageIndex == -1)
-                {
-                    return;
-                }
-                object oldValue = this.ImageSource;
-                this.imageKey = value;
-                this.imageIndex = -1;
-                this.OnPropertyChanged(ElementProperty.Image, oldValue);
-            }
+            get { return this.image.Key; }
+            set { this.image.SetKey(this, value); }
         }
 
         /// <summary>
@@ -319,14 +287,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
                 return (this.Index < item.LayoutBoundsItem.SubItemBounds.Count ? this.Index : -1);
             }
-        }
-
-        /// <summary>
-        /// The image as last set: an Image, an image index, an image key or null.
-        /// </summary>
-        internal object ImageSource
-        {
-            get { return GetImageSource(this.image, this.imageIndex, this.imageKey); }
         }
 
         /// <summary>

@@ -1,33 +1,13 @@
 namespace ComponentOwl.BetterThumbnailBrowser
 {
 	/// <summary>
-	/// Item layout of the Thumbnails view.
+	/// Item layout of the Thumbnails view: arranged as in the Large Icon view.
 	/// </summary>
-	public class ThumbnailsLayoutItems : BetterListViewLayoutItems
+	public class ThumbnailsLayoutItems : LargeIconLayoutItems
 	{
 		internal ThumbnailsLayoutItems(BetterListView listView)
 			: base(listView)
 		{
-		}
-
-		public override bool OrientationVertical
-		{
-			get { return true; }
-		}
-
-		public override bool DirectionVertical
-		{
-			get { return false; }
-		}
-
-		public override TextAlignmentHorizontal DefaultTextAlignmentHorizontal
-		{
-			get { return TextAlignmentHorizontal.Center; }
-		}
-
-		internal override bool ImageAboveText
-		{
-			get { return true; }
 		}
 	}
 }

@@ -453,8 +453,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 		[SuppressMessage("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
 		protected override void OnPaint(PaintEventArgs eventArgs) {
-			// When either check holds, every item is queued for remeasure and the method returns
-			// without calling base.OnPaint. Painting is left to the RefreshView call.
+			// When either check holds, every item is queued for remeasure (unless a label edit is
+			// open) and the method returns without calling base.OnPaint. Painting is left to the
+			// RefreshView call, whose frame is copied onto this paint's surface.
 			if ((DragImageFactory.IsMono() || ImageHelper.RequiresRemeasure()) && SelectionState.State == BetterListViewState.LabelEdit) {
 				// The remeasure would lay out again, which closes an open label editor: redraw only.
 				Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);

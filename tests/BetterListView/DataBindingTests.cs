@@ -110,6 +110,85 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void DataBindColumnsBuildsAColumnPerPropertyOfABoundSource()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                List<Fruit> fruits = new List<Fruit> { new Fruit(1, "Apple"), new Fruit(2, "Pear") };
+                using (UiThread.Show(listView))
+                {
+                    listView.DisplayMember = "Name";
+                    listView.DataSource = fruits;
+                    Assert.Empty(listView.Columns);
+
+                    // turning it on with a bound source rebuilds columns and items
+                    listView.DataBindColumns = true;
+
+                    string[] headers = new string[listView.Columns.Count];
+                    for (int i = 0; i < headers.Length; i++)
+                    {
+                        headers[i] = listView.Columns[i].Text + "=" + listView.Columns[i].DisplayMember;
+                    }
+                    Assert.Equal(new[] { "Id=Id", "Name=Name" }, headers);
+                    Assert.Equal("Pear", listView.Items[1].SubItems[1].Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void DataBindPositionKeepsSelectionAndCurrencyPositionInStep()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                List<Fruit> fruits = new List<Fruit> { new Fruit(7, "Apple"), new Fruit(8, "Pear"), new Fruit(9, "Plum") };
+                using (UiThread.Show(listView))
+                {
+                    listView.DisplayMember = "Name";
+                    listView.DataSource = fruits;
+                    CurrencyManager manager = (CurrencyManager)listView.BindingContext[fruits];
+
+                    manager.Position = 2;
+                    Assert.Equal(new[] { 2 }, new List<int>(listView.SelectedIndices).ToArray());
+
+                    listView.SelectedItems.Set(new[] { listView.Items[1] });
+                    Assert.Equal(1, manager.Position);
+
+                    // switched off, the position no longer moves the selection
+                    listView.DataBindPosition = false;
+                    manager.Position = 0;
+                    Assert.Equal(new[] { 1 }, new List<int>(listView.SelectedIndices).ToArray());
+                }
+            });
+        }
+
+        [Fact]
+        public void DataSourceAndDisplayMemberChangesRaiseTheirEvents()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                List<Fruit> fruits = new List<Fruit> { new Fruit(7, "Apple"), new Fruit(8, "Pear") };
+                List<string> raised = new List<string>();
+                listView.DataSourceChanged += (s, e) => raised.Add("source");
+                listView.DisplayMemberChanged += (s, e) => raised.Add("member:" + listView.DisplayMember);
+                using (UiThread.Show(listView))
+                {
+                    listView.DataSource = fruits;
+                    listView.DataSource = fruits;
+                    listView.DisplayMember = "Name";
+                    Assert.Equal(new[] { "Apple", "Pear" }, GetTexts(listView));
+                    listView.DisplayMember = "Id";
+                    Assert.Equal(new[] { "7", "8" }, GetTexts(listView));
+                    listView.DataSource = null;
+
+                    Assert.Equal(new[] { "source", "member:Name", "member:Id", "source", "member:" }, raised.ToArray());
+                }
+            });
+        }
+
+        [Fact]
         public void DataSourceRejectsAnObjectThatIsNoList()
         {
             ComponentOwl.BetterThumbnailBrowser.BetterListView listView = null;

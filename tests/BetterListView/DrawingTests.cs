@@ -8,6 +8,17 @@ namespace ComponentOwl.Tests.BetterListView
 {
     public class DrawingTests
     {
+        // Drags the mouse the way WinForms would deliver it
+        private sealed class MouseListView : ComponentOwl.BetterThumbnailBrowser.BetterListView
+        {
+            public void Drag(Point start, Point end)
+            {
+                this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, start.X, start.Y, 0));
+                Cursor.Position = this.PointToScreen(end);
+                this.OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, end.X, end.Y, 0));
+            }
+        }
+
         private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateDetails(int itemCount)
         {
             ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
@@ -257,6 +268,66 @@ namespace ComponentOwl.Tests.BetterListView
                     // centered: something in the middle band, nothing in the top corner
                     Assert.True(HasOtherColor(bitmap, new Rectangle(50, 80, 200, 40), Color.White));
                     Assert.False(HasOtherColor(bitmap, new Rectangle(0, 0, 40, 40), Color.White));
+                }
+            });
+        }
+
+        [Fact]
+        public void TheBackgroundImageIsDrawnAtItsAlignmentWithItsOpacity()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                listView.Dock = DockStyle.Fill;
+                listView.BackColor = Color.White;
+                listView.View = BetterListViewView.LargeIcon;
+                listView.Items.Add(new BetterListViewItem("one"));
+                Bitmap image = new Bitmap(20, 20);
+                using (Graphics graphics = Graphics.FromImage(image))
+                {
+                    graphics.Clear(Color.Red);
+                }
+                listView.BackgroundImage = image;
+                listView.BackgroundImageLayout = ImageLayout.None;
+                listView.BackgroundImageAlignment = ContentAlignment.BottomRight;
+                listView.BackgroundImageOpacity = 128;
+                using (UiThread.Show(listView, 300, 200))
+                using (Bitmap bitmap = Snapshot(listView))
+                {
+                    // red at half opacity over white, in the bottom right corner only
+                    Color corner = bitmap.GetPixel(listView.ClientSize.Width - 10, listView.ClientSize.Height - 10);
+                    Assert.Equal(255, corner.R);
+                    Assert.InRange(corner.G, 120, 135);
+                    Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(listView.ClientSize.Width - 30, listView.ClientSize.Height - 10).ToArgb());
+                }
+            });
+        }
+
+        [Fact]
+        public void DrawDragSelectionIsRaisedWhileTheMouseDragsASelection()
+        {
+            UiThread.Run(() =>
+            {
+                MouseListView listView = new MouseListView();
+                listView.Dock = DockStyle.Fill;
+                listView.View = BetterListViewView.Details;
+                listView.MultiSelect = true;
+                for (int index = 0; index < 3; index++)
+                {
+                    listView.Items.Add(new BetterListViewItem("Item " + index));
+                }
+                List<Rectangle> drawn = new List<Rectangle>();
+                listView.DrawDragSelection += (sender, e) => drawn.Add(e.SelectionRectangle);
+                using (UiThread.Show(listView, 300, 200))
+                {
+                    // from the empty space below the items up over them
+                    listView.Drag(new Point(150, 150), new Point(100, 10));
+                    using (Snapshot(listView))
+                    {
+                    }
+
+                    Assert.NotEmpty(drawn);
+                    Assert.Equal(new Rectangle(100, 10, 51, 141), drawn[drawn.Count - 1]);
                 }
             });
         }

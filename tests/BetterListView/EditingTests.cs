@@ -44,6 +44,22 @@ namespace ComponentOwl.Tests.BetterListView
                 this.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
             }
 
+            public void Click(Point point)
+            {
+                this.Press(point);
+                this.Release(point);
+            }
+
+            // Drags the data in at the client point and over it, and gives the effect the control chose
+            public DragDropEffects DragOver(IDataObject data, Point point)
+            {
+                Point screen = this.PointToScreen(point);
+                this.OnDragEnter(new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None));
+                DragEventArgs over = new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+                this.OnDragOver(over);
+                return over.Effect;
+            }
+
             // Drags the data in at the client point, over it and drops it there
             public void DragAndDrop(IDataObject data, Point point)
             {
@@ -78,6 +94,13 @@ namespace ComponentOwl.Tests.BetterListView
         private static Point ItemPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
         {
             return Centre(listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText);
+        }
+
+        // On the item's text, where a press selects the item
+        private static Point TextPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
+        {
+            Rectangle text = listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText;
+            return new Point(text.Left + 2, text.Top + text.Height / 2);
         }
 
         // The open label editor, or null
@@ -123,8 +146,7 @@ namespace ComponentOwl.Tests.BetterListView
             };
             listView.BeforeDrag += handler;
             // on the item's text, where a press selects the item and can start dragging it
-            Rectangle text = listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText;
-            Point start = new Point(text.Left + 2, text.Top + text.Height / 2);
+            Point start = TextPoint(listView, index);
             Point end = new Point(start.X, start.Y + SystemInformation.DragSize.Height + 4);
             listView.Press(start);
             listView.Move(end, MouseButtons.Left);
@@ -392,6 +414,213 @@ namespace ComponentOwl.Tests.BetterListView
                     ToolTip toolTip = (ToolTip)typeof(ComponentOwl.BetterThumbnailBrowser.BetterListView)
                         .GetField("toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listView);
                     Assert.Equal(longName, toolTip.GetToolTip(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void AClickOnTheSelectedItemStartsTheEditAndSingleClickStartsItAtOnce()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta", "gamma");
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    listView.Focus();
+                    listView.Click(TextPoint(listView, 1));
+                    Assert.Null(Editor(listView));
+                    Assert.Equal(new[] { listView.Items[1] }, listView.SelectedItems);
+
+                    // the second click edits once the double click time has passed
+                    listView.Click(TextPoint(listView, 1));
+                    DateTime end = DateTime.Now.AddMilliseconds(SystemInformation.DoubleClickTime + 300);
+                    while (Editor(listView) == null && DateTime.Now < end)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(10);
+                    }
+                    Assert.Equal("beta", Editor(listView).Text);
+                    listView.EndEdit(false);
+                    Assert.Null(Editor(listView));
+
+                    listView.LabelEditActivation = BetterListViewLabelEditActivation.SingleClick | BetterListViewLabelEditActivation.Immediate;
+                    // the closed editor took the focus with it; a click that focuses the list never edits
+                    listView.Focus();
+                    listView.Click(TextPoint(listView, 2));
+                    Assert.Equal("gamma", Editor(listView).Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void BeginEditOpensTheEditorAndEndEditAcceptsOrRejectsTheText()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "beta");
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    listView.BeginEdit(listView.Items[1].SubItems[0]);
+                    Editor(listView).Text = "delta";
+                    listView.EndEdit(false);
+                    Assert.Equal("beta", listView.Items[1].Text);
+
+                    listView.FocusedItem = listView.Items[0];
+                    listView.BeginEdit();
+                    Editor(listView).Text = "omega";
+                    listView.EndEdit();
+                    Assert.Equal("omega", listView.Items[0].Text);
+                    Assert.Null(Editor(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void TypingRaisesItemSearchAndRemoveSearchHighlightClearsTheHighlight()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("alpha", "bravo", "beta", "bell");
+                listView.SearchSettings = new BetterListViewSearchSettings(BetterListViewSearchMode.Prefix, BetterListViewSearchOptions.UpdateSearchHighlight, new ReadOnlySet<int>(new[] { 0 }));
+                using (Form form = UiThread.Show(listView))
+                {
+                    List<BetterListViewItemSearchEventArgs> searches = new List<BetterListViewItemSearchEventArgs>();
+                    listView.ItemSearch += (sender, e) => searches.Add(e);
+                    listView.FocusedItem = listView.Items[0];
+
+                    listView.Type("be");
+
+                    BetterListViewItemSearchEventArgs last = searches[searches.Count - 1];
+                    Assert.Equal("be", last.QueryString);
+                    Assert.Equal(BetterListViewItemSearchSource.Keyboard, last.ItemSearchSource);
+                    Assert.Same(listView.Items[2], last.Items[0]);
+                    Assert.Equal(2, listView.Items[2].SearchHighlight.Length);
+
+                    listView.RemoveSearchHighlight();
+
+                    foreach (BetterListViewItem item in listView.Items)
+                    {
+                        Assert.True(item.SearchHighlight.IsEmpty);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void ColumnAndGroupHeadersShowTheirToolTips()
+        {
+            UiThread.Run(() =>
+            {
+                const string longHeader = "A column header far too long for its column";
+                TestListView listView = CreateList();
+                listView.Columns[0].Text = longHeader;
+                listView.Columns[0].Width = 60;
+                listView.ShowGroups = true;
+                BetterListViewGroup group = new BetterListViewGroup("Group");
+                group.ToolTips.Add(new BetterListViewToolTipInfo(BetterListViewToolTipLocation.Client, "About the group", false));
+                listView.Groups.Add(group);
+                listView.Items.Add(new BetterListViewItem("one", group));
+                listView.ShowToolTipsColumns = true;
+                listView.ShowToolTipsGroups = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    ToolTip toolTip = (ToolTip)typeof(ComponentOwl.BetterThumbnailBrowser.BetterListView)
+                        .GetField("toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listView);
+
+                    Point point = Centre(listView.GetColumnHeaderBounds(listView.Columns[0]).BoundsText);
+                    Cursor.Position = listView.PointToScreen(point);
+                    listView.Move(point, MouseButtons.None);
+                    Assert.Equal(longHeader, toolTip.GetToolTip(listView));
+
+                    // the first move over another part hides the header's tooltip, the next shows the group's
+                    point = Centre(listView.GetGroupBounds(group).BoundsText);
+                    Cursor.Position = listView.PointToScreen(point);
+                    listView.Move(point, MouseButtons.None);
+                    listView.Move(point, MouseButtons.None);
+                    Assert.Equal("About the group", toolTip.GetToolTip(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void MaximumToolTipTextLengthCutsALongText()
+        {
+            UiThread.Run(() =>
+            {
+                string longName = new string('x', 80);
+                TestListView listView = CreateList("short", longName);
+                listView.Columns[0].Width = 60;
+                listView.ShowToolTips = true;
+                listView.MaximumToolTipTextLength = 20;
+                using (Form form = UiThread.Show(listView))
+                {
+                    Point point = ItemPoint(listView, 1);
+                    Cursor.Position = listView.PointToScreen(point);
+                    listView.Move(point, MouseButtons.None);
+
+                    ToolTip toolTip = (ToolTip)typeof(ComponentOwl.BetterThumbnailBrowser.BetterListView)
+                        .GetField("toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listView);
+                    string text = toolTip.GetToolTip(listView);
+                    Assert.StartsWith(longName.Substring(0, 19), text);
+                    Assert.True(text.Length < longName.Length, text);
+                }
+            });
+        }
+
+        [Fact]
+        public void DraggingAnItemRaisesBeforeDragAndItemDragAndTheHandlerChoosesTheEffect()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("a", "b", "c");
+                listView.AllowDrag = true;
+                listView.AllowDrop = true;
+                using (Form form = UiThread.Show(listView))
+                {
+                    List<BetterListViewItemDragEventArgs> drags = new List<BetterListViewItemDragEventArgs>();
+                    listView.ItemDrag += (sender, e) => drags.Add(e);
+                    listView.DragDropEffectSetting += (sender, e) => e.Effect = DragDropEffects.Copy;
+                    IDataObject data = TakeDragData(listView, 1);
+
+                    DragDropEffects effect = listView.DragOver(data, ItemPoint(listView, 2));
+
+                    Assert.Equal(DragDropEffects.Copy, effect & ~DragDropEffects.Scroll);
+                    Assert.NotEmpty(drags);
+                    Assert.Equal(new[] { listView.Items[1] }, drags[0].ItemDragData.Items);
+                }
+            });
+        }
+
+        [Fact]
+        public void AReorderDragShowsAndDrawsTheInsertionMarkAtTheDropPosition()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList("a", "b", "c", "d");
+                listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                listView.ItemDropDisplayInternal = BetterListViewDragDropDisplay.InsertionMark;
+                using (Form form = UiThread.Show(listView))
+                {
+                    List<BetterListViewDrawInsertionMarkEventArgs> marks = new List<BetterListViewDrawInsertionMarkEventArgs>();
+                    listView.DrawInsertionMark += (sender, e) => marks.Add(e);
+                    IDataObject data = TakeDragData(listView, 0);
+
+                    // lower edge of "c": the mark goes after it
+                    Rectangle target = listView.GetItemBounds(listView.Items[2]).BoundsOuter;
+                    listView.DragOver(data, new Point(target.Left + 10, target.Bottom - 2));
+
+                    BetterListViewInsertionLocation location = listView.InsertionMark.InsertionLocation;
+                    Assert.Equal(listView.Items[2].Address, location.Address);
+                    Assert.Equal(BetterListViewDropPart.After, location.DropPart);
+                    Assert.True(listView.InsertionMark.Enabled);
+                    using (Bitmap bitmap = new Bitmap(listView.Width, listView.Height))
+                    {
+                        listView.DrawToBitmap(bitmap, new Rectangle(Point.Empty, listView.Size));
+                    }
+                    Assert.NotEmpty(marks);
+                    Assert.Equal(location, marks[marks.Count - 1].InsertionLocation);
                 }
             });
         }

@@ -34,6 +34,28 @@ namespace ComponentOwl.Tests.BetterListView
                 this.Release(point);
             }
 
+            public void RightClickAt(Point point)
+            {
+                this.OnMouseDown(new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
+                this.OnMouseUp(new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
+            }
+
+            // A click, then the second press as WinForms delivers it: down, double click, up
+            public void DoubleClickAt(Point point)
+            {
+                this.ClickAt(point);
+                MouseEventArgs second = new MouseEventArgs(MouseButtons.Left, 2, point.X, point.Y, 0);
+                this.OnMouseDown(second);
+                this.OnDoubleClick(second);
+                this.OnMouseUp(second);
+            }
+
+            public void HoverAt(Point point)
+            {
+                this.OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, 0));
+                this.OnMouseHover(EventArgs.Empty);
+            }
+
             // Navigation keys arrive through ProcessCmdKey, the rest through OnKeyDown
             public void Key(Keys keyData)
             {
@@ -83,6 +105,28 @@ namespace ComponentOwl.Tests.BetterListView
             }
 
             return listView;
+        }
+
+        // Two groups: First holds items 0 and 1, Second holds item 2
+        private static TestListView CreateGroupedList(out BetterListViewGroup first)
+        {
+            TestListView listView = CreateList(0);
+            first = new BetterListViewGroup("First");
+            BetterListViewGroup second = new BetterListViewGroup("Second");
+            listView.Groups.Add(first);
+            listView.Groups.Add(second);
+            listView.Items.Add(new BetterListViewItem("a", first));
+            listView.Items.Add(new BetterListViewItem("b", first));
+            listView.Items.Add(new BetterListViewItem("c", second));
+            listView.ShowGroups = true;
+            return listView;
+        }
+
+        private static ContextMenuStrip Menu()
+        {
+            ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Items.Add("Command");
+            return menu;
         }
 
         private static Point Centre(Rectangle bounds)
@@ -371,6 +415,278 @@ namespace ComponentOwl.Tests.BetterListView
 
                     Assert.Equal(0, clicks);
                     Assert.Equal(new[] { "b", "a" }, Texts(listView, 0));
+                }
+            });
+        }
+
+        [Fact]
+        public void RightClickOpensTheMenuOfTheItemGroupOrColumnUnderTheMouse()
+        {
+            UiThread.Run(() =>
+            {
+                BetterListViewGroup first;
+                TestListView listView = CreateGroupedList(out first);
+                ContextMenuStrip itemsMenu = Menu();
+                ContextMenuStrip groupsMenu = Menu();
+                ContextMenuStrip columnsMenu = Menu();
+                listView.ContextMenuStripItems = itemsMenu;
+                listView.ContextMenuStripGroups = groupsMenu;
+                listView.ContextMenuStripColumns = columnsMenu;
+                using (UiThread.Show(listView))
+                {
+                    List<ContextMenuStrip> opened = new List<ContextMenuStrip>();
+                    Action<Point> rightClick = point =>
+                    {
+                        listView.RightClickAt(point);
+                        foreach (ContextMenuStrip menu in new[] { itemsMenu, groupsMenu, columnsMenu })
+                        {
+                            if (menu.Visible)
+                            {
+                                opened.Add(menu);
+                                menu.Close();
+                            }
+                        }
+                    };
+
+                    // On the text itself: the press selects the item, whose menu then opens
+                    Rectangle text = listView.GetItemBounds(listView.Items[0]).SubItemBounds[0].BoundsText;
+                    rightClick(new Point(text.Left + 2, text.Top + text.Height / 2));
+                    rightClick(Centre(listView.GetGroupBounds(first).BoundsText));
+                    rightClick(HeaderPoint(listView, 0));
+
+                    Assert.Equal(new[] { "items", "groups", "columns" }, opened.ConvertAll(m => m == itemsMenu ? "items" : m == groupsMenu ? "groups" : "columns").ToArray());
+                }
+            });
+        }
+
+        [Fact]
+        public void DoubleClickOneClickAndEnterActivateTheItem()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                using (UiThread.Show(listView))
+                {
+                    List<BetterListViewItem> activated = new List<BetterListViewItem>();
+                    listView.ItemActivate += (sender, e) => activated.Add(e.Item);
+
+                    listView.ClickAt(ItemPoint(listView, 0));
+                    listView.DoubleClickAt(ItemPoint(listView, 1));
+                    listView.Activation = ItemActivation.OneClick;
+                    listView.ClickAt(ItemPoint(listView, 2));
+                    listView.Key(Keys.Enter);
+
+                    Assert.Equal(new[] { listView.Items[1], listView.Items[2], listView.Items[2] }, activated);
+                }
+            });
+        }
+
+        [Fact]
+        public void HoverOverAnItemRaisesItemMouseHover()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                using (UiThread.Show(listView))
+                {
+                    List<BetterListViewItem> hovered = new List<BetterListViewItem>();
+                    listView.ItemMouseHover += (sender, e) => hovered.Add(e.Item);
+
+                    listView.HoverAt(ItemPoint(listView, 1));
+                    listView.HoverAt(HeaderPoint(listView, 0));
+
+                    Assert.Equal(new[] { listView.Items[1] }, hovered);
+                }
+            });
+        }
+
+        [Fact]
+        public void DraggingAHeaderReordersTheColumnsAndReorderColumnsMovesThemBack()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(2);
+                listView.ColumnReorderMode = BetterListViewColumnReorderMode.Enabled;
+                using (UiThread.Show(listView))
+                {
+                    List<string> raised = new List<string>();
+                    listView.ColumnReorder += (sender, e) => raised.Add("reorder " + e.ColumnHeader.Text + " " + e.IndexFrom + ">" + e.IndexTo);
+                    listView.ColumnReordered += (sender, e) => raised.Add("reordered " + e.ColumnHeader.Text);
+                    Point start = HeaderPoint(listView, 0);
+                    Point end = new Point(listView.GetColumnHeaderBounds(listView.Columns[1]).BoundsOuter.Right - 5, start.Y);
+
+                    listView.Press(start);
+                    listView.Move(end);
+                    listView.Release(end);
+
+                    Assert.Equal(new[] { "reorder Name 0>2", "reordered Name" }, raised);
+                    Assert.Equal(new[] { "Size", "Name" }, new[] { listView.Columns[0].Text, listView.Columns[1].Text });
+                    Assert.Equal(new[] { "10", "Item 1" }, new[] { listView.Items[1].SubItems[0].Text, listView.Items[1].SubItems[1].Text });
+
+                    listView.ReorderColumns(1, 0);
+
+                    Assert.Equal(new[] { "Name", "Size" }, new[] { listView.Columns[0].Text, listView.Columns[1].Text });
+                    Assert.Equal(new[] { "Item 1", "10" }, new[] { listView.Items[1].SubItems[0].Text, listView.Items[1].SubItems[1].Text });
+                }
+            });
+        }
+
+        [Fact]
+        public void DoubleClickOnADividerAutoSizesTheColumn()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                using (UiThread.Show(listView))
+                {
+                    List<BetterListViewColumnHeader> changed = new List<BetterListViewColumnHeader>();
+                    listView.ColumnWidthChanged += (sender, e) => changed.Add(e.ColumnHeader);
+
+                    listView.DoubleClickAt(Centre(listView.GetColumnHeaderBounds(listView.Columns[0]).BoundsBorder));
+                    int width = listView.Columns[0].Width;
+                    BetterListViewColumnHeader[] changedByMouse = changed.ToArray();
+                    listView.Columns[0].Width = 120;
+                    listView.AutoResizeColumn(0, BetterListViewColumnHeaderAutoResizeStyle.HeaderSize | BetterListViewColumnHeaderAutoResizeStyle.ColumnContent);
+
+                    Assert.NotEqual(120, width);
+                    Assert.Equal(width, listView.Columns[0].Width);
+                    Assert.Equal(new[] { listView.Columns[0] }, changedByMouse);
+                }
+            });
+        }
+
+        [Fact]
+        public void LeftAndRightOnAGroupCollapseAndExpandItAsDoesIsExpanded()
+        {
+            UiThread.Run(() =>
+            {
+                BetterListViewGroup first;
+                TestListView listView = CreateGroupedList(out first);
+                using (UiThread.Show(listView))
+                {
+                    List<string> raised = new List<string>();
+                    listView.GroupCollapse += (sender, e) => raised.Add("collapse " + e.Group.Header);
+                    listView.GroupExpand += (sender, e) => raised.Add("expand " + e.Group.Header);
+
+                    listView.ClickAt(ItemPoint(listView, 0));
+                    listView.Key(Keys.Left);
+                    listView.Key(Keys.Left);
+                    bool collapsed = !first.IsExpanded;
+                    listView.Key(Keys.Right);
+                    listView.Groups[1].IsExpanded = false;
+
+                    Assert.True(collapsed);
+                    Assert.True(first.IsExpanded);
+                    Assert.Equal(new[] { "collapse First", "expand First", "collapse Second" }, raised);
+                }
+            });
+        }
+
+        [Fact]
+        public void HomeEndPageKeysAndCircularSelectionMoveTheFocus()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(40);
+                using (UiThread.Show(listView))
+                {
+                    List<int> focused = new List<int>();
+                    listView.ClickAt(ItemPoint(listView, 5));
+
+                    foreach (Keys key in new[] { Keys.End, Keys.Home, Keys.PageDown, Keys.PageUp })
+                    {
+                        listView.Key(key);
+                        focused.Add(listView.FocusedItem.Index);
+                    }
+
+                    listView.CircularSelection = true;
+                    listView.Key(Keys.Up);
+                    focused.Add(listView.FocusedItem.Index);
+                    listView.Key(Keys.Down);
+                    focused.Add(listView.FocusedItem.Index);
+
+                    Assert.Equal(39, focused[0]);
+                    Assert.Equal(0, focused[1]);
+                    Assert.InRange(focused[2], 5, 38);
+                    Assert.Equal(new[] { 0, 39, 0 }, focused.GetRange(3, 3));
+                    Assert.Equal(new[] { 0 }, Indices(listView.SelectedItems));
+                }
+            });
+        }
+
+        [Fact]
+        public void KeyboardNavigationRaisesFocusAndSelectionEvents()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(4);
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(ItemPoint(listView, 1));
+                    List<string> raised = new List<string>();
+                    listView.FocusedItemChanged += (sender, e) => raised.Add("focus " + e.FocusedItemNew);
+                    listView.ItemSelectionChanged += (sender, e) => raised.Add("item " + e.Item + " " + e.IsSelected);
+                    listView.SelectedIndexChanged += (sender, e) => raised.Add("index " + listView.SelectedIndices.Count);
+
+                    listView.Key(Keys.End);
+                    string[] fromEnd = raised.ToArray();
+
+                    Array.Sort(fromEnd);
+                    Assert.Equal(new[] { "focus " + listView.Items[3], "index 1", "item " + listView.Items[1] + " False", "item " + listView.Items[3] + " True" }, fromEnd);
+                }
+            });
+        }
+
+        [Fact]
+        public void SpaceCyclesTheFocusedItemsThreeStateCheckBox()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                listView.CheckBoxes = BetterListViewCheckBoxes.ThreeState;
+                using (UiThread.Show(listView))
+                {
+                    List<CheckState> states = new List<CheckState>();
+                    int checkedRaised = 0;
+                    listView.ItemChecked += (sender, e) => checkedRaised++;
+                    listView.ClickAt(ItemPoint(listView, 1));
+
+                    for (int i = 0; i < 3; i++)
+                    {
+                        listView.Key(Keys.Space);
+                        states.Add(listView.Items[1].CheckState);
+                    }
+
+                    Assert.Equal(new[] { CheckState.Checked, CheckState.Indeterminate, CheckState.Unchecked }, states.ToArray());
+                    Assert.Equal(3, checkedRaised);
+                    Assert.Equal(CheckState.Unchecked, listView.Items[0].CheckState);
+                }
+            });
+        }
+
+        [Fact]
+        public void SuppressSelectionChangedHoldsBackSelectionEventsUntilResumed()
+        {
+            UiThread.Run(() =>
+            {
+                TestListView listView = CreateList(3);
+                using (UiThread.Show(listView))
+                {
+                    int raised = 0;
+                    listView.SelectedItemsChanged += (sender, e) => raised++;
+
+                    listView.SuppressSelectionChanged();
+                    listView.SuppressSelectionChanged();
+                    listView.ClickAt(ItemPoint(listView, 1));
+                    listView.ResumeSelectionChanged();
+                    listView.ClickAt(ItemPoint(listView, 2));
+                    int whileSuppressed = raised;
+                    listView.ResumeSelectionChanged();
+                    listView.ClickAt(ItemPoint(listView, 0));
+
+                    Assert.Equal(0, whileSuppressed);
+                    Assert.Equal(1, raised);
+                    Assert.Equal(new[] { 0 }, Indices(listView.SelectedItems));
                 }
             });
         }

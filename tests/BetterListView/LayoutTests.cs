@@ -287,5 +287,79 @@ namespace ComponentOwl.Tests.BetterListView
                 }
             });
         }
+
+        [Fact]
+        public void TheScrollBarDisplayModesHideShowAlwaysOrShowAsNeeded()
+        {
+            UiThread.Run(() =>
+            {
+                // columns 150 + 80 wide in a 200 pixel wide client: the horizontal bar is needed too
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(BetterListViewView.Details, 100);
+                using (Form form = UiThread.Show(listView, 200, 200))
+                {
+                    Assert.True(listView.HScrollProperties.Visible);
+                    Assert.True(listView.VScrollProperties.Visible);
+                    // scrolled to its end, the last column's right edge meets the vertical bar
+                    BetterListViewScrollProperties bar = listView.HScrollProperties;
+                    int right = listView.GetColumnHeaderBounds(listView.Columns[1]).BoundsOuter.Right;
+                    Assert.Equal(right - (listView.ClientSize.Width - listView.VScrollBarWidth), bar.Maximum - bar.LargeChange + 1);
+
+                    listView.HScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.Hide;
+                    listView.VScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.Hide;
+                    Assert.False(listView.HScrollProperties.Visible);
+                    Assert.False(listView.VScrollProperties.Visible);
+
+                    while (listView.Items.Count > 2)
+                    {
+                        listView.Items.RemoveAt(listView.Items.Count - 1);
+                    }
+                    listView.Columns[0].Width = 50;
+                    listView.HScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.ShowAlways;
+                    listView.VScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.ShowAlways;
+                    Assert.True(listView.HScrollProperties.Visible);
+                    Assert.True(listView.VScrollProperties.Visible);
+
+                    listView.HScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
+                    listView.VScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
+                    Assert.False(listView.HScrollProperties.Visible);
+                    Assert.False(listView.VScrollProperties.Visible);
+
+                    // a vertical bar needed while the horizontal one is hidden leaves the items room
+                    listView.HScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.Hide;
+                    listView.View = BetterListViewView.LargeIcon;
+                    form.ClientSize = new Size(230, 200);
+                    for (int i = 0; i < 60; i++)
+                    {
+                        listView.Items.Add(new BetterListViewItem("More " + i));
+                    }
+                    Assert.True(listView.VScrollProperties.Visible);
+                    foreach (Rectangle bounds in GetShownBounds(listView))
+                    {
+                        Assert.True(bounds.Right <= listView.ClientSize.Width - listView.VScrollBarWidth, bounds + " under the scroll bar");
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void TopItemAndBottomItemFollowTheScrolling()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(BetterListViewView.Details, 100);
+                using (UiThread.Show(listView, 300, 200))
+                {
+                    Assert.Same(listView.Items[0], listView.TopItem);
+                    int bottom = listView.BottomItemIndex;
+                    Assert.InRange(bottom, 2, 98);
+
+                    listView.EnsureVisible(listView.Items.Count - 1);
+
+                    Assert.Same(listView.Items[listView.Items.Count - 1], listView.BottomItem);
+                    Assert.True(listView.TopItemIndex > 0);
+                    Assert.Equal(bottom, listView.BottomItemIndex - listView.TopItemIndex);
+                }
+            });
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ComponentOwl.BetterThumbnailBrowser;
@@ -50,6 +51,37 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                 int count;
                 this.Applied.TryGetValue(item, out count);
                 this.Applied[item] = count + 1;
+            }
+        }
+
+        // lets a test roll the mouse wheel through the control's own handler
+        private sealed class WheelBrowser : Browser
+        {
+            public void Wheel(int delta)
+            {
+                this.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta));
+            }
+        }
+
+        // Holds Ctrl down as far as Control.ModifierKeys is concerned (Mono keeps the key state in
+        // its X11 keyboard driver)
+        private sealed class HeldControlKey : IDisposable
+        {
+            private readonly byte[] table;
+
+            public HeldControlKey()
+            {
+                Assembly forms = typeof(Control).Assembly;
+                object driver = forms.GetType("System.Windows.Forms.XplatUI").GetField("driver", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                FieldInfo keyboardField = driver.GetType().GetField("Keyboard", BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic);
+                object keyboard = keyboardField.GetValue(keyboardField.IsStatic ? null : driver);
+                this.table = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+                this.table[0x11] |= 0x80;
+            }
+
+            public void Dispose()
+            {
+                this.table[0x11] = 0;
             }
         }
 
@@ -304,6 +336,217 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                     Assert.False(browser.ZoomIn());
                     Assert.Equal(new Size(96, 96), browser.ThumbnailSize);
                     Assert.Equal(2, changes);
+                }
+            });
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+        }
+
+        [Fact]
+        public void CtrlWheelZoomsOverTheSizeListAndAPlainWheelDoesNot()
+        {
+            UiThread.Run(() =>
+            {
+                WheelBrowser browser = new WheelBrowser();
+                browser.ThumbnailSizesMouseWheel = new[] { new Size(64, 64), new Size(128, 128), new Size(200, 200) };
+                using (UiThread.Show(browser))
+                {
+                    browser.Wheel(120);
+                    Assert.Equal(new Size(128, 128), browser.ThumbnailSize);
+
+                    using (new HeldControlKey())
+                    {
+                        browser.Wheel(120);
+                        Assert.Equal(new Size(200, 200), browser.ThumbnailSize);
+                        browser.Wheel(-120);
+                        browser.Wheel(-120);
+                        Assert.Equal(new Size(64, 64), browser.ThumbnailSize);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void RestartLoadingStartsWhenAllowedAndRestartsARunningLoad()
+        {
+            UiThread.Run(() =>
+            {
+                Browser browser = new Browser();
+                CountingProvider provider = new CountingProvider(browser);
+                browser.LoadingProviders = new LoadingProvider[] { provider };
+                List<LoadingFinishReason> finished = new List<LoadingFinishReason>();
+                browser.LoadingFinished += (s, e) => finished.Add(e.Reason);
+                using (UiThread.Show(browser))
+                {
+                    for (int i = 0; i < 3; i++)
+                    {
+                        browser.Items.Add(new BetterThumbnailBrowserItem("item" + i));
+                    }
+
+                    // idle, None starts nothing and CanStartLoading starts a load
+                    browser.RestartLoading(LoadingRestartOptions.None);
+                    Pump(100);
+                    Assert.Empty(provider.Order);
+                    provider.Gate = new ManualResetEvent(false);
+                    browser.RestartLoading(LoadingRestartOptions.CanStartLoading);
+                    Assert.True(provider.Entered.WaitOne(5000));
+
+                    // a running load restarts with the items added meanwhile and finishes once
+                    browser.Items.Add(new BetterThumbnailBrowserItem("late"));
+                    browser.RestartLoading();
+                    provider.Gate.Set();
+                    PumpUntil(() => finished.Count != 0);
+                    Pump(300);
+                    Assert.Equal(new[] { LoadingFinishReason.Succeeded }, finished.ToArray());
+                    foreach (BetterListViewItem item in browser.Items)
+                    {
+                        Assert.True(provider.Applied.ContainsKey((BetterThumbnailBrowserItem)item), item.Text);
+                        Assert.Equal(1, ((BetterThumbnailBrowserItem)item).PassIndex);
+                    }
+
+                    // AlwaysRestart stops the running load, reported as cancelled, and loads all again
+                    finished.Clear();
+                    provider.Gate.Reset();
+                    provider.Entered.Reset();
+                    provider.Order.Clear();
+                    browser.RestartLoading(LoadingRestartOptions.CanStartLoading);
+                    Assert.True(provider.Entered.WaitOne(5000));
+                    ThreadPool.QueueUserWorkItem(state => { Thread.Sleep(100); provider.Gate.Set(); });
+                    browser.RestartLoading(LoadingRestartOptions.AlwaysRestart);
+                    PumpUntil(() => finished.Count == 2);
+
+                    Assert.Equal(new[] { LoadingFinishReason.Cancelled, LoadingFinishReason.Succeeded }, finished.ToArray());
+                    Assert.Equal(5, provider.Order.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void ANewPathDuringALoadCancelsItAndLoadsTheNewFolder()
+        {
+            string first = CreateFolder();
+            string second = CreateFolder();
+            try
+            {
+                File.Move(System.IO.Path.Combine(second, "image0.png"), System.IO.Path.Combine(second, "other.png"));
+                UiThread.Run(() =>
+                {
+                    Browser browser = new Browser();
+                    browser.SupportedExtensions = "png";
+                    CountingProvider provider = new CountingProvider(browser);
+                    provider.Gate = new ManualResetEvent(false);
+                    browser.LoadingProviders = new LoadingProvider[] { provider };
+                    List<LoadingFinishReason> finished = new List<LoadingFinishReason>();
+                    browser.LoadingFinished += (s, e) => finished.Add(e.Reason);
+                    using (UiThread.Show(browser))
+                    {
+                        browser.Path = first;
+                        Assert.True(provider.Entered.WaitOne(5000));
+                        ThreadPool.QueueUserWorkItem(state => { Thread.Sleep(100); provider.Gate.Set(); });
+                        browser.Path = second;
+                        PumpUntil(() => finished.Count == 2);
+                        Pump(300);
+
+                        Assert.Equal(new[] { LoadingFinishReason.Cancelled, LoadingFinishReason.Succeeded }, finished.ToArray());
+                        Assert.Equal(new[] { "image1.png", "image2.png", "other.png" }, GetTexts(browser));
+                        foreach (BetterListViewItem item in browser.Items)
+                        {
+                            Assert.Equal(1, provider.Applied[(BetterThumbnailBrowserItem)item]);
+                        }
+                    }
+                });
+            }
+            finally
+            {
+                Directory.Delete(first, true);
+                Directory.Delete(second, true);
+            }
+        }
+
+        [Fact]
+        public void FilenameFormatOptionsShapeTheItemTexts()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tbnames_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(System.IO.Path.Combine(folder, "Mixed Case.Txt"), "x");
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    FilenameFormatOptions[] options =
+                    {
+                        FilenameFormatOptions.ShowExtension, (FilenameFormatOptions)0,
+                        FilenameFormatOptions.ShowExtension | FilenameFormatOptions.UpperCase, FilenameFormatOptions.LowerCase
+                    };
+                    List<string> texts = new List<string>();
+                    foreach (FilenameFormatOptions option in options)
+                    {
+                        Browser browser = new Browser();
+                        browser.SupportedExtensions = "txt";
+                        browser.LoadingProviders = new LoadingProvider[] { new CountingProvider(browser) };
+                        browser.FilenameFormatOptions = option;
+                        using (UiThread.Show(browser))
+                        {
+                            browser.Path = folder;
+                            BetterListViewItem item = Assert.Single(browser.Items);
+                            Assert.Equal(System.IO.Path.Combine(folder, "Mixed Case.Txt"), ((BetterThumbnailBrowserItem)item).Path);
+                            texts.Add(item.Text);
+                        }
+                    }
+
+                    Assert.Equal(new[] { "Mixed Case.Txt", "Mixed Case", "MIXED CASE.TXT", "mixed case" }, texts.ToArray());
+                });
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ThumbnailSizeAndSpacingPerViewChangeTheLaidOutItems()
+        {
+            UiThread.Run(() =>
+            {
+                Browser browser = new Browser();
+                browser.Dock = DockStyle.Fill;
+                browser.LoadingProviders = new LoadingProvider[] { new CountingProvider(browser) };
+                for (int i = 0; i < 3; i++)
+                {
+                    browser.Items.Add(new BetterThumbnailBrowserItem("item" + i));
+                }
+                using (UiThread.Show(browser, 800, 400))
+                {
+                    Func<Rectangle> first = () => browser.GetItemBounds(browser.Items[0]).BoundsOuter;
+                    Func<int> step = () => browser.GetItemBounds(browser.Items[1]).BoundsOuter.Left - first().Left;
+                    Rectangle before = first();
+                    int stepBefore = step();
+
+                    browser.SetThumbnailSize(BetterListViewView.Thumbnails, new Size(160, 160));
+                    Application.DoEvents();
+                    Assert.Equal(new Size(before.Width + 32, before.Height + 32), first().Size);
+                    Assert.Equal(stepBefore + 32, step());
+
+                    Size spacing = browser.GetThumbnailSpacing(BetterListViewView.Thumbnails);
+                    browser.SetThumbnailSpacing(BetterListViewView.Thumbnails, new Size(spacing.Width + 10, spacing.Height));
+                    Application.DoEvents();
+                    Assert.Equal(stepBefore + 32 + 20, step());
+
+                    // another view keeps its own size until it is shown
+                    browser.SetThumbnailSize(BetterListViewView.LargeIcon, new Size(40, 40));
+                    Assert.Equal(new Size(160, 160), browser.ThumbnailSize);
+                    browser.View = BetterListViewView.LargeIcon;
+                    Application.DoEvents();
+                    Assert.Equal(new Size(40, 40), browser.ThumbnailSize);
+                    Assert.True(first().Height < before.Height, first() + " vs " + before);
                 }
             });
         }

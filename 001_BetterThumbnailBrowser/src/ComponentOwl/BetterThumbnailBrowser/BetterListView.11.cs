@@ -278,12 +278,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		private void AutoResizeColumn2(BetterListViewColumnHeader column, BetterListViewColumnHeaderAutoResizeStyle autoResize, int width, bool isAutoResize)
 		{
-			// Columns owned by another list, the None style, columns not in the Normal state and
-			// hidden columns are left at their width.
+			// Columns owned by another list, the None style and hidden columns are left at their
+			// width.
 			if (!object.ReferenceEquals(column.ListView, this) || autoResize == BetterListViewColumnHeaderAutoResizeStyle.None) {
 				return;
 			}
-			if (((IBetterListViewStateElement)column).State != ViewState.Normal || !column.Visible) {
+			if (!column.Visible) {
 				return;
 			}
 			Graphics cachedGraphics = this.CachedGraphics;
@@ -335,7 +335,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				itemsWidthExceeded = columnsWidthExceeded;
 			}
 			// Updates the four flags in place. The result is true only when a flag turns from
-			// false to true while HScrollBarDisplayMode is ShowIfNeeded; turning a flag off never
+			// false to true while its bar's display mode is ShowIfNeeded; turning a flag off never
 			// asks for another pass.
 			bool result = false;
 			if (columnsWidthExceeded != showHScrollBar) {
@@ -343,7 +343,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				showHScrollBar = columnsWidthExceeded;
 			}
 			if (columnsHeightExceeded != showVScrollBar) {
-				result |= !showVScrollBar && this.HScrollBarDisplayMode == BetterListViewScrollBarDisplayMode.ShowIfNeeded;
+				result |= !showVScrollBar && this.VScrollBarDisplayMode == BetterListViewScrollBarDisplayMode.ShowIfNeeded;
 				showVScrollBar = columnsHeightExceeded;
 			}
 			if (itemsWidthExceeded != showHScrollBarForced) {
@@ -351,7 +351,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				showHScrollBarForced = itemsWidthExceeded;
 			}
 			if (itemsHeightExceeded != showVScrollBarForced) {
-				result |= !showVScrollBarForced && this.HScrollBarDisplayMode == BetterListViewScrollBarDisplayMode.ShowIfNeeded;
+				result |= !showVScrollBarForced && this.VScrollBarDisplayMode == BetterListViewScrollBarDisplayMode.ShowIfNeeded;
 				showVScrollBarForced = itemsHeightExceeded;
 			}
 			return result;

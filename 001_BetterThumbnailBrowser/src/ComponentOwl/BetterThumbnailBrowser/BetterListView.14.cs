@@ -182,7 +182,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Reorder starts only after horizontal travel of at least the system drag width;
 				// vertical movement alone never starts it.
 				if (oldState.State == BetterListViewState.ColumnSelection && Math.Abs(e.Location.X - oldState.ColumnTracking.MouseDown.X) >= SystemInformation.DragSize.Width && ColumnReorderMode != BetterListViewColumnReorderMode.Disabled) {
-					BetterListViewColumnHeader header = hitTestInfo.ColumnHeader;
+					// The pressed header is the one dragged, even when a fast move is already over another.
+					BetterListViewColumnHeader header = hitTestInfo.ColumnHeader != null ? oldState.ColumnTracking.ColumnHeader : null;
 					if (header != null && ClientRectangleInner.Contains(e.Location)) {
 						ApplyCursorKind(CursorCatalog.Arrow);
 						BetterListViewColumnHeaderBounds layout = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)header).LayoutBounds;

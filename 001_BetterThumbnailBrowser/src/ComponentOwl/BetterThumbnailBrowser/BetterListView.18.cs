@@ -800,11 +800,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     return;
                 }
                 this.allowSubItemEdit = value;
-                // Only turning the option on with a bound source rebinds, passing true as the last
-                // argument. Turning it off does not rebind, so existing columns stay.
+                // Only turning the option on with a bound source rebuilds columns and items (a forced
+                // rebind would skip an unchanged list). Turning it off keeps the existing columns.
                 if (this.dataSource != null && value)
                 {
-                    this.RebindData(this.dataSource, this.dataBindingMemberInfo, true);
+                    this.HandleListChanged(ListChangedType.PropertyDescriptorChanged, -1);
                 }
             }
         }

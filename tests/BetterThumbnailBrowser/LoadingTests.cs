@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ComponentOwl.BetterThumbnailBrowser;
@@ -60,28 +59,6 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
             public void Wheel(int delta)
             {
                 this.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta));
-            }
-        }
-
-        // Holds Ctrl down as far as Control.ModifierKeys is concerned (Mono keeps the key state in
-        // its X11 keyboard driver)
-        private sealed class HeldControlKey : IDisposable
-        {
-            private readonly byte[] table;
-
-            public HeldControlKey()
-            {
-                Assembly forms = typeof(Control).Assembly;
-                object driver = forms.GetType("System.Windows.Forms.XplatUI").GetField("driver", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-                FieldInfo keyboardField = driver.GetType().GetField("Keyboard", BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic);
-                object keyboard = keyboardField.GetValue(keyboardField.IsStatic ? null : driver);
-                this.table = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
-                this.table[0x11] |= 0x80;
-            }
-
-            public void Dispose()
-            {
-                this.table[0x11] = 0;
             }
         }
 
@@ -362,7 +339,7 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                     browser.Wheel(120);
                     Assert.Equal(new Size(128, 128), browser.ThumbnailSize);
 
-                    using (new HeldControlKey())
+                    using (new HeldKey(Keys.Control))
                     {
                         browser.Wheel(120);
                         Assert.Equal(new Size(200, 200), browser.ThumbnailSize);

@@ -529,7 +529,11 @@ namespace ComponentOwl.Tests.BetterListView
                     ToolTip toolTip = (ToolTip)typeof(ComponentOwl.BetterThumbnailBrowser.BetterListView)
                         .GetField("toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listView);
 
-                    Point point = Centre(listView.GetColumnHeaderBounds(listView.Columns[0]).BoundsText);
+                    // the pointer may have been left over this spot, so it first moves over empty content
+                    Point point = new Point(listView.ClientSize.Width - 5, listView.ClientSize.Height - 5);
+                    Cursor.Position = listView.PointToScreen(point);
+                    listView.Move(point, MouseButtons.None);
+                    point = Centre(listView.GetColumnHeaderBounds(listView.Columns[0]).BoundsText);
                     Cursor.Position = listView.PointToScreen(point);
                     listView.Move(point, MouseButtons.None);
                     Assert.Equal(longHeader, toolTip.GetToolTip(listView));

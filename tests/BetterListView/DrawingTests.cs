@@ -8,17 +8,6 @@ namespace ComponentOwl.Tests.BetterListView
 {
     public class DrawingTests
     {
-        // Drags the mouse the way WinForms would deliver it
-        private sealed class MouseListView : ComponentOwl.BetterThumbnailBrowser.BetterListView
-        {
-            public void Drag(Point start, Point end)
-            {
-                this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, start.X, start.Y, 0));
-                Cursor.Position = this.PointToScreen(end);
-                this.OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, end.X, end.Y, 0));
-            }
-        }
-
         private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateDetails(int itemCount)
         {
             ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
@@ -308,7 +297,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                MouseListView listView = new MouseListView();
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
                 listView.Dock = DockStyle.Fill;
                 listView.View = BetterListViewView.Details;
                 listView.MultiSelect = true;

@@ -12,68 +12,9 @@ namespace ComponentOwl.Tests.BetterListView
 {
     public class EditingTests
     {
-        // Sends key, mouse and drag events the way WinForms would deliver them
-        private sealed class TestListView : ComponentOwl.BetterThumbnailBrowser.BetterListView
+        private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateList(params string[] names)
         {
-            public void Key(Keys keyData)
-            {
-                this.OnKeyDown(new KeyEventArgs(keyData));
-                this.OnKeyUp(new KeyEventArgs(keyData));
-            }
-
-            public void Type(string text)
-            {
-                foreach (char chr in text)
-                {
-                    this.OnKeyPress(new KeyPressEventArgs(chr));
-                }
-            }
-
-            public void Press(Point point)
-            {
-                this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-            }
-
-            public void Move(Point point, MouseButtons buttons)
-            {
-                this.OnMouseMove(new MouseEventArgs(buttons, 0, point.X, point.Y, 0));
-            }
-
-            public void Release(Point point)
-            {
-                this.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-            }
-
-            public void Click(Point point)
-            {
-                this.Press(point);
-                this.Release(point);
-            }
-
-            // Drags the data in at the client point and over it, and gives the effect the control chose
-            public DragDropEffects DragOver(IDataObject data, Point point)
-            {
-                Point screen = this.PointToScreen(point);
-                this.OnDragEnter(new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None));
-                DragEventArgs over = new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
-                this.OnDragOver(over);
-                return over.Effect;
-            }
-
-            // Drags the data in at the client point, over it and drops it there
-            public void DragAndDrop(IDataObject data, Point point)
-            {
-                Point screen = this.PointToScreen(point);
-                this.OnDragEnter(new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Move | DragDropEffects.Scroll, DragDropEffects.None));
-                DragEventArgs over = new DragEventArgs(data, 1, screen.X, screen.Y, DragDropEffects.Move | DragDropEffects.Scroll, DragDropEffects.None);
-                this.OnDragOver(over);
-                this.OnDragDrop(new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Move | DragDropEffects.Scroll, over.Effect));
-            }
-        }
-
-        private static TestListView CreateList(params string[] names)
-        {
-            TestListView listView = new TestListView();
+            ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
             listView.Dock = DockStyle.Fill;
             listView.View = BetterListViewView.Details;
             listView.Columns.Add(new BetterListViewColumnHeader("Name", 120));
@@ -136,7 +77,7 @@ namespace ComponentOwl.Tests.BetterListView
 
         // Starts an item drag with the mouse and takes the control's own drag data from BeforeDrag
         // (cancelled there, as a real OLE drag loop needs a desktop)
-        private static IDataObject TakeDragData(TestListView listView, int index)
+        private static IDataObject TakeDragData(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
         {
             IDataObject data = null;
             BetterListViewBeforeDragEventHandler handler = (sender, e) =>
@@ -149,7 +90,7 @@ namespace ComponentOwl.Tests.BetterListView
             Point start = TextPoint(listView, index);
             Point end = new Point(start.X, start.Y + SystemInformation.DragSize.Height + 4);
             listView.Press(start);
-            listView.Move(end, MouseButtons.Left);
+            listView.MoveTo(end, MouseButtons.Left);
             listView.Release(end);
             listView.BeforeDrag -= handler;
             Assert.NotNull(data);
@@ -173,7 +114,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta", "gamma");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta", "gamma");
                 listView.LabelEdit = true;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -200,7 +141,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta", "gamma");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta", "gamma");
                 listView.LabelEdit = true;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -223,7 +164,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta", "gamma");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta", "gamma");
                 listView.LabelEdit = true;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -244,7 +185,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta");
                 listView.LabelEdit = true;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -265,7 +206,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta");
                 listView.LabelEdit = true;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -288,7 +229,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "bravo", "beta", "bell", "gamma");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "bravo", "beta", "bell", "gamma");
                 listView.SearchTimeoutDelay = 200;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -309,7 +250,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta", "abel", "bell", "gamma");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta", "abel", "bell", "gamma");
                 using (Form form = UiThread.Show(listView))
                 {
                     BetterListViewSearchSettings prefix = new BetterListViewSearchSettings(BetterListViewSearchMode.Prefix, 0, new ReadOnlySet<int>(new[] { 0 }));
@@ -327,7 +268,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("a", "b", "c", "d", "e");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c", "d", "e");
                 listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -351,7 +292,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("a", "b", "c", "d");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c", "d");
                 listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -374,7 +315,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("a", "b", "c");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c");
                 listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -401,14 +342,14 @@ namespace ComponentOwl.Tests.BetterListView
             UiThread.Run(() =>
             {
                 const string longName = "A very long item name that cannot fit in its column";
-                TestListView listView = CreateList("short", longName);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("short", longName);
                 listView.Columns[0].Width = 60;
                 listView.ShowToolTips = true;
                 using (Form form = UiThread.Show(listView))
                 {
                     Point point = ItemPoint(listView, 1);
                     Cursor.Position = listView.PointToScreen(point);
-                    listView.Move(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
 
                     // the control's one ToolTip holds the text it shows
                     ToolTip toolTip = (ToolTip)typeof(ComponentOwl.BetterThumbnailBrowser.BetterListView)
@@ -423,17 +364,17 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta", "gamma");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta", "gamma");
                 listView.LabelEdit = true;
                 using (Form form = UiThread.Show(listView))
                 {
                     listView.Focus();
-                    listView.Click(TextPoint(listView, 1));
+                    listView.ClickAt(TextPoint(listView, 1));
                     Assert.Null(Editor(listView));
                     Assert.Equal(new[] { listView.Items[1] }, listView.SelectedItems);
 
                     // the second click edits once the double click time has passed
-                    listView.Click(TextPoint(listView, 1));
+                    listView.ClickAt(TextPoint(listView, 1));
                     DateTime end = DateTime.Now.AddMilliseconds(SystemInformation.DoubleClickTime + 300);
                     while (Editor(listView) == null && DateTime.Now < end)
                     {
@@ -447,7 +388,7 @@ namespace ComponentOwl.Tests.BetterListView
                     listView.LabelEditActivation = BetterListViewLabelEditActivation.SingleClick | BetterListViewLabelEditActivation.Immediate;
                     // the closed editor took the focus with it; a click that focuses the list never edits
                     listView.Focus();
-                    listView.Click(TextPoint(listView, 2));
+                    listView.ClickAt(TextPoint(listView, 2));
                     Assert.Equal("gamma", Editor(listView).Text);
                 }
             });
@@ -458,7 +399,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "beta");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "beta");
                 listView.LabelEdit = true;
                 using (Form form = UiThread.Show(listView))
                 {
@@ -482,7 +423,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("alpha", "bravo", "beta", "bell");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("alpha", "bravo", "beta", "bell");
                 listView.SearchSettings = new BetterListViewSearchSettings(BetterListViewSearchMode.Prefix, BetterListViewSearchOptions.UpdateSearchHighlight, new ReadOnlySet<int>(new[] { 0 }));
                 using (Form form = UiThread.Show(listView))
                 {
@@ -514,7 +455,7 @@ namespace ComponentOwl.Tests.BetterListView
             UiThread.Run(() =>
             {
                 const string longHeader = "A column header far too long for its column";
-                TestListView listView = CreateList();
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList();
                 listView.Columns[0].Text = longHeader;
                 listView.Columns[0].Width = 60;
                 listView.ShowGroups = true;
@@ -532,17 +473,17 @@ namespace ComponentOwl.Tests.BetterListView
                     // the pointer may have been left over this spot, so it first moves over empty content
                     Point point = new Point(listView.ClientSize.Width - 5, listView.ClientSize.Height - 5);
                     Cursor.Position = listView.PointToScreen(point);
-                    listView.Move(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
                     point = Centre(listView.GetColumnHeaderBounds(listView.Columns[0]).BoundsText);
                     Cursor.Position = listView.PointToScreen(point);
-                    listView.Move(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
                     Assert.Equal(longHeader, toolTip.GetToolTip(listView));
 
                     // the first move over another part hides the header's tooltip, the next shows the group's
                     point = Centre(listView.GetGroupBounds(group).BoundsText);
                     Cursor.Position = listView.PointToScreen(point);
-                    listView.Move(point, MouseButtons.None);
-                    listView.Move(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
                     Assert.Equal("About the group", toolTip.GetToolTip(listView));
                 }
             });
@@ -554,7 +495,7 @@ namespace ComponentOwl.Tests.BetterListView
             UiThread.Run(() =>
             {
                 string longName = new string('x', 80);
-                TestListView listView = CreateList("short", longName);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("short", longName);
                 listView.Columns[0].Width = 60;
                 listView.ShowToolTips = true;
                 listView.MaximumToolTipTextLength = 20;
@@ -562,7 +503,7 @@ namespace ComponentOwl.Tests.BetterListView
                 {
                     Point point = ItemPoint(listView, 1);
                     Cursor.Position = listView.PointToScreen(point);
-                    listView.Move(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
 
                     ToolTip toolTip = (ToolTip)typeof(ComponentOwl.BetterThumbnailBrowser.BetterListView)
                         .GetField("toolTip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listView);
@@ -578,7 +519,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("a", "b", "c");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c");
                 listView.AllowDrag = true;
                 listView.AllowDrop = true;
                 using (Form form = UiThread.Show(listView))
@@ -588,7 +529,7 @@ namespace ComponentOwl.Tests.BetterListView
                     listView.DragDropEffectSetting += (sender, e) => e.Effect = DragDropEffects.Copy;
                     IDataObject data = TakeDragData(listView, 1);
 
-                    DragDropEffects effect = listView.DragOver(data, ItemPoint(listView, 2));
+                    DragDropEffects effect = listView.DragOverAt(data, ItemPoint(listView, 2));
 
                     Assert.Equal(DragDropEffects.Copy, effect & ~DragDropEffects.Scroll);
                     Assert.NotEmpty(drags);
@@ -602,7 +543,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList("a", "b", "c", "d");
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c", "d");
                 listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
                 listView.ItemDropDisplayInternal = BetterListViewDragDropDisplay.InsertionMark;
                 using (Form form = UiThread.Show(listView))
@@ -613,7 +554,7 @@ namespace ComponentOwl.Tests.BetterListView
 
                     // lower edge of "c": the mark goes after it
                     Rectangle target = listView.GetItemBounds(listView.Items[2]).BoundsOuter;
-                    listView.DragOver(data, new Point(target.Left + 10, target.Bottom - 2));
+                    listView.DragOverAt(data, new Point(target.Left + 10, target.Bottom - 2));
 
                     BetterListViewInsertionLocation location = listView.InsertionMark.InsertionLocation;
                     Assert.Equal(listView.Items[2].Address, location.Address);

@@ -9,67 +9,9 @@ namespace ComponentOwl.Tests.BetterListView
 {
     public class InteractionTests
     {
-        // Sends mouse and key events the way WinForms would deliver them
-        private sealed class TestListView : ComponentOwl.BetterThumbnailBrowser.BetterListView
+        private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateList(int count)
         {
-            public void Press(Point point)
-            {
-                this.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-            }
-
-            public void Move(Point point)
-            {
-                this.OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, point.X, point.Y, 0));
-            }
-
-            public void Release(Point point)
-            {
-                this.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-            }
-
-            public void ClickAt(Point point)
-            {
-                this.Press(point);
-                this.Release(point);
-            }
-
-            public void RightClickAt(Point point)
-            {
-                this.OnMouseDown(new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
-                this.OnMouseUp(new MouseEventArgs(MouseButtons.Right, 1, point.X, point.Y, 0));
-            }
-
-            // A click, then the second press as WinForms delivers it: down, double click, up
-            public void DoubleClickAt(Point point)
-            {
-                this.ClickAt(point);
-                MouseEventArgs second = new MouseEventArgs(MouseButtons.Left, 2, point.X, point.Y, 0);
-                this.OnMouseDown(second);
-                this.OnDoubleClick(second);
-                this.OnMouseUp(second);
-            }
-
-            public void HoverAt(Point point)
-            {
-                this.OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, 0));
-                this.OnMouseHover(EventArgs.Empty);
-            }
-
-            // Navigation keys arrive through ProcessCmdKey, the rest through OnKeyDown
-            public void Key(Keys keyData)
-            {
-                Message message = Message.Create(this.Handle, 0x0100, (IntPtr)(int)(keyData & Keys.KeyCode), IntPtr.Zero);
-                if (!this.ProcessCmdKey(ref message, keyData))
-                {
-                    this.OnKeyDown(new KeyEventArgs(keyData));
-                    this.OnKeyUp(new KeyEventArgs(keyData));
-                }
-            }
-        }
-
-        private static TestListView CreateList(int count)
-        {
-            TestListView listView = new TestListView();
+            ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
             listView.Dock = DockStyle.Fill;
             listView.View = BetterListViewView.Details;
             listView.Columns.Add(new BetterListViewColumnHeader("Name", 120));
@@ -83,9 +25,9 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         // Two groups: First holds items 0 and 1, Second holds item 2
-        private static TestListView CreateGroupedList(out BetterListViewGroup first)
+        private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateGroupedList(out BetterListViewGroup first)
         {
-            TestListView listView = CreateList(0);
+            ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
             first = new BetterListViewGroup("First");
             BetterListViewGroup second = new BetterListViewGroup("Second");
             listView.Groups.Add(first);
@@ -125,7 +67,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(5);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(5);
                 using (UiThread.Show(listView))
                 {
                     listView.SelectedItems.Set(new[] { listView.Items[0] });
@@ -146,7 +88,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(6);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(6);
                 using (UiThread.Show(listView))
                 {
                     listView.ClickAt(ItemPoint(listView, 1));
@@ -165,7 +107,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(4);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(4);
                 using (UiThread.Show(listView))
                 {
                     listView.ClickAt(ItemPoint(listView, 1));
@@ -183,7 +125,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(4);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(4);
                 listView.MultiSelect = false;
                 using (UiThread.Show(listView))
                 {
@@ -201,7 +143,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
                 using (UiThread.Show(listView))
                 {
@@ -221,7 +163,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(0);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
                 BetterListViewGroup first = new BetterListViewGroup("First");
                 BetterListViewGroup second = new BetterListViewGroup("Second");
                 listView.Groups.Add(first);
@@ -245,7 +187,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 using (UiThread.Show(listView))
                 {
                     Rectangle border = listView.GetColumnHeaderBounds(listView.Columns[0]).BoundsBorder;
@@ -253,7 +195,7 @@ namespace ComponentOwl.Tests.BetterListView
                     Point end = new Point(start.X + 40, start.Y);
 
                     listView.Press(start);
-                    listView.Move(end);
+                    listView.MoveTo(end);
                     listView.Release(end);
 
                     Assert.Equal(160, listView.Columns[0].Width);
@@ -266,7 +208,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(0);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
                 listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
                 foreach (string size in new[] { "b", "c", "a" })
                 {
@@ -289,7 +231,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 using (UiThread.Show(listView))
                 {
                     BetterListViewSubItem subItem = listView.Items[1].SubItems[1];
@@ -309,7 +251,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(4);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(4);
                 using (UiThread.Show(listView))
                 {
                     listView.ClickAt(ItemPoint(listView, 0));
@@ -333,7 +275,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(2);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(2);
                 using (UiThread.Show(listView))
                 {
                     listView.ClickAt(ItemPoint(listView, 1));
@@ -351,7 +293,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(2);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(2);
                 listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
                 using (UiThread.Show(listView))
                 {
@@ -372,7 +314,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(0);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
                 listView.Columns[0].Style = BetterListViewColumnHeaderStyle.Sortable;
                 listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
                 foreach (string name in new[] { "b", "a" })
@@ -400,7 +342,7 @@ namespace ComponentOwl.Tests.BetterListView
             UiThread.Run(() =>
             {
                 BetterListViewGroup first;
-                TestListView listView = CreateGroupedList(out first);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateGroupedList(out first);
                 ContextMenuStrip itemsMenu = Menu();
                 ContextMenuStrip groupsMenu = Menu();
                 ContextMenuStrip columnsMenu = Menu();
@@ -439,7 +381,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 using (UiThread.Show(listView))
                 {
                     List<BetterListViewItem> activated = new List<BetterListViewItem>();
@@ -461,7 +403,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 using (UiThread.Show(listView))
                 {
                     List<BetterListViewItem> hovered = new List<BetterListViewItem>();
@@ -480,7 +422,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(2);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(2);
                 listView.ColumnReorderMode = BetterListViewColumnReorderMode.Enabled;
                 using (UiThread.Show(listView))
                 {
@@ -491,7 +433,7 @@ namespace ComponentOwl.Tests.BetterListView
                     Point end = new Point(listView.GetColumnHeaderBounds(listView.Columns[1]).BoundsOuter.Right - 5, start.Y);
 
                     listView.Press(start);
-                    listView.Move(end);
+                    listView.MoveTo(end);
                     listView.Release(end);
 
                     Assert.Equal(new[] { "reorder Name 0>2", "reordered Name" }, raised);
@@ -511,7 +453,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 using (UiThread.Show(listView))
                 {
                     List<BetterListViewColumnHeader> changed = new List<BetterListViewColumnHeader>();
@@ -536,7 +478,7 @@ namespace ComponentOwl.Tests.BetterListView
             UiThread.Run(() =>
             {
                 BetterListViewGroup first;
-                TestListView listView = CreateGroupedList(out first);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateGroupedList(out first);
                 using (UiThread.Show(listView))
                 {
                     List<string> raised = new List<string>();
@@ -562,7 +504,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(40);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(40);
                 using (UiThread.Show(listView))
                 {
                     List<int> focused = new List<int>();
@@ -594,7 +536,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(4);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(4);
                 using (UiThread.Show(listView))
                 {
                     listView.ClickAt(ItemPoint(listView, 1));
@@ -617,7 +559,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 listView.CheckBoxes = BetterListViewCheckBoxes.ThreeState;
                 using (UiThread.Show(listView))
                 {
@@ -644,7 +586,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                TestListView listView = CreateList(3);
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(3);
                 using (UiThread.Show(listView))
                 {
                     int raised = 0;

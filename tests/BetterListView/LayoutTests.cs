@@ -9,15 +9,6 @@ namespace ComponentOwl.Tests.BetterListView
 {
     public class LayoutTests
     {
-        // Lets a test turn the mouse wheel the way WinForms would deliver it
-        private sealed class WheelListView : ComponentOwl.BetterThumbnailBrowser.BetterListView
-        {
-            public void Wheel(int delta)
-            {
-                this.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta));
-            }
-        }
-
         private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateList(BetterListViewView view, int count)
         {
             ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
@@ -243,7 +234,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                WheelListView listView = new WheelListView();
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
                 listView.Dock = DockStyle.Fill;
                 listView.View = BetterListViewView.Details;
                 for (int i = 0; i < 100; i++)

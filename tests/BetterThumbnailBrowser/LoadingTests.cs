@@ -53,15 +53,6 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
             }
         }
 
-        // lets a test roll the mouse wheel through the control's own handler
-        private sealed class WheelBrowser : Browser
-        {
-            public void Wheel(int delta)
-            {
-                this.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta));
-            }
-        }
-
         private static void PumpUntil(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddSeconds(10);
@@ -332,7 +323,7 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
         {
             UiThread.Run(() =>
             {
-                WheelBrowser browser = new WheelBrowser();
+                Browser browser = new Browser();
                 browser.ThumbnailSizesMouseWheel = new[] { new Size(64, 64), new Size(128, 128), new Size(200, 200) };
                 using (UiThread.Show(browser))
                 {

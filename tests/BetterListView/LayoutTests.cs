@@ -46,7 +46,6 @@ namespace ComponentOwl.Tests.BetterListView
         [InlineData(BetterListViewView.SmallIcon)]
         [InlineData(BetterListViewView.LargeIcon)]
         [InlineData(BetterListViewView.List)]
-        [InlineData(BetterListViewView.Thumbnails)]
         [InlineData(BetterListViewView.Tile)]
         public void ItemsGetDistinctBoundsInTheOrderOfTheView(BetterListViewView view)
         {

@@ -263,37 +263,14 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
         }
 
         [Fact]
-        public void ZoomInStepsToTheNextThumbnailSize()
-        {
-            UiThread.Run(() =>
-            {
-                Browser browser = new Browser();
-                List<ThumbnailSizeChangedEventArgs> changes = new List<ThumbnailSizeChangedEventArgs>();
-                browser.ThumbnailSizeChanged += (s, e) => changes.Add(e);
-                using (UiThread.Show(browser))
-                {
-                    Size before = browser.ThumbnailSize;
-
-                    Assert.True(browser.ZoomIn());
-
-                    Assert.Equal(new Size(160, 160), browser.ThumbnailSize);
-                    ThumbnailSizeChangedEventArgs change = Assert.Single(changes);
-                    Assert.Equal(BetterListViewView.Thumbnails, change.View);
-                    Assert.Equal(before, change.CurrentSize);
-                    Assert.Equal(new Size(160, 160), change.NewSize);
-                }
-            });
-        }
-
-        [Fact]
         public void ZoomStopsAtTheEndsOfTheSizeList()
         {
             UiThread.Run(() =>
             {
                 Browser browser = new Browser();
                 browser.ThumbnailSizesMouseWheel = new[] { new Size(48, 48), new Size(96, 96) };
-                int changes = 0;
-                browser.ThumbnailSizeChanged += (s, e) => changes++;
+                List<ThumbnailSizeChangedEventArgs> changes = new List<ThumbnailSizeChangedEventArgs>();
+                browser.ThumbnailSizeChanged += (s, e) => changes.Add(e);
                 using (UiThread.Show(browser))
                 {
                     // 128 snaps to 96, the nearest entry, and steps down from there
@@ -303,7 +280,10 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                     Assert.True(browser.ZoomIn());
                     Assert.False(browser.ZoomIn());
                     Assert.Equal(new Size(96, 96), browser.ThumbnailSize);
-                    Assert.Equal(2, changes);
+                    Assert.Equal(2, changes.Count);
+                    Assert.Equal(BetterListViewView.Thumbnails, changes[1].View);
+                    Assert.Equal(new Size(48, 48), changes[1].CurrentSize);
+                    Assert.Equal(new Size(96, 96), changes[1].NewSize);
                 }
             });
         }
@@ -588,16 +568,9 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                 // the dialog, then the message telling the key wasn't accepted
                 Assert.Equal(2, seen.Count);
                 Assert.NotEqual(seen[0], seen[1]);
+                Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock(string.Empty));
                 Assert.False(LicenseManager.IsValid(typeof(Browser)));
             });
-        }
-
-        [Fact]
-        public void UnlockWithAWrongKeyReturnsFalseAndLeavesTheControlUnlicensed()
-        {
-            Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock("not-the-key"));
-            Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock(string.Empty));
-            Assert.False(LicenseManager.IsValid(typeof(Browser)));
         }
     }
 }

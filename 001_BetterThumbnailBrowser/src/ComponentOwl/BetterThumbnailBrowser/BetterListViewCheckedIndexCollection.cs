@@ -1,6 +1,5 @@
 namespace ComponentOwl.BetterThumbnailBrowser
 {
-    using System.Collections;
     using System.Collections.Generic;
     using System.Windows.Forms;
 
@@ -8,66 +7,25 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// The indices in Items of the checked top-level items, ascending. The list is built on
     /// first use and dropped by the control whenever checks or items change.
     /// </summary>
-    public class BetterListViewCheckedIndexCollection : IEnumerable<int>
+    public class BetterListViewCheckedIndexCollection : BetterListViewCachedCollection<int>
     {
-        private readonly BetterListView listView;
-        private List<int> cache;
-
         internal BetterListViewCheckedIndexCollection(BetterListView listView)
+            : base(listView)
         {
-            Guard.RequireNotNull(listView, "listView");
-            this.listView = listView;
         }
 
-        public int Count
+        protected override List<int> Build()
         {
-            get { return this.Indices.Count; }
-        }
-
-        public int this[int index]
-        {
-            get { return this.Indices[index]; }
-        }
-
-        public bool Contains(int index)
-        {
-            return this.Indices.Contains(index);
-        }
-
-        public IEnumerator<int> GetEnumerator()
-        {
-            return this.Indices.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return this.GetEnumerator();
-        }
-
-        internal void Invalidate()
-        {
-            this.cache = null;
-        }
-
-        private List<int> Indices
-        {
-            get
+            List<int> indices = new List<int>();
+            BetterListViewItemCollection items = this.ListView.Items;
+            for (int i = 0; i < items.Count; i++)
             {
-                if (this.cache == null)
+                if (items[i].CheckState == CheckState.Checked)
                 {
-                    List<int> indices = new List<int>();
-                    BetterListViewItemCollection items = this.listView.Items;
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        if (items[i].CheckState == CheckState.Checked)
-                        {
-                            indices.Add(i);
-                        }
-                    }
-                    this.cache = indices;
+                    indices.Add(i);
                 }
-                return this.cache;
             }
+            return indices;
         }
     }
 }

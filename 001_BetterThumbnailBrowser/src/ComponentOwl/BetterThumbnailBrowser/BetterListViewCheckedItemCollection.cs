@@ -1,6 +1,5 @@
 namespace ComponentOwl.BetterThumbnailBrowser
 {
-    using System.Collections;
     using System.Collections.Generic;
     using System.Windows.Forms;
 
@@ -8,64 +7,23 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// The checked items of a control (child items included), in display order. The list is
     /// built on first use and dropped by the control whenever checks or items change.
     /// </summary>
-    public class BetterListViewCheckedItemCollection : IEnumerable<BetterListViewItem>
+    public class BetterListViewCheckedItemCollection : BetterListViewCachedCollection<BetterListViewItem>
     {
-        private readonly BetterListView listView;
-        private List<BetterListViewItem> cache;
-
         internal BetterListViewCheckedItemCollection(BetterListView listView)
+            : base(listView)
         {
-            Guard.RequireNotNull(listView, "listView");
-            this.listView = listView;
-        }
-
-        public int Count
-        {
-            get { return this.Items.Count; }
-        }
-
-        public BetterListViewItem this[int index]
-        {
-            get { return this.Items[index]; }
-        }
-
-        public bool Contains(BetterListViewItem item)
-        {
-            return this.Items.Contains(item);
         }
 
         public int IndexOf(BetterListViewItem item)
         {
-            return this.Items.IndexOf(item);
+            return this.Elements.IndexOf(item);
         }
 
-        public IEnumerator<BetterListViewItem> GetEnumerator()
+        protected override List<BetterListViewItem> Build()
         {
-            return this.Items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return this.GetEnumerator();
-        }
-
-        internal void Invalidate()
-        {
-            this.cache = null;
-        }
-
-        private List<BetterListViewItem> Items
-        {
-            get
-            {
-                if (this.cache == null)
-                {
-                    List<BetterListViewItem> items = new List<BetterListViewItem>();
-                    AddChecked(this.listView.Items, items);
-                    this.cache = items;
-                }
-                return this.cache;
-            }
+            List<BetterListViewItem> items = new List<BetterListViewItem>();
+            AddChecked(this.ListView.Items, items);
+            return items;
         }
 
         private static void AddChecked(BetterListViewItemCollection source, List<BetterListViewItem> items)

@@ -1,41 +1,26 @@
 namespace ComponentOwl.BetterThumbnailBrowser
 {
-    using System.Collections;
     using System.Collections.Generic;
 
     /// <summary>
     /// The selected items of a control, in display order. The list is built on first use and
     /// dropped by the control whenever the selection or the items change.
     /// </summary>
-    public class BetterListViewSelectedItemCollection : IEnumerable<BetterListViewItem>
+    public class BetterListViewSelectedItemCollection : BetterListViewCachedCollection<BetterListViewItem>
     {
-        private readonly BetterListView listView;
-        private List<BetterListViewItem> cache;
-
         internal BetterListViewSelectedItemCollection(BetterListView listView)
+            : base(listView)
         {
-            Guard.RequireNotNull(listView, "listView");
-            this.listView = listView;
         }
 
-        public int Count
+        public override bool Contains(BetterListViewItem item)
         {
-            get { return this.Items.Count; }
-        }
-
-        public BetterListViewItem this[int index]
-        {
-            get { return this.Items[index]; }
-        }
-
-        public bool Contains(BetterListViewItem item)
-        {
-            return (item != null && this.listView.SelectedItemKeys.Contains(item));
+            return (item != null && this.ListView.SelectedItemKeys.Contains(item));
         }
 
         public int IndexOf(BetterListViewItem item)
         {
-            return this.Items.IndexOf(item);
+            return this.Elements.IndexOf(item);
         }
 
         /// <summary>
@@ -44,46 +29,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
         public void Set(IEnumerable<BetterListViewItem> items)
         {
             Guard.RequireNotNull(items, "items");
-            this.listView.SelectedItemKeys = new BetterListViewItemSet(items);
+            this.ListView.SelectedItemKeys = new BetterListViewItemSet(items);
         }
 
         public void Clear()
         {
-            this.listView.SelectedItemKeys = new BetterListViewItemSet();
+            this.ListView.SelectedItemKeys = new BetterListViewItemSet();
         }
 
-        public IEnumerator<BetterListViewItem> GetEnumerator()
+        protected override List<BetterListViewItem> Build()
         {
-            return this.Items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return this.GetEnumerator();
-        }
-
-        internal void Invalidate()
-        {
-            this.cache = null;
-        }
-
-        internal void ClearCache()
-        {
-            this.Invalidate();
-        }
-
-        private List<BetterListViewItem> Items
-        {
-            get
-            {
-                if (this.cache == null)
-                {
-                    List<BetterListViewItem> items = new List<BetterListViewItem>(this.listView.SelectedItemKeys);
-                    items.Sort(BetterListViewItemComparer.Instance);
-                    this.cache = items;
-                }
-                return this.cache;
-            }
+            List<BetterListViewItem> items = new List<BetterListViewItem>(this.ListView.SelectedItemKeys);
+            items.Sort(BetterListViewItemComparer.Instance);
+            return items;
         }
     }
 }

@@ -227,6 +227,38 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void ShiftClickOnASecondHeaderSortsByBothAndCtrlClickFlipsIt()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
+                listView.Columns[0].Style = BetterListViewColumnHeaderStyle.Sortable;
+                listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
+                foreach (string[] texts in new[] { new[] { "b", "2" }, new[] { "a", "2" }, new[] { "c", "1" } })
+                {
+                    listView.Items.Add(new BetterListViewItem(texts));
+                }
+
+                using (UiThread.Show(listView))
+                {
+                    listView.ClickAt(HeaderPoint(listView, 1));
+                    using (new HeldKey(Keys.Shift))
+                    {
+                        listView.ClickAt(HeaderPoint(listView, 0));
+                    }
+                    Assert.Equal(2, listView.SortList.Count);
+                    Assert.Equal(new[] { "c", "a", "b" }, Texts(listView, 0));
+
+                    using (new HeldKey(Keys.Control))
+                    {
+                        listView.ClickAt(HeaderPoint(listView, 0));
+                    }
+                    Assert.Equal(new[] { "c", "b", "a" }, Texts(listView, 0));
+                }
+            });
+        }
+
+        [Fact]
         public void HitTestAtASubItemCentreNamesThatSubItem()
         {
             UiThread.Run(() =>
@@ -349,13 +381,14 @@ namespace ComponentOwl.Tests.BetterListView
                 listView.ContextMenuStripItems = itemsMenu;
                 listView.ContextMenuStripGroups = groupsMenu;
                 listView.ContextMenuStripColumns = columnsMenu;
+                listView.ContextMenuStrip = Menu();
                 using (UiThread.Show(listView))
                 {
                     List<ContextMenuStrip> opened = new List<ContextMenuStrip>();
                     Action<Point> rightClick = point =>
                     {
                         listView.RightClickAt(point);
-                        foreach (ContextMenuStrip menu in new[] { itemsMenu, groupsMenu, columnsMenu })
+                        foreach (ContextMenuStrip menu in new[] { itemsMenu, groupsMenu, columnsMenu, listView.ContextMenuStrip })
                         {
                             if (menu.Visible)
                             {
@@ -370,8 +403,13 @@ namespace ComponentOwl.Tests.BetterListView
                     rightClick(new Point(text.Left + 2, text.Top + text.Height / 2));
                     rightClick(Centre(listView.GetGroupBounds(first).BoundsText));
                     rightClick(HeaderPoint(listView, 0));
+                    Assert.NotEmpty(listView.SelectedItems);
+                    // empty space: the control's own menu, and the selection goes
+                    Rectangle last = listView.GetItemBounds(listView.Items[2]).BoundsOuterExtended;
+                    rightClick(new Point(last.Left + 10, last.Bottom + 40));
 
-                    Assert.Equal(new[] { "items", "groups", "columns" }, opened.ConvertAll(m => m == itemsMenu ? "items" : m == groupsMenu ? "groups" : "columns").ToArray());
+                    Assert.Equal(new[] { "items", "groups", "columns", "content" }, opened.ConvertAll(m => m == itemsMenu ? "items" : m == groupsMenu ? "groups" : m == columnsMenu ? "columns" : "content").ToArray());
+                    Assert.Empty(listView.SelectedItems);
                 }
             });
         }

@@ -35,6 +35,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						// A right click in empty content with a menu attached clears the selection
 						// and keeps only selection.HitTestElement.
 						selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
+						changeMode = BetterListViewSelectionChangeMode.MouseButton;
 						contextMenu = ContextMenuStrip;
 					}
 				}
@@ -331,6 +332,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						}
 						else if(BoundsContent.Contains(e.Location) && ContextMenuStrip != null) {
 							selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
+							changeMode = BetterListViewSelectionChangeMode.MouseButton;
 							contextMenu = ContextMenuStrip;
 						}
 					}

@@ -12,7 +12,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
         AddColumn = 0x01,
         RemoveColumn = 0x02,
         ColumnClicked = 0x04,
-        ToggleOrder = 0x08,
-        AppendSortColumn = 0x10
+        // A header click asks for these, and ApplyColumnSort adds the column, or gives one already
+        // in the sort list its flipped order in place
+        ToggleOrder = AddColumn,
+        AppendSortColumn = AddColumn
     }
 }

@@ -132,6 +132,7 @@ namespace ComponentOwl.Tests.BetterListView
                     Assert.Equal("delta", listView.Items[1].Text);
                     Assert.Equal(new[] { "delta" }, labels);
                     Assert.Null(Editor(listView));
+                    Assert.True(listView.Focused);
                 }
             });
         }
@@ -239,7 +240,10 @@ namespace ComponentOwl.Tests.BetterListView
                     Assert.Equal(new[] { listView.Items[2] }, listView.SelectedItems);
 
                     Thread.Sleep(300);
-                    listView.Type("g");
+                    using (new HeldKey(Keys.Shift))
+                    {
+                        listView.Type("G");
+                    }
                     Assert.Equal(new[] { listView.Items[4] }, listView.SelectedItems);
                 }
             });

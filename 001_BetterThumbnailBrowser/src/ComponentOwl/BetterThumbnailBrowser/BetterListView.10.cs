@@ -1015,12 +1015,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
                System.Windows.Forms.Control iControl = (System.Windows.Forms.Control)precondition.b;
                // These detachments mirror the subscriptions made in ShowLabelEditor, using the
                // same delegate instances stored in the fields.
+               bool editorFocused = iControl.ContainsFocus;
                Controls.Remove(iControl);
                iControl.Leave -= labelEditLeaveHandler;
                iControl.LostFocus -= fourthEventHandler;
                precondition.b.AcceptRequested -= fifthEventHandler;
                precondition.b.CancelRequested -= labelEditCancelHandler;
                iControl.Dispose();
+               // Keyboard focus goes back to the list when the editor had it
+               if (editorFocused)
+               {
+                  Focus();
+               }
                if (isValid == true)
                {
                   // The argument is true only when the edited sub-item index is not in sortList.

@@ -169,9 +169,8 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
     }
 
     /// <summary>
-    /// The NotConsecutive search mode never starts a search from typing. With case-sensitive
-    /// search, Shift is also allowed, because it produces distinct upper-case characters. Otherwise
-    /// any modifier, such as Ctrl or Alt, blocks the search.
+    /// The NotConsecutive search mode never starts a search from typing. Shift is allowed, because
+    /// it types upper-case characters; any other modifier, such as Ctrl or Alt, blocks the search.
     /// </summary>
     private bool CanStartTypeSearch
     {
@@ -191,7 +190,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
             }
             else
             {
-                if (ModifierKeys == Keys.None)
+                if (ModifierKeys == Keys.None || ModifierKeys == Keys.Shift)
                     return true;
                 else
                     return false;

@@ -55,6 +55,10 @@ namespace ComponentOwl.Tests.BetterListView
 
                     listView.SelectedItems.Set(new[] { listView.Items[1] });
                     Assert.Equal(8, listView.SelectedValue);
+
+                    // a value boxed anew selects the item that holds it
+                    listView.SelectedValue = 7;
+                    Assert.Equal(new[] { listView.Items[0] }, listView.SelectedItems);
                 }
             });
         }

@@ -431,10 +431,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 foreach (BetterListViewItem current in this.Items)
                 {
                     object value2 = current.Value;
-                    // Matches by reference only, so a value that is equal but a different
-                    // instance, such as a separately boxed number, selects nothing. The first
-                    // matching item in Items order wins.
-                    if (value2 != null && object.ReferenceEquals(value, value2))
+                    // Matches by value, so a separately boxed number selects its item too. The
+                    // first matching item in Items order wins.
+                    if (value2 != null && object.Equals(value, value2))
                     {
                         this.SelectedItemKeys = new BetterListViewItem[]
                         {

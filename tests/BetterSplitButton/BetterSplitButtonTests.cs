@@ -10,10 +10,15 @@ namespace ComponentOwl.Tests.BetterSplitButton
         // reaches the key handling a focused button gets from the form
         private sealed class KeyedSplitButton : ComponentOwl.BetterSplitButton.BetterSplitButton
         {
+            // the application's loop offers a key-down to ProcessCmdKey first and raises KeyDown only when it is not taken
             public void Press(Keys keyData)
             {
-                KeyEventArgs down = new KeyEventArgs(keyData);
-                this.OnKeyDown(down);
+                Message message = new Message();
+                if (this.ProcessCmdKey(ref message, keyData) == false)
+                {
+                    this.OnKeyDown(new KeyEventArgs(keyData));
+                }
+
                 this.OnKeyUp(new KeyEventArgs(keyData));
             }
 
@@ -153,6 +158,37 @@ namespace ComponentOwl.Tests.BetterSplitButton
                     Assert.True(button.Mnemonic('s', false));
                     Assert.Equal(2, clicks);
                     Assert.False(button.Mnemonic('x', true));
+                }
+            });
+        }
+
+        [Fact]
+        public void BlockEnterAndSpaceBarHoldsWithAlwaysDropDown()
+        {
+            UiThread.Run(() =>
+            {
+                ContextMenuStrip menu;
+                KeyedSplitButton button = CreateButton(out menu);
+                button.AlwaysDropDown = true;
+                button.BlockEnterAndSpaceBar = true;
+                int splitClicks = 0;
+                button.SplitButtonClick += (s, e) => splitClicks++;
+                using (UiThread.Show(button))
+                {
+                    button.Focus();
+                    Application.DoEvents();
+
+                    button.Press(Keys.Space);
+                    button.Press(Keys.Return);
+                    Assert.Equal(0, splitClicks);
+                    Assert.False(menu.Visible);
+
+                    // the same key opens the menu once the block is off
+                    button.BlockEnterAndSpaceBar = false;
+                    button.Press(Keys.Return);
+                    Assert.Equal(1, splitClicks);
+                    Assert.True(menu.Visible);
+                    menu.Close();
                 }
             });
         }

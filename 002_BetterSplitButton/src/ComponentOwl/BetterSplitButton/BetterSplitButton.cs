@@ -147,7 +147,7 @@ namespace ComponentOwl.BetterSplitButton
 
             if ((ContextMenuStrip != null && (((kea.KeyCode == Keys.Space | mnemonicKeyboardTrigger) & (kea.Modifiers == Keys.Control)) |
                 (kea.KeyCode == Keys.ControlKey & mnemonicKeyboardTrigger))) |
-                ((kea.KeyCode == Keys.Space || kea.KeyCode == Keys.Return) & AlwaysDropDown == true))
+                ((kea.KeyCode == Keys.Space || kea.KeyCode == Keys.Return) & AlwaysDropDown == true & BlockEnterAndSpaceBar == false))
             {
                 mnemonicKeyboardTrigger = false;
 
@@ -185,7 +185,8 @@ namespace ComponentOwl.BetterSplitButton
         protected override bool ProcessCmdKey(ref Message message, Keys keyData)
         {
             // When BlockEnterAndSpaceBar is set, Enter and Space are swallowed before any other
-            // handling, including the focused-Enter click below.
+            // handling, including the focused-Enter click below. Only the key-down passes here, so
+            // OnKeyUp's AlwaysDropDown clause checks the flag itself.
             if (keyData == Keys.Space || keyData == Keys.Return)
                 if (BlockEnterAndSpaceBar == true)
                     return true;

@@ -213,6 +213,25 @@ namespace ComponentOwl.Tests.BetterSplitButton
         }
 
         [Fact]
+        public void AutoSizeFollowsTheFont()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterSplitButton.BetterSplitButton button = new ComponentOwl.BetterSplitButton.BetterSplitButton();
+                button.Text = "Clip me";
+                button.AutoSize = true;
+                using (UiThread.Show(button))
+                {
+                    button.Font = new Font(button.Font.FontFamily, 20f);
+                    Application.DoEvents();
+
+                    Size textSize = TextRenderer.MeasureText(button.Text, button.Font);
+                    Assert.True(button.Width > textSize.Width + button.SplitSize && button.Height > textSize.Height, button.Size.ToString());
+                }
+            });
+        }
+
+        [Fact]
         public void ImageIndexBelowMinusOneIsRefused()
         {
             ComponentOwl.BetterSplitButton.BetterSplitButton button = new ComponentOwl.BetterSplitButton.BetterSplitButton();

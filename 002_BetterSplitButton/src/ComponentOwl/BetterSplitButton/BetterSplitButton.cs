@@ -1693,6 +1693,28 @@ namespace ComponentOwl.BetterSplitButton
             base.OnEnabledChanged(ea);
         }
         /// <summary>
+        /// Raises the <see cref="System.Windows.Forms.Control.FontChanged"/> event.
+        /// </summary>
+        /// <param name="ea"></param>
+        protected override void OnFontChanged(EventArgs ea)
+        {
+            // RecalculateSize reads Font and Padding, so an auto-sized button follows a change of
+            // either.
+            RecalculateSize();
+
+            base.OnFontChanged(ea);
+        }
+        /// <summary>
+        /// Raises the <see cref="System.Windows.Forms.Control.PaddingChanged"/> event.
+        /// </summary>
+        /// <param name="ea"></param>
+        protected override void OnPaddingChanged(EventArgs ea)
+        {
+            RecalculateSize();
+
+            base.OnPaddingChanged(ea);
+        }
+        /// <summary>
         /// Raises the <see cref="System.Windows.Forms.Control.MouseMove"/> event.
         /// </summary>
         /// <param name="mea"></param>

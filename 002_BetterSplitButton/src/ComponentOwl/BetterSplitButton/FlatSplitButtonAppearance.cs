@@ -36,6 +36,12 @@ namespace ComponentOwl.BetterSplitButton
             set
             {
                 this.borderSize = value;
+                if (this.owner != null)
+                {
+                    // the flat border's width is part of an auto-sized button's size
+                    this.owner.RecalculateSize();
+                }
+
                 this.Repaint();
             }
         }

@@ -415,11 +415,11 @@ namespace ComponentOwl.BetterSplitButton
                     throw new ApplicationException(string.Format("Unexpected state {0}.", getPaintState()));
             }
 
-            // Popup shares the flat renderer. Any FlatStyle other than Flat, Popup or Standard
-            // draws no background.
+            // Popup shares the flat renderer. System shares the standard renderer, as
+            // RecalculateSize sizes it like Standard.
             if (FlatStyle == FlatStyle.Flat || FlatStyle == FlatStyle.Popup)
                 OnPaintAction_RenderButtonFocused(pea.Graphics, state);
-            else if (FlatStyle == FlatStyle.Standard)
+            else if (FlatStyle == FlatStyle.Standard || FlatStyle == FlatStyle.System)
                 OnPaintAction_RenderStandardButton(pea.Graphics, state);
 
             OnPaintAction_RenderButtonText(pea.Graphics);
@@ -806,7 +806,7 @@ namespace ComponentOwl.BetterSplitButton
                 int pad_top = Focused && ShowFocusCues == true ? 5 : 4;
                 int pad_bot = Focused && ShowFocusCues == true ? 6 : 5;
 
-                if (Focused && ShowFocusCues && !Application.RenderWithVisualStyles && FlatStyle == FlatStyle.Standard)
+                if (Focused && ShowFocusCues && !Application.RenderWithVisualStyles && (FlatStyle == FlatStyle.Standard || FlatStyle == FlatStyle.System))
                 {
                     ++pad_top;
                     ++pad_bot;

@@ -657,9 +657,8 @@ namespace ComponentOwl.BetterSplitButton
                 textBounds = new Rectangle(new Point(0, 0), textBoundsSize);
             }
 
-            // Only Overlay layout is drawn. For any other TextImageRelation, neither the image nor
-            // the text is painted.
-            if (TextImageRelation == TextImageRelation.Overlay)
+            // Image and text are drawn overlaid whatever the TextImageRelation, the same way
+            // RecalculateSize measures them.
             {
                 Image image = getImage();
                 if (image != null)

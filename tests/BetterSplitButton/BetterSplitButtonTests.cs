@@ -185,7 +185,7 @@ namespace ComponentOwl.Tests.BetterSplitButton
 
                     // the same key opens the menu once the block is off
                     button.BlockEnterAndSpaceBar = false;
-                    button.Press(Keys.Return);
+                    button.Press(Keys.Space);
                     Assert.Equal(1, splitClicks);
                     Assert.True(menu.Visible);
                     menu.Close();

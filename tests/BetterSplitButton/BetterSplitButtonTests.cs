@@ -10,10 +10,15 @@ namespace ComponentOwl.Tests.BetterSplitButton
         // reaches the key handling a focused button gets from the form
         private sealed class KeyedSplitButton : ComponentOwl.BetterSplitButton.BetterSplitButton
         {
+            // the application's loop offers a key-down to ProcessCmdKey first and raises KeyDown only when it is not taken
             public void Press(Keys keyData)
             {
-                KeyEventArgs down = new KeyEventArgs(keyData);
-                this.OnKeyDown(down);
+                Message message = new Message();
+                if (this.ProcessCmdKey(ref message, keyData) == false)
+                {
+                    this.OnKeyDown(new KeyEventArgs(keyData));
+                }
+
                 this.OnKeyUp(new KeyEventArgs(keyData));
             }
 
@@ -158,6 +163,37 @@ namespace ComponentOwl.Tests.BetterSplitButton
         }
 
         [Fact]
+        public void BlockEnterAndSpaceBarHoldsWithAlwaysDropDown()
+        {
+            UiThread.Run(() =>
+            {
+                ContextMenuStrip menu;
+                KeyedSplitButton button = CreateButton(out menu);
+                button.AlwaysDropDown = true;
+                button.BlockEnterAndSpaceBar = true;
+                int splitClicks = 0;
+                button.SplitButtonClick += (s, e) => splitClicks++;
+                using (UiThread.Show(button))
+                {
+                    button.Focus();
+                    Application.DoEvents();
+
+                    button.Press(Keys.Space);
+                    button.Press(Keys.Return);
+                    Assert.Equal(0, splitClicks);
+                    Assert.False(menu.Visible);
+
+                    // the same key opens the menu once the block is off
+                    button.BlockEnterAndSpaceBar = false;
+                    button.Press(Keys.Space);
+                    Assert.Equal(1, splitClicks);
+                    Assert.True(menu.Visible);
+                    menu.Close();
+                }
+            });
+        }
+
+        [Fact]
         public void AutoSizeGrowsTheButtonToItsText()
         {
             UiThread.Run(() =>
@@ -172,6 +208,25 @@ namespace ComponentOwl.Tests.BetterSplitButton
 
                     int textWidth = TextRenderer.MeasureText(button.Text, button.Font).Width;
                     Assert.True(button.Width > textWidth + button.SplitSize, button.Width.ToString());
+                }
+            });
+        }
+
+        [Fact]
+        public void AutoSizeFollowsTheFont()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterSplitButton.BetterSplitButton button = new ComponentOwl.BetterSplitButton.BetterSplitButton();
+                button.Text = "Clip me";
+                button.AutoSize = true;
+                using (UiThread.Show(button))
+                {
+                    button.Font = new Font(button.Font.FontFamily, 20f);
+                    Application.DoEvents();
+
+                    Size textSize = TextRenderer.MeasureText(button.Text, button.Font);
+                    Assert.True(button.Width > textSize.Width + button.SplitSize && button.Height > textSize.Height, button.Size.ToString());
                 }
             });
         }

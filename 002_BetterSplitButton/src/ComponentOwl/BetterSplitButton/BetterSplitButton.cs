@@ -147,7 +147,7 @@ namespace ComponentOwl.BetterSplitButton
 
             if ((ContextMenuStrip != null && (((kea.KeyCode == Keys.Space | mnemonicKeyboardTrigger) & (kea.Modifiers == Keys.Control)) |
                 (kea.KeyCode == Keys.ControlKey & mnemonicKeyboardTrigger))) |
-                ((kea.KeyCode == Keys.Space || kea.KeyCode == Keys.Return) & AlwaysDropDown == true))
+                ((kea.KeyCode == Keys.Space || kea.KeyCode == Keys.Return) & AlwaysDropDown == true & BlockEnterAndSpaceBar == false))
             {
                 mnemonicKeyboardTrigger = false;
 
@@ -185,7 +185,8 @@ namespace ComponentOwl.BetterSplitButton
         protected override bool ProcessCmdKey(ref Message message, Keys keyData)
         {
             // When BlockEnterAndSpaceBar is set, Enter and Space are swallowed before any other
-            // handling, including the focused-Enter click below.
+            // handling, including the focused-Enter click below. Only the key-down passes here, so
+            // OnKeyUp's AlwaysDropDown clause checks the flag itself.
             if (keyData == Keys.Space || keyData == Keys.Return)
                 if (BlockEnterAndSpaceBar == true)
                     return true;
@@ -414,11 +415,11 @@ namespace ComponentOwl.BetterSplitButton
                     throw new ApplicationException(string.Format("Unexpected state {0}.", getPaintState()));
             }
 
-            // Popup shares the flat renderer. Any FlatStyle other than Flat, Popup or Standard
-            // draws no background.
+            // Popup shares the flat renderer. System shares the standard renderer, as
+            // RecalculateSize sizes it like Standard.
             if (FlatStyle == FlatStyle.Flat || FlatStyle == FlatStyle.Popup)
                 OnPaintAction_RenderButtonFocused(pea.Graphics, state);
-            else if (FlatStyle == FlatStyle.Standard)
+            else if (FlatStyle == FlatStyle.Standard || FlatStyle == FlatStyle.System)
                 OnPaintAction_RenderStandardButton(pea.Graphics, state);
 
             OnPaintAction_RenderButtonText(pea.Graphics);
@@ -656,9 +657,8 @@ namespace ComponentOwl.BetterSplitButton
                 textBounds = new Rectangle(new Point(0, 0), textBoundsSize);
             }
 
-            // Only Overlay layout is drawn. For any other TextImageRelation, neither the image nor
-            // the text is painted.
-            if (TextImageRelation == TextImageRelation.Overlay)
+            // Image and text are drawn overlaid whatever the TextImageRelation, the same way
+            // RecalculateSize measures them.
             {
                 Image image = getImage();
                 if (image != null)
@@ -805,7 +805,7 @@ namespace ComponentOwl.BetterSplitButton
                 int pad_top = Focused && ShowFocusCues == true ? 5 : 4;
                 int pad_bot = Focused && ShowFocusCues == true ? 6 : 5;
 
-                if (Focused && ShowFocusCues && !Application.RenderWithVisualStyles && FlatStyle == FlatStyle.Standard)
+                if (Focused && ShowFocusCues && !Application.RenderWithVisualStyles && (FlatStyle == FlatStyle.Standard || FlatStyle == FlatStyle.System))
                 {
                     ++pad_top;
                     ++pad_bot;
@@ -1690,6 +1690,28 @@ namespace ComponentOwl.BetterSplitButton
             UpdateButtonState();
 
             base.OnEnabledChanged(ea);
+        }
+        /// <summary>
+        /// Raises the <see cref="System.Windows.Forms.Control.FontChanged"/> event.
+        /// </summary>
+        /// <param name="ea"></param>
+        protected override void OnFontChanged(EventArgs ea)
+        {
+            // RecalculateSize reads Font and Padding, so an auto-sized button follows a change of
+            // either.
+            RecalculateSize();
+
+            base.OnFontChanged(ea);
+        }
+        /// <summary>
+        /// Raises the <see cref="System.Windows.Forms.Control.PaddingChanged"/> event.
+        /// </summary>
+        /// <param name="ea"></param>
+        protected override void OnPaddingChanged(EventArgs ea)
+        {
+            RecalculateSize();
+
+            base.OnPaddingChanged(ea);
         }
         /// <summary>
         /// Raises the <see cref="System.Windows.Forms.Control.MouseMove"/> event.

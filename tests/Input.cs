@@ -66,15 +66,16 @@ namespace ComponentOwl.Tests
             Call(control, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta));
         }
 
-        // Navigation keys arrive through ProcessCmdKey, the rest through OnKeyDown
+        // The application's loop offers a key-down to ProcessCmdKey first and raises KeyDown only
+        // when it is not taken; the key-up always follows
         public static void Key(this Control control, Keys keyData)
         {
             Message message = Message.Create(control.Handle, 0x0100, (IntPtr)(int)(keyData & Keys.KeyCode), IntPtr.Zero);
             if (!(bool)Call(control, "ProcessCmdKey", message, keyData))
             {
                 Call(control, "OnKeyDown", new KeyEventArgs(keyData));
-                Call(control, "OnKeyUp", new KeyEventArgs(keyData));
             }
+            Call(control, "OnKeyUp", new KeyEventArgs(keyData));
         }
 
         public static void Type(this Control control, string text)

@@ -7,21 +7,9 @@ namespace ComponentOwl.Tests.BetterSplitButton
 {
     public class BetterSplitButtonTests
     {
-        // reaches the key handling a focused button gets from the form
+        // reaches the mnemonic handling a button gets from the form
         private sealed class KeyedSplitButton : ComponentOwl.BetterSplitButton.BetterSplitButton
         {
-            // the application's loop offers a key-down to ProcessCmdKey first and raises KeyDown only when it is not taken
-            public void Press(Keys keyData)
-            {
-                Message message = new Message();
-                if (this.ProcessCmdKey(ref message, keyData) == false)
-                {
-                    this.OnKeyDown(new KeyEventArgs(keyData));
-                }
-
-                this.OnKeyUp(new KeyEventArgs(keyData));
-            }
-
             public bool Mnemonic(char charCode, bool alt)
             {
                 this.OnKeyDown(new KeyEventArgs(alt ? Keys.Menu | Keys.Alt : Keys.None));
@@ -139,12 +127,12 @@ namespace ComponentOwl.Tests.BetterSplitButton
                     Application.DoEvents();
 
                     // Space on the focused button clicks it
-                    button.Press(Keys.Space);
+                    button.Key(Keys.Space);
                     Assert.Equal(1, clicks);
                     Assert.False(menu.Visible);
 
                     // Ctrl+Space opens the menu
-                    button.Press(Keys.Space | Keys.Control);
+                    button.Key(Keys.Space | Keys.Control);
                     Assert.True(menu.Visible);
                     Assert.Equal(1, splitClicks);
                     menu.Close();
@@ -178,14 +166,14 @@ namespace ComponentOwl.Tests.BetterSplitButton
                     button.Focus();
                     Application.DoEvents();
 
-                    button.Press(Keys.Space);
-                    button.Press(Keys.Return);
+                    button.Key(Keys.Space);
+                    button.Key(Keys.Return);
                     Assert.Equal(0, splitClicks);
                     Assert.False(menu.Visible);
 
                     // the same key opens the menu once the block is off
                     button.BlockEnterAndSpaceBar = false;
-                    button.Press(Keys.Space);
+                    button.Key(Keys.Space);
                     Assert.Equal(1, splitClicks);
                     Assert.True(menu.Visible);
                     menu.Close();

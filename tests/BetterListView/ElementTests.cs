@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.Windows.Forms;
 using ComponentOwl.BetterThumbnailBrowser;
 using Xunit;
@@ -305,6 +308,26 @@ namespace ComponentOwl.Tests.BetterListView
                 Assert.Throws<ArgumentException>(() => listView.Items.Add(item));
                 Assert.Same(listView, item.ListView);
                 Assert.Equal(0, other.Items.Count);
+            });
+        }
+
+        [Fact]
+        public void ThePropertyGridsCollectionEditorAddsAndRemovesItemsThroughTheNonGenericList()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateListView();
+                listView.Items.Add(Item("a", "", ""));
+                object editor = TypeDescriptor.GetProperties(listView)["Items"].GetEditor(typeof(UITypeEditor));
+                IList items = listView.Items;
+                BetterListViewItem b = Item("b", "", "");
+
+                Assert.Equal("CollectionEditor", editor.GetType().Name);
+                Assert.Equal(1, items.Add(b));
+                items.Remove(items[0]);
+                Assert.Equal("b", Texts(listView.Items));
+                Assert.Same(listView, b.ListView);
+                Assert.Equal(0, b.Index);
             });
         }
     }

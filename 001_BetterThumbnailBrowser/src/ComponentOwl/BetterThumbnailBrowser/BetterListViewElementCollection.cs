@@ -7,9 +7,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// <summary>
     /// An ordered list of elements of one kind. Every change is reported to the owning control
     /// with a BetterListViewElementCollectionChangeInfo; an owning collection also keeps each
-    /// element's OwnerCollection and Index up to date.
+    /// element's OwnerCollection and Index up to date. The non-generic IList is there for a
+    /// property grid's collection editor and a designer's serializer.
     /// </summary>
-    public abstract class BetterListViewElementCollection<TElement> : BetterListViewElementCollectionBase, IList<TElement>
+    public abstract class BetterListViewElementCollection<TElement> : BetterListViewElementCollectionBase, IList<TElement>, IList
         where TElement : BetterListViewElementBase
     {
         private readonly List<TElement> elements = new List<TElement>();
@@ -27,6 +28,32 @@ namespace ComponentOwl.BetterThumbnailBrowser
         bool ICollection<TElement>.IsReadOnly
         {
             get { return false; }
+        }
+
+        bool IList.IsReadOnly
+        {
+            get { return false; }
+        }
+
+        bool IList.IsFixedSize
+        {
+            get { return false; }
+        }
+
+        bool ICollection.IsSynchronized
+        {
+            get { return false; }
+        }
+
+        object ICollection.SyncRoot
+        {
+            get { return this; }
+        }
+
+        object IList.this[int index]
+        {
+            get { return this[index]; }
+            set { this[index] = (TElement)value; }
         }
 
         /// <summary>
@@ -176,6 +203,39 @@ namespace ComponentOwl.BetterThumbnailBrowser
         public void CopyTo(TElement[] array, int arrayIndex)
         {
             this.elements.CopyTo(array, arrayIndex);
+        }
+
+        int IList.Add(object value)
+        {
+            TElement element = (TElement)value;
+            this.Add(element);
+            // A sorted control may have moved it already.
+            return this.IndexOf(element);
+        }
+
+        void IList.Insert(int index, object value)
+        {
+            this.Insert(index, (TElement)value);
+        }
+
+        void IList.Remove(object value)
+        {
+            this.Remove(value as TElement);
+        }
+
+        bool IList.Contains(object value)
+        {
+            return this.Contains(value as TElement);
+        }
+
+        int IList.IndexOf(object value)
+        {
+            return this.IndexOf(value as TElement);
+        }
+
+        void ICollection.CopyTo(System.Array array, int index)
+        {
+            ((ICollection)this.elements).CopyTo(array, index);
         }
 
         /// <summary>

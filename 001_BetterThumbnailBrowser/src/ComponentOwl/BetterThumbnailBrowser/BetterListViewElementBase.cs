@@ -7,6 +7,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// Common part of items, sub-items, groups and column headers: the owning collection and
     /// index, name and tag, and the view state and layout position the control keeps for it.
     /// </summary>
+    [TypeConverter(typeof(BetterListViewElementConverter))]
     public abstract class BetterListViewElementBase
     {
         private BetterListViewElementCollectionBase ownerCollection;

@@ -207,8 +207,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         #region Content
 
+        // Hidden from a designer: every item is made with sub-item 0, whose Text and images the
+        // designer writes through the item, so writing the sub-items too would add it twice.
         [Browsable(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public BetterListViewSubItemCollection SubItems
         {
             get { return this.subItems; }

@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
+using System.Linq;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using ComponentOwl.BetterThumbnailBrowser;
 using Xunit;
 
@@ -328,6 +330,57 @@ namespace ComponentOwl.Tests.BetterListView
                 Assert.Equal("b", Texts(listView.Items));
                 Assert.Same(listView, b.ListView);
                 Assert.Equal(0, b.Index);
+            });
+        }
+
+        // Stands in for the property grid: notes the boxes of the editor's drop-down and unchecks one.
+        private class DropDownService : IServiceProvider, IWindowsFormsEditorService
+        {
+            public object Uncheck;
+            public string Listed;
+
+            public object GetService(Type serviceType)
+            {
+                return this;
+            }
+
+            public void DropDownControl(Control control)
+            {
+                CheckedListBox list = (CheckedListBox)control;
+                this.Listed = string.Join(",", list.Items.Cast<object>());
+                if (this.Uncheck != null)
+                {
+                    list.SetItemChecked(list.Items.IndexOf(this.Uncheck), false);
+                }
+            }
+
+            public void CloseDropDown()
+            {
+            }
+
+            public DialogResult ShowDialog(Form dialog)
+            {
+                return DialogResult.None;
+            }
+        }
+
+        [Fact]
+        public void TheFlagsEditorListsEachFlagOnceSoOneCanBeUncheckedFromACombinedValue()
+        {
+            UiThread.Run(() =>
+            {
+                PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(CreateListView());
+                UITypeEditor editor = (UITypeEditor)properties["HotTracking"].GetEditor(typeof(UITypeEditor));
+                DropDownService service = new DropDownService { Uncheck = BetterListViewHotTracking.ItemHot };
+
+                object value = editor.EditValue(null, service, BetterListViewHotTracking.AllHot);
+
+                Assert.Equal("ColumnHeaderHot,ItemHot,GroupHot", service.Listed);
+                Assert.Equal(BetterListViewHotTracking.ColumnHeaderHot | BetterListViewHotTracking.GroupHot, value);
+                // A combined value with a flag of no other name keeps its box.
+                service.Uncheck = null;
+                editor.EditValue(null, service, BetterListViewGroupHeaderBehavior.All);
+                Assert.Equal("MouseHighlight,MouseFocus,MouseSelect,KeyboardFocus,KeyboardSelectAndFocus,Selectable", service.Listed);
             });
         }
     }

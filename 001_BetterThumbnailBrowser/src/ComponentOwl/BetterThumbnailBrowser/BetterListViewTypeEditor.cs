@@ -32,13 +32,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
             CheckedListBox list = new CheckedListBox();
             list.CheckOnClick = true;
             list.BorderStyle = BorderStyle.None;
+            long listed = 0;
             foreach (object item in Enum.GetValues(enumType))
             {
                 long bits = Convert.ToInt64(item);
-                // Zero (None) cannot be checked meaningfully, so it is left out.
-                if (bits != 0)
+                // Only a value with a flag of its own gets a box: None, a combined value such as
+                // AllHot or a second name would stay checked while one of its flags is unchecked.
+                // GetValues gives the values in ascending order, so the flags come first.
+                if ((bits & ~listed) != 0)
                 {
                     list.Items.Add(item, (current & bits) == bits);
+                    listed |= bits;
                 }
             }
 

@@ -607,6 +607,7 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
             Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock("not-the-key"));
             Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock(string.Empty));
             Assert.False(LicenseManager.IsValid(typeof(Browser)));
+            Assert.Throws<LicenseException>(() => LicenseManager.Validate(typeof(Browser)));
         }
     }
 }

@@ -15,10 +15,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 return new ActivatedLicense();
             }
-            // Validate asks for an exception, IsValid for a plain null.
+            // Validate asks for an exception, IsValid for a plain null. Validate by type alone
+            // passes no instance, which LicenseException(type, instance) cannot name.
             if (allowExceptions)
             {
-                throw new LicenseException(type, instance);
+                throw (instance != null ? new LicenseException(type, instance) : new LicenseException(type));
             }
             return null;
         }

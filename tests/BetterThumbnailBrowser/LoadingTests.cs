@@ -570,6 +570,7 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                 Assert.NotEqual(seen[0], seen[1]);
                 Assert.False(ComponentOwl.BetterThumbnailBrowser.BetterListView.Unlock(string.Empty));
                 Assert.False(LicenseManager.IsValid(typeof(Browser)));
+                Assert.Throws<LicenseException>(() => LicenseManager.Validate(typeof(Browser)));
             });
         }
     }

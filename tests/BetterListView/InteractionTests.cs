@@ -24,6 +24,19 @@ namespace ComponentOwl.Tests.BetterListView
             return listView;
         }
 
+        // Both columns Sortable, an item for each row of texts
+        private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateSortableList(params string[][] rows)
+        {
+            ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
+            listView.Columns[0].Style = BetterListViewColumnHeaderStyle.Sortable;
+            listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
+            foreach (string[] texts in rows)
+            {
+                listView.Items.Add(new BetterListViewItem(texts));
+            }
+            return listView;
+        }
+
         // Two groups: First holds items 0 and 1, Second holds item 2
         private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateGroupedList(out BetterListViewGroup first)
         {
@@ -231,13 +244,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
-                listView.Columns[0].Style = BetterListViewColumnHeaderStyle.Sortable;
-                listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
-                foreach (string[] texts in new[] { new[] { "b", "2" }, new[] { "a", "2" }, new[] { "c", "1" } })
-                {
-                    listView.Items.Add(new BetterListViewItem(texts));
-                }
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateSortableList(new[] { "b", "2" }, new[] { "a", "2" }, new[] { "c", "1" });
 
                 using (UiThread.Show(listView))
                 {
@@ -346,13 +353,7 @@ namespace ComponentOwl.Tests.BetterListView
         {
             UiThread.Run(() =>
             {
-                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(0);
-                listView.Columns[0].Style = BetterListViewColumnHeaderStyle.Sortable;
-                listView.Columns[1].Style = BetterListViewColumnHeaderStyle.Sortable;
-                foreach (string name in new[] { "b", "a" })
-                {
-                    listView.Items.Add(new BetterListViewItem(new string[] { name, "1" }));
-                }
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateSortableList(new[] { "b", "1" }, new[] { "a", "1" });
 
                 using (UiThread.Show(listView))
                 {

@@ -3,12 +3,17 @@
 /// </summary>
 internal enum ViewState
 {
-    Normal,
+    Removed,
     Included,
     Measured,
-    Arranged,
     Shown,
-    Removed,
+    // The layout passes call the states above d (to be laid out), e and f (laid out), the rest of
+    // the control calls a shown element Normal or Arranged.
+    d = Included,
+    e = Measured,
+    f = Shown,
+    Normal = Shown,
+    Arranged = Shown,
     Inactive,
     InactivePending,
     InactiveReady,
@@ -16,8 +21,5 @@ internal enum ViewState
     ActivePending,
     ActiveReady,
     ActiveRunning,
-    d,
-    e,
-    f,
     g
 }

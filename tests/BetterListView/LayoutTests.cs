@@ -168,7 +168,7 @@ namespace ComponentOwl.Tests.BetterListView
                     Assert.True(listView.VScrollProperties.Visible);
                     Assert.Equal(0, listView.VScrollProperties.Value);
                     BetterListViewItem last = listView.Items[listView.Items.Count - 1];
-                    Assert.Null(listView.GetItemBounds(last));
+                    Assert.True(listView.GetItemBounds(last).BoundsOuter.Top > listView.ClientRectangle.Bottom);
 
                     listView.EnsureVisible(last);
 

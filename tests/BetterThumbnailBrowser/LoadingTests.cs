@@ -141,6 +141,46 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
             }
         }
 
+        [Fact]
+        public void LoadedThumbnailsAppearOnTheScreen()
+        {
+            string folder = CreateFolder();
+            try
+            {
+                UiThread.Run(() =>
+                {
+                    Browser browser = new Browser();
+                    browser.Dock = DockStyle.Fill;
+                    browser.SupportedExtensions = "png";
+                    int finished = 0;
+                    browser.LoadingFinished += (s, e) => finished++;
+                    using (UiThread.Show(browser))
+                    {
+                        browser.Path = folder;
+                        PumpUntil(() => finished != 0);
+                        Pump(300);
+
+                        // what the screen shows, with no repaint asked for
+                        Rectangle image = browser.GetSubItemBounds(browser.Items[0].SubItems[0]).BoundsImage;
+                        Assert.False(image.IsEmpty);
+                        Point center = browser.PointToScreen(new Point(image.Left + image.Width / 2, image.Top + image.Height / 2));
+                        using (Bitmap screen = new Bitmap(1, 1))
+                        {
+                            using (Graphics graphics = Graphics.FromImage(screen))
+                            {
+                                graphics.CopyFromScreen(center, Point.Empty, screen.Size);
+                            }
+                            Assert.Equal(Color.SteelBlue.ToArgb(), screen.GetPixel(0, 0).ToArgb());
+                        }
+                    }
+                });
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         private static Image FindImage(Browser browser, string text)
         {
             foreach (BetterListViewItem item in browser.Items)

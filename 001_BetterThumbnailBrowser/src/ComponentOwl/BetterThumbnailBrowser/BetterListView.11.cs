@@ -278,12 +278,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		private void AutoResizeColumn2(BetterListViewColumnHeader column, BetterListViewColumnHeaderAutoResizeStyle autoResize, int width, bool isAutoResize)
 		{
-			// Columns owned by another list, the None style and hidden columns are left at their
-			// width.
+			// Columns owned by another list, the None style, columns not in the Normal state and
+			// hidden columns are left at their width.
 			if (!object.ReferenceEquals(column.ListView, this) || autoResize == BetterListViewColumnHeaderAutoResizeStyle.None) {
 				return;
 			}
-			if (!column.Visible) {
+			if (((IBetterListViewStateElement)column).State != ViewState.Normal || !column.Visible) {
 				return;
 			}
 			Graphics cachedGraphics = this.CachedGraphics;

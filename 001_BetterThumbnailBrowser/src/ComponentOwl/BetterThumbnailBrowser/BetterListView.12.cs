@@ -365,8 +365,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// <summary>
         /// This takes the smallest outer width and the smallest outer height, separately, over
         /// items in states e, f and g. Each is then raised to at least EmptyTextSize. Items 80x100
-        /// and 120x60 with EmptyTextSize 0x70 give 80x70. With no such items, EmptyTextSize is
-        /// used, so the scroll step is never larger than an item.
+        /// and 120x60 with EmptyTextSize 0x70 give 80x70. With no such items, both values stay
+        /// int.MaxValue.
         /// </summary>
         private void UpdateMinimumItemSize()
         {
@@ -389,8 +389,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
             }
 
-            this.cachedSize = new Size(itemsFallbackSize.Width == int.MaxValue ? this.LayoutItemsCurrent.EmptyTextSize.Width : Math.Max(itemsFallbackSize.Width, this.LayoutItemsCurrent.EmptyTextSize.Width),
-                itemsFallbackSize.Height == int.MaxValue ? this.LayoutItemsCurrent.EmptyTextSize.Height : Math.Max(itemsFallbackSize.Height, this.LayoutItemsCurrent.EmptyTextSize.Height));
+            this.cachedSize = new Size(Math.Max(itemsFallbackSize.Width, this.LayoutItemsCurrent.EmptyTextSize.Width),
+                Math.Max(itemsFallbackSize.Height, this.LayoutItemsCurrent.EmptyTextSize.Height));
         }
 
         public void AutoResizeColumn(int columnIndex, BetterListViewColumnHeaderAutoResizeStyle columnHeaderAutoResizeStyle)
@@ -849,9 +849,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 // Mine
                 if (ReferenceEquals(group.ListView, this))
                 {
-                    // Measured groups carry bounds, whether shown (d) or laid out again (f).
-                    var groupState = ((IBetterListViewStateElement) group).State;
-                    if (groupState == ViewState.f || groupState == ViewState.d || groupState == ViewState.Measured)
+                    if (((IBetterListViewStateElement) group).State == ViewState.f)
                     {
                         var layout = (BetterListViewGroupBounds) ((IBetterListViewLayoutElementDisplayable) group).LayoutBounds.Clone();
                         layout.Offset(this.ItemPositionOffset);

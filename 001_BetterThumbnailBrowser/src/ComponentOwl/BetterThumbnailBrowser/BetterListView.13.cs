@@ -21,11 +21,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// An item owned by another list view is measured by that control's layout.
 				if ( !object.ReferenceEquals( listView, this ) )
 					return listView.GetItemBounds( item );
-				// Only measured items (shown or not) carry layout bounds. Any other state yields null.
+				// Only Shown or Measured items carry layout bounds. Any other state yields null.
 				switch ( ( item as IBetterListViewStateElement ).State ) {
 					case ViewState.Shown:
-					case ViewState.d:
-					case ViewState.e:
 					case ViewState.Measured: {
 						// The offset goes onto the clone, not onto LayoutBounds. ResolveHitPart
 						// still reads LayoutBounds as layout coordinates.

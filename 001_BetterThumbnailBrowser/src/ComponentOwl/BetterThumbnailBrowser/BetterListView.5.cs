@@ -607,8 +607,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			else {
 				BetterListViewItem item = GetItemFromAddress(mark.InsertionLocation.Address);
 
-				// Items dropped from the layout (view state Normal) get no insertion mark.
-				if (((IBetterListViewStateElement)item).State == ViewState.Normal) {
+				// Items not in the Normal view state get no insertion mark.
+				if (((IBetterListViewStateElement)item).State != ViewState.Normal) {
 					return;
 				}
 

@@ -15,7 +15,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         private object tag;
 
         // Where the element is in the control's layout pass (see ApplyViewAction).
-        private ViewState viewState = ViewState.Normal;
+        private ViewState viewState = ViewState.Removed;
         private int layoutIndex = -1;
         private int selectionIndex = -1;
 
@@ -86,7 +86,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         internal bool IsIncluded
         {
-            get { return this.viewState != ViewState.Normal && this.viewState != ViewState.Removed; }
+            get { return this.viewState != ViewState.Removed; }
         }
 
         /// <summary>
@@ -94,21 +94,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         internal bool IsShown
         {
-            get
-            {
-                switch (this.viewState)
-                {
-                    case ViewState.Shown:
-                    case ViewState.Arranged:
-                    case ViewState.d:
-                    case ViewState.e:
-                    case ViewState.f:
-                    case ViewState.g:
-                        return true;
-                    default:
-                        return false;
-                }
-            }
+            get { return this.viewState == ViewState.Shown; }
         }
 
         /// <summary>
@@ -121,20 +107,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
         }
 
         /// <summary>
-        /// Steps the element through the layout pass: Attach/Exclude/Reset drop it from the
-        /// layout (Normal), Include adds it, Measure measures it, Show marks it visible and due to
-        /// be arranged (d), the layouts then arrange items (e) and groups and headers (f).
-        /// Remeasure-like actions send a measured element back to Included, Hide back to Measured,
-        /// PerformLayout an arranged one back to d.
+        /// Steps the element through the layout pass: Attach/Exclude drop it from the layout
+        /// (Removed), Include adds it (Included, which the layout pass lays out as d), the layouts
+        /// measure and arrange items (Measure or e) and groups and headers (f), Show shows a
+        /// measured element. Reset and the remeasure-like actions send a measured element back to
+        /// Included, Hide back to Measured, PerformLayout back to d.
         /// </summary>
         internal void ApplyViewAction(ViewAction action)
         {
             switch (action)
             {
-                case ViewAction.Reset:
                 case ViewAction.Attach:
                 case ViewAction.Exclude:
-                    this.viewState = ViewState.Normal;
+                    this.viewState = ViewState.Removed;
                     break;
                 case ViewAction.Include:
                     this.viewState = ViewState.Included;
@@ -142,6 +127,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 case ViewAction.Measure:
                     this.viewState = ViewState.Measured;
                     break;
+                case ViewAction.Reset:
                 case ViewAction.Remeasure:
                 case ViewAction.MeasureElement:
                 case ViewAction.Invalidate:
@@ -154,7 +140,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 case ViewAction.Show:
                     if (this.viewState == ViewState.Measured)
                     {
-                        this.viewState = ViewState.d;
+                        this.viewState = ViewState.Shown;
                     }
                     break;
                 case ViewAction.Hide:

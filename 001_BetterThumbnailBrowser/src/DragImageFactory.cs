@@ -355,7 +355,9 @@ internal static class DragImageFactory
 				graphics.FillRectangle(brush, bounds);
 			}
 		}
-		if ((drawFlags & DrawFlags.FocusRectangle) == DrawFlags.FocusRectangle)
+		// the flag comes with every item while focus rectangles show; only the focused item's contexts draw it
+		bool focusedContext = (drawContext == ItemDrawContext.Focused || drawContext == ItemDrawContext.HotFocused || drawContext == ItemDrawContext.SelectedFocused || drawContext == ItemDrawContext.HotSelectedFocused);
+		if ((drawFlags & DrawFlags.FocusRectangle) == DrawFlags.FocusRectangle && focusedContext)
 		{
 			// a focused sub-item gets the focus rectangle around its own cell
 			Rectangle focusBounds = bounds;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -188,6 +189,38 @@ namespace ComponentOwl.Tests.BetterListView
 
                         Rectangle other = listView.GetItemBounds(listView.Items[0]).BoundsSelection;
                         Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(other.Right - 3, other.Top + other.Height / 2).ToArgb());
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void OnlyTheFocusedRowHasAFocusRectangle()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateDetails(4);
+                using (UiThread.Show(listView, 300, 200))
+                {
+                    listView.Focus();
+                    // arrow keys as the form hands them on
+                    for (int index = 0; index < 2; index++)
+                    {
+                        Message message = Message.Create(listView.Handle, 0x0100, (IntPtr)(int)Keys.Down, IntPtr.Zero);
+                        listView.PreProcessMessage(ref message);
+                    }
+                    Assert.Same(listView.Items[1], listView.FocusedItem);
+
+                    listView.Refresh();
+                    using (Bitmap bitmap = Snapshot(listView))
+                    {
+                        // the dotted rectangle runs along the top of the selection bounds (left of the first column's edge)
+                        foreach (BetterListViewItem item in listView.Items)
+                        {
+                            Rectangle selection = listView.GetItemBounds(item).BoundsSelection;
+                            Rectangle top = new Rectangle(selection.Left, selection.Top, 100, 1);
+                            Assert.Equal(item == listView.FocusedItem, HasOtherColor(bitmap, top, item.Selected ? SystemColors.Highlight : Color.White));
+                        }
                     }
                 }
             });

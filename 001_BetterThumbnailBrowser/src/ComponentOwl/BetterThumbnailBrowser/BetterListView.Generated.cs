@@ -379,9 +379,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                         bounds = columnHeaderBounds.BoundsOuter;
                     }
                 }
-                // Text is treated as cut off either when layout shrank it or when any edge of its
-                // bounds lies outside the visible content area. For example, a text spanning X 380
-                // to 450 against a content right edge of 400 counts as cut off.
+                // Text is treated as cut off either when layout shrank it or when its left or right
+                // edge lies outside the visible content area; the header row sits above that area,
+                // so its top and bottom are not compared. For example, a text spanning X 380 to 450
+                // against a content right edge of 400 counts as cut off.
                 if ((columnHeaderBounds.IsTextShrunk)) {
                     shouldShow = true;
                 } else {
@@ -390,9 +391,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                     Rectangle contentBounds =
                     GetContentBounds(HScrollBarVisible, VScrollBarVisible);
                     shouldShow = ((columnHeaderTextBounds.Left < contentBounds.Left))
-                    || ((columnHeaderTextBounds.Right > contentBounds.Right))
-                    || ((columnHeaderTextBounds.Top < contentBounds.Top))
-                    || ((columnHeaderTextBounds.Bottom > contentBounds.Bottom));
+                    || ((columnHeaderTextBounds.Right > contentBounds.Right));
                 }
             } else if ((HitTestInfo.Locations & BetterListViewHitTestLocations.SubItem) == BetterListViewHitTestLocations.SubItem &&
                         HitTestInfo.SubItem.Index != 0 &&

@@ -258,6 +258,11 @@ internal static class DragImageFactory
 					frame.Inflate(imageBorderThickness, imageBorderThickness);
 					ControlPaint.DrawBorder(graphics, frame, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid);
 				}
+				// while the control caches images, the item's own image is drawn from its resized copy
+				if (cacheImages && index == 0 && image.Size != bounds.BoundsImage.Size)
+				{
+					image = item.GetCachedImage(image, bounds.BoundsImage.Size);
+				}
 				DrawImage(graphics, image, bounds.BoundsImage, 1.0f, !enabled);
 			}
 

@@ -337,6 +337,41 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void AResizedImageIsDrawnAgainWhenTheImageChanges()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                listView.Dock = DockStyle.Fill;
+                listView.View = BetterListViewView.LargeIcon;
+                listView.LayoutItemsLargeIcon.AutoSizeImages = false;
+                listView.LayoutItemsLargeIcon.ImageSize = new BetterListViewImageSize(32);
+                BetterListViewItem item = new BetterListViewItem("one");
+                listView.Items.Add(item);
+                using (UiThread.Show(listView, 300, 200))
+                {
+                    // larger than the image bounds, so it is drawn from its resized copy
+                    foreach (Color color in new[] { Color.Red, Color.Blue })
+                    {
+                        Bitmap image = new Bitmap(100, 100);
+                        using (Graphics graphics = Graphics.FromImage(image))
+                        {
+                            graphics.Clear(color);
+                        }
+                        item.Image = image;
+                        Application.DoEvents();
+                        Rectangle bounds = listView.GetItemBounds(item).SubItemBounds[0].BoundsImage;
+                        Assert.True(bounds.Width < 100, bounds.ToString());
+                        using (Bitmap bitmap = Snapshot(listView))
+                        {
+                            Assert.Equal(color.ToArgb(), bitmap.GetPixel(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2).ToArgb());
+                        }
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void DrawDragSelectionIsRaisedWhileTheMouseDragsASelection()
         {
             UiThread.Run(() =>

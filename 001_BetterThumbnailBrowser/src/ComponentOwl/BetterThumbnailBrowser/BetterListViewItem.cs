@@ -33,6 +33,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
         private BetterListViewSearchHighlight searchHighlight = BetterListViewSearchHighlight.Empty;
         private readonly BetterListViewToolTipInfoCollection toolTips = new BetterListViewToolTipInfoCollection();
         private BetterListViewElementBoundsBase layoutBounds = new BetterListViewItemBounds(1);
+        // The image resized for drawing while the control caches images, and the image it was made from.
+        private Image cachedImage;
+        private Image cachedImageSource;
 
         #region Constructors
 
@@ -728,10 +731,31 @@ namespace ComponentOwl.BetterThumbnailBrowser
         }
 
         /// <summary>
-        /// Drops resized copies of the image; the item keeps none itself.
+        /// The image resized to the size, kept for the next drawing; made again when the image or
+        /// the size changes.
+        /// </summary>
+        internal Image GetCachedImage(Image image, Size size)
+        {
+            if (this.cachedImage == null || !object.ReferenceEquals(this.cachedImageSource, image) || this.cachedImage.Size != size)
+            {
+                this.InvalidateImage();
+                this.cachedImage = new Bitmap(image, size);
+                this.cachedImageSource = image;
+            }
+            return this.cachedImage;
+        }
+
+        /// <summary>
+        /// Drops the resized copy of the image.
         /// </summary>
         internal void InvalidateImage()
         {
+            if (this.cachedImage != null)
+            {
+                this.cachedImage.Dispose();
+                this.cachedImage = null;
+                this.cachedImageSource = null;
+            }
         }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						// items; otherwise only the clicked item is affected.
 						BetterListViewReadOnlyItemSet items = GroupItemCheck && item.Selected ? new BetterListViewReadOnlyItemSet(SelectedItemKeys) : new BetterListViewReadOnlyItemSet(new BetterListViewItem[] { hitTestInfo.ItemDisplay });
 						oldState.State = BetterListViewState.ItemBeforeCheckMouse;
-						oldState.CheckData = new ItemCheckData(subItem, items);
+						oldState.CheckData = new ItemCheckData(subItem, items, hitTestInfo);
 					} else if ((hitTestInfo.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
 						bool itemSelectionMouseToggle;
 						// In multi-select, the press changes selection only on the image or text

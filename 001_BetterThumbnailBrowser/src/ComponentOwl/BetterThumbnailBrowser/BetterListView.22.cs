@@ -106,7 +106,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21924));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
                 debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21851), SelectionState.MouseDownAt.SubItem));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21707), Environment.NewLine, new BetterListViewItemCollection(SelectionState.MouseDownAt.Items.Keys).ToString(true)));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21707), Environment.NewLine, SelectionState.MouseDownAt.HitTest.ToString(true)));
             }
             if (!SelectionState.MouseDragAt.IsEmpty)
             {

@@ -54,8 +54,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		public Point MovedTo { get; set; }
 
-		// The check box pressed (by the mouse or by Space) with the items it checks: the item state
-		// reads its sub-item in both ItemBeforeCheck states, so it is the check data itself.
+		// The check box pressed (by the mouse or by Space) with the items it checks and the press's
+		// hit test: the item state reads its sub-item in both ItemBeforeCheck states, so it is the
+		// check data itself.
 		public ItemCheckData MouseDownAt
 		{
 			get { return this.CheckData; }

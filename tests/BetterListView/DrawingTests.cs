@@ -200,6 +200,8 @@ namespace ComponentOwl.Tests.BetterListView
             UiThread.Run(() =>
             {
                 ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateDetails(4);
+                // away from the rows, where an earlier test may have left the pointer to make one hot
+                Cursor.Position = Point.Empty;
                 using (UiThread.Show(listView, 300, 200))
                 {
                     listView.Focus();

@@ -132,43 +132,15 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                         // the wide image is scaled down keeping its aspect ratio, a small one keeps its size
                         Assert.Equal(new Size(thumbnailSize.Width, thumbnailSize.Width / 2), FindImage(browser, "image0.png").Size);
                         Assert.Equal(new Size(20, 20), FindImage(browser, "image1.png").Size);
-                    }
-                });
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
-        }
 
-        [Fact]
-        public void LoadedThumbnailsAppearOnTheScreen()
-        {
-            string folder = CreateFolder();
-            try
-            {
-                UiThread.Run(() =>
-                {
-                    Browser browser = new Browser();
-                    browser.Dock = DockStyle.Fill;
-                    browser.SupportedExtensions = "png";
-                    int finished = 0;
-                    browser.LoadingFinished += (s, e) => finished++;
-                    using (UiThread.Show(browser))
-                    {
-                        browser.Path = folder;
-                        PumpUntil(() => finished != 0);
-                        Pump(300);
-
-                        // what the screen shows, with no repaint asked for
-                        Rectangle image = browser.GetSubItemBounds(browser.Items[0].SubItems[0]).BoundsImage;
-                        Assert.False(image.IsEmpty);
-                        Point center = browser.PointToScreen(new Point(image.Left + image.Width / 2, image.Top + image.Height / 2));
+                        // the screen shows a loaded thumbnail with no repaint asked for
+                        Rectangle thumbnail = browser.GetSubItemBounds(browser.Items[0].SubItems[0]).BoundsImage;
+                        Assert.False(thumbnail.IsEmpty);
                         using (Bitmap screen = new Bitmap(1, 1))
                         {
                             using (Graphics graphics = Graphics.FromImage(screen))
                             {
-                                graphics.CopyFromScreen(center, Point.Empty, screen.Size);
+                                graphics.CopyFromScreen(browser.PointToScreen(new Point(thumbnail.Left + thumbnail.Width / 2, thumbnail.Top + thumbnail.Height / 2)), Point.Empty, screen.Size);
                             }
                             Assert.Equal(Color.SteelBlue.ToArgb(), screen.GetPixel(0, 0).ToArgb());
                         }

@@ -258,6 +258,11 @@ internal static class DragImageFactory
 					frame.Inflate(imageBorderThickness, imageBorderThickness);
 					ControlPaint.DrawBorder(graphics, frame, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid, imageBorderColor, imageBorderThickness, ButtonBorderStyle.Solid);
 				}
+				// while the control caches images, the item's own image is drawn from its resized copy
+				if (cacheImages && index == 0 && image.Size != bounds.BoundsImage.Size)
+				{
+					image = item.GetCachedImage(image, bounds.BoundsImage.Size);
+				}
 				DrawImage(graphics, image, bounds.BoundsImage, 1.0f, !enabled);
 			}
 
@@ -355,7 +360,9 @@ internal static class DragImageFactory
 				graphics.FillRectangle(brush, bounds);
 			}
 		}
-		if ((drawFlags & DrawFlags.FocusRectangle) == DrawFlags.FocusRectangle)
+		// the flag comes with every item while focus rectangles show; only the focused item's contexts draw it
+		bool focusedContext = (drawContext == ItemDrawContext.Focused || drawContext == ItemDrawContext.HotFocused || drawContext == ItemDrawContext.SelectedFocused || drawContext == ItemDrawContext.HotSelectedFocused);
+		if ((drawFlags & DrawFlags.FocusRectangle) == DrawFlags.FocusRectangle && focusedContext)
 		{
 			// a focused sub-item gets the focus rectangle around its own cell
 			Rectangle focusBounds = bounds;

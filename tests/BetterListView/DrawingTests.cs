@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -183,6 +184,40 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void OnlyTheFocusedRowHasAFocusRectangle()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateDetails(4);
+                // away from the rows, where an earlier test may have left the pointer to make one hot
+                Cursor.Position = Point.Empty;
+                using (UiThread.Show(listView, 300, 200))
+                {
+                    listView.Focus();
+                    // arrow keys as the form hands them on
+                    for (int index = 0; index < 2; index++)
+                    {
+                        Message message = Message.Create(listView.Handle, 0x0100, (IntPtr)(int)Keys.Down, IntPtr.Zero);
+                        listView.PreProcessMessage(ref message);
+                    }
+                    Assert.Same(listView.Items[1], listView.FocusedItem);
+
+                    listView.Refresh();
+                    using (Bitmap bitmap = Snapshot(listView))
+                    {
+                        // the dotted rectangle runs along the top of the selection bounds (left of the first column's edge)
+                        foreach (BetterListViewItem item in listView.Items)
+                        {
+                            Rectangle selection = listView.GetItemBounds(item).BoundsSelection;
+                            Rectangle top = new Rectangle(selection.Left, selection.Top, 100, 1);
+                            Assert.Equal(item == listView.FocusedItem, HasOtherColor(bitmap, top, item.Selected ? SystemColors.Highlight : Color.White));
+                        }
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void TheSortedColumnIsHighlightedDownTheContent()
         {
             UiThread.Run(() =>
@@ -288,6 +323,41 @@ namespace ComponentOwl.Tests.BetterListView
                     Assert.Equal(255, corner.R);
                     Assert.InRange(corner.G, 120, 135);
                     Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(listView.ClientSize.Width - 30, listView.ClientSize.Height - 10).ToArgb());
+                }
+            });
+        }
+
+        [Fact]
+        public void AResizedImageIsDrawnAgainWhenTheImageChanges()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                listView.Dock = DockStyle.Fill;
+                listView.View = BetterListViewView.LargeIcon;
+                listView.LayoutItemsLargeIcon.AutoSizeImages = false;
+                listView.LayoutItemsLargeIcon.ImageSize = new BetterListViewImageSize(32);
+                BetterListViewItem item = new BetterListViewItem("one");
+                listView.Items.Add(item);
+                using (UiThread.Show(listView, 300, 200))
+                {
+                    // larger than the image bounds, so it is drawn from its resized copy
+                    foreach (Color color in new[] { Color.Red, Color.Blue })
+                    {
+                        Bitmap image = new Bitmap(100, 100);
+                        using (Graphics graphics = Graphics.FromImage(image))
+                        {
+                            graphics.Clear(color);
+                        }
+                        item.Image = image;
+                        Application.DoEvents();
+                        Rectangle bounds = listView.GetItemBounds(item).SubItemBounds[0].BoundsImage;
+                        Assert.True(bounds.Width < 100, bounds.ToString());
+                        using (Bitmap bitmap = Snapshot(listView))
+                        {
+                            Assert.Equal(color.ToArgb(), bitmap.GetPixel(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2).ToArgb());
+                        }
+                    }
                 }
             });
         }

@@ -123,6 +123,18 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                         // the wide image is scaled down keeping its aspect ratio, a small one keeps its size
                         Assert.Equal(new Size(thumbnailSize.Width, thumbnailSize.Width / 2), FindImage(browser, "image0.png").Size);
                         Assert.Equal(new Size(20, 20), FindImage(browser, "image1.png").Size);
+
+                        // the screen shows a loaded thumbnail with no repaint asked for
+                        Rectangle thumbnail = browser.GetSubItemBounds(browser.Items[0].SubItems[0]).BoundsImage;
+                        Assert.False(thumbnail.IsEmpty);
+                        using (Bitmap screen = new Bitmap(1, 1))
+                        {
+                            using (Graphics graphics = Graphics.FromImage(screen))
+                            {
+                                graphics.CopyFromScreen(browser.PointToScreen(new Point(thumbnail.Left + thumbnail.Width / 2, thumbnail.Top + thumbnail.Height / 2)), Point.Empty, screen.Size);
+                            }
+                            Assert.Equal(Color.SteelBlue.ToArgb(), screen.GetPixel(0, 0).ToArgb());
+                        }
                     }
                 });
             }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -194,12 +193,8 @@ namespace ComponentOwl.Tests.BetterListView
                 using (UiThread.Show(listView, 300, 200))
                 {
                     listView.Focus();
-                    // arrow keys as the form hands them on
-                    for (int index = 0; index < 2; index++)
-                    {
-                        Message message = Message.Create(listView.Handle, 0x0100, (IntPtr)(int)Keys.Down, IntPtr.Zero);
-                        listView.PreProcessMessage(ref message);
-                    }
+                    listView.Key(Keys.Down);
+                    listView.Key(Keys.Down);
                     Assert.Same(listView.Items[1], listView.FocusedItem);
 
                     listView.Refresh();

@@ -486,8 +486,8 @@ namespace ComponentOwl.Tests.BetterListView
                     // a header whose text fits gets none
                     point = Centre(listView.GetColumnHeaderBounds(listView.Columns[1]).BoundsText);
                     Cursor.Position = listView.PointToScreen(point);
-                    listView.Move(point, MouseButtons.None);
-                    listView.Move(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
+                    listView.MoveTo(point, MouseButtons.None);
                     Assert.Equal(string.Empty, toolTip.GetToolTip(listView));
 
                     // the first move over another part hides the header's tooltip, the next shows the group's

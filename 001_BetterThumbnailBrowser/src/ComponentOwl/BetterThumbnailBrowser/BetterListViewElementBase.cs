@@ -157,7 +157,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     this.viewState = ViewState.f;
                     break;
                 case ViewAction.PerformLayout:
-                    if (this.viewState == ViewState.e || this.viewState == ViewState.f || this.viewState == ViewState.g || this.viewState == ViewState.Arranged)
+                    if (this.viewState == ViewState.e || this.viewState == ViewState.f || this.viewState == ViewState.g)
                     {
                         this.viewState = ViewState.d;
                     }

@@ -99,8 +99,11 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                     List<LoadingFinishReason> finished = new List<LoadingFinishReason>();
                     browser.ItemLoaded += (s, e) => loaded++;
                     browser.LoadingFinished += (s, e) => finished.Add(e.Reason);
-                    using (UiThread.Show(browser))
+                    using (Form form = UiThread.Show(browser, 150, 150))
                     {
+                        // grown after its window is made, as the explorer's sample area does
+                        form.ClientSize = new Size(600, 400);
+                        Application.DoEvents();
                         browser.Path = folder;
                         PumpUntil(() => finished.Count != 0);
                         // a late second report would show up here
@@ -124,9 +127,9 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                         Assert.Equal(new Size(thumbnailSize.Width, thumbnailSize.Width / 2), FindImage(browser, "image0.png").Size);
                         Assert.Equal(new Size(20, 20), FindImage(browser, "image1.png").Size);
 
-                        // the screen shows a loaded thumbnail with no repaint asked for
-                        Rectangle thumbnail = browser.GetSubItemBounds(browser.Items[0].SubItems[0]).BoundsImage;
-                        Assert.False(thumbnail.IsEmpty);
+                        // the screen shows a loaded thumbnail with no repaint asked for, also beyond the first size
+                        Rectangle thumbnail = browser.GetSubItemBounds(browser.Items[2].SubItems[0]).BoundsImage;
+                        Assert.True(thumbnail.Left > 150, thumbnail.ToString());
                         using (Bitmap screen = new Bitmap(1, 1))
                         {
                             using (Graphics graphics = Graphics.FromImage(screen))

@@ -350,7 +350,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 					this.DrawingRedrawCore(graphics);
 				}
-				this.cachedGraphics.DrawImage(this.backBuffer, region, region, GraphicsUnit.Pixel);
+				// A window graphics keeps clipping to the size it was taken at, so the copy takes its own.
+				using (Graphics screen = this.CreateGraphics())
+				{
+					screen.DrawImage(this.backBuffer, region, region, GraphicsUnit.Pixel);
+				}
 			}
 			finally
 			{

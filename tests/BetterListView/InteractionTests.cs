@@ -405,11 +405,14 @@ namespace ComponentOwl.Tests.BetterListView
                     rightClick(Centre(listView.GetGroupBounds(first).BoundsText));
                     rightClick(HeaderPoint(listView, 0));
                     Assert.NotEmpty(listView.SelectedItems);
-                    // empty space: the control's own menu, and the selection goes
+                    // an unselected row in a column it has no text for, then empty space: the control's own menu, and the selection goes
                     Rectangle last = listView.GetItemBounds(listView.Items[2]).BoundsOuterExtended;
+                    rightClick(new Point(last.Right - 2, last.Top + last.Height / 2));
+                    Assert.Empty(listView.SelectedItems);
+                    rightClick(new Point(text.Left + 2, text.Top + text.Height / 2));
                     rightClick(new Point(last.Left + 10, last.Bottom + 40));
 
-                    Assert.Equal(new[] { "items", "groups", "columns", "content" }, opened.ConvertAll(m => m == itemsMenu ? "items" : m == groupsMenu ? "groups" : m == columnsMenu ? "columns" : "content").ToArray());
+                    Assert.Equal(new[] { "items", "groups", "columns", "content", "items", "content" }, opened.ConvertAll(m => m == itemsMenu ? "items" : m == groupsMenu ? "groups" : m == columnsMenu ? "columns" : "content").ToArray());
                     Assert.Empty(listView.SelectedItems);
                 }
             });

@@ -324,6 +324,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								// A right click on an unselected item clears the selection before
 								// the menu opens.
 								selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
+								changeMode = BetterListViewSelectionChangeMode.MouseButton;
 								contextMenu = ContextMenuStrip;
 							}
 						}

@@ -5,7 +5,8 @@ using System.Windows.Forms;
 namespace ComponentOwl.BetterThumbnailBrowser
 {
 	/// <summary>
-	/// Item layout of the Details view with visible column headers (one cell per column).
+	/// Item layout of the Details view with visible column headers (one cell per column that
+	/// the item has a sub-item for: hit testing reads the cells and sub-items by one index).
 	/// </summary>
 	public class DetailsColumnsLayoutItems : DetailsLayoutItems
 	{
@@ -16,7 +17,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		internal override int GetSubItemCount(BetterListViewItem item, int columnCount)
 		{
-			return Math.Max(columnCount, 1);
+			return Math.Max(Math.Min(columnCount, item.SubItems.Count), 1);
 		}
 
 		/// <summary>

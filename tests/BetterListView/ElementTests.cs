@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using ComponentOwl.BetterThumbnailBrowser;
@@ -141,6 +142,7 @@ namespace ComponentOwl.Tests.BetterListView
 
                     listView.Items.Remove(a);
                     Assert.Equal(-1, a.Index);
+                    Assert.Equal("Removed", typeof(BetterListViewElementBase).GetProperty("ViewState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(a).ToString());
                     Assert.Null(a.ListView);
                     Assert.Equal(0, b.Index);
                     Assert.Equal(1, c.Index);
@@ -330,6 +332,13 @@ namespace ComponentOwl.Tests.BetterListView
                 Assert.Equal("b", Texts(listView.Items));
                 Assert.Same(listView, b.ListView);
                 Assert.Equal(0, b.Index);
+                // designer code holds an element's font only when it has one of its own
+                foreach (BetterListViewElementBase element in new BetterListViewElementBase[] { b, b.SubItems[0], new BetterListViewGroup("g"), new BetterListViewColumnHeader("c", 50) })
+                {
+                    Assert.False(TypeDescriptor.GetProperties(element)["Font"].ShouldSerializeValue(element), element.GetType().Name);
+                }
+                b.Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSerif, 12);
+                Assert.True(TypeDescriptor.GetProperties(b)["Font"].ShouldSerializeValue(b));
             });
         }
 

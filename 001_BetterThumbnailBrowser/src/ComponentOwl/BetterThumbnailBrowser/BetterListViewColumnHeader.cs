@@ -275,6 +275,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
         }
 
+        // The designer writes the font only when the element has its own, so the rest follow the control.
+        private bool ShouldSerializeFont()
+        {
+            return this.font != null;
+        }
+
         /// <summary>
         /// The data member shown in this column when the control is data bound.
         /// </summary>

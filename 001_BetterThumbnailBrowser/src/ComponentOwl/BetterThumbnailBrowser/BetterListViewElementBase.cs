@@ -91,7 +91,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         }
 
         /// <summary>
-        /// Shown in the visible part of the control.
+        /// In the Shown state: an item the layout pass found in the visible part, or a group or
+        /// column header it placed (on screen or not).
         /// </summary>
         internal bool IsShown
         {

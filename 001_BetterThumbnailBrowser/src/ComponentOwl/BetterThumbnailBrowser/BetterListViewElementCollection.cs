@@ -373,6 +373,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
             if (this.OwnsElements)
             {
                 element.SetOwner(null, -1);
+                // Code holding the element (a drag started before) sees it is gone.
+                element.ApplyViewAction(ViewAction.Exclude);
             }
         }
 

@@ -294,6 +294,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
         }
 
+        // The designer writes the font only when the element has its own, so the rest follow the control.
+        private bool ShouldSerializeFont()
+        {
+            return this.font != null;
+        }
+
         public Color ForeColor
         {
             get { return this.foreColor; }

@@ -141,6 +141,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
         }
 
+        // The designer writes the font only when the element has its own, so the rest follow the control.
+        private bool ShouldSerializeFont()
+        {
+            return this.font != null;
+        }
+
         /// <summary>
         /// Color of the text; Color.Empty uses the item's or the control's color.
         /// </summary>

@@ -7,43 +7,12 @@ using System.Windows.Forms;
 using ComponentOwl.BetterThumbnailBrowser;
 using ComponentOwl.BetterThumbnailBrowser.Collections;
 using Xunit;
+using static ComponentOwl.Tests.BetterListView.Lists;
 
 namespace ComponentOwl.Tests.BetterListView
 {
     public class EditingTests
     {
-        private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateList(params string[] names)
-        {
-            ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
-            listView.Dock = DockStyle.Fill;
-            listView.View = BetterListViewView.Details;
-            listView.Columns.Add(new BetterListViewColumnHeader("Name", 120));
-            listView.Columns.Add(new BetterListViewColumnHeader("Size", 80));
-            for (int i = 0; i < names.Length; i++)
-            {
-                listView.Items.Add(new BetterListViewItem(new string[] { names[i], (i * 10).ToString() }));
-            }
-
-            return listView;
-        }
-
-        private static Point Centre(Rectangle bounds)
-        {
-            return new Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2);
-        }
-
-        private static Point ItemPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
-        {
-            return Centre(listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText);
-        }
-
-        // On the item's text, where a press selects the item
-        private static Point TextPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
-        {
-            Rectangle text = listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText;
-            return new Point(text.Left + 2, text.Top + text.Height / 2);
-        }
-
         // The open label editor, or null
         private static TextBox Editor(Control listView)
         {

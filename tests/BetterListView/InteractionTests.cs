@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ComponentOwl.BetterThumbnailBrowser;
 using Xunit;
+using static ComponentOwl.Tests.BetterListView.Lists;
 
 namespace ComponentOwl.Tests.BetterListView
 {
@@ -11,17 +12,13 @@ namespace ComponentOwl.Tests.BetterListView
     {
         private static ComponentOwl.BetterThumbnailBrowser.BetterListView CreateList(int count)
         {
-            ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
-            listView.Dock = DockStyle.Fill;
-            listView.View = BetterListViewView.Details;
-            listView.Columns.Add(new BetterListViewColumnHeader("Name", 120));
-            listView.Columns.Add(new BetterListViewColumnHeader("Size", 80));
+            string[] names = new string[count];
             for (int i = 0; i < count; i++)
             {
-                listView.Items.Add(new BetterListViewItem(new string[] { "Item " + i, (i * 10).ToString() }));
+                names[i] = "Item " + i;
             }
 
-            return listView;
+            return Lists.CreateList(names);
         }
 
         // Both columns Sortable, an item for each row of texts
@@ -57,22 +54,6 @@ namespace ComponentOwl.Tests.BetterListView
             ContextMenuStrip menu = new ContextMenuStrip();
             menu.Items.Add("Command");
             return menu;
-        }
-
-        private static Point Centre(Rectangle bounds)
-        {
-            return new Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2);
-        }
-
-        // Centre of the item's text in the first column
-        private static Point ItemPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
-        {
-            return Centre(listView.GetItemBounds(listView.Items[index]).SubItemBounds[0].BoundsText);
-        }
-
-        private static Point HeaderPoint(ComponentOwl.BetterThumbnailBrowser.BetterListView listView, int index)
-        {
-            return Centre(listView.GetColumnHeaderBounds(listView.Columns[index]).BoundsOuter);
         }
 
         [Fact]
@@ -400,8 +381,7 @@ namespace ComponentOwl.Tests.BetterListView
                     };
 
                     // On the text itself: the press selects the item, whose menu then opens
-                    Rectangle text = listView.GetItemBounds(listView.Items[0]).SubItemBounds[0].BoundsText;
-                    rightClick(new Point(text.Left + 2, text.Top + text.Height / 2));
+                    rightClick(TextPoint(listView, 0));
                     rightClick(Centre(listView.GetGroupBounds(first).BoundsText));
                     rightClick(HeaderPoint(listView, 0));
                     Assert.NotEmpty(listView.SelectedItems);
@@ -409,7 +389,7 @@ namespace ComponentOwl.Tests.BetterListView
                     Rectangle last = listView.GetItemBounds(listView.Items[2]).BoundsOuterExtended;
                     rightClick(new Point(last.Right - 2, last.Top + last.Height / 2));
                     Assert.Empty(listView.SelectedItems);
-                    rightClick(new Point(text.Left + 2, text.Top + text.Height / 2));
+                    rightClick(TextPoint(listView, 0));
                     rightClick(new Point(last.Left + 10, last.Bottom + 40));
 
                     Assert.Equal(new[] { "items", "groups", "columns", "content", "items", "content" }, opened.ConvertAll(m => m == itemsMenu ? "items" : m == groupsMenu ? "groups" : m == columnsMenu ? "columns" : "content").ToArray());

@@ -455,8 +455,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			if ( Items.Count != 0 )
 				foreach ( var item in this )
 					( item as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
-			if ( Groups.Count != 0 )
-				( defaultGroup as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
+			// The default group too when no user group exists, so it keeps no stale state.
+			( defaultGroup as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
 			foreach ( BetterListViewGroup group in Groups )
 				( group as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
 			var showGroups = ShowGroups;

@@ -394,6 +394,8 @@ namespace ComponentOwl.SamplesExplorer {
             this.thumbnailBrowserSamples.StopLoading();
             this.thumbnailBrowserSamples.BeginUpdate();
             this.thumbnailBrowserSamples.Items.Clear();
+            // The previous component's groups go too, or their empty headers stay and reselecting adds them again.
+            this.thumbnailBrowserSamples.Groups.Clear();
             this.thumbnailBrowserSamples.LayoutItemsDetails.SubItemImageSizes = new[] { new BetterListViewImageSize( 16 ) };
 
             foreach ( KeyValuePair<string, List<SampleItem>> pair in samples ) {

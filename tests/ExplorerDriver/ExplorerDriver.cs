@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ComponentOwl.BetterThumbnailBrowser;
+using ComponentOwl.Samples;
 using ComponentOwl.SamplesExplorer;
 using ComponentOwl.Stubs;
 
@@ -48,6 +50,20 @@ internal static class ExplorerDriver
 
         switch (args[0])
         {
+            case "start":
+                // a sample in a named group joins the default component; switching away and back twice lists its group's
+                // header each time it shows that component
+                object shown = combo.SelectedItem, other = combo.Items.Cast<object>().First(item => item != shown);
+                IList samples = (IList)shown.GetType().GetProperty("Samples").GetValue(shown);
+                samples.Add(Activator.CreateInstance(samples[0].GetType(), "Grouped", "Group", "", SampleOptions.None, samples[0].GetType().GetProperty("SampleControlType").GetValue(samples[0])));
+                foreach (object next in new[] { other, shown, other, shown })
+                {
+                    combo.SelectedItem = next;
+                    Pump(() => form.Enabled);
+                    Print("groups", string.Join(",", browser.Groups.Select(group => group.Header)));
+                }
+
+                break;
             case "options":
                 Form windowOptions = form.OwnedForms.First(owned => owned.Text == "Options");
                 Find<Button>("buttonOptions").PerformClick();

@@ -71,6 +71,7 @@ namespace ComponentOwl.Tests.SamplesExplorer
             Assert.Equal("Click the arrow to open the menu.", seen["status"][0]);
             Assert.Equal("BasicSampleControl", seen["main"][0]);
             Assert.Equal("BetterSplitButton", seen["grid"][0]);
+            Assert.Equal(new[] { "", "Group", "", "Group" }, seen["groups"]);
         }
 
         [Fact]

@@ -347,16 +347,19 @@ namespace ComponentOwl.SamplesExplorer {
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.ContentLength = postData.Length;
 
-                Stream requestStream = request.GetRequestStream();
-                requestStream.Write( postData, 0, postData.Length );
-                requestStream.Close();
+                // The streams and the response are closed even when a step fails, so no connection is left open.
+                using ( Stream requestStream = request.GetRequestStream() ) {
+                    requestStream.Write( postData, 0, postData.Length );
+                }
 
-                WebResponse response = request.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                StreamReader responseStreamReader = new StreamReader( responseStream );
-                string responseText = responseStreamReader.ReadToEnd();
-                // Only a response body of exactly "OK" counts as success.
-                return responseText.Equals( "OK", StringComparison.Ordinal );
+                using ( WebResponse response = request.GetResponse() ) {
+                    Stream responseStream = response.GetResponseStream();
+                    using ( StreamReader responseStreamReader = new StreamReader( responseStream ) ) {
+                        string responseText = responseStreamReader.ReadToEnd();
+                        // Only a response body of exactly "OK" counts as success.
+                        return responseText.Equals( "OK", StringComparison.Ordinal );
+                    }
+                }
             } catch ( WebException ) {
                 if ( isFirstTry ) {
                     return this.SubmitEmail( email, false );
@@ -698,8 +701,11 @@ namespace ComponentOwl.SamplesExplorer {
         private string GetSamplesPath( string languageName ) {
             // The samples root comes from the current user's registry key for the component;
             // without the key or the SamplesPath value no source path is offered.
-            RegistryKey keyComponentRoot = Registry.CurrentUser.OpenSubKey( string.Format( @"SOFTWARE\Component Owl\{0}\", this.CurrentComponentItem.ComponentName ) );
-            string pathSamples = keyComponentRoot != null ? ( string )keyComponentRoot.GetValue( "SamplesPath" ) : null;
+            // The key is closed once read, since this runs on every sample selection.
+            string pathSamples;
+            using ( RegistryKey keyComponentRoot = Registry.CurrentUser.OpenSubKey( string.Format( @"SOFTWARE\Component Owl\{0}\", this.CurrentComponentItem.ComponentName ) ) ) {
+                pathSamples = keyComponentRoot != null ? ( string )keyComponentRoot.GetValue( "SamplesPath" ) : null;
+            }
 
             if ( pathSamples != null ) {
                 // Every "Control" in the type name is removed; for example a type LayoutControl

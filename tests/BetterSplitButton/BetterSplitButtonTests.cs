@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
@@ -260,6 +261,17 @@ namespace ComponentOwl.Tests.BetterSplitButton
         public void IsEmailAddressTakesOnlyAWholeAddress(string text, bool expected)
         {
             Assert.Equal(expected, Guard.IsEmailAddress(text));
+        }
+
+        [Fact]
+        public void DesignerWritesTheValueSettings()
+        {
+            // the designer writes these values themselves; as Content it would write their (no) members
+            PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(typeof(ComponentOwl.BetterSplitButton.BetterSplitButton));
+            foreach (string name in new[] { "AutoEllipsis", "UseCompatibleTextRendering", "BackColor" })
+            {
+                Assert.Equal(DesignerSerializationVisibility.Visible, properties[name].SerializationVisibility);
+            }
         }
     }
 }

@@ -885,7 +885,7 @@ namespace ComponentOwl.BetterSplitButton
         [Browsable(true)]
         [Category("Appearance")]
         [Description("For buttons whose FlatStyle is FlatStyle.Flat, determines the appearance of the border and the colors used to indicate its state")]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public override Color BackColor
         {
             get
@@ -1369,7 +1369,7 @@ namespace ComponentOwl.BetterSplitButton
         [Category("Behavior")]
         [Description("This property controls the activation handling of bleedover for the text that extends beyond the width of the button.")]
         [DefaultValue(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public bool AutoEllipsis
         {
             get
@@ -1500,7 +1500,7 @@ namespace ComponentOwl.BetterSplitButton
         [Category("Behavior")]
         [Description("Specifies whether text rendering shoud be compatible with previous releases of Windows Forms.")]
         [DefaultValue(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public bool UseCompatibleTextRendering
         {
             get

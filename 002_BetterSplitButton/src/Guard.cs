@@ -258,13 +258,14 @@ internal static class Guard
 
 		var directoryInfo = new System.IO.FileInfo(path);
 
+		// An existing directory is not a file, as in RequireFile.
 		if (directoryInfo.Attributes != Guard.MissingFileAttributes &&
-			(directoryInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
+			(directoryInfo.Attributes & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
 		{
 			return false;
 		} // if
 
-		return System.IO.Directory.Exists(path);
+		return System.IO.File.Exists(path);
 	}
 
 	public static void RequireFile(System.String targetFile, System.String localFile)

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
@@ -271,6 +272,21 @@ namespace ComponentOwl.Tests.BetterSplitButton
             foreach (string name in new[] { "AutoEllipsis", "UseCompatibleTextRendering", "BackColor" })
             {
                 Assert.Equal(DesignerSerializationVisibility.Visible, properties[name].SerializationVisibility);
+            }
+        }
+
+        [Fact]
+        public void IsFileTakesAFileAndNotADirectory()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                Assert.True(Guard.IsFile(file));
+                Assert.False(Guard.IsFile(Path.GetDirectoryName(file)));
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }

@@ -39,7 +39,8 @@ internal static class HashHelper
 	public static byte[] ComputeHash(string str, HashAlgorithmType algorithm)
 	{
 		var hasher = HashHelper.CreateHashAlgorithm(algorithm);
-		var hash = hasher.ComputeHash(Encoding.ASCII.GetBytes(str));
+		// UTF-8, as ASCII turns every non-ASCII character into '?'
+		var hash = hasher.ComputeHash(Encoding.UTF8.GetBytes(str));
 		hasher.Clear();
 		return hash;
 	}

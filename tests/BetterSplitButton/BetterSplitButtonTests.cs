@@ -289,5 +289,11 @@ namespace ComponentOwl.Tests.BetterSplitButton
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void HashTellsNonAsciiStringsApart()
+        {
+            Assert.NotEqual(HashHelper.HashToHexString("café", HashAlgorithmType.MD5), HashHelper.HashToHexString("cafè", HashAlgorithmType.MD5));
+        }
     }
 }

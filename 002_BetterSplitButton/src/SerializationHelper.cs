@@ -47,14 +47,16 @@ internal static class SerializationHelper
 		Image image = null;
 		byte[] imageBytes = Convert.FromBase64String(base64String);
 		
-		using (MemoryStream stream = new System.IO.MemoryStream(imageBytes, 0, imageBytes.Length))
+		// The stream is left open: the image reads from it for as long as the image lives
+		MemoryStream stream = new System.IO.MemoryStream(imageBytes, 0, imageBytes.Length);
 		{
 			// Write byte[] to Stream
 			stream.Write(imageBytes, 0, imageBytes.Length);
+			// back to the start, for the image to load from
+			stream.Position = 0;
 
 			// Convert Stream to Image
 			image = Image.FromStream(stream);
-			stream.Close();
 		}
 
 		return image;

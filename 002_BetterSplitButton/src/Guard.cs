@@ -560,8 +560,9 @@ internal static class Guard
 	public static System.Boolean TryValidateHexBytes(System.String target, System.String localArgName, ref System.String extInfo)
 	{
 		// The size is half the length, rounded down, so an odd length always fails. For example,
-		// length 5 gives size 2, which expects 4 characters.
-		return Guard.TryValidateHexDigits(target, target.Length >> 1, localArgName, ref extInfo); // 除以 2。
+		// length 5 gives size 2, which expects 4 characters. A null target is left to
+		// TryValidateHexDigits to report.
+		return Guard.TryValidateHexDigits(target, target == null ? 0 : target.Length >> 1, localArgName, ref extInfo); // 除以 2。
 	}
 
 	public static System.Boolean TryValidateHexDigits(System.String target, System.Int32 size, System.String localArgName, ref System.String extInfo)
@@ -597,7 +598,7 @@ internal static class Guard
 			// Only lowercase digits are accepted, so "AB" fails even though "ab" passes.
 			if ((item < '0' || item > '9') && (item < 'a' || item > 'f'))
 			{
-				extInfo = string.Format("{0} “{1}” 是无效的字节字符，偏移量：{2}。", localArgName, target, item, j);
+				extInfo = string.Format("{0} “{2}” 是无效的字节字符，偏移量：{3}。", localArgName, target, item, j);
 
 				return false;
 			} // if
@@ -766,9 +767,10 @@ internal static class Guard
 			typeNames.AppendFormat("“{0}”、", targetType.FullName);
 		} // foreach
 
-		// This drops the trailing "”、" written after the last type name. Because targetTypes is
-		// checked to be non-empty, at least one name is always present to trim.
-		typeNames.Remove(typeNames.Length - 2, 2);
+		// This drops the trailing "、" written after the last type name, keeping its closing quote.
+		// Because targetTypes is checked to be non-empty, at least one name is always present to
+		// trim.
+		typeNames.Remove(typeNames.Length - 1, 1);
 
 		throw new System.ArgumentException(string.Format("参数 “{0}” 不正确。实际：{1}，期望：{2} 及其派生类型的实例。",
 															argName, target.GetType().FullName, typeNames));

@@ -63,7 +63,7 @@ internal static class FontProvider
 				return font ;
 		}
 
-		return new Font(Control.DefaultFont.Name, FontProvider.DefaultSize, style);
+		return new Font(Control.DefaultFont.Name, size, style);
 	}
 
 	// returns true and a font if the font is available, or returns false if it isn't available, system will use another font

@@ -231,8 +231,7 @@ namespace ComponentOwl.BetterSplitButton
 
         /// <summary>
         /// This runs only when AutoSize is true. It measures text or image plus padding, border and
-        /// split width, then resizes, growing only under GrowOnly. The Graphics from CreateGraphics
-        /// is not disposed here.
+        /// split width, then resizes, growing only under GrowOnly.
         /// </summary>
         internal void RecalculateSize()
         {
@@ -262,6 +261,9 @@ namespace ComponentOwl.BetterSplitButton
                 text_size = TextRenderer.MeasureText(Text, Font, new Size(int.MaxValue, int.MaxValue), flags);
                 text_size.Width += 2;
             }
+
+            g.Dispose();
+            stringFormat.Dispose();
 
             if (image != null)
             {
@@ -457,9 +459,8 @@ namespace ComponentOwl.BetterSplitButton
         /// </summary>
         private void OnPaintAction_RenderButtonFocused(Graphics graphics, System.Windows.Forms.VisualStyles.PushButtonState state)
         {
-            // This first brush is replaced in every case of the switch below without being
-            // disposed. Only the final brush is disposed at the end.
-            SolidBrush fillColorBrush = new SolidBrush(BackColor);
+            // Every case of the switch below creates the brush, which is disposed at the end.
+            SolidBrush fillColorBrush = null;
 
             switch (state)
             {
@@ -580,8 +581,8 @@ namespace ComponentOwl.BetterSplitButton
                 buttonRectangle = ClientRectangle;
                 buttonRectangle.Width -= 1;
                 buttonRectangle.Height -= 1;
-                // This Pen, and the SolidBrush a few lines below, are not disposed.
-                graphics.DrawRectangle(new Pen(ForeColor), buttonRectangle);
+                using (Pen pen = new Pen(ForeColor))
+                    graphics.DrawRectangle(pen, buttonRectangle);
             }
 
             if (UseVisualStyleBackColor == false)
@@ -590,7 +591,8 @@ namespace ComponentOwl.BetterSplitButton
                 // A custom BackColor overwrites the themed face 4 pixels inside the edges, so the
                 // themed border stays visible.
                 fillRectangle.Inflate(-4, -4);
-                graphics.FillRectangle(new SolidBrush(BackColor), fillRectangle);
+                using (SolidBrush backBrush = new SolidBrush(BackColor))
+                    graphics.FillRectangle(backBrush, fillRectangle);
             }
         }
         private void OnPaintAction_RenderButtonText(Graphics graphics)
@@ -753,11 +755,10 @@ namespace ComponentOwl.BetterSplitButton
                         break;
                 }
 
-                // The compatible path draws with ForeColor even when disabled. Its SolidBrush is
-                // not disposed.
+                // The compatible path draws with ForeColor even when disabled.
                 if (UseCompatibleTextRendering == true)
                 {
-                    graphics.DrawString(Text, Font, new SolidBrush(ForeColor), textBounds, stringFormat);
+                    graphics.DrawString(Text, Font, brush, textBounds, stringFormat);
                 }
                 else if (Enabled == true)
                 {
@@ -780,6 +781,7 @@ namespace ComponentOwl.BetterSplitButton
 
             brush.Dispose();
             contrastBrush.Dispose();
+            stringFormat.Dispose();
             graphics.ResetClip();
         }
         private void OnPaintAction_RenderGlyph(Graphics graphics)
@@ -865,13 +867,15 @@ namespace ComponentOwl.BetterSplitButton
 
                     // This draws a downward triangle 6 × SplitGlyphScaling wide and 3 ×
                     // SplitGlyphScaling high, centered 1 pixel left of middle. At the default 1.5
-                    // it is 9×4.5. The brush is not disposed.
-                    graphics.FillPolygon(new SolidBrush(Enabled ? ForeColor : SystemColors.ControlDark), new PointF[]
+                    // it is 9×4.5.
+                    SolidBrush glyphBrush = new SolidBrush(Enabled ? ForeColor : SystemColors.ControlDark);
+                    graphics.FillPolygon(glyphBrush, new PointF[]
                     {
                         new PointF(browserGlyph_center_x - 3f * SplitGlyphScaling, browserGlyph_center_y - 1.5f * SplitGlyphScaling), 
                         new PointF(browserGlyph_center_x + 3f * SplitGlyphScaling, browserGlyph_center_y - 1.5f * SplitGlyphScaling), 
                         new PointF(browserGlyph_center_x, browserGlyph_center_y + 1.5f * SplitGlyphScaling)
                     });
+                    glyphBrush.Dispose();
                 }
 
                 graphics.ResetClip();

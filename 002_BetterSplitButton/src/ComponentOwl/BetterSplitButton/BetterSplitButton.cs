@@ -356,10 +356,9 @@ namespace ComponentOwl.BetterSplitButton
             if (UseMnemonic == false)            
                 stringFormat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.None;            
 
-            // This assignment always overrides the None set just above. With UseMnemonic false the
-            // prefix is therefore still Hide or Show, unlike the TextRenderer path, which uses
-            // NoPrefix.
-            if (ShowKeyboardCues == true)            
+            // Keyboard cues apply only with UseMnemonic, so None stays as the TextRenderer path's
+            // NoPrefix does.
+            else if (ShowKeyboardCues == true)            
                 stringFormat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;            
             else            
                 stringFormat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Hide;            

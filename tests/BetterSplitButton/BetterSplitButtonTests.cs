@@ -18,6 +18,12 @@ namespace ComponentOwl.Tests.BetterSplitButton
 
                 return this.ProcessMnemonic(charCode);
             }
+
+            // a click as the mouse delivers it, with the cursor where it rests
+            public void ClickWithMouse()
+            {
+                this.OnClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            }
         }
 
         private static KeyedSplitButton CreateButton(out ContextMenuStrip menu)
@@ -79,7 +85,7 @@ namespace ComponentOwl.Tests.BetterSplitButton
                 using (UiThread.Show(button))
                 {
                     PointAtSplitPart(button, true);
-                    button.PerformClick();
+                    button.ClickWithMouse();
 
                     Assert.True(menu.Visible);
                     Assert.Equal(1, splitClicks);

@@ -1787,8 +1787,9 @@ namespace ComponentOwl.BetterSplitButton
         {
             // Clicks that land on the arrow part, or any click when AlwaysDropDown is set, open
             // the menu instead. They return before the form's DialogResult is set and before the
-            // Click event is raised.
-            if (SplitButtonCapture || AlwaysDropDown == true)
+            // Click event is raised. Only a mouse click lands on a part: a key or PerformClick
+            // clicks the main part wherever the cursor rests.
+            if ((ea is MouseEventArgs && SplitButtonCapture) || AlwaysDropDown == true)
             {
                 OnSplitButtonClick(ea);
 

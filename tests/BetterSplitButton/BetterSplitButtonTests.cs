@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
@@ -15,6 +17,12 @@ namespace ComponentOwl.Tests.BetterSplitButton
                 this.OnKeyDown(new KeyEventArgs(alt ? Keys.Menu | Keys.Alt : Keys.None));
 
                 return this.ProcessMnemonic(charCode);
+            }
+
+            // a click as the mouse delivers it, with the cursor where it rests
+            public void ClickWithMouse()
+            {
+                this.OnClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             }
         }
 
@@ -77,7 +85,7 @@ namespace ComponentOwl.Tests.BetterSplitButton
                 using (UiThread.Show(button))
                 {
                     PointAtSplitPart(button, true);
-                    button.PerformClick();
+                    button.ClickWithMouse();
 
                     Assert.True(menu.Visible);
                     Assert.Equal(1, splitClicks);
@@ -260,6 +268,38 @@ namespace ComponentOwl.Tests.BetterSplitButton
         public void IsEmailAddressTakesOnlyAWholeAddress(string text, bool expected)
         {
             Assert.Equal(expected, Guard.IsEmailAddress(text));
+        }
+
+        [Fact]
+        public void DesignerWritesTheValueSettings()
+        {
+            // the designer writes these values themselves; as Content it would write their (no) members
+            PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(typeof(ComponentOwl.BetterSplitButton.BetterSplitButton));
+            foreach (string name in new[] { "AutoEllipsis", "UseCompatibleTextRendering", "BackColor" })
+            {
+                Assert.Equal(DesignerSerializationVisibility.Visible, properties[name].SerializationVisibility);
+            }
+        }
+
+        [Fact]
+        public void IsFileTakesAFileAndNotADirectory()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                Assert.True(Guard.IsFile(file));
+                Assert.False(Guard.IsFile(Path.GetDirectoryName(file)));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void HashTellsNonAsciiStringsApart()
+        {
+            Assert.NotEqual(HashHelper.HashToHexString("café", HashAlgorithmType.MD5), HashHelper.HashToHexString("cafè", HashAlgorithmType.MD5));
         }
     }
 }

@@ -243,6 +243,7 @@ namespace ComponentOwl.Tests.BetterListView
             {
                 ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c", "d", "e");
                 listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                listView.Items[0].ChildItems.Add(new BetterListViewItem("a child"));
                 using (Form form = UiThread.Show(listView))
                 {
                     List<BetterListViewItemReorderEventArgs> reordered = new List<BetterListViewItemReorderEventArgs>();
@@ -256,6 +257,10 @@ namespace ComponentOwl.Tests.BetterListView
                     Assert.Equal(new[] { "b", "c", "d", "a", "e" }, Names(listView));
                     Assert.Single(reordered);
                     Assert.Equal(3, reordered[0].StartAddress.Index);
+                    // the child moves with its parent and stays its first child
+                    BetterListViewAddress moved = new BetterListViewAddress(3, null);
+                    Assert.Equal(moved, reordered[0].AddressMap[new BetterListViewAddress(0, null)]);
+                    Assert.Equal(new BetterListViewAddress(0, moved), reordered[0].AddressMap[new BetterListViewAddress(0, new BetterListViewAddress(0, null))]);
                 }
             });
         }
@@ -279,6 +284,33 @@ namespace ComponentOwl.Tests.BetterListView
 
                     Assert.Equal(new[] { "a", "b", "c", "d" }, Names(listView));
                     Assert.Equal(0, reordered);
+                }
+            });
+        }
+
+        [Fact]
+        public void AnItemReorderHandlerThatThrowsLeavesSelectionChangesOn()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c");
+                listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                using (Form form = UiThread.Show(listView))
+                {
+                    listView.ItemReorder += (sender, e) => { throw new InvalidOperationException("handler"); };
+                    List<Exception> failures = new List<Exception>();
+                    listView.DragDropException += (sender, e) =>
+                    {
+                        failures.Add(e.Exception);
+                        e.ShowExceptionDialog = false;
+                    };
+                    IDataObject data = TakeDragData(listView, 0);
+
+                    Rectangle target = listView.GetItemBounds(listView.Items[1]).BoundsOuter;
+                    listView.DragAndDrop(data, new Point(target.Left + 10, target.Bottom - 2));
+
+                    Assert.Single(failures);
+                    Assert.False(listView.IsSelectionChangedSuspended);
                 }
             });
         }

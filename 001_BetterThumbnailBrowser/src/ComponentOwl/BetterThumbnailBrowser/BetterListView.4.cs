@@ -201,11 +201,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								// Address map
 								Dictionary<BetterListViewAddress, BetterListViewAddress> addressMap = new Dictionary<BetterListViewAddress, BetterListViewAddress>();
 								int i_2 = 0;
-								// i_2 is shared across the recursion, so every dragged item and
-								// its descendants get consecutive indexes under
-								// startAddress.ParentAddress. For example, with start 3, A with
-								// two children, then B: A is 3, its children are 4 and 5, and B is
-								// 6.
+								// i_2 counts the dragged items only, which get consecutive
+								// indexes under startAddress.ParentAddress; descendants are
+								// numbered from 0 under their parent's new address. For example,
+								// with start 3, A with two children, then B: A is 3, its children
+								// are 3.0 and 3.1, and B is 4.
 								MapReorderedAddresses(startAddress, originalAddresses, items, addressMap, ref i_2);
 
 								OnItemReorder(new BetterListViewItemReorderEventArgs(drgevent.Data, drgevent.KeyState, drgevent.X, drgevent.Y, drgevent.AllowedEffect,
@@ -256,11 +256,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					SetSelectionState(state_2);
 					UpdateFocusedItem(hitInfo, BetterListViewSelectionChangeMode.DragDrop);
 					UpdateSelection(state, BetterListViewSelectionChangeMode.DragDrop);
-
-					ResumeSelectionChanged();
 				}
 				finally
 				{
+					// Resumed here so an exception from a handler does not leave selection change
+					// notifications suppressed.
+					ResumeSelectionChanged();
 					EndUpdate();
 				}
 
@@ -385,15 +386,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						BetterListViewAddress[] childAddresses = new BetterListViewAddress[childItems.Count];
 						for (int childIndex = 0; childIndex < childItems.Count; ++childIndex)
 							childAddresses[childIndex] = new BetterListViewAddress(childIndex, originalAddress);
-						MapReorderedAddresses(startAddress, childAddresses, childItems, addressMap, ref offset);
+						// Children keep their places under the parent's new address and take no
+						// index among the dragged items.
+						int childOffset = 0;
+						MapReorderedAddresses(new BetterListViewAddress(0, newAddress), childAddresses, childItems, addressMap, ref childOffset);
 					}
 				}
 			}
 		}
 
 		/// <summary>
-		/// Unlike MapReorderedAddresses, children are mapped under their parent's new address,
-		/// starting again at index 0. Dictionary.Add throws if an original address appears twice.
+		/// As in MapReorderedAddresses, children are mapped under their parent's new address,
+		/// starting again at index 0. Unlike it, Dictionary.Add throws if an original address
+		/// appears twice.
 		/// </summary>
 		static void MapItemAddresses(BetterListViewAddress startAddress, BetterListViewAddress[] originalAddresses, BetterListViewItemCollection items, Dictionary<BetterListViewAddress, BetterListViewAddress> addressMap)
 		{

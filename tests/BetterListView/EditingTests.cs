@@ -424,6 +424,35 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void TheEditorOfARowPartlyBelowTheViewSitsOnTheRowOnceScrolledIn()
+        {
+            UiThread.Run(() =>
+            {
+                string[] names = new string[20];
+                for (int i = 0; i < names.Length; i++)
+                {
+                    names[i] = "item" + i;
+                }
+
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(names);
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView, 400, 180))
+                {
+                    // where the editor sits on a row that needs no scrolling
+                    listView.BeginEdit(listView.Items[1].SubItems[0]);
+                    int offset = Editor(listView).Top - listView.GetItemBounds(listView.Items[1]).SubItemBounds[0].BoundsText.Top;
+                    listView.EndEdit(false);
+
+                    // row 7 is cut by the bottom edge: the list scrolls before the editor is placed
+                    listView.BeginEdit(listView.Items[7].SubItems[0]);
+                    Rectangle text = listView.GetItemBounds(listView.Items[7]).SubItemBounds[0].BoundsText;
+                    Assert.True(text.Bottom < 180);
+                    Assert.Equal(text.Top + offset, Editor(listView).Top);
+                }
+            });
+        }
+
+        [Fact]
         public void TypingRaisesItemSearchAndRemoveSearchHighlightClearsTheHighlight()
         {
             UiThread.Run(() =>

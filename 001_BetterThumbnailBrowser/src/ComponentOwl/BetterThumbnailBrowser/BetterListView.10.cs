@@ -1175,6 +1175,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                return;
             }
+            // The editor is placed by the re-fetched bounds, which follow the scroll.
+            eventArgs.ControlPlacement = new BetterListViewEmbeddedControlPlacement(iBounds, iBoundsContent,
+                                                                                    eventArgs.ControlPlacement.UseCellBounds,
+                                                                                    eventArgs.ControlPlacement.Alignment);
             System.Drawing.Rectangle iConstraints = this.BoundsContent;
             // The location is clamped into BoundsContent. With Left 0, Right 300, a desired left
             // of 260 and width 80, min(260, 220) = 220. An editor wider than the area is pinned to

@@ -291,6 +291,30 @@ namespace ComponentOwl.Tests.BetterListView
         }
 
         [Fact]
+        public void ACtrlDragWithInversionUnselectsTheSelectedItemsItCrosses()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(4);
+                listView.DragSelectionInversion = true;
+                using (UiThread.Show(listView))
+                {
+                    listView.SelectedItems.Set(new[] { listView.Items[0], listView.Items[1] });
+                    Rectangle last = listView.GetItemBounds(listView.Items[3]).BoundsOuterExtended;
+
+                    // from the empty space below the rows up to item 1: items 1 to 3 are crossed
+                    using (new HeldKey(Keys.Control))
+                    {
+                        listView.Drag(new Point(last.Left + 10, last.Bottom + 40), ItemPoint(listView, 1));
+                        listView.Release(ItemPoint(listView, 1));
+                    }
+
+                    Assert.Equal(new[] { 0, 2, 3 }, Indices(listView.SelectedItems));
+                }
+            });
+        }
+
+        [Fact]
         public void ClickOnEmptySpaceClearsTheSelection()
         {
             UiThread.Run(() =>

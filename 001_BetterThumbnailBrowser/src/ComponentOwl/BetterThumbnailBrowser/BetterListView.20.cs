@@ -704,6 +704,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (item != null && ((IBetterListViewStateElement)item).State == ViewState.Removed)
                         continue;
 
+                    // Start items in the scanned rows were kept or inverted by the loop above.
+                    int row = (item != null ? ((IBetterListViewLayoutElementSelectable)item).SelectionIndex : -1);
+                    if (this.HasPinnedItems && row >= startRow && row <= endRow && object.ReferenceEquals(this.displayItems[row], item))
+                        continue;
+
                     selectedElements.Add(item);
                 }
 

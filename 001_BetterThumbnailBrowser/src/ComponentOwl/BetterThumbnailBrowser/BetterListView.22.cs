@@ -74,7 +74,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21678));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
                 debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), SelectionState.ClickedLastAt.Button));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), SelectionState.HoverAt.Location));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), SelectionState.ClickedLastAt.Element));
             }
             if (!SelectionState.DoubleClickedLastAt.IsEmpty)
             {
@@ -255,7 +255,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         }
                         break;
                     case BetterListViewState.ColumnBeforeResize:
-                        if (object.ReferenceEquals(columnHeader, this.SelectionState.DoubleClickedLastAt.Element) && isColumnHeaderStyleActivated && colHeaderHotTracking)
+                        // The header whose border was pressed is the one being resized.
+                        if (object.ReferenceEquals(columnHeader, this.SelectionState.ColumnResize.ColumnHeader) && isColumnHeaderStyleActivated && colHeaderHotTracking)
                         {
                             columnHeaderState = BetterListViewColumnHeaderState.Hot;
                         }

@@ -642,7 +642,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (viewdetails && mark.InsertionLocation.DropPart == BetterListViewDropPart.Inside) {
 						int defaultLevelOffset = LayoutItemsCurrent.GetChildItemOffset(a, ItemSpacing, item.Level + 1);
 
-						point = new Point(defaultLevelOffset, boundsDisplayable.BoundsSpacing.Bottom);
+						point = new Point(boundsDisplayable.BoundsOuterExtended.Left + defaultLevelOffset, boundsDisplayable.BoundsSpacing.Bottom);
 						minimum = Math.Max(boundsDisplayable.BoundsOuterExtended.Width - defaultLevelOffset, 0);
 					}
 					else {

@@ -328,6 +328,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                 HitTestInfo;
                 BetterListViewColumnHeader columnHeader =
                 hitTestInfo.ColumnHeader;
+                // The element is part of the tooltip key, so moving to another header whose
+                // tooltip has the same relative bounds still replaces the tooltip.
+                element = columnHeader;
                 BetterListViewColumnHeaderBounds columnHeaderBounds =
                 (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnHeader).LayoutBounds.Clone();
                 columnHeaderBounds.Offset(ContentOrigin);
@@ -398,6 +401,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                         ShowToolTipsSubItems) {
                 BetterListViewSubItem subItem =
                 HitTestInfo.SubItem;
+                element = subItem;
                 BetterListViewItem subItemItem =
                 subItem.Item;
                 BetterListViewSubItemBounds subItemBounds =
@@ -455,6 +459,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             ShowToolTips) {
                 BetterListViewItem item =
                 HitTestInfo.ItemDisplay;
+                element = item;
                 BetterListViewSubItem subItem =
                 HitTestInfo.SubItem;
                 BetterListViewItemBounds itemBounds =
@@ -512,6 +517,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             } else if ((HitTestInfo.Locations & BetterListViewHitTestLocations.Group) == BetterListViewHitTestLocations.Group &&
                         ShowToolTipsGroups) {
                 BetterListViewGroup group = HitTestInfo.Group;
+                element = group;
                 BetterListViewGroupBounds groupBounds = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.Clone();
                 groupBounds.Offset(ItemPositionOffset);
                 BetterListViewToolTipInfoCollection toolTips = (BetterListViewToolTipInfoCollection)group.ToolTips.Clone();

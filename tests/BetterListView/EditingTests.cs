@@ -243,6 +243,7 @@ namespace ComponentOwl.Tests.BetterListView
             {
                 ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c", "d", "e");
                 listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                listView.Items[0].ChildItems.Add(new BetterListViewItem("a child"));
                 using (Form form = UiThread.Show(listView))
                 {
                     List<BetterListViewItemReorderEventArgs> reordered = new List<BetterListViewItemReorderEventArgs>();
@@ -256,6 +257,10 @@ namespace ComponentOwl.Tests.BetterListView
                     Assert.Equal(new[] { "b", "c", "d", "a", "e" }, Names(listView));
                     Assert.Single(reordered);
                     Assert.Equal(3, reordered[0].StartAddress.Index);
+                    // the child moves with its parent and stays its first child
+                    BetterListViewAddress moved = new BetterListViewAddress(3, null);
+                    Assert.Equal(moved, reordered[0].AddressMap[new BetterListViewAddress(0, null)]);
+                    Assert.Equal(new BetterListViewAddress(0, moved), reordered[0].AddressMap[new BetterListViewAddress(0, new BetterListViewAddress(0, null))]);
                 }
             });
         }
@@ -279,6 +284,33 @@ namespace ComponentOwl.Tests.BetterListView
 
                     Assert.Equal(new[] { "a", "b", "c", "d" }, Names(listView));
                     Assert.Equal(0, reordered);
+                }
+            });
+        }
+
+        [Fact]
+        public void AnItemReorderHandlerThatThrowsLeavesSelectionChangesOn()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList("a", "b", "c");
+                listView.ItemReorderMode = BetterListViewItemReorderMode.Enabled;
+                using (Form form = UiThread.Show(listView))
+                {
+                    listView.ItemReorder += (sender, e) => { throw new InvalidOperationException("handler"); };
+                    List<Exception> failures = new List<Exception>();
+                    listView.DragDropException += (sender, e) =>
+                    {
+                        failures.Add(e.Exception);
+                        e.ShowExceptionDialog = false;
+                    };
+                    IDataObject data = TakeDragData(listView, 0);
+
+                    Rectangle target = listView.GetItemBounds(listView.Items[1]).BoundsOuter;
+                    listView.DragAndDrop(data, new Point(target.Left + 10, target.Bottom - 2));
+
+                    Assert.Single(failures);
+                    Assert.False(listView.IsSelectionChangedSuspended);
                 }
             });
         }
@@ -387,6 +419,35 @@ namespace ComponentOwl.Tests.BetterListView
                     listView.EndEdit();
                     Assert.Equal("omega", listView.Items[0].Text);
                     Assert.Null(Editor(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void TheEditorOfARowPartlyBelowTheViewSitsOnTheRowOnceScrolledIn()
+        {
+            UiThread.Run(() =>
+            {
+                string[] names = new string[20];
+                for (int i = 0; i < names.Length; i++)
+                {
+                    names[i] = "item" + i;
+                }
+
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = CreateList(names);
+                listView.LabelEdit = true;
+                using (Form form = UiThread.Show(listView, 400, 180))
+                {
+                    // where the editor sits on a row that needs no scrolling
+                    listView.BeginEdit(listView.Items[1].SubItems[0]);
+                    int offset = Editor(listView).Top - listView.GetItemBounds(listView.Items[1]).SubItemBounds[0].BoundsText.Top;
+                    listView.EndEdit(false);
+
+                    // row 7 is cut by the bottom edge: the list scrolls before the editor is placed
+                    listView.BeginEdit(listView.Items[7].SubItems[0]);
+                    Rectangle text = listView.GetItemBounds(listView.Items[7]).SubItemBounds[0].BoundsText;
+                    Assert.True(text.Bottom < 180);
+                    Assert.Equal(text.Top + offset, Editor(listView).Top);
                 }
             });
         }

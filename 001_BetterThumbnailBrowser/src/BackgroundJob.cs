@@ -186,6 +186,9 @@ internal abstract class BackgroundJob
                     break;
                 }
             }
+            // Reports the worker posted before it ended are delivered now, ahead of the stop's own
+            // Finished report.
+            Application.DoEvents();
         }
         // Returns false only when the thread had to be aborted; true when it ended on its own or
         // no thread was running.

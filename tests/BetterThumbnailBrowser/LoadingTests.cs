@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -202,6 +203,29 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
 
                     Assert.Equal(new[] { LoadingFinishReason.Cancelled }, finished.ToArray());
                     Assert.True(provider.Loaded.Count < 5);
+
+                    // a stop from an ItemLoaded handler doesn't wait out a loader held up by that handler
+                    finished.Clear();
+                    provider.Gate = null;
+                    Stopwatch stop = new Stopwatch();
+                    int lateReports = 0;
+                    browser.ItemLoaded += (s, e) =>
+                    {
+                        lateReports += finished.Count;
+                        if (!stop.IsRunning && stop.ElapsedTicks == 0)
+                        {
+                            stop.Start();
+                            browser.StopLoading();
+                            stop.Stop();
+                        }
+                    };
+                    browser.StartLoading();
+                    PumpUntil(() => finished.Count != 0);
+                    Pump(100);
+
+                    Assert.True(stop.ElapsedMilliseconds < 2000, stop.ElapsedMilliseconds + " ms");
+                    Assert.Single(finished);
+                    Assert.Equal(0, lateReports);
                 }
             });
         }

@@ -633,9 +633,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
       if (this.InvokeRequired)
       {
-        // Invoke blocks the loader thread until the UI thread has raised ItemLoaded, so handlers
-        // see the item before the loader moves on.
-        this.Invoke(new JobEventHandler(this.orchestrationContext_Loading), sender, eventArgs);
+        // BeginInvoke, as for LoadingFinished: a loader waiting here on the UI thread would hold up
+        // a StopLoading made there (from an ItemLoaded handler, say) until the stop gives up. The
+        // request's Tag is copied now, because the loader overwrites it with the next item.
+        this.BeginInvoke(new JobEventHandler(this.orchestrationContext_Loading), sender, new ProgressEventArgs(eventArgs.Message, new ItemLoadingRequest { Tag = eventArgs.Source.Tag }));
         return;
       }
 

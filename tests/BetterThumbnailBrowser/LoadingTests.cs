@@ -54,6 +54,23 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
             }
         }
 
+        // the default image provider, counting the results it applies
+        private sealed class CountingImageProvider : DefaultImageLoadingProvider
+        {
+            public int Applied;
+
+            public CountingImageProvider(Browser browser)
+                : base(browser)
+            {
+            }
+
+            protected override void LoadItemSync(BetterThumbnailBrowserItem item, Image image, Size maximumImageSize, ILoadingProviderData data)
+            {
+                this.Applied++;
+                base.LoadItemSync(item, image, maximumImageSize, data);
+            }
+        }
+
         private static void PumpUntil(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddSeconds(10);
@@ -96,6 +113,8 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                     Browser browser = new Browser();
                     browser.Dock = DockStyle.Fill;
                     browser.SupportedExtensions = "png";
+                    CountingImageProvider provider = new CountingImageProvider(browser);
+                    browser.LoadingProviders = new LoadingProvider[] { provider };
                     int loaded = 0;
                     List<LoadingFinishReason> finished = new List<LoadingFinishReason>();
                     browser.ItemLoaded += (s, e) => loaded++;
@@ -139,6 +158,11 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                             }
                             Assert.Equal(Color.SteelBlue.ToArgb(), screen.GetPixel(0, 0).ToArgb());
                         }
+
+                        // a second load applies its own results once each, not the first load's again
+                        browser.StartLoading();
+                        PumpUntil(() => finished.Count == 2);
+                        Assert.Equal(6, provider.Applied);
                     }
                 });
             }
@@ -248,6 +272,8 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                         items.Add(new BetterThumbnailBrowserItem("item" + i));
                         browser.Items.Add(items[i]);
                     }
+                    // a plain item among them is no thumbnail item and is left out
+                    browser.Items.Add(new BetterListViewItem("plain"));
                     browser.StartLoading();
                     PumpUntil(() => finished != 0);
                     // timer flushes left queued after the finish
@@ -264,6 +290,14 @@ namespace ComponentOwl.Tests.BetterThumbnailBrowser
                         Assert.Equal(1, provider.Applied[item]);
                         // the item moved past the provider's pass
                         Assert.Equal(1, item.PassIndex);
+                    }
+
+                    // a second load applies its own results once each, not the first load's again
+                    browser.StartLoading();
+                    PumpUntil(() => finished == 2);
+                    foreach (BetterThumbnailBrowserItem item in items)
+                    {
+                        Assert.Equal(2, provider.Applied[item]);
                     }
                 }
             });

@@ -365,11 +365,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// Snaps the current size to the nearest entry of ThumbnailSizesMouseWheel by squared distance
     /// and moves one entry up or down. For example, with the default list of 32, 64, ... 512 and a
     /// current 100x100, the nearest is 96 (index 2), so zooming in gives 128 and zooming out gives
-    /// 64. The first index wins ties. The list must be non-empty, because index 0 is read
-    /// unconditionally. OnMouseWheel guards this, but ZoomIn and ZoomOut do not.
+    /// 64. The first index wins ties. An empty list has no step to take, so nothing changes.
     /// </summary>
     bool ZoomInternal(bool zoomIn)
     {
+      if (this.thumbnailSizes.Count == 0)
+        return false;
+
       Size currentSize = this.ThumbnailSize;
       int minDistanceSquared = 0;
       int minDistanceIndex = 0;

@@ -75,7 +75,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
             System.IO.Stream stream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
             // Image data is not validated up front, so a damaged file can fail here instead of at
             // the first draw.
-            Image loadedImage = Image.FromStream(stream, false, false);
+            Image loadedImage;
+            try
+            {
+                loadedImage = Image.FromStream(stream, false, false);
+            }
+            catch
+            {
+                // The failed load would otherwise leave the file open.
+                stream.Dispose();
+                throw;
+            }
 
             // Taken from the full image before any thumbnail swap, so it always reports the
             // original size.

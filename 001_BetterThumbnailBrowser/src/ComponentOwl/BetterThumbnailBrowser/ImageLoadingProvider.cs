@@ -149,12 +149,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         /// <param name="sizeSource">The size structure to be checked.</param>
         /// <param name="sizeFrame">The size structure to compare with.</param>
-        /// <returns>0 if the source equals the frame in width or height, otherwise 1 if the source is bigger in width and/or height, otherwise -1.</returns>
+        /// <returns>1 if the source is bigger in width and/or height, otherwise 0 if the source equals the frame in width or height, otherwise -1.</returns>
         public static int CompareSizes(Size sizeSource, Size sizeFrame)
         {
-            // Equality in either dimension wins, so 100x50 against 100x80 gives 0 even though the
-            // height is smaller.
-            if (sizeSource.Width == sizeFrame.Width || sizeSource.Height == sizeFrame.Height)
+            // Equality in either dimension gives 0 only when the other one does not exceed the
+            // frame: 100x50 against 100x80 gives 0, while 100x300 against 100x80 is bigger.
+            if ((sizeSource.Width == sizeFrame.Width && sizeSource.Height <= sizeFrame.Height) || (sizeSource.Height == sizeFrame.Height && sizeSource.Width <= sizeFrame.Width))
                 return 0;
             // One larger dimension is enough for 1: 120x40 against 100x80 gives 1.
             if (sizeSource.Width > sizeFrame.Width)

@@ -192,6 +192,46 @@ namespace ComponentOwl.Tests.BetterListView
             });
         }
 
+        // a list filled between BeginInit and EndInit, as designer code fills its components
+        public sealed class FruitsInInit : List<Fruit>, ISupportInitializeNotification
+        {
+            public event System.EventHandler Initialized;
+
+            public bool IsInitialized { get; private set; } = true;
+
+            public void BeginInit()
+            {
+                this.IsInitialized = false;
+            }
+
+            public void EndInit()
+            {
+                this.IsInitialized = true;
+                this.Initialized?.Invoke(this, System.EventArgs.Empty);
+            }
+        }
+
+        [Fact]
+        public void ASourceStillInitializingIsLoadedOnceItsInitializationEnds()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                FruitsInInit fruits = new FruitsInInit();
+                using (UiThread.Show(listView))
+                {
+                    fruits.BeginInit();
+                    listView.DisplayMember = "Name";
+                    listView.DataSource = fruits;
+                    fruits.Add(new Fruit(1, "Apple"));
+                    fruits.Add(new Fruit(2, "Pear"));
+                    fruits.EndInit();
+
+                    Assert.Equal(new[] { "Apple", "Pear" }, GetTexts(listView));
+                }
+            });
+        }
+
         [Fact]
         public void DataSourceRejectsAnObjectThatIsNoList()
         {

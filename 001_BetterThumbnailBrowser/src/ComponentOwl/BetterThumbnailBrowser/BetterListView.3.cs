@@ -321,7 +321,8 @@ Raises the BindingContextChanged event.
 				initializableSource.Initialized += new EventHandler(this.OnDataSourceInitialized);
 				this.isSortPending = true;
 			}
-			this.isBindingActive = true;
+			// Data is loaded only from a source that has finished its initialization.
+			this.isBindingActive = ((initializableSource == null) || initializableSource.IsInitialized);
 		}
 
 		private void UnhookDataSourceEvents()
@@ -678,7 +679,7 @@ Raises the BindingContextChanged event.
 		{
 			// Forced rebind with the same source, so the load deferred during initialization
 			// happens now.
-			this.RebindData(this.dataSource, this.bindingMembers[0], true);
+			this.RebindData(this.dataSource, this.dataBindingMemberInfo, true);
 		}
 
 		private void OnDataSourceDisposed(object sender, EventArgs e)

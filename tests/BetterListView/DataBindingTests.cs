@@ -192,6 +192,18 @@ namespace ComponentOwl.Tests.BetterListView
             });
         }
 
+        public sealed class Reading
+        {
+            public int Total { get; set; }
+
+            public int Count { get; set; }
+
+            public int Average
+            {
+                get { return this.Total / this.Count; }
+            }
+        }
+
         // a list filled between BeginInit and EndInit, as designer code fills its components
         public sealed class FruitsInInit : List<Fruit>, ISupportInitializeNotification
         {
@@ -228,6 +240,27 @@ namespace ComponentOwl.Tests.BetterListView
                     fruits.EndInit();
 
                     Assert.Equal(new[] { "Apple", "Pear" }, GetTexts(listView));
+                }
+            });
+        }
+
+        [Fact]
+        public void AnItemThatFailsToBuildLeavesTheItemsOutOfUpdate()
+        {
+            UiThread.Run(() =>
+            {
+                ComponentOwl.BetterThumbnailBrowser.BetterListView listView = new ComponentOwl.BetterThumbnailBrowser.BetterListView();
+                BindingList<Reading> readings = new BindingList<Reading> { new Reading { Total = 6, Count = 2 } };
+                using (UiThread.Show(listView))
+                {
+                    listView.DisplayMember = "Average";
+                    listView.DataSource = readings;
+
+                    readings[0].Count = 0;
+                    Assert.ThrowsAny<System.Exception>(() => readings.ResetBindings());
+
+                    Assert.False(listView.Items.IsUpdating);
+                    Assert.False(listView.IsUpdating);
                 }
             });
         }

@@ -486,11 +486,11 @@ Raises the BindingContextChanged event.
 				}
 				this.Items.Clear();
 				this.Items.AddRange(items);
-
-				this.Items.EndUpdate();
 			}
 			finally
 			{
+				// Ended here so that a throwing DataCreateItem does not leave Items in update mode.
+				this.Items.EndUpdate();
 				this.EndUpdate();
 				this.dataUpdateSuppressed = false;
 			}

@@ -378,7 +378,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							// text is never scanned.
 							break;
 						}
-					} else {
+					} else if ( !char.IsWhiteSpace( chr ) ) {
 						if ( word.Length == 0 ) {
 							offset = index;
 						}
@@ -403,9 +403,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					int offset = item.Key;
 					string word = item.Value;
 
-					// A prefix hit on any word sets isPrefix to false, because only the
-					// FirstLetterMatch path marks a match as a prefix.
+					// A prefix hit on any word is marked as a prefix, so PrefixPreference ranks it
+					// first and counts it toward the limit.
 					if ( word.StartsWith( term ) ) {
+						isPrefix = true;
 						highlight = new BetterListViewSearchHighlight( subitemIndex, offset, term.Length );
 
 						return true;
@@ -667,7 +668,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						if ( prefixPreference ) {
 							foundMaximum = ( prefixMatches.Count == limit );
 						} else {
-							foundMaximum = ( otherMatches.Count == limit );
+							// Prefix matches are kept apart too, so they count toward the limit.
+							foundMaximum = ( prefixMatches.Count + otherMatches.Count == limit );
 						}
 
 						if ( foundMaximum &&
@@ -710,7 +712,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						if ( prefixPreference ) {
 							foundMaximum = ( prefixMatches.Count == limit );
 						} else {
-							foundMaximum = ( otherMatches.Count == limit );
+							// Prefix matches are kept apart too, so they count toward the limit.
+							foundMaximum = ( prefixMatches.Count + otherMatches.Count == limit );
 						}
 
 						if ( foundMaximum &&

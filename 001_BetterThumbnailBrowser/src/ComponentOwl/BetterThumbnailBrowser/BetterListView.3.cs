@@ -321,7 +321,8 @@ Raises the BindingContextChanged event.
 				initializableSource.Initialized += new EventHandler(this.OnDataSourceInitialized);
 				this.isSortPending = true;
 			}
-			this.isBindingActive = true;
+			// Data is loaded only from a source that has finished its initialization.
+			this.isBindingActive = ((initializableSource == null) || initializableSource.IsInitialized);
 		}
 
 		private void UnhookDataSourceEvents()
@@ -485,11 +486,11 @@ Raises the BindingContextChanged event.
 				}
 				this.Items.Clear();
 				this.Items.AddRange(items);
-
-				this.Items.EndUpdate();
 			}
 			finally
 			{
+				// Ended here so that a throwing DataCreateItem does not leave Items in update mode.
+				this.Items.EndUpdate();
 				this.EndUpdate();
 				this.dataUpdateSuppressed = false;
 			}
@@ -678,7 +679,7 @@ Raises the BindingContextChanged event.
 		{
 			// Forced rebind with the same source, so the load deferred during initialization
 			// happens now.
-			this.RebindData(this.dataSource, this.bindingMembers[0], true);
+			this.RebindData(this.dataSource, this.dataBindingMemberInfo, true);
 		}
 
 		private void OnDataSourceDisposed(object sender, EventArgs e)

@@ -114,7 +114,7 @@ internal abstract class BackgroundJob
         this.stopped.Reset();
         this.State.Source = request;
         // The result starts at status a; Execute turns an untouched a into Completed once DoWork returns.
-        this.State.State = new JobResult(JobStatus.a);
+        this.State.State = new JobResult(JobStatus.None);
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
         this.Execute();
@@ -129,7 +129,7 @@ internal abstract class BackgroundJob
         this.isSynchronous = false;
         this.stopRequested.Reset();
         this.stopped.Reset();
-        this.State.State = new JobResult(JobStatus.a);
+        this.State.State = new JobResult(JobStatus.None);
         this.State.Source = request;
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
@@ -279,7 +279,7 @@ internal abstract class BackgroundJob
             try
             {
                 this.DoWork();
-                if (this.State.State.Status == JobStatus.a)
+                if (this.State.State.Status == JobStatus.None)
                 {
                     this.State.State = new JobResult(JobStatus.Completed);
                 }

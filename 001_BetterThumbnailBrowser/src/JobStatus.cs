@@ -5,7 +5,6 @@ internal enum JobStatus
 {
     // The job never ran, or runs and has not finished.
     None,
-    a = None,
     Completed,
     Failed,
     Cancelled

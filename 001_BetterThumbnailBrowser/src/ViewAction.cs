@@ -21,7 +21,5 @@ internal enum ViewAction
     PerformLayout,
     Show,
     Hide,
-    b,
-    e,
-    f
+    Arrange
 }

@@ -7,13 +7,6 @@ internal enum ViewState
     Included,
     Measured,
     Shown,
-    // The layout passes call the states above d (to be laid out), e and f (laid out), the rest of
-    // the control calls a shown element Normal or Arranged.
-    d = Included,
-    e = Measured,
-    f = Shown,
-    Normal = Shown,
-    Arranged = Shown,
     Inactive,
     InactivePending,
     InactiveReady,
@@ -21,5 +14,5 @@ internal enum ViewState
     ActivePending,
     ActiveReady,
     ActiveRunning,
-    g
+    Finished
 }

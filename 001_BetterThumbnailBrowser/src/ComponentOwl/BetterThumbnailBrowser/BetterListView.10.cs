@@ -959,7 +959,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                bool isValid = object.ReferenceEquals(precondition.SubItem.ListView, this);
                if (isValid == true)
                {
-                  ((IBetterListViewStateElement)precondition.SubItem.Item).OnStateChanged(ViewAction.b);
+                  ((IBetterListViewStateElement)precondition.SubItem.Item).OnStateChanged(ViewAction.Invalidate);
                }
                Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
                  BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
@@ -1041,7 +1041,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // If we don't have control for some unknown reason then accept changes be default
          else
          {
-            ((IBetterListViewStateElement)precondition.SubItem.Item).OnStateChanged(ViewAction.b);
+            ((IBetterListViewStateElement)precondition.SubItem.Item).OnStateChanged(ViewAction.Invalidate);
             Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
               BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
             SetSelectionState(currentState);

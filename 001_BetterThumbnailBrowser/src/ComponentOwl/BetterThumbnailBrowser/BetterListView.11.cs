@@ -283,7 +283,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			if (!object.ReferenceEquals(column.ListView, this) || autoResize == BetterListViewColumnHeaderAutoResizeStyle.None) {
 				return;
 			}
-			if (((IBetterListViewStateElement)column).State != ViewState.Normal || !column.Visible) {
+			if (((IBetterListViewStateElement)column).State != ViewState.Shown || !column.Visible) {
 				return;
 			}
 			Graphics cachedGraphics = this.CachedGraphics;

@@ -98,7 +98,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         foreach (var columnHeader in this.columnHeaders)
                         {
                             layoutColumns.c(columnHeader, onGraphicsSecondary, imageListColumns, this.sortList, columnLayoutSettings);
-                            ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.f);
+                            ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.Arrange);
                         }
 
                         this.columnLayout = this.LayoutColumns.o(this.columnHeaders, 0, this.columnHeaders.Count - 1, this.columnSettings.Width);
@@ -107,7 +107,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (var columnHeader in this.columnHeaders)
                         {
-                            ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.b);
+                            ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.Invalidate);
                         }
 
                         this.columnLayout = GroupLayout.Empty;
@@ -175,13 +175,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (var group in this.groupList)
                         {
-                            if (((IBetterListViewStateElement) group).State == ViewState.d)
+                            if (((IBetterListViewStateElement) group).State == ViewState.Included)
                             {
                                 // The default group is given false here only when
                                 // ShowDefaultGroupHeader is off. Every other visible group always
                                 // gets true.
                                 layoutGroups.i(group, onGraphicsSecondary, groupsBounds, imageListGroups, !ReferenceEquals(group, this.defaultGroup) || this.ShowDefaultGroupHeader);
-                                ((IBetterListViewStateElement) group).OnStateChanged(ViewAction.f);
+                                ((IBetterListViewStateElement) group).OnStateChanged(ViewAction.Arrange);
                             }
                         }
 
@@ -191,7 +191,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         foreach (var group in this.groupList)
                         {
-                            ((IBetterListViewStateElement) group).OnStateChanged(ViewAction.b);
+                            ((IBetterListViewStateElement) group).OnStateChanged(ViewAction.Invalidate);
                         }
                     }
                 }
@@ -287,7 +287,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         // Only items in state d are laid out here. The same list drives the bounds
                         // update, so items in other states are not touched by this method.
-                        if (((IBetterListViewStateElement) item).State == ViewState.d) // Add only visible items
+                        if (((IBetterListViewStateElement) item).State == ViewState.Included) // Add only visible items
                         {
                             itemsVisible.Add(item);
                         }
@@ -349,7 +349,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 textBoundsCache,
                                 columnResizeLabelIndex);
 
-                            ((IBetterListViewStateElement) item).OnStateChanged(ViewAction.e);
+                            ((IBetterListViewStateElement) item).OnStateChanged(ViewAction.Measure);
                         }
 
                         this.UpdateMinimumItemSize();
@@ -376,9 +376,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 switch (((IBetterListViewStateElement) item).State)
                 {
-                    case ViewState.e:
-                    case ViewState.f:
-                    case ViewState.g:
+                    case ViewState.Measured:
+                    case ViewState.Shown:
+                    case ViewState.Finished:
                     {
                         var itemBounds = ((IBetterListViewLayoutElementDisplayable) item).LayoutBounds.BoundsOuter;
 
@@ -421,7 +421,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             if (IsUpdating)
             {
-                this.PostponeCall(BetterListViewPostponedCallType.None, new KeepColumnAutoResizeCoreDelegate(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.a);
+                this.PostponeCall(BetterListViewPostponedCallType.None, new KeepColumnAutoResizeCoreDelegate(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.Immediate);
             }
             else
             {
@@ -464,7 +464,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             if (IsUpdating)
             {
-                this.PostponeCall(BetterListViewPostponedCallType.None, new KeepColumnAutoResizeCoreDelegate(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.a);
+                this.PostponeCall(BetterListViewPostponedCallType.None, new KeepColumnAutoResizeCoreDelegate(this.ApplyAutoResizeStyles), new object[] {columnHeaderStyles, extraPadding, true}, PostponedCallTiming.Immediate);
             }
             else
             {
@@ -793,7 +793,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 // Mine
                 if (ReferenceEquals(columnHeader.ListView, this))
                 {
-                    if (((IBetterListViewStateElement) columnHeader).State == ViewState.f)
+                    if (((IBetterListViewStateElement) columnHeader).State == ViewState.Shown)
                     {
                         // The clone is offset, not the stored layout element. The result is in
                         // ContentOrigin space.
@@ -849,7 +849,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 // Mine
                 if (ReferenceEquals(group.ListView, this))
                 {
-                    if (((IBetterListViewStateElement) group).State == ViewState.f)
+                    if (((IBetterListViewStateElement) group).State == ViewState.Shown)
                     {
                         var layout = (BetterListViewGroupBounds) ((IBetterListViewLayoutElementDisplayable) group).LayoutBounds.Clone();
                         layout.Offset(this.ItemPositionOffset);

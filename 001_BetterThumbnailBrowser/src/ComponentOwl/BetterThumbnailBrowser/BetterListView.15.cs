@@ -71,7 +71,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							// redraw.
 							if(View == BetterListViewView.Details) {
 								foreach(BetterListViewItem item in this) {
-									((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.b);
+									((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.Invalidate);
 								}
 								this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 							}
@@ -622,7 +622,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 				}
 				foreach(BetterListViewItem item in this) {
-					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.b);
+					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.Invalidate);
 				}
 				this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
@@ -642,7 +642,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				}
 				checkBoxesAlign = value;
 				foreach(BetterListViewItem item in this) {
-					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.b);
+					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.Invalidate);
 				}
 				this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();

@@ -221,7 +221,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Any edit in progress is cancelled before the state changes, even when the new
 				// value equals the old one.
 				CancelLabelEdit(true);
-                LabelEditStatus newState=((value) ? (LabelEditStatus.b) : (LabelEditStatus.None));
+                LabelEditStatus newState=((value) ? (LabelEditStatus.Enabled) : (LabelEditStatus.None));
 				if ((labelEditCurrentState==newState))
 					return;
 				labelEditCurrentState=newState;
@@ -347,9 +347,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if ((object.ReferenceEquals(anchor.Element, defaultGroup)))
 						UpdateFocusedItem(SelectionTarget.Empty, BetterListViewSelectionChangeMode.UserCode);
 				}
-				((IBetterListViewStateElement)defaultGroup).OnStateChanged(ViewAction.b);
+				((IBetterListViewStateElement)defaultGroup).OnStateChanged(ViewAction.Invalidate);
 				foreach (BetterListViewGroup group in Groups)
-					((IBetterListViewStateElement)group).OnStateChanged(ViewAction.b);
+					((IBetterListViewStateElement)group).OnStateChanged(ViewAction.Invalidate);
 				Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
                 RefreshView();
 			}
@@ -392,7 +392,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Every item is updated because turning grouping on or off changes how items are
 				// laid out.
 				foreach (BetterListViewItem item in this)
-					((IBetterListViewStateElement)item).OnStateChanged(ViewAction.b);
+					((IBetterListViewStateElement)item).OnStateChanged(ViewAction.Invalidate);
                 Invalidate(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}

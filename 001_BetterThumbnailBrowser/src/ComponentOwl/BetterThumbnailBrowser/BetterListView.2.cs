@@ -352,19 +352,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			if (elementPropertyType == ElementProperty.Visibility)
 			{
 				// Visibility.
-				if (columnHeaderElement != null && ((IBetterListViewStateElement)(columnHeaderElement)).State == ViewState.Arranged)
+				if (columnHeaderElement != null && ((IBetterListViewStateElement)(columnHeaderElement)).State == ViewState.Shown)
 				{
 					columnHeaderElement.Invalidate();
 				}
-				else if (itemElement != null && ((IBetterListViewStateElement)(itemElement)).State == ViewState.Arranged)
+				else if (itemElement != null && ((IBetterListViewStateElement)(itemElement)).State == ViewState.Shown)
 				{
 					itemElement.Invalidate();
 				}
-				else if (subItemElement != null && ((IBetterListViewStateElement)(subItemElement.Item)).State == ViewState.Arranged)
+				else if (subItemElement != null && ((IBetterListViewStateElement)(subItemElement.Item)).State == ViewState.Shown)
 				{
 					subItemElement.Item.Invalidate();
 				}
-				else if (groupElement != null && ((IBetterListViewStateElement)(groupElement)).State == ViewState.Arranged)
+				else if (groupElement != null && ((IBetterListViewStateElement)(groupElement)).State == ViewState.Shown)
 				{
 					groupElement.Invalidate();
 				}
@@ -379,7 +379,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				BetterListViewItemCheckedEventArgs itemCheckedEventArgs = (BetterListViewItemCheckedEventArgs)(eventArgs);
 				this.checkedIndices.Invalidate();
 				this.checkedItems.Invalidate();
-				if (((IBetterListViewStateElement)(itemCheckedEventArgs.Item)).State == ViewState.Arranged)
+				if (((IBetterListViewStateElement)(itemCheckedEventArgs.Item)).State == ViewState.Shown)
 				{
 					itemCheckedEventArgs.Item.Invalidate();
 				}
@@ -635,7 +635,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				if (oldImageSize == newImageSize)
 				{
 					// Refresh.
-					if (stateElement.State == ViewState.Arranged)
+					if (stateElement.State == ViewState.Shown)
 					{
 						Rectangle spacingInvalidationBounds = itemElementDisplayable.LayoutBounds.BoundsSpacing;
 						spacingInvalidationBounds.Offset(this.ItemPositionOffset);
@@ -648,7 +648,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					stateElement.OnStateChanged(ViewAction.Remeasure);
 					this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				}
-				else if (stateElement.State == ViewState.Measured || stateElement.State == ViewState.Arranged)
+				else if (stateElement.State == ViewState.Measured || stateElement.State == ViewState.Shown)
 				{
 					// Reposition element image.
 					if (itemElement != null)
@@ -673,7 +673,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 					
 					// Refresh.
-					if (stateElement.State == ViewState.Arranged)
+					if (stateElement.State == ViewState.Shown)
 					{
 						Rectangle spacingInvalidationBounds = itemElementDisplayable.LayoutBounds.BoundsSpacing;
 						spacingInvalidationBounds.Offset(this.ItemPositionOffset);

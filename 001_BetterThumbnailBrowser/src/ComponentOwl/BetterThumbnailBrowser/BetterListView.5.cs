@@ -608,7 +608,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				BetterListViewItem item = GetItemFromAddress(mark.InsertionLocation.Address);
 
 				// Items not in the Normal view state get no insertion mark.
-				if (((IBetterListViewStateElement)item).State != ViewState.Normal) {
+				if (((IBetterListViewStateElement)item).State != ViewState.Shown) {
 					return;
 				}
 

@@ -295,7 +295,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// An editor is offered only when the label-edit state for this column matches: the
 			// first column (index 0) checks the current state, and every other column checks the
 			// default state. Otherwise the method returns null and no editor is placed.
-			if ((subItemIndex == 0 && LabelEditCurrentState == LabelEditStatus.b) || (subItemIndex != 0 && LabelEditDefaultState == LabelEditStatus.b))
+			if ((subItemIndex == 0 && LabelEditCurrentState == LabelEditStatus.Enabled) || (subItemIndex != 0 && LabelEditDefaultState == LabelEditStatus.Enabled))
 			{
 				BetterListViewSubItem subItem = eventArgs.SubItem;
 				System.Drawing.ContentAlignment alignment;

@@ -133,7 +133,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 case ViewAction.Remeasure:
                 case ViewAction.MeasureElement:
                 case ViewAction.Invalidate:
-                case ViewAction.b:
                     if (this.viewState == ViewState.Measured || this.IsShown)
                     {
                         this.viewState = ViewState.Included;
@@ -151,16 +150,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         this.viewState = ViewState.Measured;
                     }
                     break;
-                case ViewAction.e:
-                    this.viewState = ViewState.e;
-                    break;
-                case ViewAction.f:
-                    this.viewState = ViewState.f;
+                case ViewAction.Arrange:
+                    this.viewState = ViewState.Shown;
                     break;
                 case ViewAction.PerformLayout:
-                    if (this.viewState == ViewState.e || this.viewState == ViewState.f || this.viewState == ViewState.g)
+                    if (this.viewState == ViewState.Measured || this.viewState == ViewState.Shown || this.viewState == ViewState.Finished)
                     {
-                        this.viewState = ViewState.d;
+                        this.viewState = ViewState.Included;
                     }
                     break;
                 default:

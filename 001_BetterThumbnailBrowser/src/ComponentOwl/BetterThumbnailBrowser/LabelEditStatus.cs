@@ -8,6 +8,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
         // Editing is off.
         None,
         // Editing is on.
-        b
+        Enabled
     }
 }

@@ -5,7 +5,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// </summary>
     internal enum PostponedCallTiming
     {
-        a,
+        Immediate,
         Layout,
         EndUpdate,
         Scroll,

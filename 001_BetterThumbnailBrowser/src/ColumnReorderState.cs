@@ -18,7 +18,7 @@ internal sealed class ColumnReorderState : IDisposable
 		this.HeaderImage = headerImage;
 	}
 
-	public static ColumnReorderState zs
+	public static ColumnReorderState Empty
 	{
 		get { return empty; }
 	}

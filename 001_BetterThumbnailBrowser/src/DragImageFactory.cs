@@ -32,7 +32,7 @@ internal static class DragImageFactory
 	/// <summary>
 	/// Draws the background image and the sorted column highlight; the back color is already painted.
 	/// </summary>
-	public static void aa(BetterListViewDrawBackgroundEventArgs eventArgs, Image backgroundImage, ContentAlignment imageAlignment, ImageLayout imageLayout, byte imageOpacity, Color backColor, Color sortedColumnColor, bool enabled)
+	public static void DrawBackground(BetterListViewDrawBackgroundEventArgs eventArgs, Image backgroundImage, ContentAlignment imageAlignment, ImageLayout imageLayout, byte imageOpacity, Color backColor, Color sortedColumnColor, bool enabled)
 	{
 		if (backgroundImage == null && !eventArgs.DrawSortedColumn)
 		{
@@ -111,7 +111,7 @@ internal static class DragImageFactory
 	/// <summary>
 	/// Draws a column header's image, text and sort glyph.
 	/// </summary>
-	public static void d(BetterListViewDrawColumnHeaderEventArgs eventArgs, ImageList imageList, BetterListViewSortOrder sortOrder, bool enabled, int maximumTextLines)
+	public static void DrawColumnHeader(BetterListViewDrawColumnHeaderEventArgs eventArgs, ImageList imageList, BetterListViewSortOrder sortOrder, bool enabled, int maximumTextLines)
 	{
 		Graphics graphics = eventArgs.Graphics;
 		BetterListViewColumnHeader columnHeader = eventArgs.ColumnHeader;
@@ -168,7 +168,7 @@ internal static class DragImageFactory
 			using (Graphics graphics = Graphics.FromImage(header))
 			{
 				DrawColumnHeaderSub(graphics, new Rectangle(Point.Empty, size), drawState);
-				d(new BetterListViewDrawColumnHeaderEventArgs(graphics, columnHeader, bounds, new BetterListViewColumnHeaderStateInfo(BetterListViewColumnHeaderState.Pressed, sortOrder)), imageList, sortOrder, true, maximumTextLines);
+				DrawColumnHeader(new BetterListViewDrawColumnHeaderEventArgs(graphics, columnHeader, bounds, new BetterListViewColumnHeaderStateInfo(BetterListViewColumnHeaderState.Pressed, sortOrder)), imageList, sortOrder, true, maximumTextLines);
 			}
 			Bitmap image = new Bitmap(size.Width, size.Height);
 			using (Graphics graphics = Graphics.FromImage(image))
@@ -377,7 +377,7 @@ internal static class DragImageFactory
 	/// <summary>
 	/// Draws a group's background.
 	/// </summary>
-	public static void s(Graphics graphics, BetterListViewGroup group, BetterListViewGroupBounds groupBounds)
+	public static void DrawGroupBackground(Graphics graphics, BetterListViewGroup group, BetterListViewGroupBounds groupBounds)
 	{
 		// In the classic look a group has no background of its own: the control's back color
 		// shows through, and the header's hot and focused looks are drawn with the header (t).
@@ -386,7 +386,7 @@ internal static class DragImageFactory
 	/// <summary>
 	/// Draws a group header: image, text, separator line and expand button.
 	/// </summary>
-	public static void t(BetterListViewDrawGroupEventArgs eventArgs, ImageList imageList, TextAlignmentHorizontal textAlignment, TextAlignmentHorizontal imageAlignment, GroupTextStyle textStyle, GroupExpandButtonVisual expandButton, Color backColor, bool enabled)
+	public static void DrawGroup(BetterListViewDrawGroupEventArgs eventArgs, ImageList imageList, TextAlignmentHorizontal textAlignment, TextAlignmentHorizontal imageAlignment, GroupTextStyle textStyle, GroupExpandButtonVisual expandButton, Color backColor, bool enabled)
 	{
 		Graphics graphics = eventArgs.Graphics;
 		BetterListViewGroup group = eventArgs.Group;
@@ -475,7 +475,7 @@ internal static class DragImageFactory
 	/// <summary>
 	/// Draws the drag selection rectangle: translucent fill and a solid border.
 	/// </summary>
-	public static void z(Graphics graphics, Rectangle selectionRectangle)
+	public static void DrawDragSelection(Graphics graphics, Rectangle selectionRectangle)
 	{
 		if (selectionRectangle.Width <= 0 || selectionRectangle.Height <= 0)
 		{

@@ -281,8 +281,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   if ((this.GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.KeyboardFocus)
                       == BetterListViewGroupHeaderBehavior.KeyboardFocus)
                   {
-                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.d(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
-                                                                          this.layoutBounds.Columns, this.columnMetrics.c,
+                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.GetTargetGroup(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
+                                                                          this.layoutBounds.Columns, this.columnMetrics.Count,
                                                                           0, this.groupList.Count - 1,
                                                                           BetterListViewTargetElement.PageUp);
                      iCurrent = (iCurrent == null ? this.groupList[0] : iCurrent);
@@ -330,8 +330,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   if ((this.GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.KeyboardFocus)
                       == BetterListViewGroupHeaderBehavior.KeyboardFocus)
                   {
-                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.d(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
-                                                                          this.layoutBounds.Columns, this.columnMetrics.c,
+                     BetterListViewGroup iCurrent = LayoutGroupsCurrent.GetTargetGroup(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
+                                                                          this.layoutBounds.Columns, this.columnMetrics.Count,
                                                                           0, this.groupList.Count - 1,
                                                                           BetterListViewTargetElement.PageDown);
                      iCurrent = (iCurrent == null ? this.groupList[this.groupList.Count - 1] : iCurrent);
@@ -405,11 +405,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // only groups are visible, and is 0 otherwise.
          if (HasVisibleItems == true)
          {
-            iStart = headerArea.c;
+            iStart = headerArea.Count;
          }
          else if (HasVisibleGroups == true)
          {
-            iStart = columnMetrics.c;
+            iStart = columnMetrics.Count;
          }
          else
          {
@@ -420,7 +420,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // The in-group search runs only when the group has both bn_ and bo_. The page step is
             // capped to the number of display items. A null result falls through to the
             // cross-group moves below.
-            iCurrent = layout.d(this.displayItems, ((IBetterListViewLayoutElementSelectable)item).SelectionIndex, group.LayoutItems.Columns, Math.Min(iStart, this.displayItems.Count), 
+            iCurrent = layout.GetTargetItem(this.displayItems, ((IBetterListViewLayoutElementSelectable)item).SelectionIndex, group.LayoutItems.Columns, Math.Min(iStart, this.displayItems.Count), 
                                 group.FirstSelectableIndex, group.LastSelectableIndex, direction);
          }
          else
@@ -937,18 +937,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
          InteractionState currentState = SelectionState;
          LabelEditContext precondition = currentState.LabelEditInfo;
-         EmbeddedEditor control = precondition.b;
-         EditableControl editable = precondition.b as EditableControl;
+         EmbeddedEditor control = precondition.Editor;
+         EditableControl editable = precondition.Editor as EditableControl;
          // Before we do anything first check if losing focus is allowed
          if ((SelectionState.State == BetterListViewState.LabelEdit) && (force == false) && (editable != null))
          {
-            if (editable.d() == false)
+            if (editable.CanClose() == false)
             {
                return false;
             }
          }
          currentState.State = BetterListViewState.Normal;
-         currentState.LabelEditInfo = LabelEditContext.aau;
+         currentState.LabelEditInfo = LabelEditContext.Empty;
          if (control != null)
          {
             // The finally block pairs this BeginUpdate with EndUpdate(true) even if an event
@@ -967,7 +967,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                // CancelEdit starts as the inverse of accept, and handlers may flip it. The value
                // is written back only when it ends up false.
                BetterListViewLabelEditCancelEventArgs beforeArgs = 
-                  new BetterListViewLabelEditCancelEventArgs(!accept, precondition.b.f, precondition.SubItem);
+                  new BetterListViewLabelEditCancelEventArgs(!accept, precondition.Editor.Label, precondition.SubItem);
                OnAfterLabelEditCancel(beforeArgs);
                // Event handlers can run between the two checks, so ownership is tested again
                // before any index of the edited item is used.
@@ -986,7 +986,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   iSubItem = precondition.SubItem.Index;
                   if (beforeArgs.CancelEdit == false)
                   {
-                     precondition.b.c(precondition.SubItem, beforeArgs.Label);
+                     precondition.Editor.SaveLabel(precondition.SubItem, beforeArgs.Label);
                      if (iItem < this.Items.Count)
                      {
                         BetterListViewItem item = this.Items[iItem];
@@ -1012,15 +1012,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
                OnAfterLabelEdit(beforeArgs);
                // Graciously remove control from our collection
-               System.Windows.Forms.Control iControl = (System.Windows.Forms.Control)precondition.b;
+               System.Windows.Forms.Control iControl = (System.Windows.Forms.Control)precondition.Editor;
                // These detachments mirror the subscriptions made in ShowLabelEditor, using the
                // same delegate instances stored in the fields.
                bool editorFocused = iControl.ContainsFocus;
                Controls.Remove(iControl);
                iControl.Leave -= labelEditLeaveHandler;
                iControl.LostFocus -= fourthEventHandler;
-               precondition.b.AcceptRequested -= fifthEventHandler;
-               precondition.b.CancelRequested -= labelEditCancelHandler;
+               precondition.Editor.AcceptRequested -= fifthEventHandler;
+               precondition.Editor.CancelRequested -= labelEditCancelHandler;
                iControl.Dispose();
                // Keyboard focus goes back to the list when the editor had it
                if (editorFocused)
@@ -1112,7 +1112,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
          else
          {
             Guard.RequireInstanceOf(iControl, typeof(System.Windows.Forms.Control), EmbeddedStrings.LookupString(26761));
-            iControl.a(iSubItem, iPlacement);
+            iControl.ApplyPlacement(iSubItem, iPlacement);
             System.Windows.Forms.Control iCtrl = (System.Windows.Forms.Control)iControl;
             iCtrl.Leave += labelEditLeaveHandler;
             iCtrl.LostFocus += fourthEventHandler;
@@ -1123,7 +1123,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             iCtrl.Hide();
             iCtrl.Parent = this;
             iCtrl.SendToBack();
-            iControl.b(iSubItem, beforeArgs.Label);
+            iControl.LoadLabel(iSubItem, beforeArgs.Label);
             int iOffsetHorizontal = 0;
             int iOffsetVertical = 0;
             // Offsets follow the alignment in eventArgs, which is read after PlaceEmbeddedControl.
@@ -1190,7 +1190,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                                                          iConstraints.Bottom - iCtrl.Height),
                                                                 iConstraints.Top)));
             iPrecondition.SubItem = iSubItem;
-            iPrecondition.b = iControl;
+            iPrecondition.Editor = iControl;
             // The state becomes LabelEdit only once the editor is placed, shown and focused. From
             // then on, EndLabelEdit lets the editor refuse to lose focus.
             iCurrentState.State = BetterListViewState.LabelEdit;

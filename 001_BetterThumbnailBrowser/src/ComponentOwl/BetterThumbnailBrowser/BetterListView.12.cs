@@ -66,7 +66,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                             if (!textBoundsCache.TryGetValue(textBoundsCacheKey, out textHeight))
                             {
-                                textHeight = global::dm.a(onGraphicsSecondary, fontColumnHeader, 1);
+                                textHeight = TextMetrics.GetLinesHeight(onGraphicsSecondary, fontColumnHeader, 1);
                                 textBoundsCache.Add(textBoundsCacheKey, textHeight);
                             }
 
@@ -90,18 +90,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         }
                     }
 
-                    var columnLayoutSettings = layoutColumns.b(this.columnHeaders, onGraphicsSecondary, this.sortList, this.imageListColumns, allColumnHeadersVisible);
+                    var columnLayoutSettings = layoutColumns.MeasureColumnHeaders(this.columnHeaders, onGraphicsSecondary, this.sortList, this.imageListColumns, allColumnHeadersVisible);
 
                     // Update column header bounds
-                    if (!columnLayoutSettings.a)
+                    if (!columnLayoutSettings.Failed)
                     {
                         foreach (var columnHeader in this.columnHeaders)
                         {
-                            layoutColumns.c(columnHeader, onGraphicsSecondary, imageListColumns, this.sortList, columnLayoutSettings);
+                            layoutColumns.MeasureColumnHeader(columnHeader, onGraphicsSecondary, imageListColumns, this.sortList, columnLayoutSettings);
                             ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.Arrange);
                         }
 
-                        this.columnLayout = this.LayoutColumns.o(this.columnHeaders, 0, this.columnHeaders.Count - 1, this.columnSettings.Width);
+                        this.columnLayout = this.LayoutColumns.MeasureHeaderRow(this.columnHeaders, 0, this.columnHeaders.Count - 1, this.columnSettings.Width);
                     }
                     else
                     {
@@ -150,7 +150,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                             if (!textBoundsCache.TryGetValue(textBoundsCacheKey, out textHeight))
                             {
-                                textHeight = global::dm.a(onGraphicsSecondary, fontGroup, 1);
+                                textHeight = TextMetrics.GetLinesHeight(onGraphicsSecondary, fontGroup, 1);
                                 textBoundsCache.Add(textBoundsCacheKey, textHeight);
                             }
 
@@ -162,16 +162,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
 
                 // The content size is taken only after the column and group passes. When groups
-                // are shown and their layout succeeds, groupsBounds.c replaces it, so item layout
+                // are shown and their layout succeeds, groupsBounds.ItemsSize replaces it, so item layout
                 // works with that size.
                 var clientSize = this.GetContentBounds(calculateHscrollBar, calculateVscrollBar).Size;
 
                 // Calculate groups
                 if (this.ShowGroups)
                 {
-                    var groupsBounds = layoutGroups.h(this.groupList, onGraphicsSecondary, clientSize, this.ShowGroupExpandButtons);
+                    var groupsBounds = layoutGroups.MeasureGroups(this.groupList, onGraphicsSecondary, clientSize, this.ShowGroupExpandButtons);
 
-                    if (!groupsBounds.a)
+                    if (!groupsBounds.Failed)
                     {
                         foreach (var group in this.groupList)
                         {
@@ -180,12 +180,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 // The default group is given false here only when
                                 // ShowDefaultGroupHeader is off. Every other visible group always
                                 // gets true.
-                                layoutGroups.i(group, onGraphicsSecondary, groupsBounds, imageListGroups, !ReferenceEquals(group, this.defaultGroup) || this.ShowDefaultGroupHeader);
+                                layoutGroups.MeasureGroup(group, onGraphicsSecondary, groupsBounds, imageListGroups, !ReferenceEquals(group, this.defaultGroup) || this.ShowDefaultGroupHeader);
                                 ((IBetterListViewStateElement) group).OnStateChanged(ViewAction.Arrange);
                             }
                         }
 
-                        clientSize = groupsBounds.c;
+                        clientSize = groupsBounds.ItemsSize;
                     }
                     else
                     {
@@ -265,7 +265,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                                 if (!textBoundsCache.TryGetValue(textBoundsCacheKey, out textHeight))
                                 {
-                                    textHeight = global::dm.a(onGraphicsSecondary, fontSubItem, 1);
+                                    textHeight = TextMetrics.GetLinesHeight(onGraphicsSecondary, fontSubItem, 1);
                                     textBoundsCache.Add(textBoundsCacheKey, textHeight);
                                 }
 
@@ -293,7 +293,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         }
                     }
 
-                    var itemLayoutSettings = layoutItems.h(itemsVisible, onGraphicsSecondary, clientSize, this.columnHeaders, this.hasActiveRemoval, this.CheckBoxesVisible, this.ItemSpacing);
+                    var itemLayoutSettings = layoutItems.MeasureItems(itemsVisible, onGraphicsSecondary, clientSize, this.columnHeaders, this.hasActiveRemoval, this.CheckBoxesVisible, this.ItemSpacing);
 
                     // Calculate sub items bounds
                     // Details view - column position and levels are calculated always, even when columns are not visible, because column behavior depends heavily on their position and level
@@ -325,7 +325,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
 
                     // Update item bounds if recalculation didn't fail
-                    if (!itemLayoutSettings.f)
+                    if (!itemLayoutSettings.Failed)
                     {
                         this.lastLayoutResult = itemLayoutSettings;
                         // This holds the index of the column being resized, or -1 when the
@@ -340,7 +340,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             // With CheckBoxesAlign set, the first checkbox flag stays true for an
                             // item whose checkbox is hidden, while the second is false. The
                             // tooltip flag needs k_ and a non-empty m.
-                            layoutItems.q(item, onGraphicsSecondary, imageListCurrent, this.columnHeaders, this.FullRowSelect,
+                            layoutItems.MeasureItem(item, onGraphicsSecondary, imageListCurrent, this.columnHeaders, this.FullRowSelect,
                                 this.hasActiveRemoval && this.ToolTipsActive,
                                 this.ToolTipsActive && item.ShowsExpandButton && item.ChildItems.Count != 0,
                                 this.CheckBoxesVisible && (this.CheckBoxesAlign || checkBoxCanBeVisible),
@@ -743,7 +743,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     // columnMetrics.IsEmpty is true. A group is returned only if the point also lies in
                     // its BoundsSelection shifted by ItemPositionOffset. Otherwise the outputs are
                     // null and Undefined.
-                    var boundsGroup = this.columnMetrics.IsEmpty ? null : layoutGroups.a(this.groupList, new Point(location.X + layoutOffset.X, location.Y + layoutOffset.Y), this.columnMetrics.First, this.columnMetrics.Last);
+                    var boundsGroup = this.columnMetrics.IsEmpty ? null : layoutGroups.FindGroupAt(this.groupList, new Point(location.X + layoutOffset.X, location.Y + layoutOffset.Y), this.columnMetrics.First, this.columnMetrics.Last);
 
                     if (boundsGroup != null)
                     {

@@ -127,7 +127,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// The reorder state is disposed and replaced even when no target column was
 					// found.
 					reorderState.Dispose();
-					state.ColumnReorder = global::ColumnReorderState.zs;
+					state.ColumnReorder = global::ColumnReorderState.Empty;
 					this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				}
 

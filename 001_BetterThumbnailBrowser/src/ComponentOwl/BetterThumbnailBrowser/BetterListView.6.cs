@@ -106,7 +106,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			{
 				// The handler is raised after this call, so subscribers see eventArgs as this call
 				// left it.
-				global::DragImageFactory.aa(eventArgs, BackgroundImage, BackgroundImageAlignment, BackgroundImageLayout, BackgroundImageOpacity, BackColor, ColorSortedColumn, Enabled);
+				global::DragImageFactory.DrawBackground(eventArgs, BackgroundImage, BackgroundImageAlignment, BackgroundImageLayout, BackgroundImageOpacity, BackColor, ColorSortedColumn, Enabled);
 				if (drawBackgroundHandler != null)
 				{
 					drawBackgroundHandler(this, eventArgs);
@@ -130,7 +130,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			{
 				// While the control is disabled, the sort order is passed as None, whatever the
 				// header's actual sort state.
-				global::DragImageFactory.d(eventArgs, ImageListColumns, Enabled ? eventArgs.ColumnHeaderStateInfo.SortOrder : BetterListViewSortOrder.None, Enabled, LayoutColumns.MaximumTextLines);
+				global::DragImageFactory.DrawColumnHeader(eventArgs, ImageListColumns, Enabled ? eventArgs.ColumnHeaderStateInfo.SortOrder : BetterListViewSortOrder.None, Enabled, LayoutColumns.MaximumTextLines);
 			}
 			if (drawColumnHeaderHandler != null)
 			{
@@ -177,7 +177,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			Rectangle selectionRectangle = this.GetSelectionRectangle(PointToClient(MousePosition));
 			do
 			{
-				global::DragImageFactory.z(graphics, selectionRectangle);
+				global::DragImageFactory.DrawDragSelection(graphics, selectionRectangle);
 				if (drawDragSelectionHandler != null)
 				{
 					drawDragSelectionHandler(this, eventArgs);
@@ -204,7 +204,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				do
 				{
 					BetterListViewLayoutGroups layout = LayoutGroupsCurrent;
-					global::DragImageFactory.t(eventArgs, ImageListGroups, layout.DefaultTextAlignmentHorizontal, layout.DefaultImageAlignmentHorizontal, textStyle, expandButton, BackColor, Enabled);
+					global::DragImageFactory.DrawGroup(eventArgs, ImageListGroups, layout.DefaultTextAlignmentHorizontal, layout.DefaultImageAlignmentHorizontal, textStyle, expandButton, BackColor, Enabled);
 				} while (false);
 				if (drawGroupHandler != null)
 				{
@@ -232,7 +232,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				GroupTextStyle textStyle;
 				GroupExpandButtonVisual expandButton;
 				this.GetGroupStateAppearance(group, stateInfo, out textStyle, out expandButton);
-				global::DragImageFactory.s(eventArgs.Graphics, eventArgs.Group, eventArgs.GroupBounds);
+				global::DragImageFactory.DrawGroupBackground(eventArgs.Graphics, eventArgs.Group, eventArgs.GroupBounds);
 				if (drawGroupBackgroundHandler != null)
 				{
 					drawGroupBackgroundHandler(this, eventArgs);

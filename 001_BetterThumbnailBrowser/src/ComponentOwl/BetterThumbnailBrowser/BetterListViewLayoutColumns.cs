@@ -82,7 +82,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// Measures all headers together; the result tells whether measuring failed.
 		/// </summary>
-		internal ColumnLayoutResult b(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, Graphics graphics, BetterListViewSortList sortList, ImageList imageList, bool allColumnHeadersVisible)
+		internal ColumnLayoutResult MeasureColumnHeaders(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, Graphics graphics, BetterListViewSortList sortList, ImageList imageList, bool allColumnHeadersVisible)
 		{
 			if (graphics == null)
 			{
@@ -95,16 +95,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 			else
 			{
-				int textHeight = (this.AutoSizeText && this.MinimumTextHeight > 0) ? this.MinimumTextHeight : global::dm.a(graphics, this.ListView.FontColumns, 1);
+				int textHeight = (this.AutoSizeText && this.MinimumTextHeight > 0) ? this.MinimumTextHeight : TextMetrics.GetLinesHeight(graphics, this.ListView.FontColumns, 1);
 				this.headerHeight = Math.Max(textHeight, this.ImageSize.MaximumSize.Height) + 2 * TextPadding;
 			}
 			return new ColumnLayoutResult(false);
 		}
 
 		/// <summary>
-		/// Measures one header with the common result of b().
+		/// Measures one header with the common result of MeasureColumnHeaders().
 		/// </summary>
-		internal void c(BetterListViewColumnHeader columnHeader, Graphics graphics, ImageList imageList, BetterListViewSortList sortList, ColumnLayoutResult columnLayoutResult)
+		internal void MeasureColumnHeader(BetterListViewColumnHeader columnHeader, Graphics graphics, ImageList imageList, BetterListViewSortList sortList, ColumnLayoutResult columnLayoutResult)
 		{
 			BetterListViewColumnHeaderBounds bounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnHeader).LayoutBounds;
 			// Placed after the header before it; MeasureElements places them all again.
@@ -148,7 +148,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// Size of the header row for headers first to last in the given width.
 		/// </summary>
-		internal GroupLayout o(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, int first, int last, int width)
+		internal GroupLayout MeasureHeaderRow(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, int first, int last, int width)
 		{
 			if (last < first)
 			{

@@ -60,7 +60,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// Group among first..last whose bounds contain the point.
 		/// </summary>
-		internal BetterListViewGroup a(ReadOnlyCollection<BetterListViewGroup> groups, Point location, int first, int last)
+		internal BetterListViewGroup FindGroupAt(ReadOnlyCollection<BetterListViewGroup> groups, Point location, int first, int last)
 		{
 			return FindElementCore(groups, location, first, last);
 		}
@@ -108,7 +108,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// Group reached from the group at index by a keyboard move (page size, range, direction);
 		/// null when the move leaves the range.
 		/// </summary>
-		internal BetterListViewGroup d(ReadOnlyCollection<BetterListViewGroup> groups, int index, int columns, int pageSize, int first, int last, BetterListViewTargetElement targetElement)
+		internal BetterListViewGroup GetTargetGroup(ReadOnlyCollection<BetterListViewGroup> groups, int index, int columns, int pageSize, int first, int last, BetterListViewTargetElement targetElement)
 		{
 			int next;
 			switch (targetElement)
@@ -205,7 +205,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// Measures all groups together; the result tells failure and the size left for items.
 		/// </summary>
-		internal GroupsLayoutResult h(ReadOnlyCollection<BetterListViewGroup> groups, Graphics graphics, Size size, bool showExpandButtons)
+		internal GroupsLayoutResult MeasureGroups(ReadOnlyCollection<BetterListViewGroup> groups, Graphics graphics, Size size, bool showExpandButtons)
 		{
 			if (groups.Count == 0)
 			{
@@ -216,7 +216,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				return new GroupsLayoutResult(true, size);
 			}
 			this.showExpandButtons = showExpandButtons;
-			int textHeight = (this.AutoSizeText && this.MinimumTextHeight > 0) ? this.MinimumTextHeight : global::dm.a(graphics, this.ListView.FontGroups, 1);
+			int textHeight = (this.AutoSizeText && this.MinimumTextHeight > 0) ? this.MinimumTextHeight : TextMetrics.GetLinesHeight(graphics, this.ListView.FontGroups, 1);
 			int buttonHeight = (showExpandButtons && this.AllowsExpandableGroups) ? ExpandButtonSize : 0;
 			this.headerHeight = Math.Max(Math.Max(textHeight, this.ImageSize.MaximumSize.Height), buttonHeight) + 2 * HeaderPadding;
 			Padding padding = this.LayoutPadding;
@@ -227,9 +227,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 
 		/// <summary>
-		/// Measures one group with the common result of h().
+		/// Measures one group with the common result of MeasureGroups().
 		/// </summary>
-		internal void i(BetterListViewGroup group, Graphics graphics, GroupsLayoutResult groupsLayoutResult, ImageList imageList, bool showHeader)
+		internal void MeasureGroup(BetterListViewGroup group, Graphics graphics, GroupsLayoutResult groupsLayoutResult, ImageList imageList, bool showHeader)
 		{
 			this.MeasureHeader(group, graphics, imageList);
 		}

@@ -426,7 +426,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// Item reached from the item at index by a keyboard move (columns, page size, range, direction);
 		/// null when the move leaves the range.
 		/// </summary>
-		internal BetterListViewItem d(ReadOnlyCollection<BetterListViewItem> items, int index, int columns, int pageSize, int first, int last, BetterListViewTargetElement targetElement)
+		internal BetterListViewItem GetTargetItem(ReadOnlyCollection<BetterListViewItem> items, int index, int columns, int pageSize, int first, int last, BetterListViewTargetElement targetElement)
 		{
 			if (items.Count == 0 || first < 0 || last < first)
 			{
@@ -487,7 +487,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// Measures the visible items together; the result is passed on to each item's measuring.
 		/// </summary>
-		internal ListViewDefaults h(List<BetterListViewItem> items, Graphics graphics, Size contentSize, ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, bool hasChildItems, bool checkBoxesVisible, int itemSpacing)
+		internal ListViewDefaults MeasureItems(List<BetterListViewItem> items, Graphics graphics, Size contentSize, ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, bool hasChildItems, bool checkBoxesVisible, int itemSpacing)
 		{
 			if (graphics == null)
 			{
@@ -503,7 +503,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 			else
 			{
-				lineHeight = global::dm.a(graphics, listView.FontItems, 1);
+				lineHeight = TextMetrics.GetLinesHeight(graphics, listView.FontItems, 1);
 			}
 			this.textHeight = lineHeight * lines;
 			this.imageFrameSize = this.GetImageSize(0).MaximumSize;
@@ -754,7 +754,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// MeasureItem with a text height cache and the index of the column being resized (-1).
 		/// </summary>
-		internal void q(BetterListViewItem item, Graphics graphics, ImageList imageList, ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, bool fullRowSelect, bool showExpandButtonSpace, bool showExpandButton, bool checkBoxSpace, bool checkBoxVisible, Size groupPadding, ListViewDefaults layoutDefaults, ReadOnlyCollection<int> columnPositions, Dictionary<int, int> textHeightCache, int resizedColumnIndex)
+		internal void MeasureItem(BetterListViewItem item, Graphics graphics, ImageList imageList, ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, bool fullRowSelect, bool showExpandButtonSpace, bool showExpandButton, bool checkBoxSpace, bool checkBoxVisible, Size groupPadding, ListViewDefaults layoutDefaults, ReadOnlyCollection<int> columnPositions, Dictionary<int, int> textHeightCache, int resizedColumnIndex)
 		{
 			this.MeasureItem(item, graphics, imageList, columnHeaders, fullRowSelect, showExpandButtonSpace, showExpandButton, checkBoxSpace, checkBoxVisible, groupPadding, layoutDefaults, columnPositions);
 		}

@@ -13,7 +13,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 
 		// True when measuring failed, so header bounds must not be updated.
-		public bool a
+		public bool Failed
 		{
 			get { return this.failed; }
 		}

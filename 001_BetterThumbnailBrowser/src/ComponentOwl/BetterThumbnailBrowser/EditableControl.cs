@@ -6,6 +6,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
 	internal interface EditableControl
 	{
 		// True when the editor may be closed now.
-		bool d();
+		bool CanClose();
 	}
 }

@@ -18,12 +18,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.BorderStyle = BorderStyle.FixedSingle;
 		}
 
-		public string f
+		public string Label
 		{
 			get { return this.Text; }
 		}
 
-		public void a(BetterListViewSubItem subItem, BetterListViewEmbeddedControlPlacement placement)
+		public void ApplyPlacement(BetterListViewSubItem subItem, BetterListViewEmbeddedControlPlacement placement)
 		{
 			this.Size = new Size(Math.Max(placement.Bounds.Width, 1), Math.Max(placement.Bounds.Height, this.PreferredHeight));
 
@@ -45,13 +45,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 		}
 
-		public void b(BetterListViewSubItem subItem, string label)
+		public void LoadLabel(BetterListViewSubItem subItem, string label)
 		{
 			this.Text = label;
 			this.SelectAll();
 		}
 
-		public void c(BetterListViewSubItem subItem, string label)
+		public void SaveLabel(BetterListViewSubItem subItem, string label)
 		{
 			subItem.Text = label;
 		}

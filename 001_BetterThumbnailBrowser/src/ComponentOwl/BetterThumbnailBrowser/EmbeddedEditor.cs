@@ -14,15 +14,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		event EventHandler CancelRequested;
 
 		// Current text of the editor.
-		string f { get; }
+		string Label { get; }
 
 		// Sizes and aligns the editor for the sub-item.
-		void a(BetterListViewSubItem subItem, BetterListViewEmbeddedControlPlacement placement);
+		void ApplyPlacement(BetterListViewSubItem subItem, BetterListViewEmbeddedControlPlacement placement);
 
 		// Loads the label to edit.
-		void b(BetterListViewSubItem subItem, string label);
+		void LoadLabel(BetterListViewSubItem subItem, string label);
 
 		// Writes the accepted label back to the sub-item.
-		void c(BetterListViewSubItem subItem, string label);
+		void SaveLabel(BetterListViewSubItem subItem, string label);
 	}
 }

@@ -17,13 +17,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 
 		// True when measuring failed, so group bounds must not be updated.
-		public bool a
+		public bool Failed
 		{
 			get { return this.failed; }
 		}
 
 		// Size left for the items inside a group.
-		public Size c
+		public Size ItemsSize
 		{
 			get { return this.itemsSize; }
 		}

@@ -13,10 +13,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			State = BetterListViewState.Normal,
 			ColumnResize = ColumnResizeState.Empty,
-			ColumnReorder = global::ColumnReorderState.zs,
+			ColumnReorder = global::ColumnReorderState.Empty,
 			ColumnTracking = ColumnHeaderTracking.Empty,
 			CheckData = ItemCheckData.Empty,
-			LabelEditInfo = LabelEditContext.aau,
+			LabelEditInfo = LabelEditContext.Empty,
 			DragDropData = DragInfo.Empty,
 			SelectionData = ColumnHeadersState.Empty,
 			MouseDragAt = MouseDragInfo.Empty,

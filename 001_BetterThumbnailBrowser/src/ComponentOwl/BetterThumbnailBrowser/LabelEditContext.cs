@@ -5,7 +5,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 	/// </summary>
 	internal struct LabelEditContext
 	{
-		public static LabelEditContext aau
+		public static LabelEditContext Empty
 		{
 			get { return new LabelEditContext(); }
 		}
@@ -13,11 +13,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		public BetterListViewSubItem SubItem { get; set; }
 
 		// The editor control; null until the editor is shown.
-		public EmbeddedEditor b { get; set; }
+		public EmbeddedEditor Editor { get; set; }
 
 		public static bool operator ==(LabelEditContext left, LabelEditContext right)
 		{
-			return object.ReferenceEquals(left.SubItem, right.SubItem) && object.ReferenceEquals(left.b, right.b);
+			return object.ReferenceEquals(left.SubItem, right.SubItem) && object.ReferenceEquals(left.Editor, right.Editor);
 		}
 
 		public static bool operator !=(LabelEditContext left, LabelEditContext right)

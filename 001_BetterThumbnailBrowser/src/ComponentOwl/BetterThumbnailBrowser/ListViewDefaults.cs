@@ -20,7 +20,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 
 		// True when measuring failed, so item bounds must not be updated.
-		public bool f
+		public bool Failed
 		{
 			get { return this.failed; }
 		}

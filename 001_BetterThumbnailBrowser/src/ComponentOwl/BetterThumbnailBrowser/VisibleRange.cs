@@ -35,7 +35,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// Number of elements in the range (the page step for keyboard navigation).
 		/// </summary>
-		public int c
+		public int Count
 		{
 			get { return this.IsEmpty ? 0 : this.last - this.first + 1; }
 		}

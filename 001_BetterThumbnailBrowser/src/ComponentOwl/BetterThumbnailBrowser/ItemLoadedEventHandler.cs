@@ -1,5 +1,5 @@
 namespace ComponentOwl.BetterThumbnailBrowser
 {
-    // Handler of the ItemLoaded event (ItemLoadedEventArgs lives in BetterThumbnailBrowser_ItemLoadedEventArgs.cs).
+    // Handler of the ItemLoaded event.
     public delegate void ItemLoadedEventHandler(object sender, ItemLoadedEventArgs e);
 }

@@ -1296,7 +1296,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return columnHeaders2;
+                return columnCollection;
             }
         }
 

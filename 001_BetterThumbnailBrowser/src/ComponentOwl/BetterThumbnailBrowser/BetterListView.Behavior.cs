@@ -124,7 +124,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				imageListColumns=value;
 				// The draw refresh happens only while column headers are shown. Otherwise the list
 				// is only stored.
-				if (ShowColumnHeaders2)
+				if (ColumnHeadersShown)
 				{
                     Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 					RefreshView();

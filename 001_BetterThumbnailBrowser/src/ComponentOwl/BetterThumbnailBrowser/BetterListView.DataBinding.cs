@@ -721,7 +721,7 @@ Return value: BetterListView item address.
 			if (insertionLocation.Address.IsGroup)
 			{
 				// Address points definitely to an existing group
-				BetterListViewGroup destinationGroup = this.GetGroupFromAddress2(insertionLocation.Address, true);
+				BetterListViewGroup destinationGroup = this.GetGroupFromAddress(insertionLocation.Address, true);
 
 				BetterListViewAddress address;
 				if (destinationGroup != null)
@@ -809,7 +809,7 @@ Return value: BetterListView group that starts at specified address.
 		public BetterListViewGroup GetGroupFromAddress(BetterListViewAddress address)
 		{
 			Guard.RequireNotNull(address, EmbeddedStrings.LookupString(27931));
-			return GetGroupFromAddress2(address, false);
+			return GetGroupFromAddress(address, false);
 		}
 
 		/**

@@ -82,7 +82,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								BetterListViewAddress dropAddress = this.GetAddressFromLocation(dropInfo);
 								// useDefault is true, so an IndexGroup of -1 yields defaultGroup.
 								// The ReferenceEquals check below depends on that.
-								BetterListViewGroup dropGroup = this.GetGroupFromAddress2(dropAddress, true);
+								BetterListViewGroup dropGroup = this.GetGroupFromAddress(dropAddress, true);
 
 								BetterListViewItemCollection targetCollection;
 								BetterListViewAddress startAddress;
@@ -587,7 +587,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 		}
 
-		BetterListViewGroup GetGroupFromAddress2(BetterListViewAddress address, bool useDefault)
+		BetterListViewGroup GetGroupFromAddress(BetterListViewAddress address, bool useDefault)
 		{
 			int index = address.IndexGroup;
 			// -1 means the default group. Any other out-of-range index gives null.

@@ -831,7 +831,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					this.DataSource = null;
 					
 					// Clear columns
-					this.columnHeaders2.Clear();
+					this.columnCollection.Clear();
 					
 					// Clear groups
 					this.groupCollection.Clear();

@@ -221,13 +221,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                     // each source item's group must be that same object.
                                     BetterListViewGroup DestinationGroup = GetGroupFromAddress( eventArgs.InsertionLocation.Address );
 
-                                    foreach ( BetterListViewItem Item2 in eventArgs.SourceItems )
+                                    foreach ( BetterListViewItem sourceItem in eventArgs.SourceItems )
                                     {
 
                                         // This is a reference comparison, so a different group
                                         // instance with equal content still counts as another
                                         // group.
-                                        if ( !ReferenceEquals( Item2.Group, DestinationGroup ) )
+                                        if ( !ReferenceEquals( sourceItem.Group, DestinationGroup ) )
                                         {
 
                                             eventArgs.InvalidationReasons = eventArgs.InvalidationReasons | BetterListViewItemReorderInvalidationReasons.AnotherGroup;
@@ -249,10 +249,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 BetterListViewGroup DestinationGroup = GetGroupFromAddress( eventArgs.InsertionLocation.Address );
 
                                 // ...And comparing one by one
-                                foreach ( BetterListViewItem Item2 in eventArgs.SourceItems )
+                                foreach ( BetterListViewItem sourceItem in eventArgs.SourceItems )
                                 {
 
-                                    if ( !ReferenceEquals( Item2.Group, DestinationGroup ) )
+                                    if ( !ReferenceEquals( sourceItem.Group, DestinationGroup ) )
                                     {
 
                                         eventArgs.InvalidationReasons = eventArgs.InvalidationReasons | BetterListViewItemReorderInvalidationReasons.AnotherGroup;

@@ -159,17 +159,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         break;
                     }
             }
-            var oldFocusedGroup = this.defaultTemplateC.Element as BetterListViewGroup;
+            var oldFocusedGroup = this.selectionAnchor.Element as BetterListViewGroup;
             var newFocusedGroup = value.Element as BetterListViewGroup;
-            var oldFocusedItem = this.defaultTemplateC.Element as BetterListViewItem;
+            var oldFocusedItem = this.selectionAnchor.Element as BetterListViewItem;
             var newFocusedItem = value.Element as BetterListViewItem;
             // The sub-item index is -1 whenever the focused element is not an item.
-            var oldFocusedSubItemIndex = oldFocusedItem != null ? this.defaultTemplateC.SubItemIndex : -1;
+            var oldFocusedSubItemIndex = oldFocusedItem != null ? this.selectionAnchor.SubItemIndex : -1;
             var newFocusedSubItemIndex = newFocusedItem != null ? value.SubItemIndex : -1;
-            // The arguments are built from defaultTemplateC before it is overwritten on the next
+            // The arguments are built from selectionAnchor before it is overwritten on the next
             // line.
             var args = new BetterListViewFocusedItemChangedEventArgs(oldFocusedGroup, oldFocusedItem, oldFocusedSubItemIndex, newFocusedGroup, newFocusedItem, newFocusedSubItemIndex);
-            this.defaultTemplateC = value;
+            this.selectionAnchor = value;
             var singleBoundary = this.LayoutItemsCurrent.SingleBoundary;
             // The old element is repainted only if it still belongs to this control. The new
             // element is repainted whenever it exists.

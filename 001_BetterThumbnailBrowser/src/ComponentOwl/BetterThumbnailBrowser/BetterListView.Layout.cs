@@ -508,7 +508,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             var headerArea = this.ColumnHeaderBounds;
 
             // Headers are visible
-            if (!this.ShowColumnHeaders2 || (headerArea.Height == 0) || (location.Y < headerArea.Top) || (location.Y >= headerArea.Bottom))
+            if (!this.ColumnHeadersShown || (headerArea.Height == 0) || (location.Y < headerArea.Top) || (location.Y >= headerArea.Bottom))
             {
                 return;
             }
@@ -788,7 +788,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             Guard.RequireNotNull(columnHeader, nameof(columnHeader));
 
-            if (!IsUpdating && ShowColumnHeaders2)
+            if (!IsUpdating && ColumnHeadersShown)
             {
                 // Mine
                 if (ReferenceEquals(columnHeader.ListView, this))

@@ -100,7 +100,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					groupBounds.Offset(itemOffset);
 					if (!clipBounds.IntersectsWith(groupBounds.BoundsSpacing))
 						continue;
-					DrawGroupBackground2(graphics, group, groupBounds);
+					PaintGroupBackground(graphics, group, groupBounds);
 				}
 			}
 			if (HasVisibleItems) {
@@ -112,7 +112,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						if (!clipBounds.IntersectsWith(itemBounds.BoundsOuterExtended))
 							continue;
 
-						DrawItemBackground2(graphics, item, itemBounds);
+						PaintItemBackground(graphics, item, itemBounds);
 					}
 				}
 
@@ -136,7 +136,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (!clipBounds.IntersectsWith(itemBounds.BoundsOuterExtended))
 						continue;
 
-					DrawItem2(graphics, item, itemBounds);
+					PaintItem(graphics, item, itemBounds);
 				}
 			}
 
@@ -149,12 +149,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					BetterListViewGroupBounds groupBounds = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.Clone();
 					groupBounds.Offset(itemOffset);
 
-					DrawGroup2(graphics, group, groupBounds);
+					PaintGroup(graphics, group, groupBounds);
 				}
 			}
 
 			if (HasVisibleItems || HasVisibleGroups) {
-				DrawInsertionMark2(graphics, InsertionMark);
+				PaintInsertionMark(graphics, InsertionMark);
 			}
 
 			if (SelectionState.State == BetterListViewState.ItemSelection) {
@@ -165,7 +165,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			graphics.SetClip(cols);
 			graphics.IntersectClip(clipBounds);
 
-			if (ShowColumnHeaders2 && (cols.Height > 0)) {
+			if (ColumnHeadersShown && (cols.Height > 0)) {
 				// p erase entire background
 				Brush backgroundBrush = new SolidBrush(BackColor);
 				graphics.FillRectangle(backgroundBrush, cols);
@@ -322,7 +322,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 		}
 
-		private bool ShowColumnHeaders2 {
+		private bool ColumnHeadersShown {
 			get { return columnHeaders.Count != 0 && !clientArea.IsEmpty; }
 		}
 
@@ -483,11 +483,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			base.OnVisibleChanged(eventArgs);
 		}
 
-		private void DrawGroupBackground2(Graphics graphics, BetterListViewGroup group, BetterListViewGroupBounds groupBounds) {
+		private void PaintGroupBackground(Graphics graphics, BetterListViewGroup group, BetterListViewGroupBounds groupBounds) {
 			OnDrawGroupBackground(new BetterListViewDrawGroupBackgroundEventArgs(graphics, group, groupBounds));
 		}
 
-		private void DrawGroup2(Graphics graphics, BetterListViewGroup group, BetterListViewGroupBounds groupBounds) {
+		private void PaintGroup(Graphics graphics, BetterListViewGroup group, BetterListViewGroupBounds groupBounds) {
 			BetterListViewGroupStateInfo groupState = GetGroupStateInfo(group, ReferenceEquals(HitTestInfo.Group, group) ? HitTestInfo.Locations : BetterListViewHitTestLocations.None);
 
 			OnDrawGroup(new BetterListViewDrawGroupEventArgs(graphics, group, groupBounds, groupState));
@@ -574,7 +574,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 		}
 
-		private void DrawInsertionMark2(Graphics a, BetterListViewInsertionMark mark) {
+		private void PaintInsertionMark(Graphics a, BetterListViewInsertionMark mark) {
 			bool enabled = Enabled;
 
 			// No mark is drawn when disabled, when the mark or its location is empty, or when
@@ -589,7 +589,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			int minimum;
 			bool vertical;
 			if (mark.InsertionLocation.Address.IsGroup) {
-				BetterListViewGroup group = GetGroupFromAddress2(mark.InsertionLocation.Address, true);
+				BetterListViewGroup group = GetGroupFromAddress(mark.InsertionLocation.Address, true);
 				BetterListViewGroupBounds boundsDisplayable = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.Clone();
 				//Move the insertion mark to the scrolling position
 				boundsDisplayable.Offset(ItemPositionOffset);
@@ -688,11 +688,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			OnDrawInsertionMark(drawingImageEventArgs);
 		}
 
-		private void DrawItemBackground2(Graphics a, BetterListViewItem item, BetterListViewItemBounds bounds) {
+		private void PaintItemBackground(Graphics a, BetterListViewItem item, BetterListViewItemBounds bounds) {
 			OnDrawItemBackground(new BetterListViewDrawItemBackgroundEventArgs(a, item, bounds));
 		}
 
-		private void DrawItem2(Graphics a, BetterListViewItem item, BetterListViewItemBounds bounds) {
+		private void PaintItem(Graphics a, BetterListViewItem item, BetterListViewItemBounds bounds) {
 			BetterListViewHitTestInfo hitInfo = HitTestInfo;
 			BetterListViewSubItem subItem;
 			BetterListViewHitTestLocations hitLocation;

@@ -173,29 +173,29 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		public event BetterListViewLabelEditCancelEventHandler AfterLabelEditCancel
 		{
 			// Both accessors use the compare-and-swap loop described for AfterItemSort, on
-			// labelEditCancelHandler2. This field is kept apart from the one behind
+			// afterLabelEditCancelHandler. This field is kept apart from the one behind
 			// BeforeLabelEdit, although both events share the delegate type.
 			add
 			{
 				BetterListViewLabelEditCancelEventHandler previous;
-				BetterListViewLabelEditCancelEventHandler current = labelEditCancelHandler2;
+				BetterListViewLabelEditCancelEventHandler current = afterLabelEditCancelHandler;
 				do
 				{
 					previous = current;
 					BetterListViewLabelEditCancelEventHandler updated = (BetterListViewLabelEditCancelEventHandler)Delegate.Combine(previous, value);
-					current = Interlocked.CompareExchange(ref labelEditCancelHandler2, updated, previous);
+					current = Interlocked.CompareExchange(ref afterLabelEditCancelHandler, updated, previous);
 				}
 				while((object)current != (object)previous);
 			}
 			remove
 			{
 				BetterListViewLabelEditCancelEventHandler previous;
-				BetterListViewLabelEditCancelEventHandler current = labelEditCancelHandler2;
+				BetterListViewLabelEditCancelEventHandler current = afterLabelEditCancelHandler;
 				do
 				{
 					previous = current;
 					BetterListViewLabelEditCancelEventHandler updated = (BetterListViewLabelEditCancelEventHandler)Delegate.Remove(previous, value);
-					current = Interlocked.CompareExchange(ref labelEditCancelHandler2, updated, previous);
+					current = Interlocked.CompareExchange(ref afterLabelEditCancelHandler, updated, previous);
 				}
 				while((object)current != (object)previous);
 			}
@@ -562,9 +562,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		protected virtual void OnAfterLabelEditCancel(BetterListViewLabelEditCancelEventArgs eventArgs)
 		{
-			if(labelEditCancelHandler2 != null)
+			if(afterLabelEditCancelHandler != null)
 			{
-				labelEditCancelHandler2(this, eventArgs);
+				afterLabelEditCancelHandler(this, eventArgs);
 			}
 		}
 		/// <summary>

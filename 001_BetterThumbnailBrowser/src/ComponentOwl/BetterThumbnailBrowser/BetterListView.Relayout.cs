@@ -272,11 +272,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private void ApplyAutoResizeStyles(Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle> parameters, int width, bool isAutoResize)
 		{
 			foreach (KeyValuePair<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle> current in parameters) {
-				this.AutoResizeColumn2(current.Key, current.Value, width, isAutoResize);
+				this.ApplyAutoResizeStyle(current.Key, current.Value, width, isAutoResize);
 			}
 		}
 
-		private void AutoResizeColumn2(BetterListViewColumnHeader column, BetterListViewColumnHeaderAutoResizeStyle autoResize, int width, bool isAutoResize)
+		private void ApplyAutoResizeStyle(BetterListViewColumnHeader column, BetterListViewColumnHeaderAutoResizeStyle autoResize, int width, bool isAutoResize)
 		{
 			// Columns owned by another list, the None style, columns not in the Normal state and
 			// hidden columns are left at their width.

@@ -19,7 +19,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         internal InteractionState SelectionState { get { return this.defaultTemplateA; } }
         internal SelectionState SelectionResult { get { return this.defaultTemplateB; } }
-        internal SelectionTarget SelectionAnchor { get { return this.defaultTemplateC; } }
+        internal SelectionTarget SelectionAnchor { get { return this.selectionAnchor; } }
         internal BetterListViewHitTestInfo HitTestInfo { get { return this.hitTestInfo; } }
 
         #endregion Properties 

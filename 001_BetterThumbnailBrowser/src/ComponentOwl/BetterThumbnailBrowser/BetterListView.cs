@@ -39,14 +39,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private const BetterListViewView DefaultView = BetterListViewView.Details;
 		private const ItemActivation DefaultItemActivation = ItemActivation.Standard;
 		private const bool AllowSorting = true;
-		private const bool AllowDrop2 = true;
+		private const bool DefaultAllowDrop = true;
 		private const bool AllowItemHover = true;
 		private const bool AllowRowSelect = true;
 		private const bool AllowFullRowSelect = true;
 		private const DragDropEffects DefaultDragDropEffects = DragDropEffects.Move | DragDropEffects.Scroll;
 		private const bool AllowSearch = false;
 		private const bool AllowMultiSelect = false;
-		private const bool ShowGroups2 = true;
+		private const bool DefaultShowGroups = true;
 		private const int DefaultPostponeLimit = 1000;
 		private const bool AutoArrange = false;
 		private const BetterListViewUnselectionBehavior DefaultUnselectionBehavior = BetterListViewUnselectionBehavior.SelectParent;
@@ -62,8 +62,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private const BetterListViewItemReorderMode DefaultItemReorderMode = BetterListViewItemReorderMode.Disabled;
 		private const BetterListViewItemReorderOptions DefaultItemReorderOptions = BetterListViewItemReorderOptions.None;
 		private const bool AllowDoubleBuffer = true;
-		private const LabelEditStatus DefaultPrimaryRenderer = LabelEditStatus.None;
-		private const LabelEditStatus DefaultSecondaryRenderer = LabelEditStatus.None;
+		private const LabelEditStatus DefaultLabelEditCurrentState = LabelEditStatus.None;
+		private const LabelEditStatus DefaultLabelEditDefaultState = LabelEditStatus.None;
 		private const int MaxTextLength = 1024;
 		private const float DefaultScaleFactor = 2f;
 		private const bool AllowEdgeScroll = true;
@@ -123,7 +123,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private BetterListViewDrawItemBackgroundEventHandler drawItemBackgroundHandler;
 		private BetterListViewAfterItemSortEventHandler afterItemSortHandler;
 		private BetterListViewLabelEditEventHandler labelEditHandler;
-		private BetterListViewLabelEditCancelEventHandler labelEditCancelHandler2;
+		private BetterListViewLabelEditCancelEventHandler afterLabelEditCancelHandler;
 		private CancelEventHandler beforeDragSelectionHandler;
 		private BetterListViewBeforeItemSortEventHandler beforeItemSortHandler;
 		private BetterListViewLabelEditCancelEventHandler beforeLabelEditHandler;
@@ -223,7 +223,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private bool autoArrange;
 		private BetterListViewUnselectionBehavior unselectionBehavior;
 		private BetterListViewColumnReorderMode columnReorderMode;
-		private readonly BetterListViewColumnHeaderCollection columnHeaders2;
+		private readonly BetterListViewColumnHeaderCollection columnCollection;
 		private ContextMenuStrip contextMenu;
 		private BetterListViewContextMenuPlacement contextMenuPlacement;
 		private ContextMenuStrip headerContextMenu;
@@ -287,7 +287,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private BetterListViewCheckedItemCollection checkedItems;
 		private InteractionState defaultTemplateA;
 		private SelectionState defaultTemplateB;
-		private SelectionTarget defaultTemplateC;
+		private SelectionTarget selectionAnchor;
 		private BetterListViewHitTestInfo hitTestInfo;
 		private int hoverIndex;
 		private int sortSuspendCount;
@@ -638,7 +638,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.lastKeyTime = DateTime.MinValue;
 			this.defaultTemplateA = InteractionState.Empty;
 			this.defaultTemplateB = ComponentOwl.BetterThumbnailBrowser.SelectionState.Empty;
-			this.defaultTemplateC = SelectionTarget.Empty;
+			this.selectionAnchor = SelectionTarget.Empty;
 			this.hitTestInfo = BetterListViewHitTestInfo.Empty;
 			// The capacity is the number of BetterListViewPostponedCallType names, so there is
 			// room for one postponed call of each kind.
@@ -648,10 +648,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				this.BeginUpdate();
 				// The collections get this control as owner before any other setup, because
 				// Contains and the element code depend on OwnerControl.
-				this.columnHeaders2 = new BetterListViewColumnHeaderCollection(true);
+				this.columnCollection = new BetterListViewColumnHeaderCollection(true);
 				this.groupCollection = new BetterListViewGroupCollection(true);
 				this.itemCollection = new BetterListViewItemCollection(true);
-				this.columnHeaders2.OwnerControl = this;
+				this.columnCollection.OwnerControl = this;
 				this.groupCollection.OwnerControl = this;
 				this.itemCollection.OwnerControl = this;
 				this.CausesValidation = false;

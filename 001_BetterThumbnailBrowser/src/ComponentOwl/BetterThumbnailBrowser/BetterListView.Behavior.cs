@@ -465,7 +465,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					case BetterListViewSubItemFocusBehavior.All:
 						focusFirstColumn=false;
 						break;
-					// In Auto mode the outcome depends on the anchored item's own j_ flag.
+					// In Auto mode the outcome depends on the anchored item's own HasSubItemFocus flag.
 					case BetterListViewSubItemFocusBehavior.Auto:
 						focusFirstColumn=(!((BetterListViewItem)SelectionAnchor.Element).HasSubItemFocus);
 						break;

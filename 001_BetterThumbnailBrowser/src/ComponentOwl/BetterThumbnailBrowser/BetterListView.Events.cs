@@ -168,16 +168,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             if ( eventArgs.InsertionLocation.Address.IsGroup == false )
                             {
 
-                                // Walks o_ once for each step that n_ exceeds the insertion level,
-                                // and never a negative number of steps. For example, n_ 3 and
-                                // Level 1 walk o_ twice, while n_ 1 and Level 2 do not walk at
+                                // Walks Parent once for each step that Level exceeds the insertion level,
+                                // and never a negative number of steps. For example, Level 3 and
+                                // Level 1 walk Parent twice, while Level 1 and Level 2 do not walk at
                                 // all.
                                 var Item = GetItemFromAddress( eventArgs.InsertionLocation.Address );
                                 int LevelsToPop = Math.Max( Item.Level - eventArgs.InsertionLocation.Level, 0 );
                                 for (int i = 0; i < LevelsToPop; i++) Item = Item.Parent;
 
                                 // Dropping Inside or On the item makes the item itself the insert
-                                // parent. Any other drop part uses its o_.
+                                // parent. Any other drop part uses its Parent.
                                 var InsertParent = eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.Inside || eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.On ? Item : Item.Parent;
 
                                 // The level rule below applies only when a data source is bound.
@@ -185,7 +185,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 {
 
                                     // A null insert parent counts as 0, as does a source item
-                                    // whose o_ is null.
+                                    // whose Parent is null.
                                     int InsertParentLevel = InsertParent?.Level ?? 0;
 
                                     foreach ( var SourceItem in eventArgs.SourceItems )

@@ -103,7 +103,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   // 3.
                   iEndIndex = (iStartIndex > 0 ? iStartIndex - 1 : this.groupList.Count - 1);
                   BetterListViewGroup previous = this.groupList[iEndIndex];
-                  // A default group with a hidden header and a bo_ of -1 cannot take focus, so the
+                  // A default group with a hidden header and a LastSelectableIndex of -1 cannot take focus, so the
                   // move goes to the last group instead.
                   if ((object.ReferenceEquals(previous, this.defaultGroup) == true)
                       && (ShowDefaultGroupHeader == false)
@@ -122,7 +122,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                if ((iEndIndex >= 0) && (iEndIndex != iStartIndex))
                {
                   BetterListViewGroup end = this.groupList[iEndIndex];
-                  // An expanded group with items receives focus on the item at bo_. Otherwise its
+                  // An expanded group with items receives focus on the item at LastSelectableIndex. Otherwise its
                   // header receives focus if shown; failing both, nothing moves.
                   if ((end.IsExpanded == true) && (end.LastSelectableIndex != -1))
                   {
@@ -164,7 +164,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                else
                {
                   // Even when no next group exists, an expanded group with items still passes
-                  // focus down into its own item at bn_.
+                  // focus down into its own item at FirstSelectableIndex.
                   if ((group.IsExpanded == true) && (group.FirstSelectableIndex != -1))
                   {
                      return new SelectionTarget(this.displayItems[group.FirstSelectableIndex], 0);
@@ -268,8 +268,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                if (current != null)
                {
-                  // Paging starts from this group's own item at bn_ when it has one, otherwise
-                  // from the candidate's item at bo_. It then reuses item paging.
+                  // Paging starts from this group's own item at FirstSelectableIndex when it has one, otherwise
+                  // from the candidate's item at LastSelectableIndex. It then reuses item paging.
                   BetterListViewItem iStart = this.displayItems[(group.FirstSelectableIndex != -1 ? group.FirstSelectableIndex : current.LastSelectableIndex)];
                   return FindItemFocusTarget(new SelectionTarget(iStart, 0), BetterListViewTargetElement.PageUp);
                }
@@ -351,7 +351,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
             case BetterListViewTargetElement.Home:
                BetterListViewGroup iEndVisibleFirst = groupList[0];
-               // Home prefers the first group's item at bn_ and falls back to its header.
+               // Home prefers the first group's item at FirstSelectableIndex and falls back to its header.
                if (iEndVisibleFirst.FirstSelectableIndex != -1)
                {
                   return new SelectionTarget(this.displayItems[iEndVisibleFirst.FirstSelectableIndex], 0);
@@ -369,7 +369,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
             case BetterListViewTargetElement.End:
                BetterListViewGroup iEndVisibleLast = groupList[this.groupList.Count - 1];
-               // End prefers the last group's item at bo_ and falls back to its header.
+               // End prefers the last group's item at LastSelectableIndex and falls back to its header.
                if (iEndVisibleLast.LastSelectableIndex != -1)
                {
                   return new SelectionTarget(this.displayItems[iEndVisibleLast.LastSelectableIndex], 0);
@@ -417,7 +417,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
          }
          if ((group.FirstSelectableIndex != -1) && (group.LastSelectableIndex != -1))
          {
-            // The in-group search runs only when the group has both bn_ and bo_. The page step is
+            // The in-group search runs only when the group has both FirstSelectableIndex and LastSelectableIndex. The page step is
             // capped to the number of display items. A null result falls through to the
             // cross-group moves below.
             iCurrent = layout.GetTargetItem(this.displayItems, ((IBetterListViewLayoutElementSelectable)item).SelectionIndex, group.LayoutItems.Columns, Math.Min(iStart, this.displayItems.Count), 
@@ -447,7 +447,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   iSubItem = target.SubItemIndex;
                   break;
                case BetterListViewSubItemFocusBehavior.Auto:
-                  // Under Auto, the sub-item is kept only when the new item's j_ is true;
+                  // Under Auto, the sub-item is kept only when the new item's HasSubItemFocus is true;
                   // otherwise focus goes to sub-item 0.
                   iSubItem = (iCurrent.HasSubItemFocus == true ? target.SubItemIndex : 0);
                   break;

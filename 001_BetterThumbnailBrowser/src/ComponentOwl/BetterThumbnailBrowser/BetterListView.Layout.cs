@@ -300,7 +300,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (this.View == BetterListViewView.Details && this.itemList.Count != 0)
                     {
                         // Starting at 1 keeps at least one column position even when no item has a
-                        // higher level. If the deepest n_ is 2, there are 3 positions.
+                        // higher level. If the deepest Level is 2, there are 3 positions.
                         var maximumLevel = 1;
 
                         foreach (var item in this.itemList)
@@ -339,7 +339,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                             // With CheckBoxesAlign set, the first checkbox flag stays true for an
                             // item whose checkbox is hidden, while the second is false. The
-                            // tooltip flag needs k_ and a non-empty m.
+                            // tooltip flag needs ShowsExpandButton and non-empty ChildItems.
                             layoutItems.MeasureItem(item, onGraphicsSecondary, imageListCurrent, this.columnHeaders, this.FullRowSelect,
                                 this.hasActiveRemoval && this.ToolTipsActive,
                                 this.ToolTipsActive && item.ShowsExpandButton && item.ChildItems.Count != 0,

@@ -98,7 +98,7 @@ namespace ComponentOwl.SamplesExplorer {
             // purchase link.
             string filenameSettings = Application.StartupPath + Path.DirectorySeparatorChar + FileSettings;
             var productCodes = new Dictionary<string, string>();
-            var purchaseCodes = new Dictionary<string, string>();
+            var purchaseUrls = new Dictionary<string, string>();
 
             if ( File.Exists( filenameSettings ) ) {
                 XmlDocument document = new XmlDocument();
@@ -136,14 +136,14 @@ namespace ComponentOwl.SamplesExplorer {
                             // element with the same name makes Dictionary.Add throw, so names must
                             // be unique in the settings file.
                             productCodes.Add( name, code );
-                            purchaseCodes.Add( name, purchaseUrl );
+                            purchaseUrls.Add( name, purchaseUrl );
                         }
                     }
                 }
             }
 
             this.settingsProductCodes = new ReadOnlyDictionary<string, string>( productCodes );
-            this.settingsPurchaseUrls = new ReadOnlyDictionary<string, string>( purchaseCodes );
+            this.settingsPurchaseUrls = new ReadOnlyDictionary<string, string>( purchaseUrls );
 
             Assembly thisAssembly = Assembly.GetExecutingAssembly();
             this.floatingWindowOptions = new FloatingWindow<Control>( "Options", false, MainForm.OffsetContentOptionsControl );

@@ -3,7 +3,7 @@ using System;
 namespace ComponentOwl.Samples
 {
     /// <summary>
-    /// Options of a sample; the explorer tests NotSupported as 2 and Default as 4.
+    /// Options of a sample; the explorer tests the NotSupported and Default flags.
     /// </summary>
     [Flags]
     public enum SampleOptions

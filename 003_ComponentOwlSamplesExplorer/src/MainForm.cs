@@ -408,7 +408,7 @@ namespace ComponentOwl.SamplesExplorer {
                 BetterListViewItemCollection items = new BetterListViewItemCollection();
                 foreach ( SampleItem sampleItem in sampleItems ) {
                     items.Add( new BetterThumbnailBrowserItem {
-                        Image = ( int )( sampleItem.Options & SampleOptions.NotSupported ) == 2 ? this.imageKiller : null,
+                        Image = ( sampleItem.Options & SampleOptions.NotSupported ) == SampleOptions.NotSupported ? this.imageKiller : null,
                         Tag = sampleItem,
                         Text = sampleItem.Name
                     } );
@@ -506,7 +506,7 @@ namespace ComponentOwl.SamplesExplorer {
 
                 // The first item flagged Default is selected, which triggers the selection handler
                 // that shows that sample.
-                bool isDefaultSample = ( int )( sampleItem.Options & SampleOptions.Default ) == 4;
+                bool isDefaultSample = ( sampleItem.Options & SampleOptions.Default ) == SampleOptions.Default;
                 if ( !isDefaultSample ) {
                     continue;
                 }

@@ -525,8 +525,7 @@ namespace ComponentOwl.SamplesExplorer {
                 // The shown sample gets OnHidden before it is removed so it can stop its work;
                 // labelMain only ever holds one sample control.
                 if ( this.labelMain.Controls.Count != 0 ) {
-                    ISampleControl sampleWinFormsUserControl = ( ISampleControl )this.labelMain.Controls[ 0 ];
-                    sampleWinFormsUserControl.OnHidden();
+                    ( ( ISampleControl )this.labelMain.Controls[ 0 ] ).OnHidden();
                     this.labelMain.Controls.Clear();
                 }
 
@@ -538,8 +537,8 @@ namespace ComponentOwl.SamplesExplorer {
                 if ( sampleItem != null ) {
                     // The source buttons are enabled only when the language folder for this sample
                     // exists on disk.
-                    this.buttonViewSourceCSharp.Enabled = !( this.GetSamplesPath( MainForm.LanguageNameCSharp ) == null );
-                    this.buttonViewSourceVB.Enabled = !( this.GetSamplesPath( MainForm.LanguageNameVisualBasic ) == null );
+                    this.buttonViewSourceCSharp.Enabled = this.GetSamplesPath( MainForm.LanguageNameCSharp ) != null;
+                    this.buttonViewSourceVB.Enabled = this.GetSamplesPath( MainForm.LanguageNameVisualBasic ) != null;
 
                     ISampleControl sampleControl = sampleItem.SampleControl;
 

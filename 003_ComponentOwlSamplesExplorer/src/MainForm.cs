@@ -908,7 +908,7 @@ namespace ComponentOwl.SamplesExplorer {
 
             this.thumbnailBrowserSamples.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
             this.thumbnailBrowserSamples.AutoSizeItemsInDetailsView = true;
-            this.thumbnailBrowserSamples.ContextMenuStripPlacement = default( BetterListViewContextMenuPlacement );
+            this.thumbnailBrowserSamples.ContextMenuStripPlacement = BetterListViewContextMenuPlacement.Default;
             this.thumbnailBrowserSamples.GroupHeaderBehavior = ( BetterListViewGroupHeaderBehavior )13;
             this.thumbnailBrowserSamples.HideSelectionMode = BetterListViewHideSelectionMode.KeepSelection;
             this.thumbnailBrowserSamples.Location = new Point( 16, 104 );

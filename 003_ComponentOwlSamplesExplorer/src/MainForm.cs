@@ -284,9 +284,9 @@ namespace ComponentOwl.SamplesExplorer {
             // screen, so each can release its own state.
             foreach ( ComponentItem item in this.comboBoxComponent.Items ) {
                 foreach ( SampleItem sample in item.Samples ) {
-                    ISampleControl iSampleControl = sample.SampleControl;
-                    if ( iSampleControl != null ) {
-                        iSampleControl.OnHidden();
+                    ISampleControl sampleControl = sample.SampleControl;
+                    if ( sampleControl != null ) {
+                        sampleControl.OnHidden();
                     }
                 }
             }
@@ -299,9 +299,9 @@ namespace ComponentOwl.SamplesExplorer {
                 this.labelMain.Controls.Clear();
                 foreach ( ComponentItem item in this.comboBoxComponent.Items ) {
                     foreach ( SampleItem sample in item.Samples ) {
-                        ISampleControl iSampleControl = sample.SampleControl;
-                        if ( iSampleControl != null ) {
-                            ( ( Control )iSampleControl ).Dispose();
+                        ISampleControl sampleControl = sample.SampleControl;
+                        if ( sampleControl != null ) {
+                            ( ( Control )sampleControl ).Dispose();
                         }
                     }
                 }
@@ -599,7 +599,7 @@ namespace ComponentOwl.SamplesExplorer {
         /// The subject is escaped so component names with spaces or symbols stay valid in the
         /// mailto link.
         /// </summary>
-        private void LinkLabelEmailOnLinkClicked( object obj, LinkLabelLinkClickedEventArgs eventArgs ) {
+        private void LinkLabelEmailOnLinkClicked( object sender, LinkLabelLinkClickedEventArgs eventArgs ) {
             ShellExecute( "mailto:support@welvifen.com?Subject=" +
                           Uri.EscapeDataString( string.Format( "{0} Samples Explorer Contact", this.CurrentComponentItem.ComponentName ) ) );
         }

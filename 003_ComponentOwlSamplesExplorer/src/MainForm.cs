@@ -50,7 +50,7 @@ namespace ComponentOwl.SamplesExplorer {
         private LinkLabel linkLabelEmail;
         private Button buttonSubmit;
         private TextBox textBoxEmail;
-        private Panel panel3;
+        private Panel panelButtons;
         private ToolTip toolTip;
         private ComboBox comboBoxComponent;
         private Button buttonViewSourceVB;
@@ -62,8 +62,8 @@ namespace ComponentOwl.SamplesExplorer {
         private StatusStrip statusStrip;
         private ToolStripStatusLabel toolStripStatusLabel;
         private ToolStripProgressBar toolStripProgressBar;
-        private Label label2;
-        private Label label1;
+        private Label labelEmail;
+        private Label labelContact;
         private LinkLabel linkLabelPurchase;
         private PictureBox pictureBoxPurchase;
         private Label labelMain;
@@ -725,7 +725,7 @@ namespace ComponentOwl.SamplesExplorer {
             this.linkLabelEmail = new LinkLabel();
             this.buttonSubmit = new Button();
             this.textBoxEmail = new TextBox();
-            this.panel3 = new Panel();
+            this.panelButtons = new Panel();
             this.buttonPropertyGrid = new Button();
             this.buttonViewSourceVB = new Button();
             this.buttonOptions = new Button();
@@ -735,14 +735,14 @@ namespace ComponentOwl.SamplesExplorer {
             this.panelHeader = new Panel();
             this.linkLabelPurchase = new LinkLabel();
             this.pictureBoxPurchase = new PictureBox();
-            this.label2 = new Label();
-            this.label1 = new Label();
+            this.labelEmail = new Label();
+            this.labelContact = new Label();
             this.statusStrip = new StatusStrip();
             this.toolStripStatusLabel = new ToolStripStatusLabel();
             this.toolStripProgressBar = new ToolStripProgressBar();
             this.labelMain = new Label();
             this.thumbnailBrowserSamples = new BetterThumbnailBrowser.BetterThumbnailBrowser();
-            this.panel3.SuspendLayout();
+            this.panelButtons.SuspendLayout();
             this.panelHeader.SuspendLayout();
             ( ( ISupportInitialize )this.pictureBoxPurchase ).BeginInit();
             this.statusStrip.SuspendLayout();
@@ -774,14 +774,14 @@ namespace ComponentOwl.SamplesExplorer {
             this.textBoxEmail.Size = new Size( 129, 21 );
             this.textBoxEmail.TabIndex = 3;
 
-            this.panel3.Controls.Add( this.buttonPropertyGrid );
-            this.panel3.Controls.Add( this.buttonViewSourceVB );
-            this.panel3.Controls.Add( this.buttonOptions );
-            this.panel3.Controls.Add( this.buttonViewSourceCSharp );
-            this.panel3.Location = new Point( 288, 56 );
-            this.panel3.Name = "panel3";
-            this.panel3.Size = new Size( 656, 40 );
-            this.panel3.TabIndex = 3;
+            this.panelButtons.Controls.Add( this.buttonPropertyGrid );
+            this.panelButtons.Controls.Add( this.buttonViewSourceVB );
+            this.panelButtons.Controls.Add( this.buttonOptions );
+            this.panelButtons.Controls.Add( this.buttonViewSourceCSharp );
+            this.panelButtons.Location = new Point( 288, 56 );
+            this.panelButtons.Name = "panelButtons";
+            this.panelButtons.Size = new Size( 656, 40 );
+            this.panelButtons.TabIndex = 3;
 
             this.buttonPropertyGrid.Location = new Point( 496, 0 );
             this.buttonPropertyGrid.Name = "buttonPropertyGrid";
@@ -835,8 +835,8 @@ namespace ComponentOwl.SamplesExplorer {
             this.panelHeader.BackColor = SystemColors.Window;
             this.panelHeader.Controls.Add( this.linkLabelPurchase );
             this.panelHeader.Controls.Add( this.pictureBoxPurchase );
-            this.panelHeader.Controls.Add( this.label2 );
-            this.panelHeader.Controls.Add( this.label1 );
+            this.panelHeader.Controls.Add( this.labelEmail );
+            this.panelHeader.Controls.Add( this.labelContact );
             this.panelHeader.Controls.Add( this.linkLabelEmail );
             this.panelHeader.Controls.Add( this.textBoxEmail );
             this.panelHeader.Controls.Add( this.buttonSubmit );
@@ -866,19 +866,19 @@ namespace ComponentOwl.SamplesExplorer {
             this.pictureBoxPurchase.TabStop = false;
             this.pictureBoxPurchase.Click += new EventHandler( this.PictureBoxPurchaseClick );
 
-            this.label2.Location = new Point( 288, 8 );
-            this.label2.Name = "label2";
-            this.label2.Size = new Size( 192, 24 );
-            this.label2.TabIndex = 2;
-            this.label2.Text = "Let us contact you. Your e-mail:";
-            this.label2.TextAlign = ContentAlignment.MiddleLeft;
+            this.labelEmail.Location = new Point( 288, 8 );
+            this.labelEmail.Name = "labelEmail";
+            this.labelEmail.Size = new Size( 192, 24 );
+            this.labelEmail.TabIndex = 2;
+            this.labelEmail.Text = "Let us contact you. Your e-mail:";
+            this.labelEmail.TextAlign = ContentAlignment.MiddleLeft;
 
-            this.label1.Location = new Point( 8, 8 );
-            this.label1.Name = "label1";
-            this.label1.Size = new Size( 88, 24 );
-            this.label1.TabIndex = 0;
-            this.label1.Text = "Contact us:";
-            this.label1.TextAlign = ContentAlignment.MiddleLeft;
+            this.labelContact.Location = new Point( 8, 8 );
+            this.labelContact.Name = "labelContact";
+            this.labelContact.Size = new Size( 88, 24 );
+            this.labelContact.TabIndex = 0;
+            this.labelContact.Text = "Contact us:";
+            this.labelContact.TextAlign = ContentAlignment.MiddleLeft;
 
             this.statusStrip.Items.AddRange( new ToolStripItem[] { this.toolStripStatusLabel, this.toolStripProgressBar } );
             this.statusStrip.Location = new Point( 0, 648 );
@@ -930,7 +930,7 @@ namespace ComponentOwl.SamplesExplorer {
             this.Controls.Add( this.panelHeader );
             this.Controls.Add( this.thumbnailBrowserSamples );
             this.Controls.Add( this.comboBoxComponent );
-            this.Controls.Add( this.panel3 );
+            this.Controls.Add( this.panelButtons );
             this.Font = new Font( "Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ( byte )238 );
             this.Icon = ( Icon )resources.GetObject( "$this.Icon" );
             this.MinimumSize = new Size( 976, 708 );
@@ -938,7 +938,7 @@ namespace ComponentOwl.SamplesExplorer {
             this.SizeGripStyle = SizeGripStyle.Show;
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "SamplesExplorerForm";
-            this.panel3.ResumeLayout( false );
+            this.panelButtons.ResumeLayout( false );
             this.panelHeader.ResumeLayout( false );
             this.panelHeader.PerformLayout();
             ( ( ISupportInitialize )this.pictureBoxPurchase ).EndInit();

@@ -110,10 +110,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         /// <summary>
         /// Steps the element through the layout pass: Attach/Exclude drop it from the layout
-        /// (Removed), Include adds it (Included, which the layout pass lays out as d), the layouts
-        /// measure and arrange items (Measure or e) and groups and headers (f), Show shows a
+        /// (Removed), Include adds it (Included, which the layout pass lays out), the layouts
+        /// measure and arrange items (Measure) and groups and headers (Arrange), Show shows a
         /// measured element. Reset and the remeasure-like actions send a measured element back to
-        /// Included, Hide back to Measured, PerformLayout back to d.
+        /// Included, Hide back to Measured, PerformLayout back to Included.
         /// </summary>
         internal void ApplyViewAction(ViewAction action)
         {

@@ -15,7 +15,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		// Half the width of the strip at a header's right edge that resizes the column.
 		private const int BorderWidth = 4;
 
-		// Height of the header row found by b(); 0 when the headers are not shown.
+		// Height of the header row found by MeasureColumnHeaders(); 0 when the headers are not shown.
 		private int headerHeight;
 
 		internal BetterListViewLayoutColumns(BetterListView listView)

@@ -17,7 +17,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		// Width of a group side by side with others when it shows no items.
 		private const int MinimumGroupWidth = 100;
 
-		// Header height found by h(), and whether expand buttons are shown.
+		// Header height found by MeasureGroups(), and whether expand buttons are shown.
 		private int headerHeight;
 		private bool showExpandButtons = true;
 

@@ -25,7 +25,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private Size emptyTextSize;
 		private BetterListViewImageSize[] subItemImageSizes;
 
-		// Sizes found by the last measuring pass (h): the item without its spacing, the text
+		// Sizes found by the last measuring pass (MeasureItems): the item without its spacing, the text
 		// lines, the image frame and the check box.
 		private Size itemSize = new Size(1, 1);
 		private int textHeight;

@@ -697,7 +697,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							{
 								bounds.BoundsExpandButton = new Rectangle(x, middle - ExpandButtonSize / 2, ExpandButtonSize, ExpandButtonSize);
 							}
-							x += ExpandButtonSize + PartSpacing;
+							x += ExpandButtonSpace;
 						}
 						if (checkBoxSpace)
 						{
@@ -705,7 +705,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							{
 								subItemBounds.BoundsCheckBox = new Rectangle(x, middle - CheckBoxGlyphSize / 2, CheckBoxGlyphSize, CheckBoxGlyphSize);
 							}
-							x += CheckBoxGlyphSize + PartSpacing;
+							x += CheckBoxSpace;
 						}
 						selectionLeft = x;
 					}

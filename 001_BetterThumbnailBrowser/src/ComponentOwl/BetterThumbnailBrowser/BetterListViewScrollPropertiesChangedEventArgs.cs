@@ -3,7 +3,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     using System;
 
     /// <summary>
-    /// Provides data for the <see cref="BetterListView.ScrollPropertiesChanged"/> event.
+    /// Provides data for the <see cref="BetterListViewBase.HScrollPropertiesChanged"/> and <see cref="BetterListViewBase.VScrollPropertiesChanged"/> events.
     /// </summary>
     public class BetterListViewScrollPropertiesChangedEventArgs : EventArgs
     {
@@ -11,9 +11,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 
         /// <summary>
-        /// Gets or sets the vertical scroll parameters.
+        /// Gets or sets the scroll parameters.
         /// </summary>
-        /// <value>The vertical scroll parameters.</value>
+        /// <value>The scroll parameters.</value>
         public BetterListViewScrollProperties ScrollProperties
         {
             get { return this.scrollProperties; }

@@ -40,17 +40,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			if (left.isSet != right.isSet || left.ItemState != right.ItemState || left.ExpandButtonState != right.ExpandButtonState)
 				return false;
 
-			CheckBoxState[] a = left.CheckBoxStates;
-			CheckBoxState[] b = right.CheckBoxStates;
-			if (object.ReferenceEquals(a, b))
+			CheckBoxState[] leftStates = left.CheckBoxStates;
+			CheckBoxState[] rightStates = right.CheckBoxStates;
+			if (object.ReferenceEquals(leftStates, rightStates))
 				return true;
 
-			if (a == null || b == null || a.Length != b.Length)
+			if (leftStates == null || rightStates == null || leftStates.Length != rightStates.Length)
 				return false;
 
-			for (int i = 0; i < a.Length; i++)
+			for (int i = 0; i < leftStates.Length; i++)
 			{
-				if (a[i] != b[i])
+				if (leftStates[i] != rightStates[i])
 					return false;
 			}
 

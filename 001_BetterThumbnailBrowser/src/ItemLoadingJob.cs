@@ -74,8 +74,8 @@ internal sealed class ItemLoadingJob : BackgroundJob
     {
         // Defaults to a background thread at below-normal priority, so a running load never keeps
         // the process alive and yields to the UI.
-        this.IsBackground = true;
-        this.Priority = ThreadPriority.BelowNormal;
+        this.IsBackground = DefaultBackground;
+        this.Priority = DefaultPriority;
     }
     #endregion
     #region Methods
@@ -118,64 +118,64 @@ internal sealed class ItemLoadingJob : BackgroundJob
                 targetImageSize = request.ItemSize;
             }
             #region RestartOnExpand
-            bool flag = false;
-            foreach (LoadingProvider current in providers)
+            bool restartOnExpand = false;
+            foreach (LoadingProvider provider in providers)
             {
-                var loadingProvider = current as ImageLoadingProvider;
-                if (loadingProvider != null && loadingProvider.RestartOnExpand)
+                var imageLoadingProvider = provider as ImageLoadingProvider;
+                if (imageLoadingProvider != null && imageLoadingProvider.RestartOnExpand)
                 {
-                    flag = true;
+                    restartOnExpand = true;
                     break;
                 }
             }
-            if (flag)
+            if (restartOnExpand)
             {
                 // Items whose image is smaller than both their maximum and the new target size go
                 // back to the first pass so they are loaded again at the larger size.
-                foreach (var current2 in items)
+                foreach (var item in items)
                 {
-                    lock (current2.SyncRoot)
+                    lock (item.SyncRoot)
                     {
-                        var image = current2.Image;
-                        if (image != null && ImageLoadingProvider.CompareSizes(image.Size, current2.MaximumImageSize) < 0 && ImageLoadingProvider.CompareSizes(image.Size, targetImageSize) < 0)
+                        var image = item.Image;
+                        if (image != null && ImageLoadingProvider.CompareSizes(image.Size, item.MaximumImageSize) < 0 && ImageLoadingProvider.CompareSizes(image.Size, targetImageSize) < 0)
                         {
-                            current2.ResetPass();
+                            item.ResetPass();
                         }
                     }
                 }
             }
             #endregion
-            var count = providers.Count;
-            List<BetterThumbnailBrowserItem> list = new List<BetterThumbnailBrowserItem>(items.Count);
-            for (var index = 0; index < count; index++)
+            var passCount = providers.Count;
+            List<BetterThumbnailBrowserItem> passItems = new List<BetterThumbnailBrowserItem>(items.Count);
+            for (var index = 0; index < passCount; index++)
             {
-                var loadingProvider2 = providers[index];
-                list.Clear();
-                foreach (var current3 in items)
+                var provider = providers[index];
+                passItems.Clear();
+                foreach (var item in items)
                 {
-                    lock (current3.SyncRoot)
+                    lock (item.SyncRoot)
                     {
                         // Only items currently at this pass and not marked Skip take part; items
                         // already past it are left alone.
-                        if (current3.PassIndex == index && !current3.Skip)
+                        if (item.PassIndex == index && !item.Skip)
                         {
-                            list.Add(current3);
+                            passItems.Add(item);
                         }
                     }
                 }
-                if (loadingProvider2.ItemComparer != null)
+                if (provider.ItemComparer != null)
                 {
-                    list.Sort(loadingProvider2.ItemComparer);
+                    passItems.Sort(provider.ItemComparer);
                 }
-                var num = list.Count;
-                this.State.Total = num;
-                for (var i = 0; i < num; i++)
+                var itemCount = passItems.Count;
+                this.State.Total = itemCount;
+                for (var i = 0; i < itemCount; i++)
                 {
                     // Completed is the index before this item loads, so for 10 items it goes 0..9
                     // and never reaches Total.
                     this.State.Completed = i;
-                    this.currentItem = list[i];
-                    loadingProvider2.LoadItem(this.currentItem, targetImageSize, !useTimer);
+                    this.currentItem = passItems[i];
+                    provider.LoadItem(this.currentItem, targetImageSize, !useTimer);
                     // A stop request ends the whole job without incrementing this item's pass.
                     if (this.TryProcess())
                     {
@@ -194,7 +194,7 @@ internal sealed class ItemLoadingJob : BackgroundJob
                     }
                     // Tag carries the just-finished item's position for ProgressChanged handlers,
                     // e.g. pass 1 of 3, item 4 of 20.
-                    request.Tag = new ItemLoadInfo(this.currentItem, index, count, i, num);
+                    request.Tag = new ItemLoadInfo(this.currentItem, index, passCount, i, itemCount);
                     this.RaiseProgressChanged();
                 }
                 if (restart)
@@ -222,10 +222,9 @@ internal sealed class ItemLoadingJob : BackgroundJob
     {
         lock (this.State.Source)
         {
-            var enumerable = ((ItemLoadingRequest) this.State.Source).Providers;
-            foreach (var current in enumerable)
+            foreach (var provider in ((ItemLoadingRequest) this.State.Source).Providers)
             {
-                current.LoadItems();
+                provider.LoadItems();
             }
         }
     }

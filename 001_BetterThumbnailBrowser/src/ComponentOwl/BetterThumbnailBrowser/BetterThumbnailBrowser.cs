@@ -33,8 +33,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
     internal const string LoadingCategoryLabel = "Loading";
 
-    ItemLoadingJob orchestrationContext;
-    ItemLoadingRequest loadingContext;
+    ItemLoadingJob loadingJob;
+    ItemLoadingRequest loadingRequest;
     Form parentForm;
     IList<Size> thumbnailSizes = new ReadOnlyCollection<Size>(new Size[0]);
     FilenameFormatOptions filenameFormatOptions = FilenameFormatOptions.ShowExtension;
@@ -48,7 +48,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
       // Sizes are applied between BeginUpdate and EndUpdate so the layout is recomputed once.
       // Initialize must run before the SetThumbnailSize calls, because each one goes through
-      // UpdateLoadingThreadInternal, which locks and reads loadingContext.
+      // UpdateLoadingThreadInternal, which locks and reads loadingRequest.
       BeginUpdate();
 
       this.ColumnsDisplayMode = columnHeaderDisplayMode;
@@ -340,11 +340,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
       base.OnResize(eventArgs);
 
       // The resize handler checks RestartOnScroll too, so providers that restart on scroll also
-      // restart on resize. This runs while holding the loadingContext lock, so RestartLoading here
+      // restart on resize. This runs while holding the loadingRequest lock, so RestartLoading here
       // runs under it as well.
-      lock (this.loadingContext)
+      lock (this.loadingRequest)
       {
-        foreach (LoadingProvider provider in this.loadingContext.Providers)
+        foreach (LoadingProvider provider in this.loadingRequest.Providers)
         {
           if (provider.RestartOnScroll)
           {
@@ -410,9 +410,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
       // A scroll changes which items are visible, so providers that ask for it restart loading.
       // The first matching provider is enough, which is why the loop breaks.
-      lock (this.loadingContext)
+      lock (this.loadingRequest)
       {
-        foreach (LoadingProvider provider in this.loadingContext.Providers)
+        foreach (LoadingProvider provider in this.loadingRequest.Providers)
         {
           if (provider.RestartOnScroll)
           {
@@ -439,7 +439,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
       // StartLoading does nothing while a job thread is alive. Use RestartLoading to pick up new
       // items or sizes.
-      if (this.orchestrationContext.IsThreadAlive)
+      if (this.loadingJob.IsThreadAlive)
         return;
 
       this.StartLoadingInternal();
@@ -450,7 +450,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// </summary>
     public void StopLoading()
     {
-      this.orchestrationContext.Stop();
+      this.loadingJob.Stop();
     }
 
     /// <summary>
@@ -472,20 +472,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
       // nothing when idle, and CanStartLoading starts a load only when no job is alive.
       if (restartOptions == LoadingRestartOptions.AlwaysRestart)
       {
-        this.orchestrationContext.Stop();
+        this.loadingJob.Stop();
         this.StartLoadingInternal();
         return;
       }
 
-      if (this.orchestrationContext.IsThreadAlive)
+      if (this.loadingJob.IsThreadAlive)
       {
         // The restarted job reads the request again, so it gets the current items with the
         // visible ones (after a scroll, say) first; items already loaded are past their passes.
-        lock (this.loadingContext)
+        lock (this.loadingRequest)
         {
-          this.loadingContext.Items = this.GetLoadableItems().AsReadOnly();
+          this.loadingRequest.Items = this.GetLoadableItems().AsReadOnly();
         }
-        this.orchestrationContext.RequestCancel();
+        this.loadingJob.RequestCancel();
         return;
       }
 
@@ -508,25 +508,25 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
       if (this.parentForm != null)
       {
-        this.parentForm.FormClosed -= new FormClosedEventHandler(this.parentFormWaiting_FormClosed);
+        this.parentForm.FormClosed -= new FormClosedEventHandler(this.parentForm_FormClosed);
       }
 
       if (form != null)
       {
-        form.FormClosed += new FormClosedEventHandler(this.parentFormWaiting_FormClosed);
+        form.FormClosed += new FormClosedEventHandler(this.parentForm_FormClosed);
       }
       this.parentForm = form;
     }
 
     void Initialize()
     {
-      this.orchestrationContext = new ItemLoadingJob();
+      this.loadingJob = new ItemLoadingJob();
 
-      this.loadingContext = new ItemLoadingRequest();
-      this.loadingContext.Providers = new ReadOnlyCollection<LoadingProvider>(new LoadingProvider[] { new DefaultImageLoadingProvider(this) });
+      this.loadingRequest = new ItemLoadingRequest();
+      this.loadingRequest.Providers = new ReadOnlyCollection<LoadingProvider>(new LoadingProvider[] { new DefaultImageLoadingProvider(this) });
 
-      this.orchestrationContext.ProgressChanged += new JobEventHandler(orchestrationContext_Loading);
-      this.orchestrationContext.Finished += new JobEventHandler(orchestrationContext_LoadingFinished);
+      this.loadingJob.ProgressChanged += new JobEventHandler(loadingJob_ProgressChanged);
+      this.loadingJob.Finished += new JobEventHandler(loadingJob_Finished);
     }
 
     void Finalize()
@@ -538,7 +538,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// Resets every item to pass 0 under its own SyncRoot, because the loader thread reads
     /// PassIndex. Items that are not BetterThumbnailBrowserItem are left out by
     /// GetLoadableItems. Items and ItemSize are published to the shared
-    /// request under the loadingContext lock before the job starts.
+    /// request under the loadingRequest lock before the job starts.
     /// </summary>
     void StartLoadingInternal()
     {
@@ -558,12 +558,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
       if (loadableItems.Count != 0)
       {
-        lock (this.loadingContext)
+        lock (this.loadingRequest)
         {
-          this.loadingContext.Items = loadableItems.AsReadOnly();
-          this.loadingContext.ItemSize = this.ThumbnailSize;
+          this.loadingRequest.Items = loadableItems.AsReadOnly();
+          this.loadingRequest.ItemSize = this.ThumbnailSize;
         }
-        this.orchestrationContext.RunAsync(this.loadingContext);
+        this.loadingJob.RunAsync(this.loadingRequest);
       }
     }
 
@@ -607,9 +607,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
         return;
 
       bool shouldRestart = false;
-      lock (this.loadingContext)
+      lock (this.loadingRequest)
       {
-        foreach (LoadingProvider provider in this.loadingContext.Providers)
+        foreach (LoadingProvider provider in this.loadingRequest.Providers)
         {
           ImageLoadingProvider imageLoadingProvider = provider as ImageLoadingProvider;
           if (imageLoadingProvider != null && imageLoadingProvider.RestartOnExpand)
@@ -624,21 +624,21 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
       // The new size is stored in the shared request before restarting. A running job is only
       // asked to cancel here, while an idle one is started with this size.
-      lock (this.loadingContext)
+      lock (this.loadingRequest)
       {
-        this.loadingContext.ItemSize = newThumbnailSize;
+        this.loadingRequest.ItemSize = newThumbnailSize;
       }
       this.RestartLoading(LoadingRestartOptions.CanStartLoading);
     }
 
-    void orchestrationContext_Loading(object sender, ProgressEventArgs eventArgs)
+    void loadingJob_ProgressChanged(object sender, ProgressEventArgs eventArgs)
     {
       if (this.InvokeRequired)
       {
         // BeginInvoke, as for LoadingFinished: a loader waiting here on the UI thread would hold up
         // a StopLoading made there (from an ItemLoaded handler, say) until the stop gives up. The
         // request's Tag is copied now, because the loader overwrites it with the next item.
-        this.BeginInvoke(new JobEventHandler(this.orchestrationContext_Loading), sender, new ProgressEventArgs(eventArgs.Message, new ItemLoadingRequest { Tag = eventArgs.Source.Tag }));
+        this.BeginInvoke(new JobEventHandler(this.loadingJob_ProgressChanged), sender, new ProgressEventArgs(eventArgs.Message, new ItemLoadingRequest { Tag = eventArgs.Source.Tag }));
         return;
       }
 
@@ -646,13 +646,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
       this.OnItemLoaded(new ItemLoadedEventArgs(loadInfo.Item, loadInfo.PassIndex, loadInfo.PassCount, loadInfo.ItemOrder, loadInfo.ItemCount));
     }
 
-    void orchestrationContext_LoadingFinished(object sender, ProgressEventArgs eventArgs)
+    void loadingJob_Finished(object sender, ProgressEventArgs eventArgs)
     {
       if (this.InvokeRequired)
       {
         // BeginInvoke is used instead of Invoke, so the finishing worker is not held up by the UI
         // thread. This matters when StopLoading waits on it from that thread.
-        this.BeginInvoke(new JobEventHandler(this.orchestrationContext_LoadingFinished), sender, eventArgs);
+        this.BeginInvoke(new JobEventHandler(this.loadingJob_Finished), sender, eventArgs);
         return;
       }
 
@@ -685,7 +685,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
       this.OnLoadingFinished(new LoadingFinishedEventArgs(((ItemLoadingJob)sender).CurrentItem, reason, error));
     }
 
-    void parentFormWaiting_FormClosed(object sender, FormClosedEventArgs eventArgs)
+    void parentForm_FormClosed(object sender, FormClosedEventArgs eventArgs)
     {
       // Stop loading when the parent form closes
       this.StopLoading();
@@ -1084,9 +1084,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
       get
       {
         IList<LoadingProvider> collection;
-        lock (this.loadingContext)
+        lock (this.loadingRequest)
         {
-          collection = this.loadingContext.Providers;
+          collection = this.loadingRequest.Providers;
         }
         return collection;
       }
@@ -1101,11 +1101,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
           collection = new ReadOnlyCollection<LoadingProvider>(new LoadingProvider[0]);
         }
-        lock (this.loadingContext)
+        lock (this.loadingRequest)
         {
           // The provider list is replaced under the lock shared with the loader.
           // RestartLoading(None) then only cancels a running job and never starts one.
-          this.loadingContext.Providers = collection;
+          this.loadingRequest.Providers = collection;
         }
         this.RestartLoading(LoadingRestartOptions.None);
       }
@@ -1300,11 +1300,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
       get
       {
-        return this.orchestrationContext.IsBackground;
+        return this.loadingJob.IsBackground;
       }
       set
       {
-        this.orchestrationContext.IsBackground = value;
+        this.loadingJob.IsBackground = value;
       }
     }
 
@@ -1317,11 +1317,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
       get
       {
-        return this.orchestrationContext.Priority;
+        return this.loadingJob.Priority;
       }
       set
       {
-        this.orchestrationContext.Priority = value;
+        this.loadingJob.Priority = value;
       }
     }
 
@@ -1345,11 +1345,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
       get
       {
-        return this.orchestrationContext.Interval;
+        return this.loadingJob.Interval;
       }
       set
       {
-        this.orchestrationContext.Interval = value;
+        this.loadingJob.Interval = value;
       }
     }
   }

@@ -31,8 +31,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
     public const char ExtensionsSeparator = ';';
     static readonly string defaultExtensions = string.Join(ExtensionsSeparator.ToString(System.Globalization.CultureInfo.InvariantCulture), EmbeddedStrings.LookupString(20527), EmbeddedStrings.LookupString(20523), EmbeddedStrings.LookupString(20951), EmbeddedStrings.LookupString(20947), EmbeddedStrings.LookupString(20959), EmbeddedStrings.LookupString(20954), EmbeddedStrings.LookupString(20934), EmbeddedStrings.LookupString(20930), EmbeddedStrings.LookupString(20942));
 
-    internal const string LoadingCategoryLabel = "Loading";
-
     ItemLoadingJob loadingJob;
     ItemLoadingRequest loadingRequest;
     Form parentForm;
@@ -80,8 +78,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
       if (disposing)
       {
         // Disposal stops the loader thread before base disposal, so no loading callback reaches a
-        // disposed control. This Finalize is an ordinary private method and is not the destructor.
-        Finalize();
+        // disposed control.
+        Deinitialize();
       }
       base.Dispose(disposing);
     }
@@ -373,11 +371,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         return false;
 
       Size currentSize = this.ThumbnailSize;
-      int minDistanceSquared = 0;
+      int minDistanceSquared = GetDistanceSquared(currentSize, this.thumbnailSizes[0]);
       int minDistanceIndex = 0;
-      {
-        minDistanceSquared = GetDistanceSquared(currentSize, this.thumbnailSizes[0]);
-      }
 
       for (int i = 1; i < this.thumbnailSizes.Count; i++)
       {
@@ -529,7 +524,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
       this.loadingJob.Finished += new JobEventHandler(loadingJob_Finished);
     }
 
-    void Finalize()
+    void Deinitialize()
     {
       this.StopLoading();
     }
@@ -716,10 +711,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
       int deltaW = a.Width - b.Width;
       int deltaH = a.Height - b.Height;
-      // The unary plus is a no-op, so this is the plain sum of squared differences. For a 100x100
+      // The plain sum of squared differences. For a 100x100
       // size compared with 96x96, it gives 16 + 16 = 32. Sizes up to tens of thousands of pixels
       // stay well inside int range.
-      return deltaW * deltaW + +deltaH * deltaH;
+      return deltaW * deltaW + deltaH * deltaH;
     }
 
     /// <summary>
@@ -1144,11 +1139,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
           this.BeginUpdate();
 
-          string supportedExtensions = this.supportedExtensions;
           // Split never returns an empty array, so the Length check below always passes. An empty
           // SupportedExtensions yields one empty entry, which can never equal the non-empty
           // extension of a file, so no files are listed.
-          string[] parsedExtensions = supportedExtensions.Split(ExtensionsSeparator);
+          string[] parsedExtensions = this.supportedExtensions.Split(ExtensionsSeparator);
           if (parsedExtensions.Length != 0)
           {
             for (int i = 0; i < parsedExtensions.Length; i++)
@@ -1338,7 +1332,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     /// <summary>
     /// <para>Gets or sets delay (in milliseconds) between loaded items that are updated.</para>
     /// </summary>
-    [DefaultValue(250)]
+    [DefaultValue(ItemLoadingJob.DefaultIntervalMs)]
     [Description("Delay (in milliseconds) between loaded thumbnail items get refreshed.")]
     [Category(LoadingCategoryName)]
     public int RefreshDelay

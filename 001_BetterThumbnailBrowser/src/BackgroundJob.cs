@@ -113,7 +113,7 @@ internal abstract class BackgroundJob
         this.stopRequested.Reset();
         this.stopped.Reset();
         this.State.Source = request;
-        // The result starts at status a; Execute turns an untouched a into Completed once DoWork returns.
+        // The result starts at status None; Execute turns an untouched None into Completed once DoWork returns.
         this.State.State = new JobResult(JobStatus.None);
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
@@ -162,8 +162,8 @@ internal abstract class BackgroundJob
     }
     public bool WaitForStop()
     {
-        var dateTime = DateTime.Now;
-        bool result = false;
+        var startTime = DateTime.Now;
+        bool aborted = false;
         if (this.thread != null && this.thread.IsAlive)
         {
             this.stopRequested.Set();
@@ -172,16 +172,16 @@ internal abstract class BackgroundJob
                 // Pumping messages keeps the UI thread responsive and lets a worker blocked on
                 // Invoke make progress while we wait.
                 Application.DoEvents();
-                var timeSpan = DateTime.Now.Subtract(dateTime);
+                var elapsed = DateTime.Now.Subtract(startTime);
                 if (WaitHandle.WaitAll(new WaitHandle[] { this.stopped }, PollIntervalMs, true) ||
-                    (timeSpan.TotalMilliseconds > StopTimeoutMs))
+                    (elapsed.TotalMilliseconds > StopTimeoutMs))
                 {
                     // Reaching here means the worker signalled stopped or the 5000 ms passed; a
                     // further join of up to 5000 ms runs before the thread is aborted.
                     if (this.thread.IsAlive && !this.thread.Join(StopTimeoutMs))
                     {
                         this.thread.Abort();
-                        result = true;
+                        aborted = true;
                     }
                     break;
                 }
@@ -192,7 +192,7 @@ internal abstract class BackgroundJob
         }
         // Returns false only when the thread had to be aborted; true when it ended on its own or
         // no thread was running.
-        return !result;
+        return !aborted;
     }
     protected abstract void DoWork();
     /// <summary>
@@ -299,9 +299,9 @@ internal abstract class BackgroundJob
                 // earlier result.
                 this.OnCleanup();
             }
-            catch (Exception ex2)
+            catch (Exception cleanupError)
             {
-                result = new JobResult(ex2);
+                result = new JobResult(cleanupError);
             }
         }
         this.Finish(result);

@@ -76,9 +76,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             // Batching the applies between BeginUpdate and EndUpdate avoids a redraw per item.
             ThumbnailBrowser.BeginUpdate();
-            foreach (var current in storedItems)
+            foreach (var storedItem in storedItems)
             {
-                LoadItemSync(current.Item, current.Data);
+                LoadItemSync(storedItem.Item, storedItem.Data);
             }
             ThumbnailBrowser.EndUpdate();
         }

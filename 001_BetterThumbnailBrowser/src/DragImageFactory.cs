@@ -380,7 +380,7 @@ internal static class DragImageFactory
 	public static void DrawGroupBackground(Graphics graphics, BetterListViewGroup group, BetterListViewGroupBounds groupBounds)
 	{
 		// In the classic look a group has no background of its own: the control's back color
-		// shows through, and the header's hot and focused looks are drawn with the header (t).
+		// shows through, and the header's hot and focused looks are drawn with the header (DrawGroup).
 	}
 
 	/// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ComponentOwl.BetterThumbnailBrowser;
-#pragma warning disable 0660
 
 /// <summary>
 /// Orders elements by their Index; a null argument throws a NullReferenceException.

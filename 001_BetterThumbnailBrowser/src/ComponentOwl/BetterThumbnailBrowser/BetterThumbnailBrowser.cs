@@ -61,14 +61,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
       this.SetThumbnailSize(BetterListViewView.Thumbnails, new Size(thumbnailSizeMaximum, thumbnailSizeMaximum));
       this.SetThumbnailSize(BetterListViewView.Tile, new Size(thumbnailSizeMaximum, thumbnailSizeMaximum));
       // Builds the default Ctrl+wheel zoom steps as 16 squares in multiples of listSizeMinimum,
-      // from 32x32 up to 512x512. This local shadows the field and is copied into it at the end.
-      Size[] thumbnailSizes = new Size[16];
+      // from 32x32 up to 512x512.
+      Size[] zoomSizes = new Size[16];
       for (int i = 0; i < 16; i++)
       {
         int size = (i + 1) * listSizeMinimum;
-        thumbnailSizes[i] = new Size(size, size);
+        zoomSizes[i] = new Size(size, size);
       }
-      this.thumbnailSizes = new ReadOnlyCollection<Size>(thumbnailSizes);
+      this.thumbnailSizes = new ReadOnlyCollection<Size>(zoomSizes);
 
       this.EndUpdate();
     }

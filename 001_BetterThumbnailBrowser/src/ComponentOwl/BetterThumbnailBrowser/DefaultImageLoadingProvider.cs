@@ -18,8 +18,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         private const int JpegEmbeddedThumbnailTag = 0x501B;
         private readonly System.Drawing.Imaging.ImageAttributes attributeSet;
-        private InterpolationMode interpolationMode = InterpolationMode.Bilinear;
-        private bool loadExifThumbnails = true;
+        private InterpolationMode interpolationMode = DefaultInterpolationMode;
+        private bool loadExifThumbnails = DefaultLoadExifThumbnails;
 
         /// <summary>
         /// Gets or sets the interpolation mode to use when resizing images.

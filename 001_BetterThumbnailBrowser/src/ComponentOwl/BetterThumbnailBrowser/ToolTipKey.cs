@@ -26,19 +26,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			get { return this.element == null && this.bounds.IsEmpty; }
 		}
 
-		public static bool operator ==(ToolTipKey a, ToolTipKey b)
+		public static bool operator ==(ToolTipKey left, ToolTipKey right)
 		{
-			return object.ReferenceEquals(a.element, b.element) && a.bounds == b.bounds;
+			return object.ReferenceEquals(left.element, right.element) && left.bounds == right.bounds;
 		}
 
-		public static bool operator !=(ToolTipKey a, ToolTipKey b)
+		public static bool operator !=(ToolTipKey left, ToolTipKey right)
 		{
-			return !(a == b);
+			return !(left == right);
 		}
 
-		public override bool Equals(object o)
+		public override bool Equals(object obj)
 		{
-			return o is ToolTipKey && this == (ToolTipKey)o;
+			return obj is ToolTipKey && this == (ToolTipKey)obj;
 		}
 
 		public override int GetHashCode()

@@ -114,11 +114,11 @@ internal abstract class BackgroundJob
         this.stopped.Reset();
         this.State.Source = request;
         // The result starts at status None; Execute turns an untouched None into Completed once DoWork returns.
-        this.State.State = new JobResult(JobStatus.None);
+        this.State.Result = new JobResult(JobStatus.None);
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
         this.Execute();
-        return this.State.State;
+        return this.State.Result;
     }
     public void RunAsync(JobRequest request)
     {
@@ -129,7 +129,7 @@ internal abstract class BackgroundJob
         this.isSynchronous = false;
         this.stopRequested.Reset();
         this.stopped.Reset();
-        this.State.State = new JobResult(JobStatus.None);
+        this.State.Result = new JobResult(JobStatus.None);
         this.State.Source = request;
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
@@ -207,14 +207,14 @@ internal abstract class BackgroundJob
         {
             if (this.CheckCancel != null && this.CheckCancel())
             {
-                this.State.State = new JobResult(JobStatus.Cancelled, string.Empty);
+                this.State.Result = new JobResult(JobStatus.Cancelled, string.Empty);
                 return true;
             }
             return false;
         }
         if (this.stopRequested.WaitOne(0, true))
         {
-            this.State.State = new JobResult(JobStatus.Cancelled, string.Empty);
+            this.State.Result = new JobResult(JobStatus.Cancelled, string.Empty);
             // Signalling stopped wakes WaitForStop early instead of waiting out the full timeout.
             this.stopped.Set();
             return true;
@@ -264,7 +264,7 @@ internal abstract class BackgroundJob
     }
     private void Finish(JobResult result)
     {
-        this.State.State = result;
+        this.State.Result = result;
         if (this.isStopping || (this.Finished == null)) return;
         this.Finished(this, this.State);
     }
@@ -279,11 +279,11 @@ internal abstract class BackgroundJob
             try
             {
                 this.DoWork();
-                if (this.State.State.Status == JobStatus.None)
+                if (this.State.Result.Status == JobStatus.None)
                 {
-                    this.State.State = new JobResult(JobStatus.Completed);
+                    this.State.Result = new JobResult(JobStatus.Completed);
                 }
-                result = this.State.State;
+                result = this.State.Result;
             }
             catch (Exception ex)
             {

@@ -2,7 +2,7 @@ using System;
 
 internal class ProgressEventArgs : EventArgs
 {
-	private JobResult state;
+	private JobResult result;
 
 	public ProgressEventArgs(string message, JobRequest source)
 		: this()
@@ -22,7 +22,7 @@ internal class ProgressEventArgs : EventArgs
 		// Starts at one so a fresh instance reports 0 percent.
 		this.Total = 1L;
 		this.Message = string.Empty;
-		this.State = new JobResult(JobStatus.None);
+		this.Result = new JobResult(JobStatus.None);
 	}
 
 	public long Completed { get; set; }
@@ -41,17 +41,17 @@ internal class ProgressEventArgs : EventArgs
 		}
 	}
 
-	public JobResult State
+	public JobResult Result
 	{
 		get
 		{
-			return this.state;
+			return this.result;
 		}
 		set
 		{
-			// Null is rejected, so State always holds a result.
+			// Null is rejected, so Result is never null.
 			Guard.RequireNotNull(value, EmbeddedStrings.LookupString(31908));
-			this.state = value;
+			this.result = value;
 		}
 	}
 

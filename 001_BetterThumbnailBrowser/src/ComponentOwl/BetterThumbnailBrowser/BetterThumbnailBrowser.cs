@@ -653,12 +653,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
       // A job that never ran reports status None, and no LoadingFinished event is raised for it.
       // Any other unknown status throws.
-      if (eventArgs.State.Status == JobStatus.None)
+      if (eventArgs.Result.Status == JobStatus.None)
         return;
 
       LoadingFinishReason reason;
       Exception error;
-      switch (eventArgs.State.Status)
+      switch (eventArgs.Result.Status)
       {
         case JobStatus.Completed:
           reason = LoadingFinishReason.Succeeded;
@@ -666,14 +666,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
           break;
         case JobStatus.Failed:
           reason = LoadingFinishReason.Failed;
-          error = eventArgs.State.Error;
+          error = eventArgs.Result.Error;
           break;
         case JobStatus.Cancelled:
           reason = LoadingFinishReason.Cancelled;
           error = null;
           break;
         default:
-          throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(20546), eventArgs.State.Status));
+          throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(20546), eventArgs.Result.Status));
       }
       // The sender is always the ItemLoadingJob this control subscribed to in Initialize, which
       // makes the cast valid.

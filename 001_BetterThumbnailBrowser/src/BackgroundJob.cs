@@ -113,12 +113,12 @@ internal abstract class BackgroundJob
         this.stopRequested.Reset();
         this.stopped.Reset();
         this.State.Source = request;
-        // The result starts at status a; Execute turns an untouched a into Completed once DoWork returns.
-        this.State.State = new JobResult(JobStatus.None);
+        // The result starts at status None; Execute turns an untouched None into Completed once DoWork returns.
+        this.State.Result = new JobResult(JobStatus.None);
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
         this.Execute();
-        return this.State.State;
+        return this.State.Result;
     }
     public void RunAsync(JobRequest request)
     {
@@ -129,7 +129,7 @@ internal abstract class BackgroundJob
         this.isSynchronous = false;
         this.stopRequested.Reset();
         this.stopped.Reset();
-        this.State.State = new JobResult(JobStatus.None);
+        this.State.Result = new JobResult(JobStatus.None);
         this.State.Source = request;
         if (this.Started != null)
             this.Started(this, EventArgs.Empty);
@@ -162,8 +162,8 @@ internal abstract class BackgroundJob
     }
     public bool WaitForStop()
     {
-        var dateTime = DateTime.Now;
-        bool result = false;
+        var startTime = DateTime.Now;
+        bool aborted = false;
         if (this.thread != null && this.thread.IsAlive)
         {
             this.stopRequested.Set();
@@ -172,16 +172,16 @@ internal abstract class BackgroundJob
                 // Pumping messages keeps the UI thread responsive and lets a worker blocked on
                 // Invoke make progress while we wait.
                 Application.DoEvents();
-                var timeSpan = DateTime.Now.Subtract(dateTime);
+                var elapsed = DateTime.Now.Subtract(startTime);
                 if (WaitHandle.WaitAll(new WaitHandle[] { this.stopped }, PollIntervalMs, true) ||
-                    (timeSpan.TotalMilliseconds > StopTimeoutMs))
+                    (elapsed.TotalMilliseconds > StopTimeoutMs))
                 {
                     // Reaching here means the worker signalled stopped or the 5000 ms passed; a
                     // further join of up to 5000 ms runs before the thread is aborted.
                     if (this.thread.IsAlive && !this.thread.Join(StopTimeoutMs))
                     {
                         this.thread.Abort();
-                        result = true;
+                        aborted = true;
                     }
                     break;
                 }
@@ -192,7 +192,7 @@ internal abstract class BackgroundJob
         }
         // Returns false only when the thread had to be aborted; true when it ended on its own or
         // no thread was running.
-        return !result;
+        return !aborted;
     }
     protected abstract void DoWork();
     /// <summary>
@@ -207,14 +207,14 @@ internal abstract class BackgroundJob
         {
             if (this.CheckCancel != null && this.CheckCancel())
             {
-                this.State.State = new JobResult(JobStatus.Cancelled, string.Empty);
+                this.State.Result = new JobResult(JobStatus.Cancelled, string.Empty);
                 return true;
             }
             return false;
         }
         if (this.stopRequested.WaitOne(0, true))
         {
-            this.State.State = new JobResult(JobStatus.Cancelled, string.Empty);
+            this.State.Result = new JobResult(JobStatus.Cancelled, string.Empty);
             // Signalling stopped wakes WaitForStop early instead of waiting out the full timeout.
             this.stopped.Set();
             return true;
@@ -264,7 +264,7 @@ internal abstract class BackgroundJob
     }
     private void Finish(JobResult result)
     {
-        this.State.State = result;
+        this.State.Result = result;
         if (this.isStopping || (this.Finished == null)) return;
         this.Finished(this, this.State);
     }
@@ -279,11 +279,11 @@ internal abstract class BackgroundJob
             try
             {
                 this.DoWork();
-                if (this.State.State.Status == JobStatus.None)
+                if (this.State.Result.Status == JobStatus.None)
                 {
-                    this.State.State = new JobResult(JobStatus.Completed);
+                    this.State.Result = new JobResult(JobStatus.Completed);
                 }
-                result = this.State.State;
+                result = this.State.Result;
             }
             catch (Exception ex)
             {
@@ -299,9 +299,9 @@ internal abstract class BackgroundJob
                 // earlier result.
                 this.OnCleanup();
             }
-            catch (Exception ex2)
+            catch (Exception cleanupError)
             {
-                result = new JobResult(ex2);
+                result = new JobResult(cleanupError);
             }
         }
         this.Finish(result);

@@ -295,7 +295,7 @@ internal static class Guard
 
 		System.String localName = null;
 
-		if (!hmwu.cxhp(target, ref localName))
+		if (!GuardHelper.TryGetFileNameWithoutExtension(target, ref localName))
 		{
 			throw new System.InvalidOperationException(string.Format("调用方的文件路径 “{0}” 存在安全漏洞。", target));
 		} // if
@@ -435,7 +435,7 @@ internal static class Guard
 		// 0 gives 16777216.
 		System.Int64 tempValue = xx + Guard.TimestampOffset;
 
-		if (tempValue > hmwu.cxhr())
+		if (tempValue > GuardHelper.GetMaxTimestamp())
 		{
 			extInfo = "计算后的数值发生溢出，不能大于 System.UInt64.MaxValue。";
 

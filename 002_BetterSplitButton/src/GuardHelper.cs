@@ -1,8 +1,8 @@
 // helpers for Guard's file and timestamp checks
-internal static class hmwu
+internal static class GuardHelper
 {
 	// gets the name of the file at the path, without its extension; false when the path can't be resolved
-	public static bool cxhp(string path, ref string localName)
+	public static bool TryGetFileNameWithoutExtension(string path, ref string localName)
 	{
 		try
 		{
@@ -17,7 +17,7 @@ internal static class hmwu
 	}
 
 	// the largest value a timestamp may reach once offset
-	public static decimal cxhr()
+	public static decimal GetMaxTimestamp()
 	{
 		return System.UInt64.MaxValue;
 	}

@@ -12,10 +12,10 @@ internal static class FontProvider
 	private const string PreferedFontFallback1 = "Tahoma" ;
 	private const string PreferedFontFallback2 = "Verdana" ;
 
-	private static bool use1 = true ;
-	private static bool use2 = true ;
-	private static bool use3 = true ;
-	private static bool use4 = true ;
+	private static bool preferedFont1Available = true ;
+	private static bool preferedFont2Available = true ;
+	private static bool preferedFontFallback1Available = true ;
+	private static bool preferedFontFallback2Available = true ;
 
 	// returns best font suited for UI
 	public static Font CreateDefaultFont()
@@ -38,28 +38,26 @@ internal static class FontProvider
 	// returns best font suited for UI of any style
 	public static Font CreateFont(float size, FontStyle style)
 	{
-		bool found;
 		Font font;
 
-		if (use1) {
-			found = TryLoadFont(PreferedFont1, size, style, out font, out use1);
-			if (found)
+		if (preferedFont1Available) {
+			if (TryLoadFont(PreferedFont1, size, style, out font, out preferedFont1Available))
 				return font;
 		}
 
-		if (use2)
+		if (preferedFont2Available)
 		{
-			if (TryLoadFont(PreferedFont2, size, style, out font, out use2))
+			if (TryLoadFont(PreferedFont2, size, style, out font, out preferedFont2Available))
 				return font ;
 		}
 		
-		if (use3) {
-			if (TryLoadFont(PreferedFontFallback1, size, style, out font, out use3))
+		if (preferedFontFallback1Available) {
+			if (TryLoadFont(PreferedFontFallback1, size, style, out font, out preferedFontFallback1Available))
 				return font ;
 		}
 		
-		if (use4) {
-			if (TryLoadFont(PreferedFontFallback2, size, style, out font, out use4))
+		if (preferedFontFallback2Available) {
+			if (TryLoadFont(PreferedFontFallback2, size, style, out font, out preferedFontFallback2Available))
 				return font ;
 		}
 

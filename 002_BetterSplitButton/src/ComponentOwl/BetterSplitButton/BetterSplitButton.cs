@@ -163,7 +163,7 @@ namespace ComponentOwl.BetterSplitButton
                 else
                 {
                     ContextMenuStrip.Hide();
-                    BetterSplitButtonLastGotMeasured = null;
+                    menuOwner = null;
                 }
             }
             else if (mnemonicKeyboardTrigger == true && kea.KeyCode == Keys.Space)
@@ -1669,12 +1669,12 @@ namespace ComponentOwl.BetterSplitButton
         /// buttons may share one ContextMenuStrip, so the strip's Visible flag alone cannot tell
         /// which button owns the open menu.
         /// </summary>
-        private static BetterSplitButton BetterSplitButtonLastGotMeasured;
+        private static BetterSplitButton menuOwner;
         internal void UpdateButtonState()
         {
             if (Enabled == false)
                 setPaintState(SplitButtonState.Disabled);
-            else if (ContextMenuStrip != null && ContextMenuStrip.Visible == true && BetterSplitButtonLastGotMeasured == this)
+            else if (ContextMenuStrip != null && ContextMenuStrip.Visible == true && menuOwner == this)
                 setPaintState(SplitButtonState.SplitPushed);
             else if (BaseButtonCapture || mnemonicKeyboardTrigger)
                 setPaintState(Control.MouseButtons == System.Windows.Forms.MouseButtons.Left || mnemonicKeyboardTrigger ? SplitButtonState.ButtonPushed : SplitButtonState.ButtonHot);
@@ -1859,7 +1859,7 @@ namespace ComponentOwl.BetterSplitButton
             // Clearing the owner on hide returns the arrow part from SplitPushed to its hover or
             // normal state.
             if (ContextMenuStrip.Visible == false)
-                BetterSplitButtonLastGotMeasured = null;
+                menuOwner = null;
 
             UpdateButtonState();
             Invalidate();
@@ -1891,7 +1891,7 @@ namespace ComponentOwl.BetterSplitButton
             // This is set after Show, so the VisibleChanged handler raised by Show runs
             // UpdateButtonState before this button is marked as the owner. The explicit state
             // updates that follow pick it up.
-            BetterSplitButtonLastGotMeasured = this;
+            menuOwner = this;
         }
 
 

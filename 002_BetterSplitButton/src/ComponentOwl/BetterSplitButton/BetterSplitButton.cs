@@ -419,7 +419,7 @@ namespace ComponentOwl.BetterSplitButton
             // Popup shares the flat renderer. System shares the standard renderer, as
             // RecalculateSize sizes it like Standard.
             if (FlatStyle == FlatStyle.Flat || FlatStyle == FlatStyle.Popup)
-                OnPaintAction_RenderButtonFocused(pea.Graphics, state);
+                OnPaintAction_RenderFlatButton(pea.Graphics, state);
             else if (FlatStyle == FlatStyle.Standard || FlatStyle == FlatStyle.System)
                 OnPaintAction_RenderStandardButton(pea.Graphics, state);
 
@@ -452,11 +452,11 @@ namespace ComponentOwl.BetterSplitButton
             return null;
         }
         /// <summary>
-        /// Despite the name, this draws the complete flat or popup background. It fills the
+        /// This draws the complete flat or popup background. It fills the
         /// interior, draws the border as four filled strips, and adds a dotted-style focus
         /// rectangle.
         /// </summary>
-        private void OnPaintAction_RenderButtonFocused(Graphics graphics, System.Windows.Forms.VisualStyles.PushButtonState state)
+        private void OnPaintAction_RenderFlatButton(Graphics graphics, System.Windows.Forms.VisualStyles.PushButtonState state)
         {
             // Every case of the switch below creates the brush, which is disposed at the end.
             SolidBrush fillColorBrush = null;

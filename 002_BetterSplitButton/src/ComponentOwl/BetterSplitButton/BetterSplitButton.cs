@@ -28,7 +28,7 @@ namespace ComponentOwl.BetterSplitButton
         {
             // The delegate is created once and kept in a readonly field. The ContextMenuStrip
             // setter can then remove the same instance it added.
-            beforeMenuShownHandler = new EventHandler(OnContextMenuStripVisibleChanged);
+            menuVisibleChangedHandler = new EventHandler(OnContextMenuStripVisibleChanged);
             flatAppearance = new FlatSplitButtonAppearance(this);
             // This is a never-modified copy. ShouldSerializeFlatAppearance compares against it to
             // decide whether the designer persists FlatAppearance.
@@ -1430,14 +1430,14 @@ namespace ComponentOwl.BetterSplitButton
                     // The handler is detached from the previous strip before the new one is
                     // attached. Otherwise an old strip's VisibleChanged would still repaint this
                     // button. Setting null detaches only.
-                    local_context_menu_strip.VisibleChanged -= beforeMenuShownHandler;
+                    local_context_menu_strip.VisibleChanged -= menuVisibleChangedHandler;
                 }
 
                 this.localContextMenuStrip = value;
 
                 if (this.localContextMenuStrip != null)
                 {
-                    this.localContextMenuStrip.VisibleChanged += beforeMenuShownHandler;
+                    this.localContextMenuStrip.VisibleChanged += menuVisibleChangedHandler;
                 }
             }
         }
@@ -1936,7 +1936,7 @@ namespace ComponentOwl.BetterSplitButton
         private const bool BUTTON_AUTO_SIZE = false;
         private const AutoSizeMode BUTTON_AUTO_SIZE_MODE = AutoSizeMode.GrowOnly;
 
-        private readonly EventHandler beforeMenuShownHandler;
+        private readonly EventHandler menuVisibleChangedHandler;
 
         private Image image;
         private ImageList imageList;

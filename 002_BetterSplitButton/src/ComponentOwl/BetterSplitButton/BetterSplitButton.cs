@@ -629,7 +629,6 @@ namespace ComponentOwl.BetterSplitButton
             graphics.SetClip(clip);
 
             SolidBrush brush = new SolidBrush(ForeColor);
-            SolidBrush contrastBrush = new SolidBrush(SystemColors.ControlDark);
 
             Rectangle textRectangle = rectangle;
             textRectangle.X = textRectangle.X + Padding.Left;
@@ -779,7 +778,6 @@ namespace ComponentOwl.BetterSplitButton
             }
 
             brush.Dispose();
-            contrastBrush.Dispose();
             stringFormat.Dispose();
             graphics.ResetClip();
         }

@@ -1107,8 +1107,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                float old_size_value = splitGlyphScaling;
-                if (old_size_value != value)
+                if (splitGlyphScaling != value)
                 {
                     splitGlyphScaling = value;
                     UpdateButtonState();
@@ -1132,8 +1131,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                ImageList old_splitImageList = splitImageList;
-                if (old_splitImageList != value)
+                if (splitImageList != value)
                 {
                     splitImageList = value;
                     UpdateButtonState();
@@ -1162,8 +1160,7 @@ namespace ComponentOwl.BetterSplitButton
                 // control has its width, or larger values will be cut down.
                 value = Math.Min(Math.Max(value, 0), this.Width);
 
-                int old_size_value = splitSize;
-                if (old_size_value != value)
+                if (splitSize != value)
                 {
                     splitSize = value;
                     RecalculateSize();
@@ -1352,9 +1349,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool old_alwaysDropDown = enableAlwaysDropDown;
-
-                if (old_alwaysDropDown != value)
+                if (enableAlwaysDropDown != value)
                 {
                     enableAlwaysDropDown = value;
                     UpdateButtonState();
@@ -1379,8 +1374,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool old_auto_ellipsis = autoEllipsis;
-                if (old_auto_ellipsis != value)
+                if (autoEllipsis != value)
                 {
                     autoEllipsis = value;
                     Invalidate();
@@ -1510,8 +1504,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool old_useCompatibleTextRendering = useCompatibleTextRendering;
-                if (old_useCompatibleTextRendering != value)
+                if (useCompatibleTextRendering != value)
                 {
                     useCompatibleTextRendering = value;
                     RecalculateSize();
@@ -1607,8 +1600,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool previous = base.AutoSize;
-                if (previous != value)
+                if (base.AutoSize != value)
                 {
                     base.AutoSize = value;
 
@@ -1640,8 +1632,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                AutoSizeMode previous = GetAutoSizeMode();
-                if (previous != value)
+                if (GetAutoSizeMode() != value)
                 {
                     SetAutoSizeMode(value);
                     RecalculateSize();

@@ -1002,7 +1002,7 @@ namespace ComponentOwl.BetterSplitButton
         [Browsable(true)]
         [Category("Appearance")]
         [Description("The index of the image in the ImageList to display on the control.")]
-        [DefaultValue(-1)]
+        [DefaultValue(BUTTON_IMAGE_INDEX)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public int ImageIndex
         {
@@ -1097,7 +1097,7 @@ namespace ComponentOwl.BetterSplitButton
         [Browsable(true)]
         [Category("Appearance")]
         [Description("Split are glyph scaling factor.")]
-        [DefaultValue(1.5f)]
+        [DefaultValue(BUTTON_SPLIT_SCALING_FACTOR)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public float SplitGlyphScaling
         {
@@ -1146,7 +1146,7 @@ namespace ComponentOwl.BetterSplitButton
         [Browsable(true)]
         [Category("Appearance")]
         [Description("Split part width in pixels.")]
-        [DefaultValue(24)]
+        [DefaultValue(BUTTON_SPLIT_SIZE)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public int SplitSize
         {

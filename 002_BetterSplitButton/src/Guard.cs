@@ -231,7 +231,7 @@ internal static class Guard
 
 	public static void RequireDirectory(System.String targetDirectory, System.String localDirectory)
 	{
-		Guard.RequireUri(targetDirectory, localDirectory);
+		Guard.RequireFilePath(targetDirectory, localDirectory);
 
 		var directoryInfo = new System.IO.FileInfo(targetDirectory);
 
@@ -251,7 +251,7 @@ internal static class Guard
 
 	public static System.Boolean IsFile(System.String path)
 	{
-		if (!Guard.IsUri(path))
+		if (!Guard.IsFilePath(path))
 		{
 			return false;
 		} // if
@@ -354,11 +354,11 @@ internal static class Guard
 		return true;
 	}
 
-	public static void RequireUri(System.String filePath, System.String localArgName)
+	public static void RequireFilePath(System.String filePath, System.String localArgName)
 	{
 		Guard.RequireNonEmpty(filePath, localArgName);
 
-		if (!Guard.IsUri(filePath))
+		if (!Guard.IsFilePath(filePath))
 		{
 			throw new System.ArgumentException(string.Format("参数 “{0}” 中的 “\\” 或 “：” 不正确。", localArgName));
 		} // if
@@ -366,7 +366,7 @@ internal static class Guard
 
 	public static void RequireExistingPath(System.String target, System.String localArgName)
 	{
-		Guard.RequireUri(target, localArgName);
+		Guard.RequireFilePath(target, localArgName);
 
 		var fileInfo = new System.IO.FileInfo(target);
 
@@ -386,7 +386,7 @@ internal static class Guard
 
 	public static System.Boolean IsExistingPath(System.String target, System.String localArgName)
 	{
-		if (!Guard.IsUri(target))
+		if (!Guard.IsFilePath(target))
 		{
 			return false;
 		} // if
@@ -399,7 +399,7 @@ internal static class Guard
 																	: System.IO.File.Exists(target);
 	}
 
-	public static System.Boolean IsUri(System.String target)
+	public static System.Boolean IsFilePath(System.String target)
 	{
 		System.String temp = string.Empty;
 

@@ -62,14 +62,14 @@ internal static class Guard
 		} // foreach
 	}
 
-	public static void RequireBoolEqual(System.Boolean x, System.Boolean y, System.String argName)
+	public static void RequireBoolEqual(System.Boolean value, System.Boolean expected, System.String argName)
 	{
-		Guard.RequireBoolEqualWithMessage(x, y, argName, string.Empty);
+		Guard.RequireBoolEqualWithMessage(value, expected, argName, string.Empty);
 	}
 
-	public static void RequireBoolEqualWithMessage(System.Boolean x, System.Boolean y, System.String argName, System.String extInfo)
+	public static void RequireBoolEqualWithMessage(System.Boolean value, System.Boolean expected, System.String argName, System.String extInfo)
 	{
-		if (x != y)
+		if (value != expected)
 		{
 			var sb = new System.Text.StringBuilder();
 
@@ -80,30 +80,30 @@ internal static class Guard
 				sb.AppendLine(extInfo);
 			} // if
 
-			sb.AppendFormat("参数 “{0}” 的值不恰当。期望：{1}。", argName, y);
+			sb.AppendFormat("参数 “{0}” 的值不恰当。期望：{1}。", argName, expected);
 
 			throw new System.ArgumentException(sb.ToString());
 		} // if
 	}
 
-	public static void RequireBoolFalse(System.Boolean x, System.String y)
+	public static void RequireBoolFalse(System.Boolean value, System.String argName)
 	{
-		Guard.RequireBoolFalseWithMessage(x, y, string.Empty);
+		Guard.RequireBoolFalseWithMessage(value, argName, string.Empty);
 	}
 
-	public static void RequireBoolFalseWithMessage(System.Boolean x, System.String y, System.String extInfo)
+	public static void RequireBoolFalseWithMessage(System.Boolean value, System.String argName, System.String extInfo)
 	{
-		Guard.RequireBoolEqualWithMessage(x, false, y, extInfo);
+		Guard.RequireBoolEqualWithMessage(value, false, argName, extInfo);
 	}
 
-	public static void RequireBoolTrue(System.Boolean x, System.String y)
+	public static void RequireBoolTrue(System.Boolean value, System.String argName)
 	{
-		Guard.RequireBoolTrueWithMessage(x, y, string.Empty);
+		Guard.RequireBoolTrueWithMessage(value, argName, string.Empty);
 	}
 
-	public static void RequireBoolTrueWithMessage(System.Boolean x, System.String y, System.String extInfo)
+	public static void RequireBoolTrueWithMessage(System.Boolean value, System.String argName, System.String extInfo)
 	{
-		Guard.RequireBoolEqualWithMessage(x, true, y, extInfo);
+		Guard.RequireBoolEqualWithMessage(value, true, argName, extInfo);
 	}
 
 	public static void RequireDimensions(System.Array target, System.Int32 rank, System.Int32[] lengths, System.Int32[] steps, System.String argName)

@@ -106,7 +106,7 @@ internal static class Guard
 		Guard.RequireBoolEqualWithMessage(value, true, argName, extInfo);
 	}
 
-	public static void RequireDimensions(System.Array target, System.Int32 rank, System.Int32[] lengths, System.Int32[] steps, System.String argName)
+	public static void RequireDimensions(System.Array target, System.Int32 rank, System.Int32[] minLengths, System.Int32[] maxLengths, System.String argName)
 	{
 		Guard.RequireNotNull(target, argName);
 
@@ -119,9 +119,9 @@ internal static class Guard
 		{
 			int length = target.GetLength(j);
 
-			// lengths[j] is the minimum and steps[j] the maximum for dimension j. Both arrays need
+			// minLengths[j] and maxLengths[j] are inclusive bounds for dimension j. Both arrays need
 			// at least rank entries.
-			if (length < lengths[j] || length > steps[j])
+			if (length < minLengths[j] || length > maxLengths[j])
 			{
 				throw new System.ArgumentException(string.Format("参数 “{0}” 长度不正确。", argName));
 			} // if
@@ -406,34 +406,34 @@ internal static class Guard
 		return Guard.TryMatchPattern(target, Guard.FilePathPattern, "文件路径", ref temp);
 	}
 
-	public static void RequireValidTimestamp(System.Int64 xx)
+	public static void RequireValidTimestamp(System.Int64 timestamp)
 	{
 		System.String extInfo = null;
 
-		if (!Guard.TryValidateTimestamp(xx, ref extInfo))
+		if (!Guard.TryValidateTimestamp(timestamp, ref extInfo))
 		{
 			throw new System.ApplicationException(extInfo);
 		} // if
 	}
 
-	public static System.Boolean IsValidTimestamp(System.Int64 xx)
+	public static System.Boolean IsValidTimestamp(System.Int64 timestamp)
 	{
 		System.String extInfo = null;
 
-		return Guard.TryValidateTimestamp(xx, ref extInfo);
+		return Guard.TryValidateTimestamp(timestamp, ref extInfo);
 	}
 
-	public static System.Boolean TryValidateTimestamp(System.Int64 xx, ref System.String extInfo)
+	public static System.Boolean TryValidateTimestamp(System.Int64 timestamp, ref System.String extInfo)
 	{
-		bool validity = xx >= 0L;
+		bool validity = timestamp >= 0L;
 
 		// A negative value throws an ArgumentException from here instead of returning false, even
 		// when called through TryValidateTimestamp or IsValidTimestamp.
 		Guard.RequireBoolTrue(validity, EmbeddedStrings.LookupString(40295));
 
-		// Because xx is known to be at least 0, the sum is at least the offset. For example, xx =
-		// 0 gives 16777216.
-		System.Int64 tempValue = xx + Guard.TimestampOffset;
+		// Because timestamp is known to be at least 0, the sum is at least the offset. For example,
+		// timestamp = 0 gives 16777216.
+		System.Int64 tempValue = timestamp + Guard.TimestampOffset;
 
 		if (tempValue > GuardHelper.GetMaxTimestamp())
 		{
@@ -505,11 +505,11 @@ internal static class Guard
 		return true;
 	}
 
-	public static void RequireEmailAddress(System.String filePath, System.String argName)
+	public static void RequireEmailAddress(System.String target, System.String argName)
 	{
-		Guard.RequireNonEmpty(filePath, argName);
+		Guard.RequireNonEmpty(target, argName);
 
-		if (!Guard.IsEmailAddress(filePath))
+		if (!Guard.IsEmailAddress(target))
 		{
 			throw new System.ArgumentException(string.Format("参数 “{0}” 不是合法的文件路径。", argName));
 		} // if
@@ -522,19 +522,19 @@ internal static class Guard
 		return Guard.TryMatchPattern(target, Guard.EmailPattern, "文件名", ref temp);
 	}
 
-	public static void RequireHexString(System.String target, HashAlgorithmType stringInfo, System.String localArgName)
+	public static void RequireHexString(System.String target, HashAlgorithmType algorithm, System.String localArgName)
 	{
 		System.String temp = null;
 
-		if (!Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), EmbeddedStrings.LookupString(40073), ref temp))
+		if (!Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(algorithm), EmbeddedStrings.LookupString(40073), ref temp))
 		{
 			throw new System.ArgumentException(temp);
 		} // if
 	}
 
-	public static System.Boolean TryValidateHexString(System.String target, HashAlgorithmType stringInfo, System.String localArgName, ref System.String extInfo)
+	public static System.Boolean TryValidateHexString(System.String target, HashAlgorithmType algorithm, System.String localArgName, ref System.String extInfo)
 	{
-		return Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), EmbeddedStrings.LookupString(40073), ref extInfo);
+		return Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(algorithm), EmbeddedStrings.LookupString(40073), ref extInfo);
 	}
 
 	public static void RequireHexBytes(System.String target, System.String localArgName)

@@ -229,9 +229,9 @@ internal static class Guard
 		} // if
 	}
 
-	public static void RequireDirectory(System.String targetDirectory, System.String localDirectory)
+	public static void RequireDirectory(System.String targetDirectory, System.String localArgName)
 	{
-		Guard.RequireFilePath(targetDirectory, localDirectory);
+		Guard.RequireFilePath(targetDirectory, localArgName);
 
 		var directoryInfo = new System.IO.FileInfo(targetDirectory);
 
@@ -245,7 +245,7 @@ internal static class Guard
 
 		if (!System.IO.Directory.Exists(targetDirectory))
 		{
-			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localDirectory));
+			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localArgName));
 		} // if
 	}
 
@@ -268,7 +268,7 @@ internal static class Guard
 		return System.IO.File.Exists(path);
 	}
 
-	public static void RequireFile(System.String targetFile, System.String localFile)
+	public static void RequireFile(System.String targetFile, System.String localArgName)
 	{
 		var fileInfo = new System.IO.FileInfo(targetFile);
 
@@ -277,12 +277,12 @@ internal static class Guard
 		if (fileInfo.Attributes != Guard.MissingFileAttributes &&
 			(fileInfo.Attributes & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
 		{
-			throw new System.ArgumentException(string.Format("参数 “{0}” 不能为文件夹。", localFile));
+			throw new System.ArgumentException(string.Format("参数 “{0}” 不能为文件夹。", localArgName));
 		} // if
 
 		if (!System.IO.File.Exists(targetFile))
 		{
-			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localFile));
+			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localArgName));
 		} // if
 	}
 

@@ -125,7 +125,7 @@ namespace ComponentOwl.BetterSplitButton
                 // Space only arms the keyboard trigger while focused. The key-up handlers fire the
                 // click or menu from that flag.
                 if (Focused == true)
-                    mnemonicKeyboardTrigger = true;
+                    keyboardTriggerArmed = true;
 
                 UpdateButtonState();
 
@@ -145,11 +145,11 @@ namespace ComponentOwl.BetterSplitButton
         {
             mnemonicAltPressed = kea.Alt;
 
-            if ((ContextMenuStrip != null && (((kea.KeyCode == Keys.Space | mnemonicKeyboardTrigger) & (kea.Modifiers == Keys.Control)) |
-                (kea.KeyCode == Keys.ControlKey & mnemonicKeyboardTrigger))) |
+            if ((ContextMenuStrip != null && (((kea.KeyCode == Keys.Space | keyboardTriggerArmed) & (kea.Modifiers == Keys.Control)) |
+                (kea.KeyCode == Keys.ControlKey & keyboardTriggerArmed))) |
                 ((kea.KeyCode == Keys.Space || kea.KeyCode == Keys.Return) & AlwaysDropDown == true & BlockEnterAndSpaceBar == false))
             {
-                mnemonicKeyboardTrigger = false;
+                keyboardTriggerArmed = false;
 
                 if (ContextMenuStrip == null)
                 {
@@ -166,9 +166,9 @@ namespace ComponentOwl.BetterSplitButton
                     menuOwner = null;
                 }
             }
-            else if (mnemonicKeyboardTrigger == true && kea.KeyCode == Keys.Space)
+            else if (keyboardTriggerArmed == true && kea.KeyCode == Keys.Space)
             {
-                mnemonicKeyboardTrigger = false;
+                keyboardTriggerArmed = false;
                 OnClick(EventArgs.Empty);
             }
 
@@ -1665,8 +1665,8 @@ namespace ComponentOwl.BetterSplitButton
                 setPaintState(SplitButtonState.Disabled);
             else if (ContextMenuStrip != null && ContextMenuStrip.Visible == true && menuOwner == this)
                 setPaintState(SplitButtonState.SplitPushed);
-            else if (BaseButtonCapture || mnemonicKeyboardTrigger)
-                setPaintState(Control.MouseButtons == System.Windows.Forms.MouseButtons.Left || mnemonicKeyboardTrigger ? SplitButtonState.ButtonPushed : SplitButtonState.ButtonHot);
+            else if (BaseButtonCapture || keyboardTriggerArmed)
+                setPaintState(Control.MouseButtons == System.Windows.Forms.MouseButtons.Left || keyboardTriggerArmed ? SplitButtonState.ButtonPushed : SplitButtonState.ButtonHot);
             else if (SplitButtonCapture)
                 setPaintState(Control.MouseButtons == System.Windows.Forms.MouseButtons.Left ? SplitButtonState.SplitPushed : SplitButtonState.SplitHot);
             else
@@ -1941,7 +1941,7 @@ namespace ComponentOwl.BetterSplitButton
         private bool doubleClickEnabled;
         private bool useCompatibleTextRendering;
         private bool mnemonicAltPressed;
-        private bool mnemonicKeyboardTrigger;
+        private bool keyboardTriggerArmed;
         private SplitButtonState paintState;
 
         private FlatStyle flatStyle = BUTTON_FLATSTYLE;

@@ -856,8 +856,8 @@ namespace ComponentOwl.BetterSplitButton
                 }
                 else
                 {
-                    float browserGlyph_center_x = arrowBounds.X + arrowBounds.Width / 2f - 1;
-                    float browserGlyph_center_y = arrowBounds.Y + arrowBounds.Height / 2f;
+                    float glyph_center_x = arrowBounds.X + arrowBounds.Width / 2f - 1;
+                    float glyph_center_y = arrowBounds.Y + arrowBounds.Height / 2f;
 
                     graphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.Default;
                     graphics.SmoothingMode = SmoothingMode.None;
@@ -868,9 +868,9 @@ namespace ComponentOwl.BetterSplitButton
                     SolidBrush glyphBrush = new SolidBrush(Enabled ? ForeColor : SystemColors.ControlDark);
                     graphics.FillPolygon(glyphBrush, new PointF[]
                     {
-                        new PointF(browserGlyph_center_x - 3f * SplitGlyphScaling, browserGlyph_center_y - 1.5f * SplitGlyphScaling), 
-                        new PointF(browserGlyph_center_x + 3f * SplitGlyphScaling, browserGlyph_center_y - 1.5f * SplitGlyphScaling), 
-                        new PointF(browserGlyph_center_x, browserGlyph_center_y + 1.5f * SplitGlyphScaling)
+                        new PointF(glyph_center_x - 3f * SplitGlyphScaling, glyph_center_y - 1.5f * SplitGlyphScaling), 
+                        new PointF(glyph_center_x + 3f * SplitGlyphScaling, glyph_center_y - 1.5f * SplitGlyphScaling), 
+                        new PointF(glyph_center_x, glyph_center_y + 1.5f * SplitGlyphScaling)
                     });
                     glyphBrush.Dispose();
                 }

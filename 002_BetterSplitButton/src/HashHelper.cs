@@ -104,8 +104,7 @@ internal static class HashHelper
 		}
 
 		// test template 0
-		string suffix = string.Empty;
-		suffix = string.Format("{0} {1}", outputElement1, outputElement2);
+		string suffix = string.Format("{0} {1}", outputElement1, outputElement2);
 
 		// check if the template 0 is accepted as unique
 		if (!set.Contains(suffix)) {

@@ -62,14 +62,14 @@ internal static class Guard
 		} // foreach
 	}
 
-	public static void RequireBoolEqual(System.Boolean x, System.Boolean y, System.String argName)
+	public static void RequireBoolEqual(System.Boolean value, System.Boolean expected, System.String argName)
 	{
-		Guard.RequireBoolEqualWithMessage(x, y, argName, string.Empty);
+		Guard.RequireBoolEqualWithMessage(value, expected, argName, string.Empty);
 	}
 
-	public static void RequireBoolEqualWithMessage(System.Boolean x, System.Boolean y, System.String argName, System.String extInfo)
+	public static void RequireBoolEqualWithMessage(System.Boolean value, System.Boolean expected, System.String argName, System.String extInfo)
 	{
-		if (x != y)
+		if (value != expected)
 		{
 			var sb = new System.Text.StringBuilder();
 
@@ -80,33 +80,33 @@ internal static class Guard
 				sb.AppendLine(extInfo);
 			} // if
 
-			sb.AppendFormat("参数 “{0}” 的值不恰当。期望：{1}。", argName, y);
+			sb.AppendFormat("参数 “{0}” 的值不恰当。期望：{1}。", argName, expected);
 
 			throw new System.ArgumentException(sb.ToString());
 		} // if
 	}
 
-	public static void RequireBoolFalse(System.Boolean x, System.String y)
+	public static void RequireBoolFalse(System.Boolean value, System.String argName)
 	{
-		Guard.RequireBoolFalseWithMessage(x, y, string.Empty);
+		Guard.RequireBoolFalseWithMessage(value, argName, string.Empty);
 	}
 
-	public static void RequireBoolFalseWithMessage(System.Boolean x, System.String y, System.String extInfo)
+	public static void RequireBoolFalseWithMessage(System.Boolean value, System.String argName, System.String extInfo)
 	{
-		Guard.RequireBoolEqualWithMessage(x, false, y, extInfo);
+		Guard.RequireBoolEqualWithMessage(value, false, argName, extInfo);
 	}
 
-	public static void RequireBoolTrue(System.Boolean x, System.String y)
+	public static void RequireBoolTrue(System.Boolean value, System.String argName)
 	{
-		Guard.RequireBoolTrueWithMessage(x, y, string.Empty);
+		Guard.RequireBoolTrueWithMessage(value, argName, string.Empty);
 	}
 
-	public static void RequireBoolTrueWithMessage(System.Boolean x, System.String y, System.String extInfo)
+	public static void RequireBoolTrueWithMessage(System.Boolean value, System.String argName, System.String extInfo)
 	{
-		Guard.RequireBoolEqualWithMessage(x, true, y, extInfo);
+		Guard.RequireBoolEqualWithMessage(value, true, argName, extInfo);
 	}
 
-	public static void RequireDimensions(System.Array target, System.Int32 rank, System.Int32[] lengths, System.Int32[] steps, System.String argName)
+	public static void RequireDimensions(System.Array target, System.Int32 rank, System.Int32[] minLengths, System.Int32[] maxLengths, System.String argName)
 	{
 		Guard.RequireNotNull(target, argName);
 
@@ -119,9 +119,9 @@ internal static class Guard
 		{
 			int length = target.GetLength(j);
 
-			// lengths[j] is the minimum and steps[j] the maximum for dimension j. Both arrays need
+			// minLengths[j] and maxLengths[j] are inclusive bounds for dimension j. Both arrays need
 			// at least rank entries.
-			if (length < lengths[j] || length > steps[j])
+			if (length < minLengths[j] || length > maxLengths[j])
 			{
 				throw new System.ArgumentException(string.Format("参数 “{0}” 长度不正确。", argName));
 			} // if
@@ -229,9 +229,9 @@ internal static class Guard
 		} // if
 	}
 
-	public static void RequireDirectory(System.String targetDirectory, System.String localDirectory)
+	public static void RequireDirectory(System.String targetDirectory, System.String localArgName)
 	{
-		Guard.RequireUri(targetDirectory, localDirectory);
+		Guard.RequireFilePath(targetDirectory, localArgName);
 
 		var directoryInfo = new System.IO.FileInfo(targetDirectory);
 
@@ -245,13 +245,13 @@ internal static class Guard
 
 		if (!System.IO.Directory.Exists(targetDirectory))
 		{
-			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localDirectory));
+			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localArgName));
 		} // if
 	}
 
 	public static System.Boolean IsFile(System.String path)
 	{
-		if (!Guard.IsUri(path))
+		if (!Guard.IsFilePath(path))
 		{
 			return false;
 		} // if
@@ -268,7 +268,7 @@ internal static class Guard
 		return System.IO.File.Exists(path);
 	}
 
-	public static void RequireFile(System.String targetFile, System.String localFile)
+	public static void RequireFile(System.String targetFile, System.String localArgName)
 	{
 		var fileInfo = new System.IO.FileInfo(targetFile);
 
@@ -277,12 +277,12 @@ internal static class Guard
 		if (fileInfo.Attributes != Guard.MissingFileAttributes &&
 			(fileInfo.Attributes & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
 		{
-			throw new System.ArgumentException(string.Format("参数 “{0}” 不能为文件夹。", localFile));
+			throw new System.ArgumentException(string.Format("参数 “{0}” 不能为文件夹。", localArgName));
 		} // if
 
 		if (!System.IO.File.Exists(targetFile))
 		{
-			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localFile));
+			throw new System.IO.FileNotFoundException(string.Format("系统找不到指定文件 “{0}”。", localArgName));
 		} // if
 	}
 
@@ -295,7 +295,7 @@ internal static class Guard
 
 		System.String localName = null;
 
-		if (!hmwu.cxhp(target, ref localName))
+		if (!GuardHelper.TryGetFileNameWithoutExtension(target, ref localName))
 		{
 			throw new System.InvalidOperationException(string.Format("调用方的文件路径 “{0}” 存在安全漏洞。", target));
 		} // if
@@ -354,11 +354,11 @@ internal static class Guard
 		return true;
 	}
 
-	public static void RequireUri(System.String filePath, System.String localArgName)
+	public static void RequireFilePath(System.String filePath, System.String localArgName)
 	{
 		Guard.RequireNonEmpty(filePath, localArgName);
 
-		if (!Guard.IsUri(filePath))
+		if (!Guard.IsFilePath(filePath))
 		{
 			throw new System.ArgumentException(string.Format("参数 “{0}” 中的 “\\” 或 “：” 不正确。", localArgName));
 		} // if
@@ -366,7 +366,7 @@ internal static class Guard
 
 	public static void RequireExistingPath(System.String target, System.String localArgName)
 	{
-		Guard.RequireUri(target, localArgName);
+		Guard.RequireFilePath(target, localArgName);
 
 		var fileInfo = new System.IO.FileInfo(target);
 
@@ -386,7 +386,7 @@ internal static class Guard
 
 	public static System.Boolean IsExistingPath(System.String target, System.String localArgName)
 	{
-		if (!Guard.IsUri(target))
+		if (!Guard.IsFilePath(target))
 		{
 			return false;
 		} // if
@@ -399,43 +399,43 @@ internal static class Guard
 																	: System.IO.File.Exists(target);
 	}
 
-	public static System.Boolean IsUri(System.String target)
+	public static System.Boolean IsFilePath(System.String target)
 	{
 		System.String temp = string.Empty;
 
 		return Guard.TryMatchPattern(target, Guard.FilePathPattern, "文件路径", ref temp);
 	}
 
-	public static void RequireValidTimestamp(System.Int64 xx)
+	public static void RequireValidTimestamp(System.Int64 timestamp)
 	{
 		System.String extInfo = null;
 
-		if (!Guard.TryValidateTimestamp(xx, ref extInfo))
+		if (!Guard.TryValidateTimestamp(timestamp, ref extInfo))
 		{
 			throw new System.ApplicationException(extInfo);
 		} // if
 	}
 
-	public static System.Boolean IsValidTimestamp(System.Int64 xx)
+	public static System.Boolean IsValidTimestamp(System.Int64 timestamp)
 	{
 		System.String extInfo = null;
 
-		return Guard.TryValidateTimestamp(xx, ref extInfo);
+		return Guard.TryValidateTimestamp(timestamp, ref extInfo);
 	}
 
-	public static System.Boolean TryValidateTimestamp(System.Int64 xx, ref System.String extInfo)
+	public static System.Boolean TryValidateTimestamp(System.Int64 timestamp, ref System.String extInfo)
 	{
-		bool validity = xx >= 0L;
+		bool validity = timestamp >= 0L;
 
 		// A negative value throws an ArgumentException from here instead of returning false, even
 		// when called through TryValidateTimestamp or IsValidTimestamp.
 		Guard.RequireBoolTrue(validity, EmbeddedStrings.LookupString(40295));
 
-		// Because xx is known to be at least 0, the sum is at least the offset. For example, xx =
-		// 0 gives 16777216.
-		System.Int64 tempValue = xx + Guard.TimestampOffset;
+		// Because timestamp is known to be at least 0, the sum is at least the offset. For example,
+		// timestamp = 0 gives 16777216.
+		System.Int64 tempValue = timestamp + Guard.TimestampOffset;
 
-		if (tempValue > hmwu.cxhr())
+		if (tempValue > GuardHelper.GetMaxTimestamp())
 		{
 			extInfo = "计算后的数值发生溢出，不能大于 System.UInt64.MaxValue。";
 
@@ -505,11 +505,11 @@ internal static class Guard
 		return true;
 	}
 
-	public static void RequireEmailAddress(System.String filePath, System.String argName)
+	public static void RequireEmailAddress(System.String target, System.String argName)
 	{
-		Guard.RequireNonEmpty(filePath, argName);
+		Guard.RequireNonEmpty(target, argName);
 
-		if (!Guard.IsEmailAddress(filePath))
+		if (!Guard.IsEmailAddress(target))
 		{
 			throw new System.ArgumentException(string.Format("参数 “{0}” 不是合法的文件路径。", argName));
 		} // if
@@ -522,19 +522,19 @@ internal static class Guard
 		return Guard.TryMatchPattern(target, Guard.EmailPattern, "文件名", ref temp);
 	}
 
-	public static void RequireHexString(System.String target, HashAlgorithmType stringInfo, System.String localArgName)
+	public static void RequireHexString(System.String target, HashAlgorithmType algorithm, System.String localArgName)
 	{
 		System.String temp = null;
 
-		if (!Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), EmbeddedStrings.LookupString(40073), ref temp))
+		if (!Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(algorithm), EmbeddedStrings.LookupString(40073), ref temp))
 		{
 			throw new System.ArgumentException(temp);
 		} // if
 	}
 
-	public static System.Boolean TryValidateHexString(System.String target, HashAlgorithmType stringInfo, System.String localArgName, ref System.String extInfo)
+	public static System.Boolean TryValidateHexString(System.String target, HashAlgorithmType algorithm, System.String localArgName, ref System.String extInfo)
 	{
-		return Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(stringInfo), EmbeddedStrings.LookupString(40073), ref extInfo);
+		return Guard.TryValidateHexDigits(target, HashHelper.GetHashSize(algorithm), EmbeddedStrings.LookupString(40073), ref extInfo);
 	}
 
 	public static void RequireHexBytes(System.String target, System.String localArgName)

@@ -28,7 +28,7 @@ namespace ComponentOwl.BetterSplitButton
         {
             // The delegate is created once and kept in a readonly field. The ContextMenuStrip
             // setter can then remove the same instance it added.
-            beforeMenuShownHandler = new EventHandler(OnContextMenuStripVisibleChanged);
+            menuVisibleChangedHandler = new EventHandler(OnContextMenuStripVisibleChanged);
             flatAppearance = new FlatSplitButtonAppearance(this);
             // This is a never-modified copy. ShouldSerializeFlatAppearance compares against it to
             // decide whether the designer persists FlatAppearance.
@@ -125,7 +125,7 @@ namespace ComponentOwl.BetterSplitButton
                 // Space only arms the keyboard trigger while focused. The key-up handlers fire the
                 // click or menu from that flag.
                 if (Focused == true)
-                    mnemonicKeyboardTrigger = true;
+                    keyboardTriggerArmed = true;
 
                 UpdateButtonState();
 
@@ -145,11 +145,11 @@ namespace ComponentOwl.BetterSplitButton
         {
             mnemonicAltPressed = kea.Alt;
 
-            if ((ContextMenuStrip != null && (((kea.KeyCode == Keys.Space | mnemonicKeyboardTrigger) & (kea.Modifiers == Keys.Control)) |
-                (kea.KeyCode == Keys.ControlKey & mnemonicKeyboardTrigger))) |
+            if ((ContextMenuStrip != null && (((kea.KeyCode == Keys.Space | keyboardTriggerArmed) & (kea.Modifiers == Keys.Control)) |
+                (kea.KeyCode == Keys.ControlKey & keyboardTriggerArmed))) |
                 ((kea.KeyCode == Keys.Space || kea.KeyCode == Keys.Return) & AlwaysDropDown == true & BlockEnterAndSpaceBar == false))
             {
-                mnemonicKeyboardTrigger = false;
+                keyboardTriggerArmed = false;
 
                 if (ContextMenuStrip == null)
                 {
@@ -163,12 +163,12 @@ namespace ComponentOwl.BetterSplitButton
                 else
                 {
                     ContextMenuStrip.Hide();
-                    BetterSplitButtonLastGotMeasured = null;
+                    menuOwner = null;
                 }
             }
-            else if (mnemonicKeyboardTrigger == true && kea.KeyCode == Keys.Space)
+            else if (keyboardTriggerArmed == true && kea.KeyCode == Keys.Space)
             {
-                mnemonicKeyboardTrigger = false;
+                keyboardTriggerArmed = false;
                 OnClick(EventArgs.Empty);
             }
 
@@ -419,7 +419,7 @@ namespace ComponentOwl.BetterSplitButton
             // Popup shares the flat renderer. System shares the standard renderer, as
             // RecalculateSize sizes it like Standard.
             if (FlatStyle == FlatStyle.Flat || FlatStyle == FlatStyle.Popup)
-                OnPaintAction_RenderButtonFocused(pea.Graphics, state);
+                OnPaintAction_RenderFlatButton(pea.Graphics, state);
             else if (FlatStyle == FlatStyle.Standard || FlatStyle == FlatStyle.System)
                 OnPaintAction_RenderStandardButton(pea.Graphics, state);
 
@@ -452,11 +452,11 @@ namespace ComponentOwl.BetterSplitButton
             return null;
         }
         /// <summary>
-        /// Despite the name, this draws the complete flat or popup background. It fills the
+        /// This draws the complete flat or popup background. It fills the
         /// interior, draws the border as four filled strips, and adds a dotted-style focus
         /// rectangle.
         /// </summary>
-        private void OnPaintAction_RenderButtonFocused(Graphics graphics, System.Windows.Forms.VisualStyles.PushButtonState state)
+        private void OnPaintAction_RenderFlatButton(Graphics graphics, System.Windows.Forms.VisualStyles.PushButtonState state)
         {
             // Every case of the switch below creates the brush, which is disposed at the end.
             SolidBrush fillColorBrush = null;
@@ -629,7 +629,6 @@ namespace ComponentOwl.BetterSplitButton
             graphics.SetClip(clip);
 
             SolidBrush brush = new SolidBrush(ForeColor);
-            SolidBrush contrastBrush = new SolidBrush(SystemColors.ControlDark);
 
             Rectangle textRectangle = rectangle;
             textRectangle.X = textRectangle.X + Padding.Left;
@@ -779,7 +778,6 @@ namespace ComponentOwl.BetterSplitButton
             }
 
             brush.Dispose();
-            contrastBrush.Dispose();
             stringFormat.Dispose();
             graphics.ResetClip();
         }
@@ -858,8 +856,8 @@ namespace ComponentOwl.BetterSplitButton
                 }
                 else
                 {
-                    float browserGlyph_center_x = arrowBounds.X + arrowBounds.Width / 2f - 1;
-                    float browserGlyph_center_y = arrowBounds.Y + arrowBounds.Height / 2f;
+                    float glyph_center_x = arrowBounds.X + arrowBounds.Width / 2f - 1;
+                    float glyph_center_y = arrowBounds.Y + arrowBounds.Height / 2f;
 
                     graphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.Default;
                     graphics.SmoothingMode = SmoothingMode.None;
@@ -870,9 +868,9 @@ namespace ComponentOwl.BetterSplitButton
                     SolidBrush glyphBrush = new SolidBrush(Enabled ? ForeColor : SystemColors.ControlDark);
                     graphics.FillPolygon(glyphBrush, new PointF[]
                     {
-                        new PointF(browserGlyph_center_x - 3f * SplitGlyphScaling, browserGlyph_center_y - 1.5f * SplitGlyphScaling), 
-                        new PointF(browserGlyph_center_x + 3f * SplitGlyphScaling, browserGlyph_center_y - 1.5f * SplitGlyphScaling), 
-                        new PointF(browserGlyph_center_x, browserGlyph_center_y + 1.5f * SplitGlyphScaling)
+                        new PointF(glyph_center_x - 3f * SplitGlyphScaling, glyph_center_y - 1.5f * SplitGlyphScaling), 
+                        new PointF(glyph_center_x + 3f * SplitGlyphScaling, glyph_center_y - 1.5f * SplitGlyphScaling), 
+                        new PointF(glyph_center_x, glyph_center_y + 1.5f * SplitGlyphScaling)
                     });
                     glyphBrush.Dispose();
                 }
@@ -1004,7 +1002,7 @@ namespace ComponentOwl.BetterSplitButton
         [Browsable(true)]
         [Category("Appearance")]
         [Description("The index of the image in the ImageList to display on the control.")]
-        [DefaultValue(-1)]
+        [DefaultValue(BUTTON_IMAGE_INDEX)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public int ImageIndex
         {
@@ -1099,7 +1097,7 @@ namespace ComponentOwl.BetterSplitButton
         [Browsable(true)]
         [Category("Appearance")]
         [Description("Split are glyph scaling factor.")]
-        [DefaultValue(1.5f)]
+        [DefaultValue(BUTTON_SPLIT_SCALING_FACTOR)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public float SplitGlyphScaling
         {
@@ -1109,8 +1107,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                float old_size_value = splitGlyphScaling;
-                if (old_size_value != value)
+                if (splitGlyphScaling != value)
                 {
                     splitGlyphScaling = value;
                     UpdateButtonState();
@@ -1134,8 +1131,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                ImageList old_splitImageList = splitImageList;
-                if (old_splitImageList != value)
+                if (splitImageList != value)
                 {
                     splitImageList = value;
                     UpdateButtonState();
@@ -1150,7 +1146,7 @@ namespace ComponentOwl.BetterSplitButton
         [Browsable(true)]
         [Category("Appearance")]
         [Description("Split part width in pixels.")]
-        [DefaultValue(24)]
+        [DefaultValue(BUTTON_SPLIT_SIZE)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public int SplitSize
         {
@@ -1164,8 +1160,7 @@ namespace ComponentOwl.BetterSplitButton
                 // control has its width, or larger values will be cut down.
                 value = Math.Min(Math.Max(value, 0), this.Width);
 
-                int old_size_value = splitSize;
-                if (old_size_value != value)
+                if (splitSize != value)
                 {
                     splitSize = value;
                     RecalculateSize();
@@ -1354,9 +1349,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool old_alwaysDropDown = enableAlwaysDropDown;
-
-                if (old_alwaysDropDown != value)
+                if (enableAlwaysDropDown != value)
                 {
                     enableAlwaysDropDown = value;
                     UpdateButtonState();
@@ -1381,8 +1374,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool old_auto_ellipsis = autoEllipsis;
-                if (old_auto_ellipsis != value)
+                if (autoEllipsis != value)
                 {
                     autoEllipsis = value;
                     Invalidate();
@@ -1430,14 +1422,14 @@ namespace ComponentOwl.BetterSplitButton
                     // The handler is detached from the previous strip before the new one is
                     // attached. Otherwise an old strip's VisibleChanged would still repaint this
                     // button. Setting null detaches only.
-                    local_context_menu_strip.VisibleChanged -= beforeMenuShownHandler;
+                    local_context_menu_strip.VisibleChanged -= menuVisibleChangedHandler;
                 }
 
                 this.localContextMenuStrip = value;
 
                 if (this.localContextMenuStrip != null)
                 {
-                    this.localContextMenuStrip.VisibleChanged += beforeMenuShownHandler;
+                    this.localContextMenuStrip.VisibleChanged += menuVisibleChangedHandler;
                 }
             }
         }
@@ -1512,8 +1504,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool old_useCompatibleTextRendering = useCompatibleTextRendering;
-                if (old_useCompatibleTextRendering != value)
+                if (useCompatibleTextRendering != value)
                 {
                     useCompatibleTextRendering = value;
                     RecalculateSize();
@@ -1609,8 +1600,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                bool previous = base.AutoSize;
-                if (previous != value)
+                if (base.AutoSize != value)
                 {
                     base.AutoSize = value;
 
@@ -1642,8 +1632,7 @@ namespace ComponentOwl.BetterSplitButton
             }
             set
             {
-                AutoSizeMode previous = GetAutoSizeMode();
-                if (previous != value)
+                if (GetAutoSizeMode() != value)
                 {
                     SetAutoSizeMode(value);
                     RecalculateSize();
@@ -1669,15 +1658,15 @@ namespace ComponentOwl.BetterSplitButton
         /// buttons may share one ContextMenuStrip, so the strip's Visible flag alone cannot tell
         /// which button owns the open menu.
         /// </summary>
-        private static BetterSplitButton BetterSplitButtonLastGotMeasured;
+        private static BetterSplitButton menuOwner;
         internal void UpdateButtonState()
         {
             if (Enabled == false)
                 setPaintState(SplitButtonState.Disabled);
-            else if (ContextMenuStrip != null && ContextMenuStrip.Visible == true && BetterSplitButtonLastGotMeasured == this)
+            else if (ContextMenuStrip != null && ContextMenuStrip.Visible == true && menuOwner == this)
                 setPaintState(SplitButtonState.SplitPushed);
-            else if (BaseButtonCapture || mnemonicKeyboardTrigger)
-                setPaintState(Control.MouseButtons == System.Windows.Forms.MouseButtons.Left || mnemonicKeyboardTrigger ? SplitButtonState.ButtonPushed : SplitButtonState.ButtonHot);
+            else if (BaseButtonCapture || keyboardTriggerArmed)
+                setPaintState(Control.MouseButtons == System.Windows.Forms.MouseButtons.Left || keyboardTriggerArmed ? SplitButtonState.ButtonPushed : SplitButtonState.ButtonHot);
             else if (SplitButtonCapture)
                 setPaintState(Control.MouseButtons == System.Windows.Forms.MouseButtons.Left ? SplitButtonState.SplitPushed : SplitButtonState.SplitHot);
             else
@@ -1859,7 +1848,7 @@ namespace ComponentOwl.BetterSplitButton
             // Clearing the owner on hide returns the arrow part from SplitPushed to its hover or
             // normal state.
             if (ContextMenuStrip.Visible == false)
-                BetterSplitButtonLastGotMeasured = null;
+                menuOwner = null;
 
             UpdateButtonState();
             Invalidate();
@@ -1891,7 +1880,7 @@ namespace ComponentOwl.BetterSplitButton
             // This is set after Show, so the VisibleChanged handler raised by Show runs
             // UpdateButtonState before this button is marked as the owner. The explicit state
             // updates that follow pick it up.
-            BetterSplitButtonLastGotMeasured = this;
+            menuOwner = this;
         }
 
 
@@ -1936,7 +1925,7 @@ namespace ComponentOwl.BetterSplitButton
         private const bool BUTTON_AUTO_SIZE = false;
         private const AutoSizeMode BUTTON_AUTO_SIZE_MODE = AutoSizeMode.GrowOnly;
 
-        private readonly EventHandler beforeMenuShownHandler;
+        private readonly EventHandler menuVisibleChangedHandler;
 
         private Image image;
         private ImageList imageList;
@@ -1952,7 +1941,7 @@ namespace ComponentOwl.BetterSplitButton
         private bool doubleClickEnabled;
         private bool useCompatibleTextRendering;
         private bool mnemonicAltPressed;
-        private bool mnemonicKeyboardTrigger;
+        private bool keyboardTriggerArmed;
         private SplitButtonState paintState;
 
         private FlatStyle flatStyle = BUTTON_FLATSTYLE;

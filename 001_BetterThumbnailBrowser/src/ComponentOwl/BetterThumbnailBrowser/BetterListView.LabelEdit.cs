@@ -602,9 +602,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   // In horizontal layout the target keeps the column of the focused item. Start at
                   // the first index of the last row of current, then add the offset of item within
                   // its own group. With current.FirstItemIndex = 10, current.LastItemIndex = 22, current.LayoutItems.Columns = 5,
-                  // item p = 33, group.FirstItemIndex = 30 and group.LayoutItems.Columns = 5 this gives 22 - 12 % 5 + 3 % 5
+                  // item LayoutIndex = 33, group.FirstItemIndex = 30 and group.LayoutItems.Columns = 5 this gives 22 - 12 % 5 + 3 % 5
                   // = 23, which is capped to 22. The index then steps backwards past itemList
-                  // entries whose l is false. If it drops below 0, focus stays where it is.
+                  // entries whose IsSelectableEffective is false. If it drops below 0, focus stays where it is.
                   if (current != null)
                   {
                      // If we are in vertical layout then just move to last item in group
@@ -695,8 +695,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                   // In horizontal layout the guess is iNextGroup.FirstItemIndex plus the column offset of
                   // item within its own group, capped to iNextGroup.LastItemIndex. With iNextGroup.FirstItemIndex = 40,
-                  // item p = 33, group.FirstItemIndex = 30 and group.LayoutItems.Columns = 5 this gives 40 + 3 = 43. The
-                  // index then steps forwards past itemList entries whose l is false. Running off
+                  // item LayoutIndex = 33, group.FirstItemIndex = 30 and group.LayoutItems.Columns = 5 this gives 40 + 3 = 43. The
+                  // index then steps forwards past itemList entries whose IsSelectableEffective is false. Running off
                   // the end of itemList keeps the current focus.
                   if (iNextGroup != null)
                   {
@@ -733,8 +733,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   }
                case BetterListViewTargetElement.PageUp:
                   int iStartItem = ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex;
-                  // Paging up jumps iStart entries back, clamped at 0. With p = 12 and iStart = 5
-                  // the first candidate is 7. If its l is false, the search goes back from 6 to 0,
+                  // Paging up jumps iStart entries back, clamped at 0. With LayoutIndex 12 and iStart = 5
+                  // the first candidate is 7. If its IsSelectableEffective is false, the search goes back from 6 to 0,
                   // then forward from 8 to 11. If nothing is found, focus stays.
                   int iEndItem = Math.Max(iStartItem - iStart, 0);
                   // First search using unsorted collection of BetterListViewElementBounds objects
@@ -778,9 +778,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   }
                case BetterListViewTargetElement.PageDown:
                   int iStart2Item = ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex;
-                  // Paging down jumps iStart entries forward, clamped to the last entry. With p =
+                  // Paging down jumps iStart entries forward, clamped to the last entry. With LayoutIndex
                   // 12, iStart = 5 and 15 entries, 17 becomes 14. The search then goes forward to
-                  // the end, then back towards p, excluding p itself.
+                  // the end, then back towards LayoutIndex, excluding that entry itself.
                   int iEnd2Item = Math.Min(iStart2Item + iStart, itemList.Count - 1);
                   // First search using unsorted collection of BetterListViewElementBounds objects
                   // and when we get to bottom of the list search that list. When we get to our

@@ -127,7 +127,6 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 					BetterListViewItem item = itemList[visualItemIndex];
 
-					// p when is not own.
 					if (!ReferenceEquals(item.ListView, this))
 						continue;
 
@@ -166,7 +165,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			graphics.IntersectClip(clipBounds);
 
 			if (ColumnHeadersShown && (cols.Height > 0)) {
-				// p erase entire background
+				// Erase the entire background
 				Brush backgroundBrush = new SolidBrush(BackColor);
 				graphics.FillRectangle(backgroundBrush, cols);
 				backgroundBrush.Dispose();
@@ -216,7 +215,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 				BetterListViewColumnHeader columnAtMousePosition;
 				BetterListViewHitPart hitPart;
-				// X is clamped into cols.Left .. cols.Left + columnLayout.High - 1 and Y is pinned
+				// X is clamped into cols.Left .. cols.Left + columnLayout.Width - 1 and Y is pinned
 				// to the header top. This keeps the hit test in the header row even while the
 				// mouse is above, below or beside it.
 				GetColumnHeaderAt(new Point(Math.Min(Math.Max(mousePositionClient.X, cols.Left), cols.Left + columnLayout.Width - 1), cols.Top), out columnAtMousePosition, out hitPart);

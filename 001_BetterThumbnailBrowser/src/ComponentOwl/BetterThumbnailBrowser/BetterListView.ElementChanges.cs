@@ -882,7 +882,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			
 			base.OnLostFocus(e);
 		}
-		private void HandleRefreshRequested(object sender, EventArgs e)
+		private void OnScrollBarGotFocus(object sender, EventArgs e)
 		{
 			this.CancelLabelEdit(true);
 		}

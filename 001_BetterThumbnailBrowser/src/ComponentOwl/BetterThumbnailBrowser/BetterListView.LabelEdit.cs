@@ -911,8 +911,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // The handlers are kept in fields so that the instances attached in ShowLabelEditor are
          // the ones removed in EndLabelEdit.
          labelEditLeaveHandler = new EventHandler(OnRefreshRequested);
-         fourthEventHandler = new EventHandler(OnLabelEditStateChanged);
-         fifthEventHandler = new EventHandler(OnFullRelayoutRequested);
+         labelEditLostFocusHandler = new EventHandler(OnLabelEditStateChanged);
+         labelEditAcceptHandler = new EventHandler(OnFullRelayoutRequested);
          labelEditCancelHandler = new EventHandler(OnPartialRelayoutRequested);
       }
 
@@ -1018,8 +1018,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                bool editorFocused = iControl.ContainsFocus;
                Controls.Remove(iControl);
                iControl.Leave -= labelEditLeaveHandler;
-               iControl.LostFocus -= fourthEventHandler;
-               precondition.Editor.AcceptRequested -= fifthEventHandler;
+               iControl.LostFocus -= labelEditLostFocusHandler;
+               precondition.Editor.AcceptRequested -= labelEditAcceptHandler;
                precondition.Editor.CancelRequested -= labelEditCancelHandler;
                iControl.Dispose();
                // Keyboard focus goes back to the list when the editor had it
@@ -1115,8 +1115,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
             iControl.ApplyPlacement(iSubItem, iPlacement);
             System.Windows.Forms.Control iCtrl = (System.Windows.Forms.Control)iControl;
             iCtrl.Leave += labelEditLeaveHandler;
-            iCtrl.LostFocus += fourthEventHandler;
-            iControl.AcceptRequested += fifthEventHandler;
+            iCtrl.LostFocus += labelEditLostFocusHandler;
+            iControl.AcceptRequested += labelEditAcceptHandler;
             iControl.CancelRequested += labelEditCancelHandler;
             // The editor is attached hidden and at the back, and is shown only after it has been
             // positioned.

@@ -312,10 +312,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		/// nothing changed.
 		/// </summary>
 		private bool FocusRectangleShown {
-			get { return isPostponed; }
+			get { return focusRectangleShown; }
 			set {
-				if (isPostponed != value) {
-					isPostponed = value;
+				if (focusRectangleShown != value) {
+					focusRectangleShown = value;
 					Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				}
 			}

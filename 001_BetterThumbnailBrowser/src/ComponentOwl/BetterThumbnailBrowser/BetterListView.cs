@@ -97,7 +97,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private bool dataUpdateSuppressed;
 		private System.Windows.Forms.Timer autoExpandTimer;
 		private readonly Dictionary<BetterListViewView, ImageList> imageListsByView;
-		private bool isPostponed;
+		private bool focusRectangleShown;
 		private BetterListViewCheckItemReorderEventHandler checkItemReorderHandler;
 		private BetterListViewColumnClickEventHandler columnClickHandler;
 		private BetterListViewColumnClickedEventHandler columnClickedHandler;
@@ -148,8 +148,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private BetterListViewGroup defaultGroup;
 		private System.Windows.Forms.Timer labelEditTimer;
 		private EventHandler labelEditLeaveHandler;
-		private EventHandler fourthEventHandler;
-		private EventHandler fifthEventHandler;
+		private EventHandler labelEditLostFocusHandler;
+		private EventHandler labelEditAcceptHandler;
 		private EventHandler labelEditCancelHandler;
 		private SortedDictionary<BetterListViewViewInternal, BetterListViewLayoutGroups> layoutGroupsByView;
 		private SortedDictionary<BetterListViewViewInternal, BetterListViewLayoutItems> layoutItemsByView;
@@ -664,8 +664,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				this.InitializeLabelEditTimers();
 				this.CreateSelectionCollections();
 				this.InitializeToolTip();
-				// When either scroll bar takes focus, HandleRefreshRequested runs.
-				EventHandler handler = new EventHandler(this.HandleRefreshRequested);
+				// When either scroll bar takes focus, OnScrollBarGotFocus cancels any label edit.
+				EventHandler handler = new EventHandler(this.OnScrollBarGotFocus);
 				this.HScrollBar.GotFocus += handler;
 				this.VScrollBar.GotFocus += handler;
 			}

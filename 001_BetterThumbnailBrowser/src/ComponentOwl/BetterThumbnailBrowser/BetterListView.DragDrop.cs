@@ -200,13 +200,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 								// Address map
 								Dictionary<BetterListViewAddress, BetterListViewAddress> addressMap = new Dictionary<BetterListViewAddress, BetterListViewAddress>();
-								int i_2 = 0;
-								// i_2 counts the dragged items only, which get consecutive
+								int offset = 0;
+								// offset counts the dragged items only, which get consecutive
 								// indexes under startAddress.ParentAddress; descendants are
 								// numbered from 0 under their parent's new address. For example,
 								// with start 3, A with two children, then B: A is 3, its children
 								// are 3.0 and 3.1, and B is 4.
-								MapReorderedAddresses(startAddress, originalAddresses, items, addressMap, ref i_2);
+								MapReorderedAddresses(startAddress, originalAddresses, items, addressMap, ref offset);
 
 								OnItemReorder(new BetterListViewItemReorderEventArgs(drgevent.Data, drgevent.KeyState, drgevent.X, drgevent.Y, drgevent.AllowedEffect,
 									drgevent.Effect, new ComponentOwl.BetterThumbnailBrowser.Collections.ReadOnlyDictionary<BetterListViewAddress, BetterListViewAddress>(addressMap), items, dropAddress, startAddress));
@@ -242,19 +242,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 
 					// Update display
-					InteractionState state_2 = SelectionState;
-					state_2.State = BetterListViewState.Normal;
-					BetterListViewItem item_1 = null;
+					InteractionState interactionState = SelectionState;
+					interactionState.State = BetterListViewState.Normal;
+					BetterListViewItem focusItem = null;
 					// The first enumerated selected item becomes the focused item. With no
 					// selection the focus target is SelectionTarget.Empty.
-					foreach (BetterListViewItem overItem in state.ItemStates.Keys)
+					foreach (BetterListViewItem selectedItem in state.ItemStates.Keys)
 					{
-						item_1 = overItem;
+						focusItem = selectedItem;
 						break;
 					}
-					SelectionTarget hitInfo = (item_1 != null ? new SelectionTarget(item_1, 0) : SelectionTarget.Empty);
-					SetSelectionState(state_2);
-					UpdateFocusedItem(hitInfo, BetterListViewSelectionChangeMode.DragDrop);
+					SelectionTarget focusTarget = (focusItem != null ? new SelectionTarget(focusItem, 0) : SelectionTarget.Empty);
+					SetSelectionState(interactionState);
+					UpdateFocusedItem(focusTarget, BetterListViewSelectionChangeMode.DragDrop);
 					UpdateSelection(state, BetterListViewSelectionChangeMode.DragDrop);
 				}
 				finally
@@ -306,19 +306,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				}
 
 				InteractionState state = SelectionState;
-				BetterListViewHitTestInfo hitInfo = HitTestInfo;
 				state.State = BetterListViewState.Normal;
-				hitInfo = BetterListViewHitTestInfo.Empty;
 				SetSelectionState(state);
-				UpdateHitTest(hitInfo);
+				UpdateHitTest(BetterListViewHitTestInfo.Empty);
 				RefreshView();
 				base.OnDragLeave(e);
 			}
 			catch (Exception ex)
 			{
-				BetterListViewDragDropExceptionEventArgs e_2 = new BetterListViewDragDropExceptionEventArgs(ex);
-				OnDragDropException(e_2);
-				if (e_2.ShowExceptionDialog)
+				BetterListViewDragDropExceptionEventArgs args = new BetterListViewDragDropExceptionEventArgs(ex);
+				OnDragDropException(args);
+				if (args.ShowExceptionDialog)
 					ShowDragDropError(ex);
 			}
 		}
@@ -536,11 +534,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				AutoScrollStop();
 		}
 
-		BetterListViewDropPart GetDropPart(bool isInsert, BetterListViewHitPart hitPart)
+		BetterListViewDropPart GetDropPart(bool directionVertical, BetterListViewHitPart hitPart)
 		{
-			// Non-insert drops split the hit at the horizontal middle, where Right means After.
-			// Insert drops split vertically, where Bottom means After.
-			return !isInsert ?
+			// Horizontal layouts split the hit at the horizontal middle, where Right means After.
+			// Vertical layouts split vertically, where Bottom means After.
+			return !directionVertical ?
 				((hitPart & BetterListViewHitPart.Right) == BetterListViewHitPart.Right ? BetterListViewDropPart.After : BetterListViewDropPart.Before) :
 				((hitPart & BetterListViewHitPart.Bottom) == BetterListViewHitPart.Bottom ? BetterListViewDropPart.After : BetterListViewDropPart.Before);
 		}

@@ -188,10 +188,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				int columnRightMostRight = clientArea.IsEmpty ? 0 : ((IBetterListViewLayoutElementDisplayable)columnHeaders[clientArea.Last]).LayoutBounds.BoundsOuter.Right;
 				columnRightMostRight += scrollPosition.X;
 				if (columnRightMostRight < cols.Right) {
-					Rectangle boundsDbg = new Rectangle(columnRightMostRight, cols.Top, cols.Width - columnRightMostRight + 2, cols.Height);
+					Rectangle fillerBounds = new Rectangle(columnRightMostRight, cols.Top, cols.Width - columnRightMostRight + 2, cols.Height);
 				
-					if (clipBounds.IntersectsWith(boundsDbg)) {
-						DragImageFactory.DrawColumnHeaderSub(graphics, boundsDbg, ColumnHeaderDrawState.Normal);
+					if (clipBounds.IntersectsWith(fillerBounds)) {
+						DragImageFactory.DrawColumnHeaderSub(graphics, fillerBounds, ColumnHeaderDrawState.Normal);
 					}
 				}
 			}
@@ -492,14 +492,14 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			OnDrawGroup(new BetterListViewDrawGroupEventArgs(graphics, group, groupBounds, groupState));
 		}
 
-		private void GetGroupStateAppearance(BetterListViewGroup group, BetterListViewGroupStateInfo print, out GroupTextStyle elementStyle, out GroupExpandButtonVisual state) {
+		private void GetGroupStateAppearance(BetterListViewGroup group, BetterListViewGroupStateInfo stateInfo, out GroupTextStyle elementStyle, out GroupExpandButtonVisual state) {
 			// Later assignments override earlier ones, so pressed styles win over hot, and hot
 			// wins over focused. A group counts as expanded whenever the current group layout does
 			// not allow expandable groups.
-			bool focused = (print.GroupState & BetterListViewGroupState.Focused) == BetterListViewGroupState.Focused;
-			bool highlighted = (print.GroupState & BetterListViewGroupState.Hot) == BetterListViewGroupState.Hot;
+			bool focused = (stateInfo.GroupState & BetterListViewGroupState.Focused) == BetterListViewGroupState.Focused;
+			bool highlighted = (stateInfo.GroupState & BetterListViewGroupState.Hot) == BetterListViewGroupState.Hot;
 			bool groupExpanded = !LayoutGroupsCurrent.AllowsExpandableGroups || group.IsExpanded;
-			bool isExpandButton = SelectionResult.SelectedGroups.Contains(group);
+			bool selected = SelectionResult.SelectedGroups.Contains(group);
 			bool enabled = Enabled;
 
 			elementStyle = GroupTextStyle.Normal;
@@ -511,7 +511,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (!focused) elementStyle = GroupTextStyle.Hot;
 					if (focused) elementStyle = GroupTextStyle.HotFocused;
 				}
-				if (isExpandButton) {
+				if (selected) {
 					if (!enabled) {
 						if (!highlighted) elementStyle = GroupTextStyle.PressedDisabled;
 						if (highlighted) elementStyle = GroupTextStyle.PressedDisabledHot;
@@ -527,7 +527,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (!focused) elementStyle = GroupTextStyle.ExpandedHot;
 					if (focused) elementStyle = GroupTextStyle.ExpandedHotFocused;
 				}
-				if (isExpandButton) {
+				if (selected) {
 					if (!enabled) {
 						if (!highlighted) elementStyle = GroupTextStyle.ExpandedPressedDisabled;
 						if (highlighted) elementStyle = GroupTextStyle.ExpandedPressedDisabledHot;
@@ -547,18 +547,18 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 			state = GroupExpandButtonVisual.None;
 
-			BetterListViewGroupExpandButtonState expandButtonState = print.ExpandButtonState;
+			BetterListViewGroupExpandButtonState expandButtonState = stateInfo.ExpandButtonState;
 			// Only collapsed states have Active variants, chosen when the group holds selected
 			// items (SelectionResult.SelectedGroups). An unknown state throws ApplicationException.
 			switch (expandButtonState) {
 				case BetterListViewGroupExpandButtonState.CollapsedNormal:
-					state = isExpandButton ? GroupExpandButtonVisual.CollapsedActive : GroupExpandButtonVisual.Collapsed;
+					state = selected ? GroupExpandButtonVisual.CollapsedActive : GroupExpandButtonVisual.Collapsed;
 					break;
 				case BetterListViewGroupExpandButtonState.CollapsedHot:
-					state = isExpandButton ? GroupExpandButtonVisual.CollapsedActiveHot : GroupExpandButtonVisual.CollapsedHot;
+					state = selected ? GroupExpandButtonVisual.CollapsedActiveHot : GroupExpandButtonVisual.CollapsedHot;
 					break;
 				case BetterListViewGroupExpandButtonState.CollapsedPressed:
-					state = isExpandButton ? GroupExpandButtonVisual.CollapsedActivePressed : GroupExpandButtonVisual.CollapsedPressed;
+					state = selected ? GroupExpandButtonVisual.CollapsedActivePressed : GroupExpandButtonVisual.CollapsedPressed;
 					break;
 				case BetterListViewGroupExpandButtonState.ExpandedNormal:
 					state = GroupExpandButtonVisual.Expanded;
@@ -569,11 +569,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				case BetterListViewGroupExpandButtonState.ExpandedPressed:
 					state = GroupExpandButtonVisual.ExpandedPressed;
 					break;
-				default: throw new ApplicationException("Unknown button state " + print.ExpandButtonState);
+				default: throw new ApplicationException("Unknown button state " + stateInfo.ExpandButtonState);
 			}
 		}
 
-		private void PaintInsertionMark(Graphics a, BetterListViewInsertionMark mark) {
+		private void PaintInsertionMark(Graphics graphics, BetterListViewInsertionMark mark) {
 			bool enabled = Enabled;
 
 			// No mark is drawn when disabled, when the mark or its location is empty, or when
@@ -639,7 +639,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// Dropping inside an item indents the line to the child offset for the next
 					// level. The width is clamped so it never goes negative.
 					if (viewdetails && mark.InsertionLocation.DropPart == BetterListViewDropPart.Inside) {
-						int defaultLevelOffset = LayoutItemsCurrent.GetChildItemOffset(a, ItemSpacing, item.Level + 1);
+						int defaultLevelOffset = LayoutItemsCurrent.GetChildItemOffset(graphics, ItemSpacing, item.Level + 1);
 
 						point = new Point(boundsDisplayable.BoundsOuterExtended.Left + defaultLevelOffset, boundsDisplayable.BoundsSpacing.Bottom);
 						minimum = Math.Max(boundsDisplayable.BoundsOuterExtended.Width - defaultLevelOffset, 0);
@@ -665,15 +665,15 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// shortens the line by the same amount. Example: Offset 30 with length 200 starts 30
 			// px further along and draws 170 px; Offset 250 is capped to 200 and leaves length 0.
 			// The shift is along X when vertical is true, otherwise along Y.
-			int offset2 = Math.Min(mark.InsertionLocation.Offset, minimum);
-			if (offset2 != 0) {
+			int markOffset = Math.Min(mark.InsertionLocation.Offset, minimum);
+			if (markOffset != 0) {
 				if (vertical) {
-					point = new Point(point.X + offset2, point.Y);
+					point = new Point(point.X + markOffset, point.Y);
 				}
 				else {
-					point = new Point(point.X, point.Y + offset2);
+					point = new Point(point.X, point.Y + markOffset);
 				}
-				minimum -= offset2;
+				minimum -= markOffset;
 			}
 			// Colour precedence: the mark's own colour, then ColorInsertionMark, then the default.
 			Color color = mark.Color;
@@ -683,15 +683,15 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					color = BetterListViewInsertionMark.DefaultColor;
 				}
 			}
-			BetterListViewDrawInsertionMarkEventArgs drawingImageEventArgs = new BetterListViewDrawInsertionMarkEventArgs(a, mark.InsertionLocation, point, minimum, vertical, color, mark.Enabled);
-			OnDrawInsertionMark(drawingImageEventArgs);
+			BetterListViewDrawInsertionMarkEventArgs eventArgs = new BetterListViewDrawInsertionMarkEventArgs(graphics, mark.InsertionLocation, point, minimum, vertical, color, mark.Enabled);
+			OnDrawInsertionMark(eventArgs);
 		}
 
-		private void PaintItemBackground(Graphics a, BetterListViewItem item, BetterListViewItemBounds bounds) {
-			OnDrawItemBackground(new BetterListViewDrawItemBackgroundEventArgs(a, item, bounds));
+		private void PaintItemBackground(Graphics graphics, BetterListViewItem item, BetterListViewItemBounds bounds) {
+			OnDrawItemBackground(new BetterListViewDrawItemBackgroundEventArgs(graphics, item, bounds));
 		}
 
-		private void PaintItem(Graphics a, BetterListViewItem item, BetterListViewItemBounds bounds) {
+		private void PaintItem(Graphics graphics, BetterListViewItem item, BetterListViewItemBounds bounds) {
 			BetterListViewHitTestInfo hitInfo = HitTestInfo;
 			BetterListViewSubItem subItem;
 			BetterListViewHitTestLocations hitLocation;
@@ -713,29 +713,29 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 
 			BetterListViewItemStateInfo itemState = GetItemStateInfo(item, subItem, hitLocation);
-			OnDrawItem(new BetterListViewDrawItemEventArgs(a, Enabled, Focused, item, bounds, itemState));
+			OnDrawItem(new BetterListViewDrawItemEventArgs(graphics, Enabled, Focused, item, bounds, itemState));
 		}
 
-		private void GetItemStateAppearance(bool enabled, bool focused, BetterListViewItem item, BetterListViewItemStateInfo print, out ItemDrawContext elementStyle, out ItemDrawLayer state) {
-			BetterListViewItemState state2 = print.ItemState;
+		private void GetItemStateAppearance(bool enabled, bool focused, BetterListViewItem item, BetterListViewItemStateInfo stateInfo, out ItemDrawContext elementStyle, out ItemDrawLayer state) {
+			BetterListViewItemState itemState = stateInfo.ItemState;
 			// focused is the control's focus; focus below is the item's Focused flag. In Hide mode
 			// without control focus, Selected and Focused are stripped before any style is chosen.
 			bool hideSelection = (HideSelectionMode == BetterListViewHideSelectionMode.Hide) && !focused;
 			if (hideSelection) {
-				state2 &= ~(BetterListViewItemState.Selected | BetterListViewItemState.Focused);
+				itemState &= ~(BetterListViewItemState.Selected | BetterListViewItemState.Focused);
 			}
 			// DropHighlight survives only during an item drag whose drop display for this item is
 			// Highlight.
 			if ((SelectionState.State == BetterListViewState.ItemDrag) && (GetDropDisplayFor(item) != BetterListViewDragDropDisplay.Highlight)) {
-				state2 &= (~BetterListViewItemState.DropHighlight);
+				itemState &= (~BetterListViewItemState.DropHighlight);
 			}
 
 			elementStyle = ItemDrawContext.Normal;
 
-			bool selected = (state2 & BetterListViewItemState.Selected) == BetterListViewItemState.Selected;
-			bool hot = (state2 & BetterListViewItemState.Hot) == BetterListViewItemState.Hot;
-			bool focus = (state2 & BetterListViewItemState.Focused) == BetterListViewItemState.Focused;
-			bool drop = (SelectionState.State == BetterListViewState.ItemDrag) && (state2 & BetterListViewItemState.DropHighlight) == BetterListViewItemState.DropHighlight;
+			bool selected = (itemState & BetterListViewItemState.Selected) == BetterListViewItemState.Selected;
+			bool hot = (itemState & BetterListViewItemState.Hot) == BetterListViewItemState.Hot;
+			bool focus = (itemState & BetterListViewItemState.Focused) == BetterListViewItemState.Focused;
+			bool drop = (SelectionState.State == BetterListViewState.ItemDrag) && (itemState & BetterListViewItemState.DropHighlight) == BetterListViewItemState.DropHighlight;
 
 			if (enabled) {
 				// A drop target borrows the selected styles: SelectedFocused if it is also

@@ -182,23 +182,23 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
                else
                {
-                  int iiStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
-                  int iiEndIndex;
+                  int leftStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
+                  int leftEndIndex;
                   if (CircularSelection == true)
                   {
-                     iiEndIndex = (iiStartIndex > 0 ? iiStartIndex - 1 : this.groupList.Count - 1);
+                     leftEndIndex = (leftStartIndex > 0 ? leftStartIndex - 1 : this.groupList.Count - 1);
                   }
                   else
                   {
-                     iiEndIndex = iiStartIndex - 1;
+                     leftEndIndex = leftStartIndex - 1;
                   }
 
-                  if ((iiEndIndex >= 0) && (iiEndIndex != iiStartIndex))
+                  if ((leftEndIndex >= 0) && (leftEndIndex != leftStartIndex))
                   {
-                     BetterListViewGroup iiEnd = this.groupList[iiEndIndex];
-                     if (this.ShouldShowGroupHeader(iiEnd) == true)
+                     BetterListViewGroup leftGroup = this.groupList[leftEndIndex];
+                     if (this.ShouldShowGroupHeader(leftGroup) == true)
                      {
-                        return new SelectionTarget(iiEnd);
+                        return new SelectionTarget(leftGroup);
                      }
                      else
                      {
@@ -218,23 +218,23 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
                else
                {
-                  int iiiStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
-                  int iiiEndIndex;
+                  int rightStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
+                  int rightEndIndex;
                   if (CircularSelection == true)
                   {
-                     iiiEndIndex = (iiiStartIndex < (this.groupList.Count - 1) ? iiiStartIndex + 1 : 0);
+                     rightEndIndex = (rightStartIndex < (this.groupList.Count - 1) ? rightStartIndex + 1 : 0);
                   }
                   else
                   {
-                     iiiEndIndex = iiiStartIndex + 1;
+                     rightEndIndex = rightStartIndex + 1;
                   }
 
-                  if ((iiiEndIndex < this.groupList.Count) && (iiiEndIndex != iiiStartIndex))
+                  if ((rightEndIndex < this.groupList.Count) && (rightEndIndex != rightStartIndex))
                   {
-                     BetterListViewGroup iEnd = this.groupList[iiiEndIndex];
-                     if (this.ShouldShowGroupHeader(iEnd) == true)
+                     BetterListViewGroup rightGroup = this.groupList[rightEndIndex];
+                     if (this.ShouldShowGroupHeader(rightGroup) == true)
                      {
-                        return new SelectionTarget(iEnd);
+                        return new SelectionTarget(rightGroup);
                      }
                      else
                      {
@@ -400,27 +400,27 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // Locate first next item in the list that can gain focus
          BetterListViewItem iCurrent; 
          // Calculate how many items per row we should skip for page up or page down
-         int iStart;
+         int pageSize;
          // The page step comes from headerArea when items are visible, from columnMetrics when
          // only groups are visible, and is 0 otherwise.
          if (HasVisibleItems == true)
          {
-            iStart = headerArea.Count;
+            pageSize = headerArea.Count;
          }
          else if (HasVisibleGroups == true)
          {
-            iStart = columnMetrics.Count;
+            pageSize = columnMetrics.Count;
          }
          else
          {
-            iStart = 0;
+            pageSize = 0;
          }
          if ((group.FirstSelectableIndex != -1) && (group.LastSelectableIndex != -1))
          {
             // The in-group search runs only when the group has both FirstSelectableIndex and LastSelectableIndex. The page step is
             // capped to the number of display items. A null result falls through to the
             // cross-group moves below.
-            iCurrent = layout.GetTargetItem(this.displayItems, ((IBetterListViewLayoutElementSelectable)item).SelectionIndex, group.LayoutItems.Columns, Math.Min(iStart, this.displayItems.Count), 
+            iCurrent = layout.GetTargetItem(this.displayItems, ((IBetterListViewLayoutElementSelectable)item).SelectionIndex, group.LayoutItems.Columns, Math.Min(pageSize, this.displayItems.Count), 
                                 group.FirstSelectableIndex, group.LastSelectableIndex, direction);
          }
          else
@@ -464,8 +464,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
             switch (direction)
             {
                case BetterListViewTargetElement.Up:
-                  int iInStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
-                  int iIEndIndex;
+                  int upStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
+                  int upEndIndex;
                   // With wrap-around off, the loop ends by returning at group 0. With wrap-around
                   // on, it stops after one full cycle back to the starting group. A shown header
                   // wins over the previous group's last item.
@@ -479,31 +479,31 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      else
                      {
                         // Otherwise move to one group up
-                        int iIStartIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
+                        int groupIndex = ((IBetterListViewLayoutElementSelectable)group).SelectionIndex;
                         if (CircularSelection == true)
                         {
-                           iIEndIndex = (iIStartIndex > 0 ? iIStartIndex - 1 : this.groupList.Count - 1);
+                           upEndIndex = (groupIndex > 0 ? groupIndex - 1 : this.groupList.Count - 1);
                         }
                         else
                         {
-                           if (iIStartIndex == 0)
+                           if (groupIndex == 0)
                            {
                               return target;
                            }
                            else
                            {
-                              iIEndIndex = iIStartIndex - 1;
+                              upEndIndex = groupIndex - 1;
                            }
                         }
 
-                        group = this.groupList[iIEndIndex];
+                        group = this.groupList[upEndIndex];
                         if (group.LastSelectableIndex != -1)
                         {
                            return new SelectionTarget(this.displayItems[group.LastSelectableIndex], target.SubItemIndex);
                         }
                      }
                   } 
-                  while ((CircularSelection == false) || (iIEndIndex != iInStartIndex));
+                  while ((CircularSelection == false) || (upEndIndex != upStartIndex));
 
                   return target;
                case BetterListViewTargetElement.Down:
@@ -733,10 +733,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
                   }
                case BetterListViewTargetElement.PageUp:
                   int iStartItem = ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex;
-                  // Paging up jumps iStart entries back, clamped at 0. With LayoutIndex 12 and iStart = 5
+                  // Paging up jumps pageSize entries back, clamped at 0. With LayoutIndex 12 and pageSize = 5
                   // the first candidate is 7. If its IsSelectableEffective is false, the search goes back from 6 to 0,
                   // then forward from 8 to 11. If nothing is found, focus stays.
-                  int iEndItem = Math.Max(iStartItem - iStart, 0);
+                  int iEndItem = Math.Max(iStartItem - pageSize, 0);
                   // First search using unsorted collection of BetterListViewElementBounds objects
                   // and when we get to top of the list search that list. When we get to our
                   // BetterListViewItem stop searching and select BetterListViewElementBounds
@@ -777,45 +777,45 @@ namespace ComponentOwl.BetterThumbnailBrowser
                      return target;
                   }
                case BetterListViewTargetElement.PageDown:
-                  int iStart2Item = ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex;
-                  // Paging down jumps iStart entries forward, clamped to the last entry. With LayoutIndex
-                  // 12, iStart = 5 and 15 entries, 17 becomes 14. The search then goes forward to
+                  int pageDownStart = ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex;
+                  // Paging down jumps pageSize entries forward, clamped to the last entry. With LayoutIndex
+                  // 12, pageSize = 5 and 15 entries, 17 becomes 14. The search then goes forward to
                   // the end, then back towards LayoutIndex, excluding that entry itself.
-                  int iEnd2Item = Math.Min(iStart2Item + iStart, itemList.Count - 1);
+                  int pageDownEnd = Math.Min(pageDownStart + pageSize, itemList.Count - 1);
                   // First search using unsorted collection of BetterListViewElementBounds objects
                   // and when we get to bottom of the list search that list. When we get to our
                   // BetterListViewItem stop searching and select BetterListViewElementBounds
                   // at position we are at
-                  bool found2 = this.itemList[iEnd2Item].IsSelectableEffective;
-                  if (found2 == false)
+                  bool pageDownFound = this.itemList[pageDownEnd].IsSelectableEffective;
+                  if (pageDownFound == false)
                   {
-                     for (int iCurrentIndex = iEnd2Item + 1; iCurrentIndex < this.itemList.Count; iCurrentIndex++)
+                     for (int iCurrentIndex = pageDownEnd + 1; iCurrentIndex < this.itemList.Count; iCurrentIndex++)
                      {
                         if (this.itemList[iCurrentIndex].IsSelectableEffective == true)
                         {
-                           iEnd2Item = iCurrentIndex;
-                           found2 = true;
+                           pageDownEnd = iCurrentIndex;
+                           pageDownFound = true;
                            break;
                         }
                      }
                   }
 
-                  if (found2 == false)
+                  if (pageDownFound == false)
                   {
-                     for (int iCurrentIndex2 = iEnd2Item - 1; iCurrentIndex2 > iStart2Item; iCurrentIndex2--)
+                     for (int iCurrentIndex = pageDownEnd - 1; iCurrentIndex > pageDownStart; iCurrentIndex--)
                      {
-                        if (this.itemList[iCurrentIndex2].IsSelectableEffective == true)
+                        if (this.itemList[iCurrentIndex].IsSelectableEffective == true)
                         {
-                           iEnd2Item = iCurrentIndex2;
-                           found2 = true;
+                           pageDownEnd = iCurrentIndex;
+                           pageDownFound = true;
                            break;
                         }
                      }
                   }
 
-                  if (found2 == true)
+                  if (pageDownFound == true)
                   {
-                     return new SelectionTarget(this.itemList[iEnd2Item], target.SubItemIndex);
+                     return new SelectionTarget(this.itemList[pageDownEnd], target.SubItemIndex);
                   }
                   else
                   {

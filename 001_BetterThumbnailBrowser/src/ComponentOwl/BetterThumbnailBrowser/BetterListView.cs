@@ -330,8 +330,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		public void ReorderColumns(int indexSource, int indexTarget, BetterListViewColumnReorderOptions columnReorderOptions)
 		{
-			bool flag = (columnReorderOptions & BetterListViewColumnReorderOptions.VisibleIndices) == BetterListViewColumnReorderOptions.VisibleIndices;
-			bool flag2 = (columnReorderOptions & BetterListViewColumnReorderOptions.ReorderItems) == BetterListViewColumnReorderOptions.ReorderItems;
+			bool visibleIndices = (columnReorderOptions & BetterListViewColumnReorderOptions.VisibleIndices) == BetterListViewColumnReorderOptions.VisibleIndices;
+			bool reorderItems = (columnReorderOptions & BetterListViewColumnReorderOptions.ReorderItems) == BetterListViewColumnReorderOptions.ReorderItems;
 			// Reordering is refused while DataBindColumns is set. This and the range checks run
 			// before BeginUpdate, so a rejected call leaves the update state untouched.
 			Guard.RequireBoolFalseWithMessage(DataBindColumns, EmbeddedStrings.LookupString(28200), EmbeddedStrings.LookupString(28632));
@@ -339,7 +339,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// With VisibleIndices, both indices refer to positions in columnHeaders. They are
 			// turned into Columns indices here, and the target may equal the count, which means
 			// after the last one.
-			if (flag)
+			if (visibleIndices)
 			{
 				Guard.RequireBoolTrue(this.columnHeaders.Count != 0, EmbeddedStrings.LookupString(28560));
 				Guard.RequireInRange<int>(indexSource, 0, this.columnHeaders.Count - 1, EmbeddedStrings.LookupString(28602));
@@ -365,7 +365,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// Sub items are padded up to this count so both positions exist before the move. For
 			// example, source 1 and target 4 gives 5, so an item with only 2 sub items gets 3
 			// empty ones added before index 1 is moved to index 3.
-			int num2 = Math.Max(indexSource, indexTarget) + 1;
+			int subItemCount = Math.Max(indexSource, indexTarget) + 1;
 			// EndUpdate in finally keeps BeginUpdate/EndUpdate balanced even if moving columns,
 			// rebinding or rebuilding sub items throws.
 			try
@@ -375,7 +375,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				// each sort entry is captured here by its header object and order, and turned back
 				// into indices after the move.
 				List<KeyValuePair<BetterListViewColumnHeader, bool>> list = null;
-				if (flag2)
+				if (reorderItems)
 				{
 					list = new List<KeyValuePair<BetterListViewColumnHeader, bool>>();
 					foreach (BetterListViewSortInfo current in this.sortList)
@@ -389,7 +389,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				// after the source, the removal shifts it down by one. For example, source 0 and
 				// target 3 with 3 columns inserts at 2, which is the last slot.
 				Columns.Insert((indexTarget > indexSource) ? (indexTarget - 1) : indexTarget, betterListViewColumnHeader);
-				if (flag2)
+				if (reorderItems)
 				{
 					// Bound items are rebuilt from the data source, which already follows the new
 					// column order. Their sub items are not moved by hand.
@@ -399,40 +399,40 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 					else
 					{
-						foreach (BetterListViewItem current2 in Items)
+						foreach (BetterListViewItem topItem in Items)
 						{
 							// The list starts with the item itself, and PopulateLines may add
 							// further items. Every item in the result has its sub items moved, not
 							// just the top-level one.
-							List<BetterListViewItem> list2 = new List<BetterListViewItem>(new BetterListViewItem[]
+							List<BetterListViewItem> lineItems = new List<BetterListViewItem>(new BetterListViewItem[]
 							{
-								current2
+								topItem
 							});
-							current2.PopulateLines(true, ref list2);
-							foreach (BetterListViewItem current3 in list2)
+							topItem.PopulateLines(true, ref lineItems);
+							foreach (BetterListViewItem lineItem in lineItems)
 							{
-								while (current3.SubItems.Count < num2)
+								while (lineItem.SubItems.Count < subItemCount)
 								{
-									current3.SubItems.Add(new BetterListViewSubItem());
+									lineItem.SubItems.Add(new BetterListViewSubItem());
 								}
-								BetterListViewSubItem item = current3.SubItems[indexSource];
-								current3.SubItems.RemoveAt(indexSource);
+								BetterListViewSubItem item = lineItem.SubItems[indexSource];
+								lineItem.SubItems.RemoveAt(indexSource);
 								// Uses the same index adjustment as the column move, so each sub
 								// item stays under its column.
-								current3.SubItems.Insert((indexTarget > indexSource) ? (indexTarget - 1) : indexTarget, item);
+								lineItem.SubItems.Insert((indexTarget > indexSource) ? (indexTarget - 1) : indexTarget, item);
 							}
 						}
 					}
 					// Uses each header's Index after the move, so sorting stays on the same
 					// columns at their new positions.
-					List<BetterListViewSortInfo> list3 = new List<BetterListViewSortInfo>();
-					foreach (KeyValuePair<BetterListViewColumnHeader, bool> current4 in list)
+					List<BetterListViewSortInfo> sortInfos = new List<BetterListViewSortInfo>();
+					foreach (KeyValuePair<BetterListViewColumnHeader, bool> entry in list)
 					{
-						BetterListViewColumnHeader key = current4.Key;
-						bool orderAscending = current4.Value;
-						list3.Add(new BetterListViewSortInfo(key.Index, orderAscending));
+						BetterListViewColumnHeader key = entry.Key;
+						bool orderAscending = entry.Value;
+						sortInfos.Add(new BetterListViewSortInfo(key.Index, orderAscending));
 					}
-					this.sortList = new BetterListViewSortList(list3);
+					this.sortList = new BetterListViewSortList(sortInfos);
 				}
 			}
 			finally
@@ -468,28 +468,28 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						// For an Unsortable header already sorted descending, the next click
 						// removes sorting. Plain clicks therefore cycle through ascending,
 						// descending and unsorted.
-						bool flag = betterListViewColumnHeaderStyle == BetterListViewColumnHeaderStyle.Unsortable && this.sortList.Contains(columnHeader.Index) && this.sortList.GetSortOrder(columnHeader.Index) == BetterListViewSortOrder.Descending;
+						bool removesSort = betterListViewColumnHeaderStyle == BetterListViewColumnHeaderStyle.Unsortable && this.sortList.Contains(columnHeader.Index) && this.sortList.GetSortOrder(columnHeader.Index) == BetterListViewSortOrder.Descending;
 						// A middle click counts the same as Ctrl+click.
-						bool flag2 = middleButton || (Control.ModifierKeys & Keys.Control) == Keys.Control;
-						bool flag3 = (Control.ModifierKeys & Keys.Shift) == Keys.Shift;
+						bool ctrl = middleButton || (Control.ModifierKeys & Keys.Control) == Keys.Control;
+						bool shift = (Control.ModifierKeys & Keys.Shift) == Keys.Shift;
 						bool sort;
 						// With multi-column sorting, Ctrl flips the order of a column that is
 						// already sorted, or adds a new sort column. Shift adds a sort column, and
 						// only flips the order when an Unsortable header would otherwise be
 						// unsorted. Without multi-column sorting, the modifiers are ignored.
-						if (this.AllowMultiColumnSorting && (flag2 || flag3))
+						if (this.AllowMultiColumnSorting && (ctrl || shift))
 						{
-							if (flag2)
+							if (ctrl)
 							{
 								betterListViewSortOptions |= (this.sortList.Contains(columnHeader.Index) ? BetterListViewSortOptions.ToggleOrder : BetterListViewSortOptions.AppendSortColumn);
 							}
 							else
 							{
-								betterListViewSortOptions |= (flag ? BetterListViewSortOptions.ToggleOrder : BetterListViewSortOptions.AppendSortColumn);
+								betterListViewSortOptions |= (removesSort ? BetterListViewSortOptions.ToggleOrder : BetterListViewSortOptions.AppendSortColumn);
 							}
 							sort = true;
 						}
-						else if (flag)
+						else if (removesSort)
 						{
 							this.Unsort();
 							sort = false;

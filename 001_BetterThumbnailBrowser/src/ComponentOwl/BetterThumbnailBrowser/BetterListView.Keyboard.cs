@@ -13,9 +13,9 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
     /// Three-state cycle: Unchecked to Checked to Indeterminate and back to Unchecked. Two-state:
     /// Checked becomes Unchecked, and any other state, including Indeterminate, becomes Checked.
     /// </summary>
-    private static CheckState NextCheckState(CheckState state, bool TriState)
+    private static CheckState NextCheckState(CheckState state, bool threeState)
     {
-        if (TriState)
+        if (threeState)
             switch (state)
             {
                 case CheckState.Checked:
@@ -41,9 +41,9 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
         var item = subItem.Item;
         // True for a sub item outside the first column. Only that sub item's own check box
         // changes, and groupItems is ignored.
-        bool before = !(subItem.Index == 0);
+        bool subItemOnly = !(subItem.Index == 0);
         var items = new BetterListViewItemCollection();
-        if (before)
+        if (subItemOnly)
             items.Add(item);
         else
         {
@@ -61,17 +61,17 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
         // The next state comes from the clicked element alone. Every affected item receives that
         // same state, whatever its own state was. The three-state cycle applies only with
         // ThreeState check boxes and a CheckBox appearance.
-        var state = NextCheckState(before ? subItem.CheckState : item.CheckState,
-            CheckBoxes == BetterListViewCheckBoxes.ThreeState && (before ? subItem.CheckBoxAppearance : item.CheckBoxAppearance) == BetterListViewCheckBoxAppearance.CheckBox);
+        var state = NextCheckState(subItemOnly ? subItem.CheckState : item.CheckState,
+            CheckBoxes == BetterListViewCheckBoxes.ThreeState && (subItemOnly ? subItem.CheckBoxAppearance : item.CheckBoxAppearance) == BetterListViewCheckBoxAppearance.CheckBox);
         // Extending parameters for event args: provide old and new check states as sequences
         var checkStatesBefore = new List<CheckState>();
         // The before-states are listed one per entry of items, in the same sorted order. Otherwise
         // the list holds the single clicked element's state.
-        if (!before && GroupItemCheck)
+        if (!subItemOnly && GroupItemCheck)
             foreach (var i in items)
                 checkStatesBefore.Add(i.CheckState);
         else
-            checkStatesBefore.Add(before ? subItem.CheckState : item.CheckState);
+            checkStatesBefore.Add(subItemOnly ? subItem.CheckState : item.CheckState);
         var args = new BetterListViewItemCheckEventArgs(item, subItem, items, checkStatesBefore.AsReadOnly(), state, mode);
         OnItemCheck(args);
         if (args.Cancel)
@@ -79,7 +79,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
         try
         {
             BeginUpdate();
-            if (before)
+            if (subItemOnly)
                 subItem.setCheckState(state, mode, false);
             else if (GroupItemCheck)
                 foreach (var i in groupItems)
@@ -118,23 +118,23 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
     {
         // AddColumn takes precedence over RemoveColumn when both are set. With neither, the given
         // column replaces the sort list.
-        bool AddSortColumn = (options & BetterListViewSortOptions.AddColumn) == BetterListViewSortOptions.AddColumn;
-        bool RemoveSortColumn = (options & BetterListViewSortOptions.RemoveColumn) == BetterListViewSortOptions.RemoveColumn;
-        bool ColumnClicked = (options & BetterListViewSortOptions.ColumnClicked) == BetterListViewSortOptions.ColumnClicked;
+        bool addColumn = (options & BetterListViewSortOptions.AddColumn) == BetterListViewSortOptions.AddColumn;
+        bool removeColumn = (options & BetterListViewSortOptions.RemoveColumn) == BetterListViewSortOptions.RemoveColumn;
+        bool columnClicked = (options & BetterListViewSortOptions.ColumnClicked) == BetterListViewSortOptions.ColumnClicked;
         // The event sees the sort list before it changes. Cancelling leaves both the list and the
         // item order untouched.
-        var args = new BetterListViewBeforeItemSortEventArgs(sortList, ColumnClicked);
+        var args = new BetterListViewBeforeItemSortEventArgs(sortList, columnClicked);
         OnBeforeItemSort(args);
         if (args.Cancel)
             return;
         // Remove column or create single column list or insert/update given column to list
-        if (AddSortColumn)
+        if (addColumn)
             sortList.Add(column, order);
-        else if (RemoveSortColumn)
+        else if (removeColumn)
             sortList.Remove(column);
         else
             sortList.Set(column, order);
-        RefreshSortedItems(ColumnClicked, false);
+        RefreshSortedItems(columnClicked, false);
     }
 
     /// <summary>
@@ -143,12 +143,8 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
     private void RefreshSortedItems(bool afterColumnClick, bool groupSetEndUpdate)
     {
         // Set sort list
-        var sorter = this.itemComparer;
-        var sortList = this.sortList;
-        var columns = Columns;
-        bool __groupSetEndUpdate = groupSetEndUpdate;
         // The comparer must receive the sort list and columns before any sorting.
-        sorter.SetSortList(sortList, columns, __groupSetEndUpdate);
+        this.itemComparer.SetSortList(this.sortList, Columns, groupSetEndUpdate);
         // Sort
         if (SortVirtual)
         {
@@ -621,11 +617,11 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 // Check key press in middle of keyboard selection
                 if (state.State == BetterListViewState.ItemBeforeCheckKeyboard)
                 {
-                    var b = state.CheckData;
+                    var checkData = state.CheckData;
                     if (e.KeyCode == Keys.Space)
                     {
                         var items = new BetterListViewItemCollection();
-                        foreach (var i in b.Items.Keys)
+                        foreach (var i in checkData.Items.Keys)
                             items.Add(i);
                         try
                         {
@@ -633,7 +629,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                             // SelectionFlags' own begin and end.
                             BeginUpdate();
                             // Note the safe ctor of items here, which avoids that user changes it while checking the item in call below
-                            SelectionFlags(b.SubItem, items, BetterListViewCheckStateChangeMode.Keyboard);
+                            SelectionFlags(checkData.SubItem, items, BetterListViewCheckStateChangeMode.Keyboard);
                         }
                         finally
                         {
@@ -678,13 +674,13 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
         bool shift = (keyData & Keys.Shift) == Keys.Shift;
         // Ctrl and Shift are removed so Shift+Up or Ctrl+Right still match the arrow cases. Alt is
         // kept, so Alt with an arrow matches none of them.
-        var keyData1 = keyData & ~(Keys.Control | Keys.Shift);
+        var plainKeyData = keyData & ~(Keys.Control | Keys.Shift);
 
         // With no items, arrow keys do nothing here, scroll stays false, and the key goes to the
         // base.
         if (Items.Count != 0)
         {
-            if (keyData1 == Keys.Up)
+            if (plainKeyData == Keys.Up)
             {
                 keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Up);
                 // True when the target is a sub item past the first column. EnsureElementVisible
@@ -692,13 +688,13 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 wasPrimary = keyboard.SubItemIndex > 0;
                 scroll = true;
             }
-            else if (keyData1 == Keys.Down)
+            else if (plainKeyData == Keys.Down)
             {
                 keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Down);
                 wasPrimary = keyboard.SubItemIndex > 0;
                 scroll = true;
             }
-            else if (keyData1 == Keys.Left)
+            else if (plainKeyData == Keys.Left)
             {
                 // On an expanded group, Left collapses it. That alone consumes the key.
                 var group = keyboard.Element as BetterListViewGroup;
@@ -816,7 +812,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                     scroll = true;
                 }
             }
-            else if (keyData1 == Keys.Right)
+            else if (plainKeyData == Keys.Right)
             {
                 var group = keyboard.Element as BetterListViewGroup;
                 if (group != null && ShowGroupExpandButtons

@@ -94,24 +94,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 		protected virtual void OnDrawBackground(BetterListViewDrawBackgroundEventArgs eventArgs)
 		{
-			BetterListViewDrawBackgroundEventArgs args = eventArgs;
 			// The sorted-column request is kept only in DetailsColumns view. In every other view
 			// it is forced to false before anything draws.
 			Boolean drawSortedColumn = eventArgs.DrawSortedColumn & ViewInternal == BetterListViewViewInternal.DetailsColumns;
-			do
+			eventArgs.DrawSortedColumn = drawSortedColumn;
+			// The handler is raised after this call, so subscribers see eventArgs as this call
+			// left it.
+			global::DragImageFactory.DrawBackground(eventArgs, BackgroundImage, BackgroundImageAlignment, BackgroundImageLayout, BackgroundImageOpacity, BackColor, ColorSortedColumn, Enabled);
+			if (drawBackgroundHandler != null)
 			{
-				args.DrawSortedColumn = drawSortedColumn;
-			} while (false);
-			do
-			{
-				// The handler is raised after this call, so subscribers see eventArgs as this call
-				// left it.
-				global::DragImageFactory.DrawBackground(eventArgs, BackgroundImage, BackgroundImageAlignment, BackgroundImageLayout, BackgroundImageOpacity, BackColor, ColorSortedColumn, Enabled);
-				if (drawBackgroundHandler != null)
-				{
-					drawBackgroundHandler(this, eventArgs);
-				}
-			} while (false);
+				drawBackgroundHandler(this, eventArgs);
+			}
 		}
 		// (Type) Occurs when a column header is drawn.
 		[Category("Appearance")]
@@ -149,17 +142,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			Int32 columnIndex = eventArgs.ColumnHeader.Index;
 			BetterListViewColumnHeaderStateInfo stateInfo = eventArgs.ColumnHeaderStateInfo;
-			do
+			ColumnHeaderDrawState drawState;
+			// The draw state depends only on the column index and the header state info.
+			this.GetColumnHeaderPart(columnIndex, stateInfo, out drawState);
+			global::DragImageFactory.DrawColumnHeaderSub(eventArgs.Graphics, eventArgs.ColumnHeaderBounds.BoundsOuter, drawState);
+			if (drawColumnHeaderBackgroundHandler != null)
 			{
-				ColumnHeaderDrawState drawState;
-				// The draw state depends only on the column index and the header state info.
-				this.GetColumnHeaderPart(columnIndex, stateInfo, out drawState);
-				global::DragImageFactory.DrawColumnHeaderSub(eventArgs.Graphics, eventArgs.ColumnHeaderBounds.BoundsOuter, drawState);
-				if (drawColumnHeaderBackgroundHandler != null)
-				{
-					drawColumnHeaderBackgroundHandler(this, eventArgs);
-				}
-			} while (false);
+				drawColumnHeaderBackgroundHandler(this, eventArgs);
+			}
 		}
 		// (Type) Occurs when a drag selection is drawn.
 		[Description("Occurs when drag selection is drawn")]
@@ -175,14 +165,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// The rectangle comes from the current cursor position in client coordinates, not from
 			// eventArgs.
 			Rectangle selectionRectangle = this.GetSelectionRectangle(PointToClient(MousePosition));
-			do
+			global::DragImageFactory.DrawDragSelection(graphics, selectionRectangle);
+			if (drawDragSelectionHandler != null)
 			{
-				global::DragImageFactory.DrawDragSelection(graphics, selectionRectangle);
-				if (drawDragSelectionHandler != null)
-				{
-					drawDragSelectionHandler(this, eventArgs);
-				}
-			} while (false);
+				drawDragSelectionHandler(this, eventArgs);
+			}
 		}
 		// (Type) Occurs when a group is drawn.
 		[Description("Occurs when group is drawn")]
@@ -196,21 +183,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			BetterListViewGroup group = eventArgs.Group;
 			BetterListViewGroupStateInfo stateInfo = eventArgs.GroupStateInfo;
-			do
+			GroupTextStyle textStyle;
+			GroupExpandButtonVisual expandButton;
+			this.GetGroupStateAppearance(group, stateInfo, out textStyle, out expandButton);
+			BetterListViewLayoutGroups layout = LayoutGroupsCurrent;
+			global::DragImageFactory.DrawGroup(eventArgs, ImageListGroups, layout.DefaultTextAlignmentHorizontal, layout.DefaultImageAlignmentHorizontal, textStyle, expandButton, BackColor, Enabled);
+			if (drawGroupHandler != null)
 			{
-				GroupTextStyle textStyle;
-				GroupExpandButtonVisual expandButton;
-				this.GetGroupStateAppearance(group, stateInfo, out textStyle, out expandButton);
-				do
-				{
-					BetterListViewLayoutGroups layout = LayoutGroupsCurrent;
-					global::DragImageFactory.DrawGroup(eventArgs, ImageListGroups, layout.DefaultTextAlignmentHorizontal, layout.DefaultImageAlignmentHorizontal, textStyle, expandButton, BackColor, Enabled);
-				} while (false);
-				if (drawGroupHandler != null)
-				{
-					drawGroupHandler(this, eventArgs);
-				}
-			} while (false);
+				drawGroupHandler(this, eventArgs);
+			}
 		}
 		// (Type) Occurs when a group background is drawn.
 		[Description("Occurs when group background is drawn")]
@@ -225,19 +206,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// Hit-test locations are passed only when the hit-tested group is this same group
 			// instance. Any other group gets None.
 			BetterListViewGroupStateInfo groupStateInfo = GetGroupStateInfo(eventArgs.Group, Object.ReferenceEquals(HitTestInfo.Group, eventArgs.Group) ? HitTestInfo.Locations : BetterListViewHitTestLocations.None);
-			do
+			BetterListViewGroup group = eventArgs.Group;
+			BetterListViewGroupStateInfo stateInfo = groupStateInfo;
+			GroupTextStyle textStyle;
+			GroupExpandButtonVisual expandButton;
+			this.GetGroupStateAppearance(group, stateInfo, out textStyle, out expandButton);
+			global::DragImageFactory.DrawGroupBackground(eventArgs.Graphics, eventArgs.Group, eventArgs.GroupBounds);
+			if (drawGroupBackgroundHandler != null)
 			{
-				BetterListViewGroup group = eventArgs.Group;
-				BetterListViewGroupStateInfo stateInfo = groupStateInfo;
-				GroupTextStyle textStyle;
-				GroupExpandButtonVisual expandButton;
-				this.GetGroupStateAppearance(group, stateInfo, out textStyle, out expandButton);
-				global::DragImageFactory.DrawGroupBackground(eventArgs.Graphics, eventArgs.Group, eventArgs.GroupBounds);
-				if (drawGroupBackgroundHandler != null)
-				{
-					drawGroupBackgroundHandler(this, eventArgs);
-				}
-			} while (false);
+				drawGroupBackgroundHandler(this, eventArgs);
+			}
 		}
 		// (Type) Occurs when an insertion mark is drawn.
 		[Description("Occurs when insertion mark is drawn")]
@@ -255,14 +233,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			Boolean isHorizontal = eventArgs.IsHorizontal;
 			Color color = eventArgs.Color;
 			Boolean isEnabled = eventArgs.IsEnabled;
-			do
+			ImageHelper.DrawChisel(graphics, location, length, isHorizontal, color, isEnabled);
+			if (drawInsertionMarkHandler != null)
 			{
-				ImageHelper.DrawChisel(graphics, location, length, isHorizontal, color, isEnabled);
-				if (drawInsertionMarkHandler != null)
-				{
-					drawInsertionMarkHandler(this, eventArgs);
-				}
-			} while (false);
+				drawInsertionMarkHandler(this, eventArgs);
+			}
 		}
 
 		// (Type) Occurs when an item is drawn.
@@ -285,13 +260,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private EmbeddedEditor PlaceEmbeddedControl(BetterListViewRequestEmbeddedControlEventArgs eventArgs)
 		{
 			Int32 subItemIndex;
-			do
-			{
-				BetterListViewSubItem subItem = (eventArgs == null ? null : eventArgs.SubItem);
-				// A null eventArgs or a null SubItem is treated as column 0, so the current
-				// label-edit state decides those cases.
-				subItemIndex = (subItem == null ? 0 : subItem.Index);
-			} while (false);
+			BetterListViewSubItem requestedSubItem = (eventArgs == null ? null : eventArgs.SubItem);
+			// A null eventArgs or a null SubItem is treated as column 0, so the current
+			// label-edit state decides those cases.
+			subItemIndex = (requestedSubItem == null ? 0 : requestedSubItem.Index);
 			// An editor is offered only when the label-edit state for this column matches: the
 			// first column (index 0) checks the current state, and every other column checks the
 			// default state. Otherwise the method returns null and no editor is placed.

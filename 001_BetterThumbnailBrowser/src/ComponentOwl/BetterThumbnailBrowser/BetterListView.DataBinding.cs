@@ -528,24 +528,24 @@ Raises the BindingContextChanged event.
 					// once the rewrite is complete.
 					this.dataManager.SuspendBinding();
 					int editPosition = this.dataManager.Position;
-					var indexes2 = new Dictionary<int, int>();
-					// Elements maps each moved item to its old index, and indexes2 maps old index
+					var newIndexByOldIndex = new Dictionary<int, int>();
+					// Elements maps each moved item to its old index, and newIndexByOldIndex maps old index
 					// to new index (item.Index after the sort). Rows not in the map keep their
 					// slot. Example: old 0 now at 2 and old 2 now at 0 give items[2] = list[0] and
 					// items[0] = list[2].
 					foreach (var kvp in changeInfo.Elements)
 					{
 						var item = kvp.Key;
-						var item2Index = kvp.Value;
-						indexes2.Add(item2Index, item.Index);
+						var oldIndex = kvp.Value;
+						newIndexByOldIndex.Add(oldIndex, item.Index);
 					}
 					var list = this.dataManager.List;
 					var items = new object[list.Count];
 					for (int i = 0; i < list.Count; i++)
 					{
-						if (indexes2.ContainsKey(i))
+						if (newIndexByOldIndex.ContainsKey(i))
 						{
-							items[indexes2[i]] = list[i];
+							items[newIndexByOldIndex[i]] = list[i];
 						}
 						else
 						{
@@ -561,9 +561,9 @@ Raises the BindingContextChanged event.
 					// no current row.
 					if (editPosition != -1)
 					{
-						if (indexes2.ContainsKey(editPosition))
+						if (newIndexByOldIndex.ContainsKey(editPosition))
 						{
-							this.dataManager.Position = indexes2[editPosition];
+							this.dataManager.Position = newIndexByOldIndex[editPosition];
 						}
 					}
 					this.dataManager.ResumeBinding();
@@ -923,14 +923,14 @@ Returns insertion location at specified point in screen coordinates, or an empty
 					{
 						BetterListViewDropPart dropPart = BetterListViewDropPart.After;
 						int level = item.Level;
-						BetterListViewItem item2 = item;
+						BetterListViewItem ancestor = item;
 						while (true)
 						{
 							level--;
-							item2 = item2.Parent;
-							var bounds2 = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item2).LayoutBounds.Clone();
-							bounds2.Offset(offset);
-							if ((dropLocation.X >= bounds2.BoundsOuterExtended.Left) || (level <= 0))
+							ancestor = ancestor.Parent;
+							var ancestorBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)ancestor).LayoutBounds.Clone();
+							ancestorBounds.Offset(offset);
+							if ((dropLocation.X >= ancestorBounds.BoundsOuterExtended.Left) || (level <= 0))
 							{
 								break;
 							}

@@ -552,8 +552,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             // The shared sort list is cleared in place, so code that reads sortList sees no sort
             // criteria afterwards.
-            var isorting = this.sortList;
-            isorting.Clear();
+            this.sortList.Clear();
             // Drawing is invalidated before RefreshView so the refreshed view is redrawn without
             // the old sort.
             this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);

@@ -477,35 +477,35 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			return true;
 		}
 
-		void UpdateDragOver(DragEventArgs a)
+		void UpdateDragOver(DragEventArgs drgevent)
 		{
 			InteractionState state = SelectionState;
 			DragInfo drag = state.DragDropData;
 			bool isItemDrag = drag.Mode == DragMode.InternalItems;
 
 			BetterListViewDragDropEffectSettingEventArgs e = new BetterListViewDragDropEffectSettingEventArgs(
-				a.Data, a.KeyState, a.X, a.Y, a.AllowedEffect, a.Effect, isItemDrag, true);
+				drgevent.Data, drgevent.KeyState, drgevent.X, drgevent.Y, drgevent.AllowedEffect, drgevent.Effect, isItemDrag, true);
 			OnDragDropEffectSetting(e);
 			// With reordering Enabled, an internal item drag still moves even if the handler
 			// leaves the effect at None.
 			if (e.Effect == DragDropEffects.None && isItemDrag && ItemReorderMode == BetterListViewItemReorderMode.Enabled)
-				a.Effect = DragDropEffects.Move;
+				drgevent.Effect = DragDropEffects.Move;
 			else
-				a.Effect = e.Effect;
+				drgevent.Effect = e.Effect;
 
-			BetterListViewInsertionLocation location = GetDropInfo(a.X, a.Y, true);
+			BetterListViewInsertionLocation location = GetDropInfo(drgevent.X, drgevent.Y, true);
 			BetterListViewItem overItem = (!location.IsEmpty ? GetItemFromAddress(location.Address) : null);
 
-			if (a.Effect != DragDropEffects.None &&
+			if (drgevent.Effect != DragDropEffects.None &&
 				GetDropDisplayFor(overItem) == BetterListViewDragDropDisplay.InsertionMark && !location.IsEmpty)
 			{
 				bool show;
 				if (isItemDrag)
 				{
-					BetterListViewItemDragData dragData = (BetterListViewItemDragData)a.Data.GetData(typeof(BetterListViewItemDragData));
+					BetterListViewItemDragData dragData = (BetterListViewItemDragData)drgevent.Data.GetData(typeof(BetterListViewItemDragData));
 
-					BetterListViewCheckItemReorderEventArgs checkEventArgs = new BetterListViewCheckItemReorderEventArgs(a.Data, a.KeyState, a.X, a.Y,
-						a.AllowedEffect, a.Effect, dragData.Items, location, ItemReorderOptions);
+					BetterListViewCheckItemReorderEventArgs checkEventArgs = new BetterListViewCheckItemReorderEventArgs(drgevent.Data, drgevent.KeyState, drgevent.X, drgevent.Y,
+						drgevent.AllowedEffect, drgevent.Effect, dragData.Items, location, ItemReorderOptions);
 
 					OnCheckItemReorder(checkEventArgs);
 					// An invalid reorder keeps the mark's location but hides it.
@@ -520,14 +520,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				SetInsertionMark(BetterListViewInsertionMark.Empty);
 
 			// AutoScrollEnabled is actually the current state
-			if ((a.AllowedEffect & DragDropEffects.Scroll) == DragDropEffects.Scroll)
+			if ((drgevent.AllowedEffect & DragDropEffects.Scroll) == DragDropEffects.Scroll)
 			{
 				// Auto-scroll starts only once per drag. It stops as soon as Scroll is no longer
 				// allowed.
 				if (AllowAutoScroll && AutoScrollEnabled == false)
 				{
 					AutoScrollStart(BetterListViewAutoScrollMode.Inside);
-					a.Effect |= DragDropEffects.Scroll;
+					drgevent.Effect |= DragDropEffects.Scroll;
 				}
 			}
 			else if (AutoScrollEnabled)

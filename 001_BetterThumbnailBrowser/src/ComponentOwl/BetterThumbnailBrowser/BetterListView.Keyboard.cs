@@ -664,7 +664,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
         var state = SelectionState;
         var keyboard = SelectionAnchor;
         var selection = SelectionResult;
-        bool wasPrimary = false;
+        bool showSubItem = false;
         // This compares the whole keyData, so Shift+Space or Ctrl+Space also cancels a pending
         // keyboard check.
         if (state.State == BetterListViewState.ItemBeforeCheckKeyboard && keyData != Keys.Space)
@@ -685,13 +685,13 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Up);
                 // True when the target is a sub item past the first column. EnsureElementVisible
                 // uses this to scroll to that column.
-                wasPrimary = keyboard.SubItemIndex > 0;
+                showSubItem = keyboard.SubItemIndex > 0;
                 scroll = true;
             }
             else if (plainKeyData == Keys.Down)
             {
                 keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Down);
-                wasPrimary = keyboard.SubItemIndex > 0;
+                showSubItem = keyboard.SubItemIndex > 0;
                 scroll = true;
             }
             else if (plainKeyData == Keys.Left)
@@ -769,7 +769,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                             while (_focusSubIndex > 0 && !Columns[_focusSubIndex].Visible)
                                 _focusSubIndex--;
                             keyboard = new SelectionTarget(_item, _focusSubIndex);
-                            wasPrimary = true;
+                            showSubItem = true;
                             scroll = true;
                         }
                     }
@@ -780,7 +780,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                         if (groupOfItem != null)
                         {
                             keyboard = new SelectionTarget(groupOfItem);
-                            wasPrimary = false;
+                            showSubItem = false;
                         }
                         else
                         {
@@ -808,7 +808,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 if (!scroll)
                 {
                     keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Left);
-                    wasPrimary = false;
+                    showSubItem = false;
                     scroll = true;
                 }
             }
@@ -890,7 +890,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                                 while (_focusSubIndex < Columns.Count - 1 && !Columns[_focusSubIndex].Visible)
                                     _focusSubIndex++;
                                 keyboard = new SelectionTarget(_item, _focusSubIndex);
-                                wasPrimary = true;
+                                showSubItem = true;
                                 scroll = true;
                             }
                         }
@@ -920,7 +920,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 if (!scroll)
                 {
                     keyboard = FindFocusTarget(keyboard, BetterListViewTargetElement.Right);
-                    wasPrimary = false;
+                    showSubItem = false;
                     scroll = true;
                 }
             }
@@ -938,7 +938,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                             ComputeSelectionChange(keyboard.Element, ctrl, shift, global::SelectionFlags.Navigate | global::SelectionFlags.Keyboard,
                                 BetterListViewSelectionChangeMode.Keyboard, ref selection, ref keyboard);
                     }
-                    EnsureElementVisible(keyboard, wasPrimary);
+                    EnsureElementVisible(keyboard, showSubItem);
                 }
                 finally
                 {

@@ -993,7 +993,7 @@ Called when the object is dragged into BetterListView.
 				if ((this.ItemReorderMode != BetterListViewItemReorderMode.None) && (dragData != null) && sameSource)
 				{
 					// Sortable
-					dragMode = DragMode.Reorder;
+					dragMode = DragMode.InternalItems;
 				}
 				else
 				{

@@ -129,9 +129,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 									foreach (BetterListViewItemCollection itemCollection in bycollection.Keys)
 									{
 										// Unsort runs at most once, and only if some source
-										// collection has no m_Owner. It runs before anything is
+										// collection has no ParentItem. It runs before anything is
 										// removed.
-										if (itemCollection.m_Owner == null)
+										if (itemCollection.ParentItem == null)
 										{
 											Unsort();
 											break;

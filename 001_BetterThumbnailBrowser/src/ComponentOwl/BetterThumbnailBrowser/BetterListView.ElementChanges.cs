@@ -86,7 +86,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						// columns exist, sorting is neither suspended nor virtual, and
 						// SortOnCollectionChange is on. Changes to a group's own item list do not
 						// resort.
-						if (itemCollection.Group == null && this.sortList.Count != 0 && this.SortOnCollectionChange && !this.IsSortSuspended && !this.SortVirtual)
+						if (itemCollection.OwnerElement == null && this.sortList.Count != 0 && this.SortOnCollectionChange && !this.IsSortSuspended && !this.SortVirtual)
 						{
 							this.RefreshSortedItems(false, false);
 						}
@@ -172,7 +172,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					this.Invalidate(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 					// Changes go back to the bound data only for the top-level collection, and not
 					// while that collection is inside its own update.
-					if (!itemCollection.IsUpdating && itemCollection.Group == null)
+					if (!itemCollection.IsUpdating && itemCollection.OwnerElement == null)
 					{
 						this.ApplyElementChangeToData(changeInfo);
 					}
@@ -214,9 +214,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					if (itemCollection != null)
 					{
 						// BetterListView.Items
-						if (itemCollection.Group != null)
+						if (itemCollection.OwnerElement != null)
 						{
-							((IBetterListViewStateElement)(itemCollection.Group)).OnStateChanged(ViewAction.Remeasure);
+							((IBetterListViewStateElement)(itemCollection.OwnerElement)).OnStateChanged(ViewAction.Remeasure);
 						}
 						foreach (BetterListViewItem item in changeInfo.Elements.Keys)
 						{
@@ -243,10 +243,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				}
 				else if (changeInfo.ChangeType == BetterListViewElementCollectionChangeType.Remove)
 				{
-					if (itemCollection != null && itemCollection.Group != null)
+					if (itemCollection != null && itemCollection.OwnerElement != null)
 					{
 						// BetterListView.Items
-						((IBetterListViewStateElement)(itemCollection.Group)).OnStateChanged(ViewAction.Remeasure);
+						((IBetterListViewStateElement)(itemCollection.OwnerElement)).OnStateChanged(ViewAction.Remeasure);
 					}
 				}
 				else if (changeInfo.ChangeType == BetterListViewElementCollectionChangeType.Set)

@@ -140,28 +140,28 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		public event BetterListViewLabelEditEventHandler AfterLabelEdit
 		{
 			// Both accessors use the compare-and-swap loop described for AfterItemSort, on
-			// labelEditHandler.
+			// afterLabelEditHandler.
 			add
 			{
 				BetterListViewLabelEditEventHandler previous;
-				BetterListViewLabelEditEventHandler current = labelEditHandler;
+				BetterListViewLabelEditEventHandler current = afterLabelEditHandler;
 				do
 				{
 					previous = current;
 					BetterListViewLabelEditEventHandler updated = (BetterListViewLabelEditEventHandler)Delegate.Combine(previous, value);
-					current = Interlocked.CompareExchange(ref labelEditHandler, updated, previous);
+					current = Interlocked.CompareExchange(ref afterLabelEditHandler, updated, previous);
 				}
 				while((object)current != (object)previous);
 			}
 			remove
 			{
 				BetterListViewLabelEditEventHandler previous;
-				BetterListViewLabelEditEventHandler current = labelEditHandler;
+				BetterListViewLabelEditEventHandler current = afterLabelEditHandler;
 				do
 				{
 					previous = current;
 					BetterListViewLabelEditEventHandler updated = (BetterListViewLabelEditEventHandler)Delegate.Remove(previous, value);
-					current = Interlocked.CompareExchange(ref labelEditHandler, updated, previous);
+					current = Interlocked.CompareExchange(ref afterLabelEditHandler, updated, previous);
 				}
 				while((object)current != (object)previous);
 			}
@@ -552,9 +552,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		protected virtual void OnAfterLabelEdit(BetterListViewLabelEditEventArgs eventArgs)
 		{
-			if(labelEditHandler != null)
+			if(afterLabelEditHandler != null)
 			{
-				labelEditHandler(this, eventArgs);
+				afterLabelEditHandler(this, eventArgs);
 			}
 		}
 		/// <summary>

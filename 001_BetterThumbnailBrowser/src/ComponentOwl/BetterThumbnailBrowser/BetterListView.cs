@@ -122,7 +122,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private BetterListViewDrawItemEventHandler drawItemHandler;
 		private BetterListViewDrawItemBackgroundEventHandler drawItemBackgroundHandler;
 		private BetterListViewAfterItemSortEventHandler afterItemSortHandler;
-		private BetterListViewLabelEditEventHandler labelEditHandler;
+		private BetterListViewLabelEditEventHandler afterLabelEditHandler;
 		private BetterListViewLabelEditCancelEventHandler afterLabelEditCancelHandler;
 		private CancelEventHandler beforeDragSelectionHandler;
 		private BetterListViewBeforeItemSortEventHandler beforeItemSortHandler;

@@ -408,7 +408,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             get
             {
                 BetterListViewItemCollection collection = this.OwnerCollection as BetterListViewItemCollection;
-                return (collection != null ? collection.m_Owner : null);
+                return (collection != null ? collection.ParentItem : null);
             }
         }
 

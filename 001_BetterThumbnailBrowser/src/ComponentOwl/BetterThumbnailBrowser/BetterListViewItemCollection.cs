@@ -33,18 +33,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
         }
 
         /// <summary>
-        /// The element these items belong to: the parent item of child items or the group of a
-        /// group's items; null for the control's Items and for plain lists.
-        /// </summary>
-        internal BetterListViewElementBase Group
-        {
-            get { return this.OwnerElement; }
-        }
-
-        /// <summary>
         /// The parent item when this holds child items.
         /// </summary>
-        internal BetterListViewItem m_Owner
+        internal BetterListViewItem ParentItem
         {
             get { return this.OwnerElement as BetterListViewItem; }
         }

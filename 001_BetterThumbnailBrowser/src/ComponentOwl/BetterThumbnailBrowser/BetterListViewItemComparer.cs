@@ -111,7 +111,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 path.Insert(0, item.Index);
                 BetterListViewItemCollection owner = item.OwnerCollection as BetterListViewItemCollection;
-                item = (owner != null ? owner.m_Owner : null);
+                item = (owner != null ? owner.ParentItem : null);
             }
             return path;
         }

@@ -7,8 +7,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
         External,
         Internal,
-        InternalItems,
-        // Items of this same control dragged for reordering: the drop code tests InternalItems.
-        Reorder = InternalItems
+        // Items of this same control dragged for reordering.
+        InternalItems
     }
 }

@@ -473,7 +473,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 break;
             }
             if (this.InvalidationInfo.Level >= BetterListViewInvalidationLevel.MeasureContent)
-                this.ThumbnailsLayoutItems();
+                this.MeasureContent();
             // Position change check.
             if ((this.InvalidationInfo.Flags & BetterListViewInvalidationFlags.Position) == BetterListViewInvalidationFlags.Position &&
                 this.ApplyLayout())

@@ -315,7 +315,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			column.SetWidthInternal(val + width, isAutoResize ? BetterListViewColumnWidthChangeSource.AutoResize : BetterListViewColumnWidthChangeSource.Unknown, true);
 		}
 
-		private bool LargeIconLayoutItems(Size boundSize, ref bool showHScrollBar, ref bool showVScrollBar, ref bool showHScrollBarForced, ref bool showVScrollBarForced)
+		private bool CheckOverflows(Size boundSize, ref bool showHScrollBar, ref bool showVScrollBar, ref bool showHScrollBarForced, ref bool showVScrollBarForced)
 		{
 			bool columnsWidthExceeded = false;
 			bool columnsHeightExceeded = false;
@@ -357,7 +357,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			return result;
 		}
 
-		private void ThumbnailsLayoutItems()
+		private void MeasureContent()
 		{
 			InteractionState selectionState = this.SelectionState;
 			// An open editor is cancelled first, because its cell bounds can change with the new
@@ -374,7 +374,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			Rectangle contentBounds = GetContentBounds(false, false);
 			Size boundSize = contentBounds.Size;
 			if ((this.columnHeaders.Count != 0 || this.itemList.Count != 0 || this.groupList.Count != 0) && boundSize.Width > 0 && boundSize.Height > 0) {
-				if (this.LargeIconLayoutItems(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced)) {
+				if (this.CheckOverflows(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced)) {
 					Rectangle contentBounds2 = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced);
 					boundSize = contentBounds2.Size;
 					if (boundSize.Width > 0 && boundSize.Height > 0) {
@@ -386,12 +386,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							}
 							this.RecalculateLayout(false, newVScrollBarVisible || newVScrollBarVisibleForced);
 						}
-						this.LargeIconLayoutItems(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced);
+						this.CheckOverflows(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced);
 					}
 					Rectangle contentBounds3 = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced);
 					boundSize = contentBounds3.Size;
 					if (boundSize.Width > 0 && boundSize.Height > 0) {
-						this.LargeIconLayoutItems(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced);
+						this.CheckOverflows(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced);
 						Rectangle contentBounds4 = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced);
 						boundSize = contentBounds4.Size;
 					} else {

@@ -28,10 +28,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				resultCell = Rectangle.Empty;
 				return false;
 			}
-			BetterListViewItem item2 = subItem.Item;
 			// The editor is only kept when the row is visible and its RowIndex lies within
 			// headerArea.First..Last inclusive; otherwise the edit is cancelled.
-			if (!(((IBetterListViewStateElement)item2).IsVisible && ((IBetterListViewLayoutElementDisplayable)item2).LayoutIndex >= this.headerArea.First && ((IBetterListViewLayoutElementDisplayable)item2).LayoutIndex <= this.headerArea.Last)) {
+			if (!(((IBetterListViewStateElement)item).IsVisible && ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex >= this.headerArea.First && ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex <= this.headerArea.Last)) {
 				this.CancelLabelEdit(true);
 				resultText = Rectangle.Empty;
 				resultCell = Rectangle.Empty;
@@ -40,7 +39,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			Point itemPositionOffset = this.ItemPositionOffset;
 			// Assumes the subitem's Index is valid in the item's SubItemBounds; a subitem beyond
 			// the laid-out cells would throw here.
-			BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item2).LayoutBounds).SubItemBounds[subItem.Index];
+			BetterListViewSubItemBounds subItemBounds = ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds).SubItemBounds[subItem.Index];
 			resultText = new Rectangle(subItemBounds.BoundsText.Left + itemPositionOffset.X, subItemBounds.BoundsText.Top + itemPositionOffset.Y, subItemBounds.BoundsText.Width, subItemBounds.BoundsText.Height);
 			resultCell = new Rectangle(subItemBounds.BoundsCell.Left + itemPositionOffset.X, subItemBounds.BoundsCell.Top + itemPositionOffset.Y, subItemBounds.BoundsCell.Width, subItemBounds.BoundsCell.Height);
 			return true;
@@ -79,17 +78,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			Rectangle rectangle = BoundsContent;
 			Size size = rectangle.Size;
-			Size size2;
+			Size layoutSize;
 			// In Details view the groups are laid out at least as wide as the columns, so group
 			// headers span to the right edge of the last column even when columns overflow the
 			// view.
 			if (this.View == BetterListViewView.Details && this.columnHeaders.Count != 0) {
-				size2 = new Size(Math.Max(((IBetterListViewLayoutElementDisplayable)this.columnHeaders[this.columnHeaders.Count - 1]).LayoutBounds.BoundsOuter.Right, size.Width), size.Height);
+				layoutSize = new Size(Math.Max(((IBetterListViewLayoutElementDisplayable)this.columnHeaders[this.columnHeaders.Count - 1]).LayoutBounds.BoundsOuter.Right, size.Width), size.Height);
 			} else {
-				size2 = size;
+				layoutSize = size;
 			}
-			if (size2.Width > 0 && size2.Height > 0) {
-				this.LayoutGroupsCurrent.CalculateBounds(this.groupList, size2, this.CachedGraphics, this.ImageListGroups, this.ShowGroupExpandButtons, this.ShowDefaultGroupHeader ? null : this.defaultGroup);
+			if (layoutSize.Width > 0 && layoutSize.Height > 0) {
+				this.LayoutGroupsCurrent.CalculateBounds(this.groupList, layoutSize, this.CachedGraphics, this.ImageListGroups, this.ShowGroupExpandButtons, this.ShowDefaultGroupHeader ? null : this.defaultGroup);
 			}
 			if (this.ShowGroups && this.groupList.Count != 0 && !this.columnSettings.IsEmpty) {
 				this.layoutBounds = this.LayoutGroupsCurrent.CalculateBoundsContent((IList<BetterListViewGroup>)this.groupList, 0, this.groupList.Count - 1, this.columnSettings.ContentSize);
@@ -110,54 +109,54 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				this.VScrollBarVisible = false;
 				return;
 			}
-			// num and num2 are the horizontal and vertical overflow beyond the visible content.
+			// overflowWidth and overflowHeight are the overflow beyond the visible content.
 			// They are never negative, and the larger of the column and group overflows wins.
-			int num = 0;
-			int num2 = 0;
+			int overflowWidth = 0;
+			int overflowHeight = 0;
 			if (this.columnHeaders.Count != 0) {
-				num = Math.Max(num, this.columnLayout.Width - this.columnSettings.ContentSize.Width);
-				num2 = Math.Max(num2, this.columnLayout.Height - this.columnSettings.ContentSize.Height);
+				overflowWidth = Math.Max(overflowWidth, this.columnLayout.Width - this.columnSettings.ContentSize.Width);
+				overflowHeight = Math.Max(overflowHeight, this.columnLayout.Height - this.columnSettings.ContentSize.Height);
 			}
 			if (this.groupList.Count != 0) {
-				num = Math.Max(num, this.layoutBounds.Width - this.columnSettings.ContentSize.Width);
-				num2 = Math.Max(num2, this.layoutBounds.Height - this.columnSettings.ContentSize.Height);
+				overflowWidth = Math.Max(overflowWidth, this.layoutBounds.Width - this.columnSettings.ContentSize.Width);
+				overflowHeight = Math.Max(overflowHeight, this.layoutBounds.Height - this.columnSettings.ContentSize.Height);
 			}
 			// EndUpdate runs in finally, so a throw while setting bar properties cannot leave
 			// updates suspended.
 			try {
 				BeginUpdate();
-				Rectangle rectangle3 = ClientRectangleInner;
+				Rectangle clientRectangle = ClientRectangleInner;
 				if (this.HScrollBarVisible) {
-					this.HScrollBar.Bounds = new Rectangle(rectangle3.Left, rectangle3.Bottom - this.HScrollBarHeight, this.VScrollBarVisible ? (rectangle3.Right - this.VScrollBarWidth) : rectangle3.Width, this.HScrollBarHeight);
-					int num3 = this.HScrollBar.Value;
-					int num4 = this.columnSettings.ContentSize.Width;
+					this.HScrollBar.Bounds = new Rectangle(clientRectangle.Left, clientRectangle.Bottom - this.HScrollBarHeight, this.VScrollBarVisible ? (clientRectangle.Right - this.VScrollBarWidth) : clientRectangle.Width, this.HScrollBarHeight);
+					int horizontalValue = this.HScrollBar.Value;
+					int horizontalPage = this.columnSettings.ContentSize.Width;
 					// The page shrinks by the other bar's thickness only when both bars show and
 					// the page is larger than that thickness, so it never drops to zero or below.
-					if (this.VScrollBarVisible && num4 > this.VScrollBarWidth) {
-						num4 -= this.VScrollBarWidth;
+					if (this.VScrollBarVisible && horizontalPage > this.VScrollBarWidth) {
+						horizontalPage -= this.VScrollBarWidth;
 					}
 					// Maximum is overflow + page - 1 and LargeChange is the page, so Value runs
 					// from 0 to the overflow. For example, overflow 300 and page 500 give Maximum
 					// 799, and the largest Value is 799 - 500 + 1 = 300.
-					this.HScrollBar.Maximum = num + num4 - 1;
+					this.HScrollBar.Maximum = overflowWidth + horizontalPage - 1;
 					this.HScrollBar.SmallChange = ((this.LayoutItemsCurrent.DirectionVertical && this.LayoutItemsCurrent.OrientationVertical) ? this.cachedSize.Height : this.cachedSize.Width);
-					this.HScrollBar.LargeChange = num4;
+					this.HScrollBar.LargeChange = horizontalPage;
 					// Keeps the previous scroll position, clamped into the new range, so shrinking
 					// content cannot leave the view scrolled past its end.
-					this.HScrollBar.Value = Math.Min(Math.Max(num3, this.HScrollBar.Minimum), this.HScrollBar.Maximum - this.HScrollBar.LargeChange + 1);
+					this.HScrollBar.Value = Math.Min(Math.Max(horizontalValue, this.HScrollBar.Minimum), this.HScrollBar.Maximum - this.HScrollBar.LargeChange + 1);
 					this.OnHScrollPropertiesChanged(new BetterListViewScrollPropertiesChangedEventArgs(this.HScrollProperties));
 				}
 				if (this.VScrollBarVisible) {
-					this.VScrollBar.Bounds = new Rectangle(rectangle3.Right - this.VScrollBarWidth, rectangle3.Top, this.VScrollBarWidth, this.HScrollBarVisible ? (rectangle3.Bottom - this.HScrollBarHeight) : rectangle3.Height);
-					int num5 = this.VScrollBar.Value;
-					int num6 = this.columnSettings.ContentSize.Height;
-					if (this.HScrollBarVisible && num6 > this.HScrollBarHeight) {
-						num6 -= this.HScrollBarHeight;
+					this.VScrollBar.Bounds = new Rectangle(clientRectangle.Right - this.VScrollBarWidth, clientRectangle.Top, this.VScrollBarWidth, this.HScrollBarVisible ? (clientRectangle.Bottom - this.HScrollBarHeight) : clientRectangle.Height);
+					int verticalValue = this.VScrollBar.Value;
+					int verticalPage = this.columnSettings.ContentSize.Height;
+					if (this.HScrollBarVisible && verticalPage > this.HScrollBarHeight) {
+						verticalPage -= this.HScrollBarHeight;
 					}
-					this.VScrollBar.Maximum = num2 + num6 - 1;
+					this.VScrollBar.Maximum = overflowHeight + verticalPage - 1;
 					this.VScrollBar.SmallChange = ((!this.LayoutItemsCurrent.DirectionVertical && !this.LayoutItemsCurrent.OrientationVertical) ? this.cachedSize.Width : this.cachedSize.Height);
-					this.VScrollBar.LargeChange = num6;
-					this.VScrollBar.Value = Math.Min(Math.Max(num5, this.VScrollBar.Minimum), this.VScrollBar.Maximum - this.VScrollBar.LargeChange + 1);
+					this.VScrollBar.LargeChange = verticalPage;
+					this.VScrollBar.Value = Math.Min(Math.Max(verticalValue, this.VScrollBar.Minimum), this.VScrollBar.Maximum - this.VScrollBar.LargeChange + 1);
 					this.OnVScrollPropertiesChanged(new BetterListViewScrollPropertiesChangedEventArgs(this.VScrollProperties));
 				}
 			}
@@ -288,10 +287,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 			Graphics cachedGraphics = this.CachedGraphics;
 			DetailsColumnsLayoutItems layoutItems = (DetailsColumnsLayoutItems)this.layoutItemsByView[BetterListViewViewInternal.DetailsColumns];
-			int num = layoutItems.GetIndentWidth(cachedGraphics, this.ItemSpacing);
-			int num2 = layoutItems.LayoutPadding.Left;
+			int indentWidth = layoutItems.GetIndentWidth(cachedGraphics, this.ItemSpacing);
+			int leftPadding = layoutItems.LayoutPadding.Left;
 			if (this.groupList.Count != 0 && this.ShowGroups) {
-				num2 += this.LayoutGroupsCurrent.LayoutPadding.Left;
+				leftPadding += this.LayoutGroupsCurrent.LayoutPadding.Left;
 			}
 			int val = 0;
 			// The new width is the larger of the header width and the widest cell, plus the extra
@@ -307,8 +306,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				ImageList imageList = this.ImageListCurrent;
 				foreach (BetterListViewItem current in this.itemList) {
 					if (column.Index < current.SubItems.Count) {
-						int num3 = num2 + layoutItems.GetIndent(current.Level, num);
-						val = Math.Max(val, layoutItems.MeasureSubItem(cachedGraphics, current, imageList, column.Index, this.ToolTipsActive, this.CheckBoxesVisible, this.MaximumAutoSizeWidth) + num3);
+						int indent = leftPadding + layoutItems.GetIndent(current.Level, indentWidth);
+						val = Math.Max(val, layoutItems.MeasureSubItem(cachedGraphics, current, imageList, column.Index, this.ToolTipsActive, this.CheckBoxesVisible, this.MaximumAutoSizeWidth) + indent);
 					}
 				}
 			}
@@ -371,12 +370,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			bool newVScrollBarVisibleForced = false;
 			// The first check assumes no bars. Each newly needed bar shrinks the content and is
 			// checked again, since showing one bar can make the other necessary.
-			Rectangle contentBounds = GetContentBounds(false, false);
-			Size boundSize = contentBounds.Size;
+			Size boundSize = GetContentBounds(false, false).Size;
 			if ((this.columnHeaders.Count != 0 || this.itemList.Count != 0 || this.groupList.Count != 0) && boundSize.Width > 0 && boundSize.Height > 0) {
 				if (this.CheckOverflows(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced)) {
-					Rectangle contentBounds2 = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced);
-					boundSize = contentBounds2.Size;
+					boundSize = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced).Size;
 					if (boundSize.Width > 0 && boundSize.Height > 0) {
 						// Auto-sized Details items without columns are measured again once the
 						// vertical bar's presence is known, because their width depends on it.
@@ -388,12 +385,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						}
 						this.CheckOverflows(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced);
 					}
-					Rectangle contentBounds3 = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced);
-					boundSize = contentBounds3.Size;
+					boundSize = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced).Size;
 					if (boundSize.Width > 0 && boundSize.Height > 0) {
 						this.CheckOverflows(boundSize, ref newHScrollBarVisible, ref newVScrollBarVisible, ref newHScrollBarVisibleForced, ref newVScrollBarVisibleForced);
-						Rectangle contentBounds4 = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced);
-						boundSize = contentBounds4.Size;
+						boundSize = GetContentBounds(newHScrollBarVisible || newHScrollBarVisibleForced, newVScrollBarVisible || newVScrollBarVisibleForced).Size;
 					} else {
 						// No room remains, so the content size becomes 0x0 and both bars end up
 						// hidden below.
@@ -409,9 +404,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			} else {
 				this.columnSettings = ColumnLayout.Empty;
 			}
-			Size boundsAvailableWithoutScrollBars = this.columnSettings.ContentSize;
 			// A zero content size hides the bar even in ShowAlways mode.
-			if (boundsAvailableWithoutScrollBars.Width > 0) {
+			if (this.columnSettings.ContentSize.Width > 0) {
 				switch (this.HScrollBarDisplayMode) {
 				case BetterListViewScrollBarDisplayMode.Hide:
 					this.HScrollBarVisible = false;
@@ -426,8 +420,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			} else {
 				this.HScrollBarVisible = false;
 			}
-			Size boundsAvailableWithoutScrollBars2 = this.columnSettings.ContentSize;
-			if (boundsAvailableWithoutScrollBars2.Height > 0) {
+			if (this.columnSettings.ContentSize.Height > 0) {
 				switch (this.VScrollBarDisplayMode) {
 				case BetterListViewScrollBarDisplayMode.Hide:
 					this.VScrollBarVisible = false;

@@ -77,20 +77,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
 
                     // Build unified column header array
-                    var allColumnHeadersVisible = true;
+                    var headerRowHidden = true;
 
-                    // The flag stays true only if h(this) returns zero for every header. The scan
-                    // stops at the first nonzero one.
+                    // The flag stays true only if every header's style is None. The scan stops at
+                    // the first other one.
                     foreach (var columnHeader in this.columnHeaders)
                     {
-                        if ((int) columnHeader.GetColumnHeaderStyle(this) != 0)
+                        if (columnHeader.GetColumnHeaderStyle(this) != BetterListViewColumnHeaderStyle.None)
                         {
-                            allColumnHeadersVisible = false;
+                            headerRowHidden = false;
                             break;
                         }
                     }
 
-                    var columnLayoutSettings = layoutColumns.MeasureColumnHeaders(this.columnHeaders, onGraphicsSecondary, this.sortList, this.imageListColumns, allColumnHeadersVisible);
+                    var columnLayoutSettings = layoutColumns.MeasureColumnHeaders(this.columnHeaders, onGraphicsSecondary, this.sortList, this.imageListColumns, headerRowHidden);
 
                     // Update column header bounds
                     if (!columnLayoutSettings.Failed)
@@ -285,7 +285,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                     foreach (var item in this.itemList)
                     {
-                        // Only items in state d are laid out here. The same list drives the bounds
+                        // Only Included items are laid out here. The same list drives the bounds
                         // update, so items in other states are not touched by this method.
                         if (((IBetterListViewStateElement) item).State == ViewState.Included) // Add only visible items
                         {
@@ -364,7 +364,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         /// <summary>
         /// This takes the smallest outer width and the smallest outer height, separately, over
-        /// items in states e, f and g. Each is then raised to at least EmptyTextSize. Items 80x100
+        /// Measured, Shown and Finished items. Each is raised to at least EmptyTextSize. Items 80x100
         /// and 120x60 with EmptyTextSize 0x70 give 80x70. With no such items, both values stay
         /// int.MaxValue.
         /// </summary>
@@ -781,7 +781,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         /// <summary>
         /// Returns null during an update, when headers are hidden, or when this list owns the
-        /// header but its state is not f. A header owned by another list is passed to that list. A
+        /// header but its state is not Shown. A header owned by another list is passed to that list. A
         /// header with no list yields null.
         /// </summary>
         public BetterListViewColumnHeaderBounds GetColumnHeaderBounds(BetterListViewColumnHeader columnHeader)

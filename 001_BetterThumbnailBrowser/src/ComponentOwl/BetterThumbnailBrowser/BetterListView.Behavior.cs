@@ -472,7 +472,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					default:
 						// Reached only for a value outside the defined enum members, for example a
 						// cast integer.
-						throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(27538), ((object)(SubItemFocusBehavior))));
+						throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(27538), SubItemFocusBehavior));
 				}
 				// Under All, focus stays on the sub-item column.
 				if ((((((!focusFirstColumn))))))

@@ -148,8 +148,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             var oldValue = this.SelectionAnchor;
             if (value == oldValue)
                 return;
-            var selChangeMode = selectionChangeMode;
-            switch (selChangeMode)
+            switch (selectionChangeMode)
             {
                 case BetterListViewSelectionChangeMode.Keyboard:
                     {

@@ -966,9 +966,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// Item must be different from the specified one
 			if ( ( result.Element is BetterListViewItem ) &&
 				 !object.ReferenceEquals( item, result.Element ) ) {
-				BetterListViewItem item2 = (BetterListViewItem)result.Element;
-
-				return item2;
+				return (BetterListViewItem)result.Element;
 			}
 
 			return null;

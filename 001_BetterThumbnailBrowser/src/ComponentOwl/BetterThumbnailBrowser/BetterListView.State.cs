@@ -492,8 +492,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             set
             {
-                BetterListViewSortList betterListViewSortList = value;
-                if (betterListViewSortList != null)
+                if (value != null)
                 {
                     // Cloned so the caller's list stays detached from the control, then bound to
                     // this control's Columns before the items are re-sorted.
@@ -718,10 +717,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             set
             {
-                ICollection<BetterListViewItem> items = value;
-                string parameterName = EmbeddedStrings.LookupString(31908);
                 // Null is rejected; an empty collection clears the selection.
-                Guard.RequireNotNull(items, parameterName);
+                Guard.RequireNotNull(value, EmbeddedStrings.LookupString(31908));
                 SelectionState context = this.SelectionResult;
                 // The groups are derived from the given items, so the selected groups follow the
                 // selected items.
@@ -841,19 +838,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             set
             {
-                object value2 = value;
-                if (value2 != null)
+                if (value != null)
                 {
-                    object expression = value;
                     Type[] expectedTypes = new Type[]
                     {
                         typeof(IList),
                         typeof(IListSource)
                     };
-                    string parameterName = EmbeddedStrings.LookupString(31908);
                     // The type is checked before the same-reference shortcut, so a value that is
                     // neither IList nor IListSource throws even if it is already the source.
-                    Guard.RequireAssignableToAny(expression, expectedTypes, parameterName);
+                    Guard.RequireAssignableToAny(value, expectedTypes, EmbeddedStrings.LookupString(31908));
                 }
                 // Assigning the current source again does not rebind.
                 if (object.ReferenceEquals(this.dataSource, value))

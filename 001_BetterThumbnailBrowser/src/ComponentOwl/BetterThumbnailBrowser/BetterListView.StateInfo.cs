@@ -32,7 +32,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             Form form = FindForm();
             // FindForm gives null when the control is not on a form, and the placeholder text is
             // written instead of bounds.
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22138), ((object)(form != null ? form.Bounds.ToString() : EmbeddedStrings.LookupString(32100)))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22138), form != null ? form.Bounds.ToString() : EmbeddedStrings.LookupString(32100)));
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22121), Control.MousePosition));
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22022), Control.MouseButtons));
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22022), Control.MouseButtons));

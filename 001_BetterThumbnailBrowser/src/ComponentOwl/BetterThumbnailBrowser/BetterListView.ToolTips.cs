@@ -53,9 +53,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             if (IsUpdating) {
                 return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
             }
-            Rectangle boundsForHitTesting1 = 
-                ClientRectangle;
-            if ((boundsForHitTesting1.Contains(ptMouse)) == false) {
+            if ((ClientRectangle.Contains(ptMouse)) == false) {
                 return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
             }
             if (IsDisposed) {

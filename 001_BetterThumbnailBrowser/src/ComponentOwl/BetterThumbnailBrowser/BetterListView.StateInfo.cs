@@ -213,24 +213,24 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             BetterListViewColumnHeaderStyle columnHeaderStyle = columnHeader.GetColumnHeaderStyle(this);
             bool isColumnHeaderStyleActivated;
-            bool flag;
+            bool isSorted;
             if (columnHeaderStyle != BetterListViewColumnHeaderStyle.None)
             {
                 isColumnHeaderStyleActivated = columnHeaderStyle == BetterListViewColumnHeaderStyle.Clickable || columnHeaderStyle == BetterListViewColumnHeaderStyle.Sortable || columnHeaderStyle == BetterListViewColumnHeaderStyle.Unsortable;
                 // A header counts as sorted only when it is in SortList and also has a sort order
                 // other than None. Either condition alone is not enough.
-                flag = this.SortList.Contains(columnHeader.Index) && columnHeader.SortOrder != BetterListViewSortOrder.None;
+                isSorted = this.SortList.Contains(columnHeader.Index) && columnHeader.SortOrder != BetterListViewSortOrder.None;
             }
             else
             {
                 isColumnHeaderStyleActivated = false;
-                flag = false;
+                isSorted = false;
             }
             bool colHeaderHotTracking = (this.HotTracking & BetterListViewHotTracking.ColumnHeaderHot) == BetterListViewHotTracking.ColumnHeaderHot;
             // The sorted look is the starting state. A hot or pressed state replaces it rather
             // than combining with it, so a hovered sorted header is drawn Hot. The sort order is
             // still returned separately.
-            BetterListViewColumnHeaderState columnHeaderState = (flag ? BetterListViewColumnHeaderState.SortedActivated : BetterListViewColumnHeaderState.Normal);
+            BetterListViewColumnHeaderState columnHeaderState = (isSorted ? BetterListViewColumnHeaderState.SortedActivated : BetterListViewColumnHeaderState.Normal);
             // Hover and press feedback needs the pointer over the header area, and is suppressed
             // in design mode and when ReadOnly.
             if ((hitTestLocations & BetterListViewHitTestLocations.ColumnHeader) == BetterListViewHitTestLocations.ColumnHeader && !this.DesignMode && !this.ReadOnly)
@@ -320,28 +320,28 @@ namespace ComponentOwl.BetterThumbnailBrowser
             BetterListViewItemExpandButtonState betterListViewItemExpandButtonState = BetterListViewItemExpandButtonState.Collapsed;
             // The array has one entry per sub-item, in sub-item order. An item with no sub-items
             // yields an empty array.
-            CheckBoxState[] array = new CheckBoxState[item.SubItems.Count];
-            int num = 0;
-            while (num < item.SubItems.Count)
+            CheckBoxState[] checkBoxStates = new CheckBoxState[item.SubItems.Count];
+            int index = 0;
+            while (index < item.SubItems.Count)
             {
                 CheckBoxState checkBoxState = CheckBoxState.UncheckedNormal;
-                BetterListViewSubItem betterListViewSubItem = item.SubItems[num];
+                BetterListViewSubItem currentSubItem = item.SubItems[index];
                 // Index 0 takes its check state and enablement from the item itself rather than
                 // from the sub-item, so the item's own check box is always the first array entry.
-                CheckState checkState = ((num == 0) ? item.CheckState : betterListViewSubItem.CheckState);
-                if (((num == 0) ? item.CheckEnabled : item.SubItems[num].CheckEnabled))
+                CheckState checkState = ((index == 0) ? item.CheckState : currentSubItem.CheckState);
+                if (((index == 0) ? item.CheckEnabled : item.SubItems[index].CheckEnabled))
                 {
-                    bool flag;
-                    bool flag2;
+                    bool hot;
+                    bool pressed;
                     // Only the sub-item passed in can look hot or pressed. When none is passed,
                     // the sub-item captured at mouse-down is used instead. Every other sub-item
                     // keeps the normal look for its check state.
-                    if (object.ReferenceEquals(subItem ?? this.SelectionState.MouseDownAt.SubItem, betterListViewSubItem))
+                    if (object.ReferenceEquals(subItem ?? this.SelectionState.MouseDownAt.SubItem, currentSubItem))
                     {
                         if (this.DesignMode || this.ReadOnly)
                         {
-                            flag = false;
-                            flag2 = false;
+                            hot = false;
+                            pressed = false;
                         }
                         else
                         {
@@ -351,36 +351,36 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                     // For a keyboard check, both the hot and pressed flags are set
                                     // whenever the pressed sub-item belongs to this item. The
                                     // pointer position is not consulted here.
-                                    flag2 = flag = object.ReferenceEquals(this.SelectionState.MouseDownAt.SubItem.Item, item);
+                                    pressed = hot = object.ReferenceEquals(this.SelectionState.MouseDownAt.SubItem.Item, item);
                                     break;
                                 case BetterListViewState.ItemBeforeCheckMouse:
                                     // For a mouse check, the pressed look holds only while the
                                     // pointer is still over the check box. Moving off it returns
                                     // the box to its normal look until the pointer comes back.
-                                    flag2 = flag = (object.ReferenceEquals(this.SelectionState.MouseDownAt.SubItem.Item, item) && (hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
+                                    pressed = hot = (object.ReferenceEquals(this.SelectionState.MouseDownAt.SubItem.Item, item) && (hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
                                     break;
                                 case BetterListViewState.Normal:
                                     // In the idle state, hovering over the check box gives the hot
                                     // look but never the pressed look.
-                                    flag = ((hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
-                                    flag2 = false;
+                                    hot = ((hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
+                                    pressed = false;
                                     break;
                                 default:
-                                    flag = false;
-                                    flag2 = false;
+                                    hot = false;
+                                    pressed = false;
                                     break;
                             }
                         }
                     }
                     else
                     {
-                        flag = false;
-                        flag2 = false;
+                        hot = false;
+                        pressed = false;
                     }
                     // Pressed takes precedence over hot. Each CheckState maps to the matching
                     // visual-style state. A value outside the three cases keeps the initial
                     // UncheckedNormal.
-                    if (flag2)
+                    if (pressed)
                     {
                         switch (checkState)
                         {
@@ -397,7 +397,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
                     else
                     {
-                        if (flag)
+                        if (hot)
                         {
                             switch (checkState)
                             {
@@ -446,10 +446,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             break;
                     }
                 }
-                array[num] = checkBoxState;
-                num++;
+                checkBoxStates[index] = checkBoxState;
+                index++;
             }
-            return new BetterListViewItemStateInfo(betterListViewItemState, betterListViewItemExpandButtonState, array);
+            return new BetterListViewItemStateInfo(betterListViewItemState, betterListViewItemExpandButtonState, checkBoxStates);
         }
 
         /// <summary>

@@ -60,12 +60,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 if (controlKey)
                 {
                     bool isSelected;
-                    bool isFocused;
-                    GetSelectionState(layoutHitTest, layoutHitTest.HitTestElement, out isSelected, out isFocused);
+                    bool hasSelection;
+                    GetSelectionState(layoutHitTest, layoutHitTest.HitTestElement, out isSelected, out hasSelection);
 
                     if (isSelected)
                         hitTestTarget |= global::SelectionFlags.SelectionAdd;
-                    else if (this.MultiSelect == false && isFocused)
+                    else if (this.MultiSelect == false && hasSelection)
                         hitTestTarget |= global::SelectionFlags.SelectionReset;
                     else
                         hitTestTarget |= global::SelectionFlags.SelectionRemove;
@@ -76,14 +76,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
             else if (controlKey)
             {
                 bool isSelected;
-                bool isFocused;
-                GetSelectionState(layoutHitTest, hit, out isSelected, out isFocused);
+                bool hasSelection;
+                GetSelectionState(layoutHitTest, hit, out isSelected, out hasSelection);
 
                 // Ctrl alone toggles the clicked element. The flags passed in are replaced here,
                 // not combined, so only the toggle action and FocusUpdate remain.
                 if (isSelected)
                     hitTestTarget = global::SelectionFlags.SelectionRemove;
-                else if (this.MultiSelect == false && isFocused)
+                else if (this.MultiSelect == false && hasSelection)
                     hitTestTarget = global::SelectionFlags.SelectionReset;
                 else
                     hitTestTarget = global::SelectionFlags.SelectionAdd;
@@ -305,7 +305,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                     if (item != null)
                     {
-                        Rectangle ol2 = ((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.BoundsOuterExtended;
+                        Rectangle itemFrame = ((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.BoundsOuterExtended;
                         
                         BetterListViewItem root = item;
                         // A child item's frame is widened to span its root item horizontally, so
@@ -319,22 +319,22 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             currentSelectionFrame = ((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.BoundsOuterExtended;
                         else
                         {
-                            Rectangle olroot = ((IBetterListViewLayoutElementDisplayable)root).LayoutBounds.BoundsOuterExtended;
+                            Rectangle rootFrame = ((IBetterListViewLayoutElementDisplayable)root).LayoutBounds.BoundsOuterExtended;
 
-                            int xl = Math.Min(olroot.Left, ol2.Left);
-                            int xr = Math.Max(olroot.Right, ol2.Right);
-                            currentSelectionFrame = new Rectangle(xl, ol2.Top, xr - xl, ol2.Height);
+                            int left = Math.Min(rootFrame.Left, itemFrame.Left);
+                            int right = Math.Max(rootFrame.Right, itemFrame.Right);
+                            currentSelectionFrame = new Rectangle(left, itemFrame.Top, right - left, itemFrame.Height);
                         }
                     }
                     else if (group != null)
                         currentSelectionFrame = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds).BoundsSelection;
                     else
                     {
-                        BetterListViewItem item3 = subItem.Item;
-                        if (item3 == null)
+                        BetterListViewItem owner = subItem.Item;
+                        if (owner == null)
                             return;
 
-                        BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item3).LayoutBounds;
+                        BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)owner).LayoutBounds;
                         // A sub-item with no laid-out bounds cannot be scrolled to.
                         if (subItem.Index >= itemBounds.SubItemBounds.Count)
                             return;
@@ -360,13 +360,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         if (element == null)
                             continue;
 
-                        int n = ((IBetterListViewLayoutElementDisplayable)element).LayoutIndex;
+                        int layoutIndex = ((IBetterListViewLayoutElementDisplayable)element).LayoutIndex;
                         if (((IBetterListViewStateElement)element).IsDisplayed)
                         {
-                            if (n < minimumLayoutIndex)
-                                minimumLayoutIndex = n;
-                            if (n > maximumLayoutIndex)
-                                maximumLayoutIndex = n;
+                            if (layoutIndex < minimumLayoutIndex)
+                                minimumLayoutIndex = layoutIndex;
+                            if (layoutIndex > maximumLayoutIndex)
+                                maximumLayoutIndex = layoutIndex;
                         }
                     }
                     // Only displayed items count. If none is displayed, no scroll happens.
@@ -378,12 +378,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (maximumLayoutIndex == Int32.MinValue)
                         maximumLayoutIndex = minimumLayoutIndex;
 
-                    Point p = this.ItemPositionOffset;
-                    BetterListViewItemBounds b1 = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)this.itemList[minimumLayoutIndex]).LayoutBounds;
-                    Rectangle ol1 = new Rectangle(b1.BoundsOuterExtended.X + p.X, b1.BoundsOuterExtended.Y + p.Y, b1.BoundsOuterExtended.Width, b1.BoundsOuterExtended.Height);
+                    Point offset = this.ItemPositionOffset;
+                    BetterListViewItemBounds firstBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)this.itemList[minimumLayoutIndex]).LayoutBounds;
+                    Rectangle firstFrame = new Rectangle(firstBounds.BoundsOuterExtended.X + offset.X, firstBounds.BoundsOuterExtended.Y + offset.Y, firstBounds.BoundsOuterExtended.Width, firstBounds.BoundsOuterExtended.Height);
 
-                    int newScrollHorizontalPosition = GetScrollDelta(ol1.Left, ol1.Right, bounds.Left, bounds.Right - 1);
-                    int newScrollVerticalPosition = GetScrollDelta(ol1.Top, ol1.Bottom, bounds.Top, bounds.Bottom - 1);
+                    int newScrollHorizontalPosition = GetScrollDelta(firstFrame.Left, firstFrame.Right, bounds.Left, bounds.Right - 1);
+                    int newScrollVerticalPosition = GetScrollDelta(firstFrame.Top, firstFrame.Bottom, bounds.Top, bounds.Bottom - 1);
 
                     if (minimumLayoutIndex == maximumLayoutIndex)
                     {
@@ -392,8 +392,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     }
                     else
                     {
-                        BetterListViewItemBounds b2 = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)this.itemList[maximumLayoutIndex]).LayoutBounds;
-                        Rectangle ol2 = new Rectangle(b2.BoundsOuterExtended.Left + p.X, b2.BoundsOuterExtended.Top + p.Y, b2.BoundsOuterExtended.Width, b2.BoundsOuterExtended.Height);
+                        BetterListViewItemBounds lastBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)this.itemList[maximumLayoutIndex]).LayoutBounds;
+                        Rectangle lastFrame = new Rectangle(lastBounds.BoundsOuterExtended.Left + offset.X, lastBounds.BoundsOuterExtended.Top + offset.Y, lastBounds.BoundsOuterExtended.Width, lastBounds.BoundsOuterExtended.Height);
 
                         // When the first element needs no scroll or a forward scroll, the scroll
                         // may go further to show the last element. It is capped so the first
@@ -402,16 +402,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // which puts the first element at the top.
                         if (newScrollHorizontalPosition <= 0)
                         {
-                            int xx = GetScrollDelta(ol2.Left, ol2.Right, bounds.Left, bounds.Right - 1);
-                            scrollCornerX = Math.Max(Math.Min(newScrollHorizontalPosition, xx), bounds.Left - ol1.Left);
+                            int lastDeltaX = GetScrollDelta(lastFrame.Left, lastFrame.Right, bounds.Left, bounds.Right - 1);
+                            scrollCornerX = Math.Max(Math.Min(newScrollHorizontalPosition, lastDeltaX), bounds.Left - firstFrame.Left);
                         }
                         else
                             scrollCornerX = newScrollHorizontalPosition;
 
                         if (newScrollVerticalPosition <= 0)
                         {
-                            int xy = GetScrollDelta(ol2.Top, ol2.Bottom, bounds.Top, bounds.Bottom - 1);
-                            scrollCornerY = Math.Max(Math.Min(newScrollVerticalPosition, xy), bounds.Top - ol1.Top);
+                            int lastDeltaY = GetScrollDelta(lastFrame.Top, lastFrame.Bottom, bounds.Top, bounds.Bottom - 1);
+                            scrollCornerY = Math.Max(Math.Min(newScrollVerticalPosition, lastDeltaY), bounds.Top - firstFrame.Top);
                         }
                         else
                             scrollCornerY = newScrollVerticalPosition;
@@ -472,10 +472,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// </summary>
         private static int GetScrollDelta(int start, int end, int viewStart, int viewEnd)
         {
-            int f = end - start;
-            int g = viewEnd - viewStart;
+            int length = end - start;
+            int viewLength = viewEnd - viewStart;
 
-            if (f < g)
+            if (length < viewLength)
             {
                 if (start < viewStart)
                     return viewStart - start;
@@ -640,10 +640,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
             // The four rectangle corners are shifted by ItemOffset. The items and groups hit at
             // the corners bound the index range scanned below, so not every item is tested.
-            System.Drawing.Point pl1 = new Point(currentSelectionFrame.Left + mousePositionAdjust.X, currentSelectionFrame.Top + mousePositionAdjust.Y);
-            System.Drawing.Point pl2 = new Point(currentSelectionFrame.Right - 1 + mousePositionAdjust.X, currentSelectionFrame.Top + mousePositionAdjust.Y);
-            System.Drawing.Point pl3 = new Point(currentSelectionFrame.Left + mousePositionAdjust.X, currentSelectionFrame.Bottom - 1 + mousePositionAdjust.Y);
-            System.Drawing.Point pl4 = new Point(currentSelectionFrame.Right - 1 + mousePositionAdjust.X, currentSelectionFrame.Bottom - 1 + mousePositionAdjust.Y);
+            System.Drawing.Point topLeft = new Point(currentSelectionFrame.Left + mousePositionAdjust.X, currentSelectionFrame.Top + mousePositionAdjust.Y);
+            System.Drawing.Point topRight = new Point(currentSelectionFrame.Right - 1 + mousePositionAdjust.X, currentSelectionFrame.Top + mousePositionAdjust.Y);
+            System.Drawing.Point bottomLeft = new Point(currentSelectionFrame.Left + mousePositionAdjust.X, currentSelectionFrame.Bottom - 1 + mousePositionAdjust.Y);
+            System.Drawing.Point bottomRight = new Point(currentSelectionFrame.Right - 1 + mousePositionAdjust.X, currentSelectionFrame.Bottom - 1 + mousePositionAdjust.Y);
 
             int startRow;
             int endRow;
@@ -651,10 +651,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 BetterListViewLayoutItems layout = this.LayoutItemsCurrent;
                 int[] rows = {
-                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl1)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl2)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl3)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, pl4)).SelectionIndex };
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, topLeft)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, topRight)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, bottomLeft)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.FindElement(this.displayItems, bottomRight)).SelectionIndex };
                 startRow = Math.Min(Math.Min(rows[0], rows[1]), Math.Min(rows[2], rows[3]));
                 endRow = Math.Max(Math.Max(rows[0], rows[1]), Math.Max(rows[2], rows[3]));
             }
@@ -666,10 +666,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 BetterListViewLayoutGroups layout = this.LayoutGroupsCurrent;
                 int[] columns = {
-                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, pl1)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, pl2)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, pl3)).SelectionIndex,
-                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, pl4)).SelectionIndex };
+                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, topLeft)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, topRight)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, bottomLeft)).SelectionIndex,
+                    ((IBetterListViewLayoutElementSelectable)layout.GetGroupAt(this.groupList, bottomRight)).SelectionIndex };
                 startColumn = Math.Min(Math.Min(columns[0], columns[1]), Math.Min(columns[2], columns[3]));
                 endColumn = Math.Max(Math.Max(columns[0], columns[1]), Math.Max(columns[2], columns[3]));
             }
@@ -867,18 +867,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
             this.ProcessPostponedCalls(PostponedCallTiming.AfterRefresh);
         }
 
-        internal void SetSelectionState(InteractionState a)
+        internal void SetSelectionState(InteractionState state)
         {
             InteractionState previous = this.SelectionState;
-            if (a == previous)
+            if (state == previous)
                 return;
 
-            this.defaultTemplateA = a;
+            this.defaultTemplateA = state;
 
             // Ending an item selection invalidates the whole control, so no part of the old
             // selection frame remains.
             if (previous.State == BetterListViewState.ItemSelection &&
-                a.State == BetterListViewState.Normal)
+                state.State == BetterListViewState.Normal)
             {
                 this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
                 return;
@@ -887,7 +887,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // Both the old and the new state regions are invalidated, so the old highlight is
             // erased and the new one is drawn.
             this.InvalidateStateRegion(previous);
-            this.InvalidateStateRegion(a);
+            this.InvalidateStateRegion(state);
         }
 
         #endregion Methods

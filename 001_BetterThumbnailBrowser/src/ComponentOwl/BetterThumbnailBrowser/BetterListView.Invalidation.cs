@@ -219,8 +219,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
             var oldValue = this.HitTestInfo;
             if (value == oldValue)
                 return;
-            var offset1 = this.ContentOrigin;
-            var offset2 = this.ItemPositionOffset;
+            var headerOffset = this.ContentOrigin;
+            var itemOffset = this.ItemPositionOffset;
             if (this.OptimizedInvalidation)
             {
                 var oldColumnHeader = oldValue.ColumnHeader;
@@ -263,7 +263,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         oldColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)oldColumnHeader).LayoutBounds.BoundsOuter;
                         // Column headers are offset by ContentOrigin, while items and groups below
                         // use ItemPositionOffset.
-                        oldColumnHeaderBounds.Offset(offset1);
+                        oldColumnHeaderBounds.Offset(headerOffset);
                     }
                     else
                     {
@@ -272,7 +272,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (newColumnHeader != null)
                     {
                         newColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)newColumnHeader).LayoutBounds.BoundsOuter;
-                        newColumnHeaderBounds.Offset(offset1);
+                        newColumnHeaderBounds.Offset(headerOffset);
 
                     }
                     else
@@ -328,7 +328,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (oldItem != null)
                     {
                         oldItemBounds = this.GetBoundsCurrent(oldItem);
-                        oldItemBounds.Offset(offset2);
+                        oldItemBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -337,7 +337,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (newItem != null)
                     {
                         newItemBounds = this.GetBoundsCurrent(newItem);
-                        newItemBounds.Offset(offset2);
+                        newItemBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -388,7 +388,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // A group's layout must be a BetterListViewGroupBounds, or the cast throws
                         // an InvalidCastException.
                         oldGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)oldGroup).LayoutBounds).BoundsSelection;
-                        oldGroupBounds.Offset(offset2);
+                        oldGroupBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -397,7 +397,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (newGroup != null)
                     {
                         newGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)newGroup).LayoutBounds).BoundsSelection;
-                        newGroupBounds.Offset(offset2);
+                        newGroupBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -534,7 +534,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// <summary>
         /// Invokes every postponed call whose timing allows it.
         /// </summary>
-        private void ProcessPostponedCalls(PostponedCallTiming hasToBeLowerThan)
+        private void ProcessPostponedCalls(PostponedCallTiming timing)
         {
             // Nothing runs during BeginUpdate/EndUpdate or before the handle is created.
             if (this.IsUpdating || !this.IsHandleCreated)
@@ -542,14 +542,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // Types are tried in the declaration order of the enumeration.
             foreach (var type in (BetterListViewPostponedCallType[])Enum.GetValues(typeof(BetterListViewPostponedCallType)))
             {
-                this.TryInvokePostponedCall(type, hasToBeLowerThan);
+                this.TryInvokePostponedCall(type, timing);
             }
         }
 
         /// <summary>
         /// Calls the postponed callback with its parameters if its timing is not later than the specified one.
         /// </summary>
-        private bool TryInvokePostponedCall(BetterListViewPostponedCallType type, PostponedCallTiming hasToBeLowerThan)
+        private bool TryInvokePostponedCall(BetterListViewPostponedCallType type, PostponedCallTiming timing)
         {
             if (!this.IsHandleCreated)
                 return false;
@@ -557,7 +557,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             if (!this.postponedCalls.TryGetValue(type, out info))
                 return false;
             // Only calls whose timing is not later than the given one run. Others stay queued.
-            if (info.MinLevel > hasToBeLowerThan)
+            if (info.MinLevel > timing)
                 return false;
             // The entry is removed before the callback runs, so the callback can postpone a new
             // call of the same type without it being deleted afterwards. Control.Invoke runs the

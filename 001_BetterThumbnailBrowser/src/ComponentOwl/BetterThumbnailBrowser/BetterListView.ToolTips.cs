@@ -59,10 +59,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             if (IsDisposed) {
                 return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
             }
-            BetterListViewState stateCurrentReal1 = SelectionState.State;
+            BetterListViewState currentState = SelectionState.State;
             // Another window holding the mouse capture makes the result empty. During an item drag
             // this check is skipped, so hit testing continues while the capture may be elsewhere.
-            if (stateCurrentReal1 != BetterListViewState.ItemDrag) {
+            if (currentState != BetterListViewState.ItemDrag) {
                 // WinForms captures the mouse for the control a button was pressed on, so a pressed
                 // button while this control has no capture means another window holds it.
                 if ((Control.MouseButtons != MouseButtons.None) && !this.Capture) {
@@ -83,7 +83,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             // While a column is being resized, the resized header is reported with the Right part
             // wherever the pointer is. This keeps the resize target even after the cursor leaves
             // that header.
-            if ((stateCurrentReal1 == BetterListViewState.ColumnBeforeResize) || (stateCurrentReal1 == BetterListViewState.ColumnResize)) {
+            if ((currentState == BetterListViewState.ColumnBeforeResize) || (currentState == BetterListViewState.ColumnResize)) {
                 columnHeader = SelectionState.ColumnResize.ColumnHeader;
                 columnHeaderPart = BetterListViewHitPart.Right;
             } else {

@@ -97,9 +97,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			get {
 				ImageList commonList=null;
 				foreach (ImageList viewList in imageListsByView.Values) {
-					if ((((commonList==null))))
+					if (commonList==null)
 						commonList=viewList;
-					else if ((!((object.ReferenceEquals(commonList, viewList)))))
+					else if (!object.ReferenceEquals(commonList, viewList))
 						return null;
 				}
 				return commonList;
@@ -292,7 +292,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				allowEdgeScroll=value;
 				// Enabling multi-select, or disabling it with at most one item selected, leaves
 				// the selection as it is.
-				if ((((((((value || ((SelectedItemKeys.Count<=1))))))))))
+				if (value || SelectedItemKeys.Count<=1)
 					return;
 				// When multi-select is turned off with several items selected, only the first
 				// selected item stays selected.
@@ -475,7 +475,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						throw new ApplicationException(string.Format(EmbeddedStrings.LookupString(27538), SubItemFocusBehavior));
 				}
 				// Under All, focus stays on the sub-item column.
-				if ((((((!focusFirstColumn))))))
+				if (!focusFirstColumn)
 					return;
 				UpdateFocusedItem(new SelectionTarget((BetterListViewItem)SelectionAnchor.Element, 0), BetterListViewSelectionChangeMode.PropertyChanged);
 				RefreshView();
@@ -613,7 +613,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewColumnHeader BottomColumn {
 			// Returns null while clientArea.IsEmpty is set. In that case BottomColumnIndex returns -1.
-			get { return (((clientArea.IsEmpty))) ? null : columnHeaders[clientArea.Last]; }
+			get { return clientArea.IsEmpty ? null : columnHeaders[clientArea.Last]; }
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -627,12 +627,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewGroup BottomGroup {
 			get {
-				if (((columnMetrics.IsEmpty)))
+				if (columnMetrics.IsEmpty)
 					return null;
 				BetterListViewGroup group=groupList[columnMetrics.Last];
 				// The default group is never reported, so BottomGroupIndex returns -1 for it just
 				// as it does when there is no group.
-				return (((object.ReferenceEquals(group, defaultGroup)))) ? (null) : (group);
+				return object.ReferenceEquals(group, defaultGroup) ? null : group;
 			}
 		}
 		[Browsable(false)]
@@ -647,7 +647,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewItem BottomItem {
 			// Returns null while headerArea.IsEmpty is set, and BottomItemIndex then returns -1.
-			get { return (((headerArea.IsEmpty))) ? null : itemList[headerArea.Last]; }
+			get { return headerArea.IsEmpty ? null : itemList[headerArea.Last]; }
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -661,7 +661,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool CheckBoxesVisible {
 			// Any CheckBoxes mode other than Hide counts as visible.
-			get { return (((((!((CheckBoxes==BetterListViewCheckBoxes.Hide))))))); }
+			get { return CheckBoxes!=BetterListViewCheckBoxes.Hide; }
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -447,10 +447,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             if (value.Level == BetterListViewInvalidationLevel.Setup)
                 this.RebuildCollections();
             // Check focus change.
-            var ele = this.SelectionAnchor.Element as IBetterListViewStateElement;
+            var anchorElement = this.SelectionAnchor.Element as IBetterListViewStateElement;
             // If the anchor element's Selection flag is false, focus is cleared as if by user
             // code.
-            if (ele != null && !ele.Selection)
+            if (anchorElement != null && !anchorElement.Selection)
                 this.UpdateFocusedItem(SelectionTarget.Empty, BetterListViewSelectionChangeMode.UserCode);
             // Calculate layout.
             while (true)

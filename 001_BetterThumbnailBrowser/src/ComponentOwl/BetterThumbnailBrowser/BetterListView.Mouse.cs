@@ -47,7 +47,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			EndLabelEdit(false, SelectionState.State == BetterListViewState.LabelEdit);
 			InteractionState oldState = SelectionState;
 			SelectionTarget focusTargetNew = SelectionAnchor;
-			SelectionState selectionChangeDataGroupsNew = SelectionResult;
+			SelectionState selectionNew = SelectionResult;
 			BetterListViewHitTestInfo hitTestInfo = HitTest(e.Location);
 			// The press hit test is recorded even when the control is updating.
 			lastHitTest = hitTestInfo;
@@ -104,7 +104,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						if (MultiSelect) itemSelectionMouseToggle = (hitTestInfo.Locations & (BetterListViewHitTestLocations.ItemImage | BetterListViewHitTestLocations.ItemText | BetterListViewHitTestLocations.SubItemImage | BetterListViewHitTestLocations.SubItemText)) != 0 && !hitTestInfo.ItemSelection.Selected && (Control.ModifierKeys & Keys.Control) != Keys.Control;
 						else itemSelectionMouseToggle = true;
 						if (itemSelectionMouseToggle) {
-							ComputeSelectionChange(hitTestInfo.ItemSelection, MultiSelect && (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, global::SelectionFlags.Focused | global::SelectionFlags.Selected, BetterListViewSelectionChangeMode.MouseButton, ref selectionChangeDataGroupsNew, ref focusTargetNew);
+							ComputeSelectionChange(hitTestInfo.ItemSelection, MultiSelect && (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, global::SelectionFlags.Focused | global::SelectionFlags.Selected, BetterListViewSelectionChangeMode.MouseButton, ref selectionNew, ref focusTargetNew);
 						}
 						bool itemPossiblyInteractive = (hitTestInfo.ItemSelection.Selected || itemSelectionMouseToggle) && (ItemReorderMode != BetterListViewItemReorderMode.None || AllowDrag);
 						// Draggable items go to ItemBeforeDrag; otherwise multi-select waits for a
@@ -131,7 +131,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						}
 						// With pinned items in single-select, clicking empty content clears the
 						// selection.
-						if (HasPinnedItems && !MultiSelect) selectionChangeDataGroupsNew = ComponentOwl.BetterThumbnailBrowser.SelectionState.Empty;
+						if (HasPinnedItems && !MultiSelect) selectionNew = ComponentOwl.BetterThumbnailBrowser.SelectionState.Empty;
 					} else if ((hitTestInfo.Locations & BetterListViewHitTestLocations.ColumnHeaderBorder) == BetterListViewHitTestLocations.ColumnHeaderBorder && hitTestInfo.ColumnHeader.AllowResize && ColumnsVisible && e.Button == MouseButtons.Left) {
 						oldState.State = BetterListViewState.ColumnBeforeResize;
 						oldState.ColumnResize = new ColumnResizeState(e.Location, hitTestInfo.ColumnHeader, hitTestInfo.ColumnHeader.Width, hitTestInfo.ColumnHeader.Width, hitTestInfo.ColumnHeader.SmoothResize);
@@ -148,7 +148,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// because EnsureVisible may have scrolled.
 			SetSelectionState(oldState);
 			UpdateFocusedItem(focusTargetNew, BetterListViewSelectionChangeMode.MouseButton);
-			UpdateSelection(selectionChangeDataGroupsNew, BetterListViewSelectionChangeMode.MouseButton);
+			UpdateSelection(selectionNew, BetterListViewSelectionChangeMode.MouseButton);
 			UpdateHitTest(HitTest());
 			RefreshView();
 			base.OnMouseDown(e);
@@ -159,7 +159,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			if (!IsUpdating && !ReadOnly) {
 				InteractionState oldState = SelectionState;
 				SelectionTarget focusTargetNew = SelectionAnchor;
-				SelectionState selectionChangeDataGroupsNew = SelectionResult;
+				SelectionState selectionNew = SelectionResult;
 				BetterListViewHitTestInfo hitTestInfo = HitTest(e.Location);
 				
 				if (oldState.State == BetterListViewState.ColumnReorder) {
@@ -257,7 +257,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					}
 				}
 				// The rectangle selection is recomputed from the current location on every move.
-				if (oldState.State == BetterListViewState.ItemSelection) SelectByDragRectangle(oldState.SelectionData, e.Location, ref selectionChangeDataGroupsNew);
+				if (oldState.State == BetterListViewState.ItemSelection) SelectByDragRectangle(oldState.SelectionData, e.Location, ref selectionNew);
 				
 				if (oldState.State == BetterListViewState.ItemBeforeDrag) {
 					if (ItemReorderMode != BetterListViewItemReorderMode.None || AllowDrag) {
@@ -284,7 +284,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 								// drop handlers may have changed them.
 								DoDragDrop(args.Data, args.AllowedEffect);
 								oldState.State = BetterListViewState.Normal;
-								selectionChangeDataGroupsNew = SelectionResult;
+								selectionNew = SelectionResult;
 								focusTargetNew = SelectionAnchor;
 								foreach (BetterListViewItem item in this) ((IBetterListViewStateElement)item).OnStateChanged(ViewAction.PerformLayout);
 								Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
@@ -294,7 +294,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				}
 				SetSelectionState(oldState);
 				UpdateFocusedItem(focusTargetNew, BetterListViewSelectionChangeMode.MouseDragSelection);
-				UpdateSelection(selectionChangeDataGroupsNew, BetterListViewSelectionChangeMode.MouseDragSelection);
+				UpdateSelection(selectionNew, BetterListViewSelectionChangeMode.MouseDragSelection);
 			}
 			if (!IsUpdating) {
 				UpdateHitTest(HitTest(e.Location));

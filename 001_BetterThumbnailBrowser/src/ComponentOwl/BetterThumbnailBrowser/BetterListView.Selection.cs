@@ -496,65 +496,65 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private ReadOnlyCollection<BetterListViewItem> GetItemsInRange(BetterListViewElementBase first, BetterListViewElementBase second)
         {
-            BetterListViewItem l1 = first as BetterListViewItem;
-            BetterListViewGroup g1 = first as BetterListViewGroup;
-            BetterListViewItem l2 = second as BetterListViewItem;
-            BetterListViewGroup g2 = second as BetterListViewGroup;
+            BetterListViewItem firstItem = first as BetterListViewItem;
+            BetterListViewGroup firstGroup = first as BetterListViewGroup;
+            BetterListViewItem secondItem = second as BetterListViewItem;
+            BetterListViewGroup secondGroup = second as BetterListViewGroup;
 
             BetterListViewItem lower, upper;
             // Orders the two endpoints by SelectionIndex. A group endpoint stands for its first or
             // its last item, whichever extends the range toward the other endpoint.
             // Group-versus-item cases compare the item's group index. With equal indices, the
             // range runs from the group's first item.
-            if (l1 != null)
+            if (firstItem != null)
             {
-                if (l2 != null)
+                if (secondItem != null)
                 {
-                    if (((IBetterListViewLayoutElementSelectable)l2).SelectionIndex > ((IBetterListViewLayoutElementSelectable)l1).SelectionIndex)
+                    if (((IBetterListViewLayoutElementSelectable)secondItem).SelectionIndex > ((IBetterListViewLayoutElementSelectable)firstItem).SelectionIndex)
                     {
-                        lower = l1;
-                        upper = l2;
+                        lower = firstItem;
+                        upper = secondItem;
                     }
                     else
                     {
-                        lower = l2;
-                        upper = l1;
+                        lower = secondItem;
+                        upper = firstItem;
                     }
                 }
                 else
                 {
-                    ReadOnlyCollection<BetterListViewItem> groupItems = g2.GetItems(this);
-                    if (((IBetterListViewLayoutElementSelectable)g2).SelectionIndex > ((IBetterListViewLayoutElementSelectable)this.GetItemGroup(l1, false)).SelectionIndex)
+                    ReadOnlyCollection<BetterListViewItem> groupItems = secondGroup.GetItems(this);
+                    if (((IBetterListViewLayoutElementSelectable)secondGroup).SelectionIndex > ((IBetterListViewLayoutElementSelectable)this.GetItemGroup(firstItem, false)).SelectionIndex)
                     {
-                        lower = l1;
+                        lower = firstItem;
                         upper = groupItems[groupItems.Count - 1];
                     }
                     else
                     {
                         lower = groupItems[0];
-                        upper = l1;
+                        upper = firstItem;
                     }
                 }
             }
-            else if (l2 != null)
+            else if (secondItem != null)
             {
-                ReadOnlyCollection<BetterListViewItem> groupItems = g1.GetItems(this);
-                if (((IBetterListViewLayoutElementSelectable)this.GetItemGroup(l2, false)).SelectionIndex >= ((IBetterListViewLayoutElementSelectable)g1).SelectionIndex)
+                ReadOnlyCollection<BetterListViewItem> groupItems = firstGroup.GetItems(this);
+                if (((IBetterListViewLayoutElementSelectable)this.GetItemGroup(secondItem, false)).SelectionIndex >= ((IBetterListViewLayoutElementSelectable)firstGroup).SelectionIndex)
                 {
                     lower = groupItems[0];
-                    upper = l2;
+                    upper = secondItem;
                 }
                 else
                 {
-                    lower = l2;
+                    lower = secondItem;
                     upper = groupItems[groupItems.Count - 1];
                 }
             }
             else
             {
-                ReadOnlyCollection<BetterListViewItem> secondItems = g2.GetItems(this);
-                ReadOnlyCollection<BetterListViewItem> firstItems = g1.GetItems(this);
-                if (((IBetterListViewLayoutElementSelectable)g2).SelectionIndex >= ((IBetterListViewLayoutElementSelectable)g1).SelectionIndex)
+                ReadOnlyCollection<BetterListViewItem> secondItems = secondGroup.GetItems(this);
+                ReadOnlyCollection<BetterListViewItem> firstItems = firstGroup.GetItems(this);
+                if (((IBetterListViewLayoutElementSelectable)secondGroup).SelectionIndex >= ((IBetterListViewLayoutElementSelectable)firstGroup).SelectionIndex)
                 {
                     lower = firstItems[0];
                     upper = secondItems[secondItems.Count - 1];
@@ -619,7 +619,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     return;
             }
 
-            Point carretDifference = this.ItemPositionOffset;
+            Point itemPositionOffset = this.ItemPositionOffset;
             Point mousePositionAdjust = this.ItemOffset;
             BetterListViewItem hitTest = null;
 
@@ -686,7 +686,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         Rectangle r = ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds).BoundsSelection;
                         // Item selection bounds are shifted by ItemPositionOffset into the same
                         // coordinates as the selection rectangle.
-                        r.Offset(carretDifference);
+                        r.Offset(itemPositionOffset);
                         if (currentSelectionFrame.IntersectsWith(r) ^ dragSelection.Items.Contains(item))
                         {
                             if (hitTest == null)
@@ -723,7 +723,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         if (!group.IsExpanded)
                         {
                             Rectangle r = ((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.BoundsOuter;
-                            r.Offset(carretDifference);
+                            r.Offset(itemPositionOffset);
                             if (currentSelectionFrame.IntersectsWith(r))
                                 selectedElements.AddRange(group.GetItems(this));
                         }
@@ -738,7 +738,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         BetterListViewItem item = this.displayItems[n];
                         Rectangle r = ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds).BoundsSelection;
-                        r.Offset(carretDifference);
+                        r.Offset(itemPositionOffset);
                         if (currentSelectionFrame.IntersectsWith(r) || dragSelection.Items.Contains(item))
                         {
                             if (hitTest == null)
@@ -765,7 +765,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         if (!group.IsExpanded)
                         {
                             Rectangle r = ((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.BoundsOuter;
-                            r.Offset(carretDifference);
+                            r.Offset(itemPositionOffset);
                             if (currentSelectionFrame.IntersectsWith(r))
                                 selectedElements.AddRange(group.GetItems(this));
                         }
@@ -780,7 +780,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     {
                         BetterListViewItem item = this.displayItems[n];
                         Rectangle r = ((BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds).BoundsSelection;
-                        r.Offset(carretDifference);
+                        r.Offset(itemPositionOffset);
                         if (currentSelectionFrame.IntersectsWith(r))
                         {
                             if (hitTest == null)
@@ -799,7 +799,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         if (!group.IsExpanded)
                         {
                             Rectangle r = ((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.BoundsOuter;
-                            r.Offset(carretDifference);
+                            r.Offset(itemPositionOffset);
                             if (currentSelectionFrame.IntersectsWith(r))
                                 selectedElements.AddRange(group.GetItems(this));
                         }

@@ -71,7 +71,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							// redraw.
 							if(View == BetterListViewView.Details) {
 								foreach(BetterListViewItem item in this) {
-									((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.Invalidate);
+									((IBetterListViewStateElement)item).OnStateChanged(ViewAction.Invalidate);
 								}
 								this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 							}
@@ -127,7 +127,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// The reorder state is disposed and replaced even when no target column was
 					// found.
 					reorderState.Dispose();
-					state.ColumnReorder = global::ColumnReorderState.Empty;
+					state.ColumnReorder = ColumnReorderState.Empty;
 					this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				}
 
@@ -484,16 +484,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private void ApplyCursorKind(CursorCatalog cursorKind)
 		{
 			switch(cursorKind) {
-				case global::CursorCatalog.Arrow:
+				case CursorCatalog.Arrow:
 					base.Cursor = Cursors.SizeAll;
 					return;
-				case global::CursorCatalog.VSplit:
+				case CursorCatalog.VSplit:
 					base.Cursor = Cursors.VSplit;
 					return;
-				case global::CursorCatalog.Default:
+				case CursorCatalog.Default:
 					base.Cursor = cursor;
 					return;
-				case global::CursorCatalog.Hand:
+				case CursorCatalog.Hand:
 					// Like the other kinds, set on base so the stored default cursor stays.
 					base.Cursor = Cursors.Hand;
 					return;
@@ -622,7 +622,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 				}
 				foreach(BetterListViewItem item in this) {
-					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.Invalidate);
+					((IBetterListViewStateElement)item).OnStateChanged(ViewAction.Invalidate);
 				}
 				this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
@@ -642,7 +642,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				}
 				checkBoxesAlign = value;
 				foreach(BetterListViewItem item in this) {
-					((IBetterListViewStateElement)item).OnStateChanged(global::ViewAction.Invalidate);
+					((IBetterListViewStateElement)item).OnStateChanged(ViewAction.Invalidate);
 				}
 				this.Invalidate(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();

@@ -51,13 +51,13 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             // No hit test is made while updating, for a point outside the client area, or after
             // disposal. These cases return Empty.
             if (IsUpdating) {
-                return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
+                return BetterListViewHitTestInfo.Empty;
             }
             if ((ClientRectangle.Contains(ptMouse)) == false) {
-                return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
+                return BetterListViewHitTestInfo.Empty;
             }
             if (IsDisposed) {
-                return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
+                return BetterListViewHitTestInfo.Empty;
             }
             BetterListViewState currentState = SelectionState.State;
             // Another window holding the mouse capture makes the result empty. During an item drag
@@ -66,7 +66,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                 // WinForms captures the mouse for the control a button was pressed on, so a pressed
                 // button while this control has no capture means another window holds it.
                 if ((Control.MouseButtons != MouseButtons.None) && !this.Capture) {
-                    return global::ComponentOwl.BetterThumbnailBrowser.BetterListViewHitTestInfo.Empty;
+                    return BetterListViewHitTestInfo.Empty;
                 }
             }
             BetterListViewHitTestLocations locations = BetterListViewHitTestLocations.Custom;
@@ -204,27 +204,27 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                 locations |= BetterListViewHitTestLocations.Group;
                 BetterListViewGroupBounds groupBounds = (BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)group).LayoutBounds.Clone();
                 groupBounds.Offset(scrollOffsetContent);
-                Rectangle boundsExpandButton = groupBounds.BoundsExpandButton;
-                if (!(boundsExpandButton.Size.IsEmpty)) {
-                    boundsExpandButton = groupBounds.BoundsExpandButton;
-                    if (boundsExpandButton.Contains(ptMouse)) {
+                Rectangle partBounds = groupBounds.BoundsExpandButton;
+                if (!(partBounds.Size.IsEmpty)) {
+                    partBounds = groupBounds.BoundsExpandButton;
+                    if (partBounds.Contains(ptMouse)) {
                         locations |= BetterListViewHitTestLocations.GroupExpandButton;
                     }
                 }
-                boundsExpandButton = groupBounds.BoundsImage;
-                if (!(boundsExpandButton.Size.IsEmpty)) {
-                    boundsExpandButton = groupBounds.BoundsImage;
-                    if ((boundsExpandButton.Contains(ptMouse))) {
+                partBounds = groupBounds.BoundsImage;
+                if (!(partBounds.Size.IsEmpty)) {
+                    partBounds = groupBounds.BoundsImage;
+                    if ((partBounds.Contains(ptMouse))) {
                         locations |= BetterListViewHitTestLocations.GroupImage;
                     }
                 }
-                boundsExpandButton = groupBounds.BoundsText;
+                partBounds = groupBounds.BoundsText;
                 // Only the horizontal span of the text bounds is tested here. Any point of the
                 // group that lies between the text's Left and Right counts as GroupText, whatever
                 // its height.
-                if (!((boundsExpandButton.Size.IsEmpty) ||
-                        ((ptMouse.X >= boundsExpandButton.Left) == false) ||
-                        ((ptMouse.X < boundsExpandButton.Right) == false))) {
+                if (!((partBounds.Size.IsEmpty) ||
+                        ((ptMouse.X >= partBounds.Left) == false) ||
+                        ((ptMouse.X < partBounds.Right) == false))) {
                     locations |= BetterListViewHitTestLocations.GroupText;
                 }
                 // Group state info is computed last and sees every location flag gathered above.

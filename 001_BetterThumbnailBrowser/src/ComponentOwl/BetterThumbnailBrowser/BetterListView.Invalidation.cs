@@ -148,8 +148,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             var oldValue = this.SelectionAnchor;
             if (value == oldValue)
                 return;
-            var selChangeMode = selectionChangeMode;
-            switch (selChangeMode)
+            switch (selectionChangeMode)
             {
                 case BetterListViewSelectionChangeMode.Keyboard:
                     {
@@ -220,8 +219,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
             var oldValue = this.HitTestInfo;
             if (value == oldValue)
                 return;
-            var offset1 = this.ContentOrigin;
-            var offset2 = this.ItemPositionOffset;
+            var headerOffset = this.ContentOrigin;
+            var itemOffset = this.ItemPositionOffset;
             if (this.OptimizedInvalidation)
             {
                 var oldColumnHeader = oldValue.ColumnHeader;
@@ -264,7 +263,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         oldColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)oldColumnHeader).LayoutBounds.BoundsOuter;
                         // Column headers are offset by ContentOrigin, while items and groups below
                         // use ItemPositionOffset.
-                        oldColumnHeaderBounds.Offset(offset1);
+                        oldColumnHeaderBounds.Offset(headerOffset);
                     }
                     else
                     {
@@ -273,7 +272,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (newColumnHeader != null)
                     {
                         newColumnHeaderBounds = ((IBetterListViewLayoutElementDisplayable)newColumnHeader).LayoutBounds.BoundsOuter;
-                        newColumnHeaderBounds.Offset(offset1);
+                        newColumnHeaderBounds.Offset(headerOffset);
 
                     }
                     else
@@ -329,7 +328,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (oldItem != null)
                     {
                         oldItemBounds = this.GetBoundsCurrent(oldItem);
-                        oldItemBounds.Offset(offset2);
+                        oldItemBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -338,7 +337,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (newItem != null)
                     {
                         newItemBounds = this.GetBoundsCurrent(newItem);
-                        newItemBounds.Offset(offset2);
+                        newItemBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -389,7 +388,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // A group's layout must be a BetterListViewGroupBounds, or the cast throws
                         // an InvalidCastException.
                         oldGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)oldGroup).LayoutBounds).BoundsSelection;
-                        oldGroupBounds.Offset(offset2);
+                        oldGroupBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -398,7 +397,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (newGroup != null)
                     {
                         newGroupBounds = ((BetterListViewGroupBounds)((IBetterListViewLayoutElementDisplayable)newGroup).LayoutBounds).BoundsSelection;
-                        newGroupBounds.Offset(offset2);
+                        newGroupBounds.Offset(itemOffset);
                     }
                     else
                     {
@@ -448,10 +447,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             if (value.Level == BetterListViewInvalidationLevel.Setup)
                 this.RebuildCollections();
             // Check focus change.
-            var ele = this.SelectionAnchor.Element as IBetterListViewStateElement;
+            var anchorElement = this.SelectionAnchor.Element as IBetterListViewStateElement;
             // If the anchor element's Selection flag is false, focus is cleared as if by user
             // code.
-            if (ele != null && !ele.Selection)
+            if (anchorElement != null && !anchorElement.Selection)
                 this.UpdateFocusedItem(SelectionTarget.Empty, BetterListViewSelectionChangeMode.UserCode);
             // Calculate layout.
             while (true)
@@ -473,7 +472,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 break;
             }
             if (this.InvalidationInfo.Level >= BetterListViewInvalidationLevel.MeasureContent)
-                this.ThumbnailsLayoutItems();
+                this.MeasureContent();
             // Position change check.
             if ((this.InvalidationInfo.Flags & BetterListViewInvalidationFlags.Position) == BetterListViewInvalidationFlags.Position &&
                 this.ApplyLayout())
@@ -535,7 +534,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// <summary>
         /// Invokes every postponed call whose timing allows it.
         /// </summary>
-        private void ProcessPostponedCalls(PostponedCallTiming hasToBeLowerThan)
+        private void ProcessPostponedCalls(PostponedCallTiming timing)
         {
             // Nothing runs during BeginUpdate/EndUpdate or before the handle is created.
             if (this.IsUpdating || !this.IsHandleCreated)
@@ -543,14 +542,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // Types are tried in the declaration order of the enumeration.
             foreach (var type in (BetterListViewPostponedCallType[])Enum.GetValues(typeof(BetterListViewPostponedCallType)))
             {
-                this.TryInvokePostponedCall(type, hasToBeLowerThan);
+                this.TryInvokePostponedCall(type, timing);
             }
         }
 
         /// <summary>
         /// Calls the postponed callback with its parameters if its timing is not later than the specified one.
         /// </summary>
-        private bool TryInvokePostponedCall(BetterListViewPostponedCallType type, PostponedCallTiming hasToBeLowerThan)
+        private bool TryInvokePostponedCall(BetterListViewPostponedCallType type, PostponedCallTiming timing)
         {
             if (!this.IsHandleCreated)
                 return false;
@@ -558,7 +557,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             if (!this.postponedCalls.TryGetValue(type, out info))
                 return false;
             // Only calls whose timing is not later than the given one run. Others stay queued.
-            if (info.MinLevel > hasToBeLowerThan)
+            if (info.MinLevel > timing)
                 return false;
             // The entry is removed before the callback runs, so the callback can postpone a new
             // call of the same type without it being deleted afterwards. Control.Invoke runs the

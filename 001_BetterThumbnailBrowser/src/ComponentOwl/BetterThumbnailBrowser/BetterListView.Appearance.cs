@@ -32,18 +32,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return hotColor;
+                return colorSearchHighlightBorder;
             }
             set
             {
-                if (hotColor != value)
+                if (colorSearchHighlightBorder != value)
                 {
-                    // An empty colour is replaced with AccentColor, so this setter never stores
+                    // An empty colour is replaced with DefaultColorSearchHighlightBorder, so this setter never stores
                     // Color.Empty. The check above compares against the raw value, so assigning
-                    // Empty while the border is already AccentColor still stores AccentColor again
+                    // Empty while the border is already DefaultColorSearchHighlightBorder still stores DefaultColorSearchHighlightBorder again
                     // and redraws. Because ShouldSerializeColorSearchHighlightBorder compares with
-                    // AccentColor, both Empty and AccentColor leave nothing in the designer code.
-                    hotColor = value.IsEmpty ? AccentColor : value;
+                    // DefaultColorSearchHighlightBorder, both Empty and DefaultColorSearchHighlightBorder leave nothing in the designer code.
+                    colorSearchHighlightBorder = value.IsEmpty ? DefaultColorSearchHighlightBorder : value;
                     Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
                     RefreshView();
                 }
@@ -62,16 +62,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return gridLineColor;
+                return colorSearchHighlightText;
             }
             set
             {
-                if (gridLineColor != value)
+                if (colorSearchHighlightText != value)
                 {
-                    // An empty colour falls back to DefaultForeColor, the same value that
+                    // An empty colour falls back to DefaultColorSearchHighlightText, the same value that
                     // ResetColorSearchHighlightText assigns and
                     // ShouldSerializeColorSearchHighlightText compares against.
-                    gridLineColor = value.IsEmpty ? DefaultForeColor : value;
+                    colorSearchHighlightText = value.IsEmpty ? DefaultColorSearchHighlightText : value;
                     Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
                     RefreshView();
                 }
@@ -94,15 +94,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return headerColor;
+                return colorSortedColumn;
             }
             set
             {
-                if (headerColor != value)
+                if (colorSortedColumn != value)
                 {
-                    // An empty colour falls back to HoverBackColor, which matches the reset value
+                    // An empty colour falls back to DefaultColorSortedColumn, which matches the reset value
                     // and the serialisation check for ColorSortedColumn.
-                    headerColor = value.IsEmpty ? HoverBackColor : value;
+                    colorSortedColumn = value.IsEmpty ? DefaultColorSortedColumn : value;
                     Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
                     RefreshView();
                 }
@@ -308,13 +308,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return allowLabelEdit;
+                return fullRowSelect;
             }
             set
             {
-                if (allowLabelEdit != value)
+                if (fullRowSelect != value)
                 {
-                    allowLabelEdit = value;
+                    fullRowSelect = value;
                     // A relayout is needed only in Details view with visible columns. In any other
                     // case the flag is stored without an invalidation or a refresh.
                     if (View == BetterListViewView.Details && ColumnsVisible)
@@ -711,12 +711,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private void ResetColorColumnResizeLine()
         {
-            ColorColumnResizeLine = DisabledBorderColor;
+            ColorColumnResizeLine = DefaultColorColumnResizeLine;
         }
 
         private void ResetColorGridLines()
         {
-            ColorGridLines = DefaultBackColor;
+            ColorGridLines = DefaultColorGridLines;
         }
 
         private void ResetColorInsertionMark()
@@ -731,17 +731,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private void ResetColorSearchHighlightBorder()
         {
-            ColorSearchHighlightBorder = AccentColor;
+            ColorSearchHighlightBorder = DefaultColorSearchHighlightBorder;
         }
 
         private void ResetColorSearchHighlightText()
         {
-            ColorSearchHighlightText = DefaultForeColor;
+            ColorSearchHighlightText = DefaultColorSearchHighlightText;
         }
 
         private void ResetColorSortedColumn()
         {
-            ColorSortedColumn = HoverBackColor;
+            ColorSortedColumn = DefaultColorSortedColumn;
         }
 
         private void ResetColumnsDisplayMode()
@@ -861,12 +861,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private bool ShouldSerializeColorColumnResizeLine()
         {
-            return ColorColumnResizeLine != DisabledBorderColor;
+            return ColorColumnResizeLine != DefaultColorColumnResizeLine;
         }
 
         private bool ShouldSerializeColorGridLines()
         {
-            return ColorGridLines != DefaultBackColor;
+            return ColorGridLines != DefaultColorGridLines;
         }
 
         private bool ShouldSerializeColorInsertionMark()
@@ -881,17 +881,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private bool ShouldSerializeColorSearchHighlightBorder()
         {
-            return ColorSearchHighlightBorder != AccentColor;
+            return ColorSearchHighlightBorder != DefaultColorSearchHighlightBorder;
         }
 
         private bool ShouldSerializeColorSearchHighlightText()
         {
-            return ColorSearchHighlightText != DefaultForeColor;
+            return ColorSearchHighlightText != DefaultColorSearchHighlightText;
         }
 
         private bool ShouldSerializeColorSortedColumn()
         {
-            return ColorSortedColumn != HoverBackColor;
+            return ColorSortedColumn != DefaultColorSortedColumn;
         }
 
         private bool ShouldSerializeColumnsDisplayMode()
@@ -1024,11 +1024,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return allowDrop;
+                return allowAutoScroll;
             }
             set
             {
-                allowDrop = value;
+                allowAutoScroll = value;
             }
         }
 
@@ -1046,11 +1046,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return allowItemHover;
+                return allowAutoToolTips;
             }
             set
             {
-                allowItemHover = value;
+                allowAutoToolTips = value;
             }
         }
 
@@ -1065,11 +1065,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return allowRowSelect;
+                return allowAutoToolTipsColumns;
             }
             set
             {
-                allowRowSelect = value;
+                allowAutoToolTipsColumns = value;
             }
         }
 
@@ -1084,11 +1084,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return allowFullRowSelect;
+                return allowAutoToolTipsGroups;
             }
             set
             {
-                allowFullRowSelect = value;
+                allowAutoToolTipsGroups = value;
             }
         }
 
@@ -1103,11 +1103,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return allowSearch;
+                return allowAutoToolTipsSubItems;
             }
             set
             {
-                allowSearch = value;
+                allowAutoToolTipsSubItems = value;
             }
         }
 
@@ -1141,11 +1141,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return allowMultiSelect;
+                return allowDrag;
             }
             set
             {
-                allowMultiSelect = value;
+                allowDrag = value;
             }
         }
 
@@ -1220,14 +1220,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return postponeLimit;
+                return autoExpandDelay;
             }
             set
             {
                 // Zero is accepted and negative delays are rejected.
                 Guard.RequireBoolTrue(value >= 0, EmbeddedStrings.LookupString(25503));
 
-                postponeLimit = value;
+                autoExpandDelay = value;
             }
         }
         #endregion
@@ -1241,11 +1241,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return autoArrange;
+                return circularSelection;
             }
             set
             {
-                autoArrange = value;
+                circularSelection = value;
             }
         }
 
@@ -1369,11 +1369,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return itemContextMenu;
+                return contextMenuStripGroups;
             }
             set
             {
-                itemContextMenu = value;
+                contextMenuStripGroups = value;
             }
         }
 
@@ -1388,11 +1388,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return groupContextMenu;
+                return contextMenuStripItems;
             }
             set
             {
-                groupContextMenu = value;
+                contextMenuStripItems = value;
             }
         }
 
@@ -1407,11 +1407,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return handleColumnResize;
+                return dragSelectionInversion;
             }
             set
             {
-                handleColumnResize = value;
+                dragSelectionInversion = value;
             }
         }
 
@@ -1450,11 +1450,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return showColumnHeaders;
+                return groupItemCheck;
             }
             set
             {
-                showColumnHeaders = value;
+                groupItemCheck = value;
             }
         }
 

@@ -248,8 +248,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Description("Gets or sets default label editing action when label editing is ended by the control")]
 		[Category("Behavior")]
 		public bool LabelEditDefaultAccept {
-			get { return allowDoubleBuffer; }
-			set { allowDoubleBuffer=value; }
+			get { return labelEditDefaultAccept; }
+			set { labelEditDefaultAccept=value; }
 		}
 		internal LabelEditStatus LabelEditCurrentState {
 			get { return labelEditCurrentState; }
@@ -261,11 +261,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Description("Maximum allowed automatic size of the column")]
 		[DefaultValue(1024)]
 		public int MaximumAutoSizeWidth {
-			get { return maxTextLength; }
+			get { return maximumAutoSizeWidth; }
 			set {
 				// Only values of zero and above pass this check.
 				Guard.RequireBoolTrue((value>=0), EmbeddedStrings.LookupString(25503));
-				maxTextLength=value;
+				maximumAutoSizeWidth=value;
 			}
 		}
 		[Description("Relative number of items to scroll for a single mouse wheel detent")]
@@ -285,11 +285,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DefaultValue(true)]
 		[Category("Behavior")]
 		public bool MultiSelect {
-			get { return allowEdgeScroll; }
+			get { return multiSelect; }
 			set {
-				if ((allowEdgeScroll==value))
+				if ((multiSelect==value))
 					return;
-				allowEdgeScroll=value;
+				multiSelect=value;
 				// Enabling multi-select, or disabling it with at most one item selected, leaves
 				// the selection as it is.
 				if (value || SelectedItemKeys.Count<=1)
@@ -303,11 +303,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Description("The control does not accept keyboard and mouse input")]
 		[Category("Behavior")]
 		public bool ReadOnly {
-			get { return allowItemDrag; }
+			get { return readOnly; }
 			set {
-				if ((allowItemDrag==value))
+				if ((readOnly==value))
 					return;
-				allowItemDrag=value;
+				readOnly=value;
                 Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
@@ -322,11 +322,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DefaultValue(1000)]
 		[Category("Behavior")]
 		public int SearchTimeoutDelay {
-			get { return callDelay; }
+			get { return searchTimeoutDelay; }
 			set {
 				// Zero is accepted as a delay.
 				Guard.RequireBoolTrue((value>=0), EmbeddedStrings.LookupString(25503));
-				callDelay=value;
+				searchTimeoutDelay=value;
 			}
 		}
 
@@ -334,11 +334,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
         [DefaultValue(true)]
 		[Category("Behavior")]
 		public bool ShowDefaultGroupHeader {
-			get { return allowVirtualMode; }
+			get { return showDefaultGroupHeader; }
 			set {
-				if ((allowVirtualMode==value))
+				if ((showDefaultGroupHeader==value))
 					return;
-				allowVirtualMode=value;
+				showDefaultGroupHeader=value;
 				// When the default group header is hidden and the focus anchor is on the default
 				// group, focus moves away from it.
 				if ((!value))
@@ -358,11 +358,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Description("Show all groups (including the groups without items)")]
 		[Category("Behavior")]
 		public bool ShowEmptyGroups {
-			get { return allowTooltips; }
+			get { return showEmptyGroups; }
 			set {
-				if ((allowTooltips==value))
+				if ((showEmptyGroups==value))
 					return;
-				allowTooltips=value;
+				showEmptyGroups=value;
                 Invalidate(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}
@@ -384,11 +384,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DefaultValue(false)]
 		[Category("Behavior")]
 		public bool ShowGroups {
-			get { return allowHeaderDrag; }
+			get { return showGroups; }
 			set {
-				if ((allowHeaderDrag==value))
+				if ((showGroups==value))
 					return;
-				allowHeaderDrag=value;
+				showGroups=value;
 				// Every item is updated because turning grouping on or off changes how items are
 				// laid out.
 				foreach (BetterListViewItem item in this)
@@ -404,39 +404,39 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Description("Show ToolTips on items")]
 		[Category("Behavior")]
 		public bool ShowToolTips {
-			get { return allowPartialSelect; }
-			set { allowPartialSelect=value; }
+			get { return showToolTips; }
+			set { showToolTips=value; }
 		}
 		[DefaultValue(false)]
 		[Description("Show ToolTips on column headers")]
 		[Category("Behavior")]
 		public bool ShowToolTipsColumns {
-			get { return showEmptyText; }
-			set { showEmptyText=value; }
+			get { return showToolTipsColumns; }
+			set { showToolTipsColumns=value; }
 		}
 		[DefaultValue(false)]
 		[Description("Show ToolTips on groups")]
 		[Category("Behavior")]
 		public bool ShowToolTipsGroups {
-			get { return allowAutoSort; }
-			set { allowAutoSort=value; }
+			get { return showToolTipsGroups; }
+			set { showToolTipsGroups=value; }
 		}
 		[DefaultValue(false)]
 		[Description("Show ToolTips on sub-items")]
 		[Category("Behavior")]
 		public bool ShowToolTipsSubItems {
-			get { return allowItemSearch; }
-			set { allowItemSearch=value; }
+			get { return showToolTipsSubItems; }
+			set { showToolTipsSubItems=value; }
 		}
 		[DefaultValue(false)]
 		[Description("Show sorted state, but do not physically sort items")]
 		[Category("Behavior")]
 		public bool SortVirtual {
-			get { return allowColumnHide; }
+			get { return sortVirtual; }
 			set {
-				if ((allowColumnHide==value))
+				if ((sortVirtual==value))
 					return;
-				allowColumnHide=value;
+				sortVirtual=value;
 				// Turning virtual sorting off while sort columns are set re-sorts the items now.
 				// Turning it on leaves the current item order unchanged.
 				if ((sortList.Count!=0 && ((!value))))

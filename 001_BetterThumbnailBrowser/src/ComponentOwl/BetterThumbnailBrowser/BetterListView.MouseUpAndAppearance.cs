@@ -653,11 +653,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		[Category("Appearance")]
 		public Color ColorColumnResizeLine {
 			get {
-				return backColor;
+				return colorColumnResizeLine;
 			}
 			set {
-				// Empty falls back to DisabledBorderColor. This setter requests no redraw.
-				backColor = value.IsEmpty ? DisabledBorderColor : value;
+				// Empty falls back to DefaultColorColumnResizeLine. This setter requests no redraw.
+				colorColumnResizeLine = value.IsEmpty ? DefaultColorColumnResizeLine : value;
 			}
 		}
 
@@ -665,15 +665,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		[Category("Appearance")]
 		public Color ColorGridLines {
 			get {
-				return foreColor;
+				return colorGridLines;
 			}
 			set {
-				if(foreColor == value) {
+				if(colorGridLines == value) {
 					return;
 				}
 				// The comparison runs before Empty is replaced, so assigning Empty always stores
-				// DefaultBackColor.
-				foreColor = value.IsEmpty ? DefaultBackColor : value;
+				// DefaultColorGridLines.
+				colorGridLines = value.IsEmpty ? DefaultColorGridLines : value;
 				this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
 			}

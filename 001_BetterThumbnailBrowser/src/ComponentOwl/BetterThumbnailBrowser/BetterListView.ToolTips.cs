@@ -29,12 +29,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
         #region  static constructor 
 
         static BetterListView() {
-            DisabledBorderColor = Color.FromArgb(128, SystemColors.ControlDark);
-            DefaultBackColor = SystemColors.Control;
+            DefaultColorColumnResizeLine = Color.FromArgb(128, SystemColors.ControlDark);
+            DefaultColorGridLines = SystemColors.Control;
             HighlightColor = Color.FromArgb(254, 228, 101);
-            AccentColor = Color.FromArgb(255, 171, 0);
-            DefaultForeColor = SystemColors.ControlText;
-            HoverBackColor = Color.FromArgb(64, SystemColors.Control);
+            DefaultColorSearchHighlightBorder = Color.FromArgb(255, 171, 0);
+            DefaultColorSearchHighlightText = SystemColors.ControlText;
+            DefaultColorSortedColumn = Color.FromArgb(64, SystemColors.Control);
             defaultSearchSettings = new BetterListViewSearchSettings(BetterListViewSearchMode.PrefixMatch, BetterListViewSearchOptions.StartWithSelection, new ReadOnlySet<int>(new int[] { 0 }));
         }
         #endregion

@@ -205,14 +205,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                // A null itemFont means the group headers use BetterListViewGroup.FontDefault.
-                return itemFont ?? BetterListViewGroup.FontDefault;
+                // A null fontGroups means the group headers use BetterListViewGroup.FontDefault.
+                return fontGroups ?? BetterListViewGroup.FontDefault;
             }
             set
             {
-                if (!object.ReferenceEquals( itemFont, value ) )
+                if (!object.ReferenceEquals( fontGroups, value ) )
                 {
-                    itemFont = value;
+                    fontGroups = value;
                     OnFontChanged( EventArgs.Empty );
                 }
             }
@@ -260,13 +260,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 // An empty field means the column header text follows ForeColor, including later
                 // changes to ForeColor.
-                return groupHeaderColor.IsEmpty ? ForeColor : groupHeaderColor;
+                return foreColorColumns.IsEmpty ? ForeColor : foreColorColumns;
             }
             set
             {
-                if (groupHeaderColor != value)
+                if (foreColorColumns != value)
                 {
-                    groupHeaderColor = value;
+                    foreColorColumns = value;
                     OnForeColorChanged( EventArgs.Empty );
                 }
             }
@@ -282,13 +282,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
             get
             {
                 // An empty field means the group text uses BetterListViewGroup.ForeColorDefault.
-                return groupHeaderBackColor.IsEmpty ? BetterListViewGroup.ForeColorDefault : groupHeaderBackColor;
+                return foreColorGroups.IsEmpty ? BetterListViewGroup.ForeColorDefault : foreColorGroups;
             }
             set
             {
-                if (groupHeaderBackColor != value)
+                if (foreColorGroups != value)
                 {
-                    groupHeaderBackColor = value;
+                    foreColorGroups = value;
                     OnForeColorChanged( EventArgs.Empty );
                 }
             }
@@ -437,16 +437,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                return selectedIndex;
+                return itemSpacing;
             }
             set
             {
                 // -1 is the lowest accepted value, and anything below it is rejected.
                 Guard.RequireBoolTrue(value >= -1, EmbeddedStrings.LookupString(26633));
 
-                if (selectedIndex != value)
+                if (itemSpacing != value)
                 {
-                    selectedIndex = value;
+                    itemSpacing = value;
 
                     // A relayout happens only in Details view. In other views the new value is
                     // stored without an invalidation or a refresh.
@@ -763,7 +763,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private void ResetFontGroups()
         {
-            itemFont = null;
+            fontGroups = null;
         }
 
         private void ResetFontItems()
@@ -779,12 +779,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private void ResetForeColorColumns()
         {
-            groupHeaderColor = Color.Empty;
+            foreColorColumns = Color.Empty;
         }
 
         private void ResetForeColorGroups()
         {
-            groupHeaderBackColor = Color.Empty;
+            foreColorGroups = Color.Empty;
         }
 
         private void ResetGridLines()
@@ -918,7 +918,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // A group font counts as set only when it is non-null and not equal to
             // BetterListViewGroup.FontDefault. An explicitly assigned font equal to the default is
             // not written.
-            return (itemFont != null && !itemFont.Equals(BetterListViewGroup.FontDefault));
+            return (fontGroups != null && !fontGroups.Equals(BetterListViewGroup.FontDefault));
         }
 
         private bool ShouldSerializeFontItems()
@@ -935,14 +935,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             // Only the field is tested. ForeColorColumns itself is never empty, because it falls
             // back to ForeColor.
-            return !groupHeaderColor.IsEmpty;
+            return !foreColorColumns.IsEmpty;
         }
 
         private bool ShouldSerializeForeColorGroups()
         {
             // An explicit colour equal to BetterListViewGroup.ForeColorDefault is not written,
             // just like an empty one.
-            return !groupHeaderBackColor.IsEmpty && groupHeaderBackColor != BetterListViewGroup.ForeColorDefault;
+            return !foreColorGroups.IsEmpty && foreColorGroups != BetterListViewGroup.ForeColorDefault;
         }
 
         private bool ShouldSerializeGridLines()

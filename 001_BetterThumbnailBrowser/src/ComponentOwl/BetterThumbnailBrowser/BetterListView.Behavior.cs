@@ -612,8 +612,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewColumnHeader BottomColumn {
-			// Returns null while clientArea.IsEmpty is set. In that case BottomColumnIndex returns -1.
-			get { return clientArea.IsEmpty ? null : columnHeaders[clientArea.Last]; }
+			// Returns null while visibleColumnRange.IsEmpty is set. In that case BottomColumnIndex returns -1.
+			get { return visibleColumnRange.IsEmpty ? null : columnHeaders[visibleColumnRange.Last]; }
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -627,9 +627,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewGroup BottomGroup {
 			get {
-				if (columnMetrics.IsEmpty)
+				if (visibleGroupRange.IsEmpty)
 					return null;
-				BetterListViewGroup group=groupList[columnMetrics.Last];
+				BetterListViewGroup group=groupList[visibleGroupRange.Last];
 				// The default group is never reported, so BottomGroupIndex returns -1 for it just
 				// as it does when there is no group.
 				return object.ReferenceEquals(group, defaultGroup) ? null : group;
@@ -646,8 +646,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public BetterListViewItem BottomItem {
-			// Returns null while headerArea.IsEmpty is set, and BottomItemIndex then returns -1.
-			get { return headerArea.IsEmpty ? null : itemList[headerArea.Last]; }
+			// Returns null while visibleItemRange.IsEmpty is set, and BottomItemIndex then returns -1.
+			get { return visibleItemRange.IsEmpty ? null : itemList[visibleItemRange.Last]; }
 		}
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -118,10 +118,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			do {
 				if ( !HasVisibleItems )
 					break;
-				// groupArea holds the SelectionIndex range of the visible items and headerArea
+				// visibleSelectableRange holds the SelectionIndex range of the visible items and visibleItemRange
 				// their range in itemList. An empty range means nothing is on screen, so the
 				// search is skipped.
-				if ( selectableOnly ? groupArea.IsEmpty : headerArea.IsEmpty )
+				if ( selectableOnly ? visibleSelectableRange.IsEmpty : visibleItemRange.IsEmpty )
 					break;
 				var boundsContent = BoundsContent;
 				if ( !boundsContent.Contains( point ) ) {
@@ -140,12 +140,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if ( searchAll )
 						itemFound = (BetterListViewItem)layoutItems.FindElement( this.displayItems, location );
 					else
-						itemFound = (BetterListViewItem)layoutItems.FindElementInRange( this.displayItems, location, groupArea.First, groupArea.Last );
+						itemFound = (BetterListViewItem)layoutItems.FindElementInRange( this.displayItems, location, visibleSelectableRange.First, visibleSelectableRange.Last );
 				} else {
 					if ( searchAll )
 						itemFound = (BetterListViewItem)layoutItems.FindElement( this.itemList, location );
 					else
-						itemFound = (BetterListViewItem)layoutItems.FindElementInRange( this.itemList, location, headerArea.First, headerArea.Last );
+						itemFound = (BetterListViewItem)layoutItems.FindElementInRange( this.itemList, location, visibleItemRange.First, visibleItemRange.Last );
 				}
 				if ( itemFound == null )
 					break;
@@ -174,8 +174,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 		private bool ApplyLayout() {
 			do {
-				// With empty columnSettings nothing is measured and false is returned.
-				if ( !columnSettings.IsEmpty )
+				// With empty viewportLayout nothing is measured and false is returned.
+				if ( !viewportLayout.IsEmpty )
 					break;
 				return false;
 			} while ( false );
@@ -185,12 +185,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// RebuildCollections put defaultGroup at groupList[0], which the else branch resets.
 			if ( ShowGroups && this.groupList.Count != 0 ) {
 				var layoutGroups = LayoutGroupsCurrent;
-				layoutGroups.LayoutElements( this.groupList, this.itemList, this.columnHeaders.Count != 0 ? (BetterListViewColumnHeaderBounds)( this.columnHeaders[0] as IBetterListViewLayoutElementDisplayable ).LayoutBounds : null, columnSettings.Width, LayoutItemsCurrent );
+				layoutGroups.LayoutElements( this.groupList, this.itemList, this.columnHeaders.Count != 0 ? (BetterListViewColumnHeaderBounds)( this.columnHeaders[0] as IBetterListViewLayoutElementDisplayable ).LayoutBounds : null, viewportLayout.Width, LayoutItemsCurrent );
 			}
 			else if ( this.itemList.Count != 0 ) {
 				( this.groupList[0] as IBetterListViewLayoutElementDisplayable ).LayoutBounds.Reset();
 				var layoutItems = LayoutItemsCurrent;
-				layoutItems.LayoutElements( this.itemList, this.columnHeaders.Count != 0 ? (BetterListViewColumnHeaderBounds)( this.columnHeaders[0] as IBetterListViewLayoutElementDisplayable ).LayoutBounds : null, 0, this.itemList.Count - 1, columnSettings.Width, Size.Empty );
+				layoutItems.LayoutElements( this.itemList, this.columnHeaders.Count != 0 ? (BetterListViewColumnHeaderBounds)( this.columnHeaders[0] as IBetterListViewLayoutElementDisplayable ).LayoutBounds : null, 0, this.itemList.Count - 1, viewportLayout.Width, Size.Empty );
 			}
 			return true;
 		}
@@ -223,11 +223,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		internal Point HorizontalScrollOffset { get { return new Point( ScrollPositionHorizontal, 0 ); } }
 		internal Point ContentScrollOffset { get { var clientRectangleInner = ClientRectangleInner; var offsetX = LayoutItemsCurrent.OrientationVertical ? HorizontalScrollOffset.X : 0; return new Point( offsetX - clientRectangleInner.Left, -clientRectangleInner.Top ); } }
 		/// <summary>
-		/// columnLayout.Height pushes items below the column header row.
+		/// headerRowLayout.Height pushes items below the column header row.
 		/// </summary>
-		internal Point ItemPositionOffset { get { var scrollPositionCurrent = ScrollOrigin; var clientRectangleInner = ClientRectangleInner; return new Point( -scrollPositionCurrent.X + clientRectangleInner.Left, columnLayout.Height - scrollPositionCurrent.Y + clientRectangleInner.Top ); } }
+		internal Point ItemPositionOffset { get { var scrollPositionCurrent = ScrollOrigin; var clientRectangleInner = ClientRectangleInner; return new Point( -scrollPositionCurrent.X + clientRectangleInner.Left, headerRowLayout.Height - scrollPositionCurrent.Y + clientRectangleInner.Top ); } }
 		internal Point ScrollOrigin { get { return ScrollPosition; } }
-		internal Point ItemOffset { get { var scrollPositionCurrent = ScrollOrigin; var clientRectangleInner = ClientRectangleInner; return new Point( scrollPositionCurrent.X - clientRectangleInner.Left, -columnLayout.Height + scrollPositionCurrent.Y - clientRectangleInner.Top ); } }
+		internal Point ItemOffset { get { var scrollPositionCurrent = ScrollOrigin; var clientRectangleInner = ClientRectangleInner; return new Point( scrollPositionCurrent.X - clientRectangleInner.Left, -headerRowLayout.Height + scrollPositionCurrent.Y - clientRectangleInner.Top ); } }
 
 		private Size GroupLayoutPadding { get { if ( ShowGroups ) { var layoutGroupsCurrent = LayoutGroupsCurrent; return new Size( layoutGroupsCurrent.LayoutPadding.Left, layoutGroupsCurrent.LayoutPadding.Top ); } else { return Size.Empty; } } }
 
@@ -292,20 +292,20 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		private void RebuildLayout() {
 			switch ( this.columnHeaders.Count ) {
 				case 0:
-					clientArea = VisibleRange.Empty;
+					visibleColumnRange = VisibleRange.Empty;
 					break;
 				default:
-					if ( clientArea.IsEmpty ) {
+					if ( visibleColumnRange.IsEmpty ) {
 						var columnFirst = 0;
 						var columnLast = 0;
-						clientArea = this.layoutColumns.GetVisibleRange( this.columnHeaders, ColumnHeaderBounds, ContentOrigin, columnFirst, columnLast );
+						visibleColumnRange = this.layoutColumns.GetVisibleRange( this.columnHeaders, ColumnHeaderBounds, ContentOrigin, columnFirst, columnLast );
 					}
 					else {
 						// The previous range, clamped into the current collection, seeds
 						// GetVisibleRange. With 5 columns and a previous range of 7..9, both ends
 						// clamp to 4.
-						var columnFirst = Math.Min( Math.Max( clientArea.First, 0 ), this.columnHeaders.Count - 1 );
-						var columnLast = Math.Min( Math.Max( clientArea.Last, 0 ), this.columnHeaders.Count - 1 );
+						var columnFirst = Math.Min( Math.Max( visibleColumnRange.First, 0 ), this.columnHeaders.Count - 1 );
+						var columnLast = Math.Min( Math.Max( visibleColumnRange.Last, 0 ), this.columnHeaders.Count - 1 );
 						if ( columnFirst > columnLast ) {
 							// An inverted range collapses to its midpoint. First 4 and Last 2
 							// become 3..3.
@@ -313,8 +313,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							columnFirst = columnMiddle;
 							columnLast = columnMiddle;
 						}
-						clientArea = new VisibleRange( columnFirst, columnLast );
-						clientArea = this.layoutColumns.GetVisibleRange( this.columnHeaders, ColumnHeaderBounds, ContentOrigin, columnFirst, columnLast );
+						visibleColumnRange = new VisibleRange( columnFirst, columnLast );
+						visibleColumnRange = this.layoutColumns.GetVisibleRange( this.columnHeaders, ColumnHeaderBounds, ContentOrigin, columnFirst, columnLast );
 					}
 					break;
 			}
@@ -323,13 +323,13 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			if ( lastLayoutResult.IsEmpty == false && this.itemList.Count != 0 ) {
 				int itemFirst;
 				int itemLast;
-				if ( headerArea.IsEmpty ) {
+				if ( visibleItemRange.IsEmpty ) {
 					itemFirst = 0;
 					itemLast = 0;
 				}
 				else {
-					itemFirst = Math.Min( Math.Max( headerArea.First, 0 ), this.itemList.Count - 1 );
-					itemLast = Math.Min( Math.Max( headerArea.Last, 0 ), this.itemList.Count - 1 );
+					itemFirst = Math.Min( Math.Max( visibleItemRange.First, 0 ), this.itemList.Count - 1 );
+					itemLast = Math.Min( Math.Max( visibleItemRange.Last, 0 ), this.itemList.Count - 1 );
 					// Items in the old visible range are hidden first. Any that are still in the
 					// new range are measured (if only Included) or shown (if Measured) in the loop
 					// below, so items scrolled out do not stay Shown.
@@ -341,18 +341,18 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						itemLast = itemMiddle;
 					}
 				}
-				headerArea = new VisibleRange( itemFirst, itemLast );
+				visibleItemRange = new VisibleRange( itemFirst, itemLast );
 				var layoutItems = LayoutItemsCurrent;
-				headerArea = layoutItems.GetVisibleRange( this.itemList, BoundsContent, ItemPositionOffset, itemFirst, itemLast );
-				if ( !headerArea.IsEmpty ) {
+				visibleItemRange = layoutItems.GetVisibleRange( this.itemList, BoundsContent, ItemPositionOffset, itemFirst, itemLast );
+				if ( !visibleItemRange.IsEmpty ) {
 					var graphics = CachedGraphics;
 					var imageList = ImageListCurrent;
-					// These are sentinels. hasSelectable keeps them out of groupArea when no
+					// These are sentinels. hasSelectable keeps them out of visibleSelectableRange when no
 					// visible item is selectable.
 					var selectableFirst = int.MaxValue;
 					var selectableLast = int.MinValue;
 					var hasSelectable = false;
-					for ( var i = headerArea.First; i <= headerArea.Last; i++ ) {
+					for ( var i = visibleItemRange.First; i <= visibleItemRange.Last; i++ ) {
 						var item = this.itemList[i];
 						var itemAsState = item as IBetterListViewStateElement;
 						if ( itemAsState.State == ViewState.Included ) {
@@ -360,7 +360,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							// When CheckBoxesAlign is set, the first check-box flag is true for
 							// every item whenever CheckBoxesVisible is set, whatever the item's
 							// CheckBoxAppearance. The second flag always follows the item.
-							layoutItems.MeasureItem( item, graphics, imageList, this.columnHeaders, FullRowSelect, hasActiveRemoval && ToolTipsActive, ToolTipsActive && item.ShowsExpandButton && item.ChildItems.Count != 0, CheckBoxesVisible && ( CheckBoxesAlign ? true : checkBoxesVisibleForItem ), CheckBoxesVisible ? checkBoxesVisibleForItem : false, GroupLayoutPadding, lastLayoutResult, columnWidths );
+							layoutItems.MeasureItem( item, graphics, imageList, this.columnHeaders, FullRowSelect, itemsHaveChildren && ToolTipsActive, ToolTipsActive && item.ShowsExpandButton && item.ChildItems.Count != 0, CheckBoxesVisible && ( CheckBoxesAlign ? true : checkBoxesVisibleForItem ), CheckBoxesVisible ? checkBoxesVisibleForItem : false, GroupLayoutPadding, lastLayoutResult, levelIndents );
 							itemAsState.OnStateChanged( ViewAction.Measure );
 						}
 						if ( itemAsState.State == ViewState.Measured )
@@ -372,24 +372,24 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							hasSelectable = true;
 						}
 					}
-					groupArea = hasSelectable ? new VisibleRange( selectableFirst, selectableLast ) : VisibleRange.Empty;
+					visibleSelectableRange = hasSelectable ? new VisibleRange( selectableFirst, selectableLast ) : VisibleRange.Empty;
 				}
 				else {
-					groupArea = VisibleRange.Empty;
+					visibleSelectableRange = VisibleRange.Empty;
 				}
 			}
 			else {
-				headerArea = VisibleRange.Empty;
-				groupArea = VisibleRange.Empty;
+				visibleItemRange = VisibleRange.Empty;
+				visibleSelectableRange = VisibleRange.Empty;
 			}
 			if ( this.groupList.Count != 0 )
-				if ( columnMetrics.IsEmpty ) {
+				if ( visibleGroupRange.IsEmpty ) {
 					var groupFirst = 0;
 					var groupLast = 0;
-					columnMetrics = new VisibleRange( groupFirst, groupLast );
-					columnMetrics = LayoutGroupsCurrent.GetVisibleRange( this.groupList, BoundsContent, ItemPositionOffset, groupFirst, groupLast );
-					if ( !columnMetrics.IsEmpty ) {
-						for ( var i = columnMetrics.First; i <= columnMetrics.Last; i++ ) {
+					visibleGroupRange = new VisibleRange( groupFirst, groupLast );
+					visibleGroupRange = LayoutGroupsCurrent.GetVisibleRange( this.groupList, BoundsContent, ItemPositionOffset, groupFirst, groupLast );
+					if ( !visibleGroupRange.IsEmpty ) {
+						for ( var i = visibleGroupRange.First; i <= visibleGroupRange.Last; i++ ) {
 							var group = this.groupList[i] as IBetterListViewStateElement;
 							if ( group.State == ViewState.Measured )
 								group.OnStateChanged( ViewAction.Show );
@@ -397,8 +397,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					}
 				}
 				else {
-					var groupFirst = Math.Min( Math.Max( columnMetrics.First, 0 ), this.groupList.Count - 1 );
-					var groupLast = Math.Min( Math.Max( columnMetrics.Last, 0 ), this.groupList.Count - 1 );
+					var groupFirst = Math.Min( Math.Max( visibleGroupRange.First, 0 ), this.groupList.Count - 1 );
+					var groupLast = Math.Min( Math.Max( visibleGroupRange.Last, 0 ), this.groupList.Count - 1 );
 					for ( var i = groupFirst; i <= groupLast; i++ )
 						( this.groupList[i] as IBetterListViewStateElement ).OnStateChanged( ViewAction.Hide );
 					if ( groupFirst > groupLast ) {
@@ -406,10 +406,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						groupFirst = groupMiddle;
 						groupLast = groupMiddle;
 					}
-					columnMetrics = new VisibleRange( groupFirst, groupLast );
-					columnMetrics = LayoutGroupsCurrent.GetVisibleRange( this.groupList, BoundsContent, ItemPositionOffset, groupFirst, groupLast );
-					if ( !columnMetrics.IsEmpty ) {
-						for ( var i = columnMetrics.First; i <= columnMetrics.Last; i++ ) {
+					visibleGroupRange = new VisibleRange( groupFirst, groupLast );
+					visibleGroupRange = LayoutGroupsCurrent.GetVisibleRange( this.groupList, BoundsContent, ItemPositionOffset, groupFirst, groupLast );
+					if ( !visibleGroupRange.IsEmpty ) {
+						for ( var i = visibleGroupRange.First; i <= visibleGroupRange.Last; i++ ) {
 							var group = this.groupList[i] as IBetterListViewStateElement;
 							if ( group.State == ViewState.Measured )
 								group.OnStateChanged( ViewAction.Show );
@@ -417,7 +417,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					}
 				}
 			else {
-				columnMetrics = VisibleRange.Empty;
+				visibleGroupRange = VisibleRange.Empty;
 			}
 			// The visible ranges have changed, so the cached lists are dropped.
 			cachedColumns = null;
@@ -441,15 +441,15 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					( column as IBetterListViewStateElement ).OnStateChanged( ViewAction.Exclude );
 			}
 			this.columnHeaders = new ReadOnlyCollection<BetterListViewColumnHeader>( columns );
-			columnLayout = GroupLayout.Empty;
+			headerRowLayout = GroupLayout.Empty;
 			var groups = new List<BetterListViewGroup>();
 			var items = new List<BetterListViewItem>();
 			var selectableItems = new List<BetterListViewItem>();
 			var itemIndex = 0;
 			var selectableIndex = 0;
 			var hasChildItems = false;
-			headerArea = VisibleRange.Empty;
-			groupArea = VisibleRange.Empty;
+			visibleItemRange = VisibleRange.Empty;
+			visibleSelectableRange = VisibleRange.Empty;
 			// Everything is excluded first. Columns, groups and items not reached by the passes
 			// below stay Excluded.
 			if ( Items.Count != 0 )
@@ -538,11 +538,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			this.groupList = new ReadOnlyCollection<BetterListViewGroup>( groups );
 			this.itemList = new ReadOnlyCollection<BetterListViewItem>( items );
 			this.displayItems = new ReadOnlyCollection<BetterListViewItem>( selectableItems );
-			layoutBounds = GroupLayout.Empty;
-			// MeasureItem takes hasActiveRemoval, so in Details view items measured with the old
+			contentLayout = GroupLayout.Empty;
+			// MeasureItem takes itemsHaveChildren, so in Details view items measured with the old
 			// value are invalidated.
-			if ( hasActiveRemoval != hasChildItems ) {
-				hasActiveRemoval = hasChildItems;
+			if ( itemsHaveChildren != hasChildItems ) {
+				itemsHaveChildren = hasChildItems;
 				if ( View == BetterListViewView.Details )
 					foreach ( var item in this )
 						( item as IBetterListViewStateElement ).OnStateChanged( ViewAction.Invalidate );

@@ -169,14 +169,14 @@ Raises the BindingContextChanged event.
 		}
 
 		/// <summary>
-		/// Reentrancy guard. isDataBound is raised while rebinding and cleared in finally, so a
+		/// Reentrancy guard. isRebinding is raised while rebinding and cleared in finally, so a
 		/// nested call made while the rebind runs, for example from DataSourceChanged or
 		/// ListChanged handlers, returns at once instead of rebinding again.
 		/// </summary>
 		private void RebindData(object newSource, BindingMemberInfo newDisplayMember, bool forceUpdate)
 		{
 			// Check preconditions
-			if (this.isDataBound)
+			if (this.isRebinding)
 			{
 				return;
 			}
@@ -214,7 +214,7 @@ Raises the BindingContextChanged event.
 				// Check conditions
 				if ((forceUpdate) || (sourceChanged) || (membersChanged))
 				{
-					this.isDataBound = true;
+					this.isRebinding = true;
 
 					// Save previous source
 					var previousAsList = ((this.dataManager != null) ? this.dataManager.List : null);
@@ -283,7 +283,7 @@ Raises the BindingContextChanged event.
 			}
 			finally
 			{
-				this.isDataBound = false;
+				this.isRebinding = false;
 			}
 		}
 
@@ -319,7 +319,7 @@ Raises the BindingContextChanged event.
 			if ((initializableSource != null) && (!initializableSource.IsInitialized))
 			{
 				initializableSource.Initialized += new EventHandler(this.OnDataSourceInitialized);
-				this.isSortPending = true;
+				this.initializedHandlerAttached = true;
 			}
 			// Data is loaded only from a source that has finished its initialization.
 			this.isBindingActive = ((initializableSource == null) || initializableSource.IsInitialized);
@@ -333,7 +333,7 @@ Raises the BindingContextChanged event.
 				componentSource.Disposed -= new EventHandler(this.OnDataSourceDisposed);
 			}
 			var initializableSource = this.dataSource as ISupportInitializeNotification;
-			if ((initializableSource != null) && (this.isSortPending))
+			if ((initializableSource != null) && (this.initializedHandlerAttached))
 			{
 				initializableSource.Initialized -= new EventHandler(this.OnDataSourceInitialized);
 				this.isBindingActive = false;

@@ -118,10 +118,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						selection.SetItemSelection(this.CollectGroups(selectedItemSet), selectedItemSet);
 					}
 					// With tooltips active, an added item that belongs to any group forces every
-					// item to be remeasured. The added branch checks !hasActiveRemoval and the
-					// removed branch below checks hasActiveRemoval, so at most one of them runs
+					// item to be remeasured. The added branch checks !itemsHaveChildren and the
+					// removed branch below checks itemsHaveChildren, so at most one of them runs
 					// per call.
-					if (itemsAdded.Count != 0 && this.ToolTipsActive && !this.hasActiveRemoval)
+					if (itemsAdded.Count != 0 && this.ToolTipsActive && !this.itemsHaveChildren)
 					{
 						bool invalidateItems = false;
 						foreach (BetterListViewItem item in itemsAdded)
@@ -140,7 +140,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							}
 						}
 					}
-					if (itemsRemoved.Count != 0 && this.ToolTipsActive && this.hasActiveRemoval)
+					if (itemsRemoved.Count != 0 && this.ToolTipsActive && this.itemsHaveChildren)
 					{
 						bool invalidateItems = false;
 						foreach (BetterListViewItem item in itemsRemoved)

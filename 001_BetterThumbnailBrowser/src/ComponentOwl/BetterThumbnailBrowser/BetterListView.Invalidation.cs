@@ -18,7 +18,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             oldSelectedItems.ClearCache();
             // The new state is stored before any event below is raised. The caches were cleared
             // beforehand so that they rebuild from the new state.
-            this.defaultTemplateB = value;
+            this.selectionResult = value;
             if (!value.SelectedItems.EqualsContent(oldValue.SelectedItems) && !this.IsSelectionChangedSuspended)
             {
                 var removed = new List<KeyValuePair<BetterListViewItem, BetterListViewAddress>>();

@@ -282,7 +282,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                       == BetterListViewGroupHeaderBehavior.KeyboardFocus)
                   {
                      BetterListViewGroup iCurrent = LayoutGroupsCurrent.GetTargetGroup(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
-                                                                          this.layoutBounds.Columns, this.columnMetrics.Count,
+                                                                          this.contentLayout.Columns, this.visibleGroupRange.Count,
                                                                           0, this.groupList.Count - 1,
                                                                           BetterListViewTargetElement.PageUp);
                      iCurrent = (iCurrent == null ? this.groupList[0] : iCurrent);
@@ -331,7 +331,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                       == BetterListViewGroupHeaderBehavior.KeyboardFocus)
                   {
                      BetterListViewGroup iCurrent = LayoutGroupsCurrent.GetTargetGroup(this.groupList, ((IBetterListViewLayoutElementSelectable)group).SelectionIndex,
-                                                                          this.layoutBounds.Columns, this.columnMetrics.Count,
+                                                                          this.contentLayout.Columns, this.visibleGroupRange.Count,
                                                                           0, this.groupList.Count - 1,
                                                                           BetterListViewTargetElement.PageDown);
                      iCurrent = (iCurrent == null ? this.groupList[this.groupList.Count - 1] : iCurrent);
@@ -401,15 +401,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
          BetterListViewItem iCurrent; 
          // Calculate how many items per row we should skip for page up or page down
          int pageSize;
-         // The page step comes from headerArea when items are visible, from columnMetrics when
+         // The page step comes from visibleItemRange when items are visible, from visibleGroupRange when
          // only groups are visible, and is 0 otherwise.
          if (HasVisibleItems == true)
          {
-            pageSize = headerArea.Count;
+            pageSize = visibleItemRange.Count;
          }
          else if (HasVisibleGroups == true)
          {
-            pageSize = columnMetrics.Count;
+            pageSize = visibleGroupRange.Count;
          }
          else
          {

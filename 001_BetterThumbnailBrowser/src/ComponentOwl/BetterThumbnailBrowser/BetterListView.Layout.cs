@@ -101,7 +101,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.Arrange);
                         }
 
-                        this.columnLayout = this.LayoutColumns.MeasureHeaderRow(this.columnHeaders, 0, this.columnHeaders.Count - 1, this.columnSettings.Width);
+                        this.headerRowLayout = this.LayoutColumns.MeasureHeaderRow(this.columnHeaders, 0, this.columnHeaders.Count - 1, this.viewportLayout.Width);
                     }
                     else
                     {
@@ -110,7 +110,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             ((IBetterListViewStateElement) columnHeader).OnStateChanged(ViewAction.Invalidate);
                         }
 
-                        this.columnLayout = GroupLayout.Empty;
+                        this.headerRowLayout = GroupLayout.Empty;
                     }
                 }
 
@@ -293,7 +293,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         }
                     }
 
-                    var itemLayoutSettings = layoutItems.MeasureItems(itemsVisible, onGraphicsSecondary, clientSize, this.columnHeaders, this.hasActiveRemoval, this.CheckBoxesVisible, this.ItemSpacing);
+                    var itemLayoutSettings = layoutItems.MeasureItems(itemsVisible, onGraphicsSecondary, clientSize, this.columnHeaders, this.itemsHaveChildren, this.CheckBoxesVisible, this.ItemSpacing);
 
                     // Calculate sub items bounds
                     // Details view - column position and levels are calculated always, even when columns are not visible, because column behavior depends heavily on their position and level
@@ -316,12 +316,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             columnPositions[k] = layoutItems.GetIndent(k, columnXBoundsOffset);
                         }
 
-                        this.columnWidths = new ReadOnlyCollection<int>(columnPositions);
+                        this.levelIndents = new ReadOnlyCollection<int>(columnPositions);
                     }
                     else
                     {
                         // Outside Details view, or with no items, there is a single zero position.
-                        this.columnWidths = new ReadOnlyCollection<int>(new int[1]);
+                        this.levelIndents = new ReadOnlyCollection<int>(new int[1]);
                     }
 
                     // Update item bounds if recalculation didn't fail
@@ -341,11 +341,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             // item whose checkbox is hidden, while the second is false. The
                             // tooltip flag needs ShowsExpandButton and non-empty ChildItems.
                             layoutItems.MeasureItem(item, onGraphicsSecondary, imageListCurrent, this.columnHeaders, this.FullRowSelect,
-                                this.hasActiveRemoval && this.ToolTipsActive,
+                                this.itemsHaveChildren && this.ToolTipsActive,
                                 this.ToolTipsActive && item.ShowsExpandButton && item.ChildItems.Count != 0,
                                 this.CheckBoxesVisible && (this.CheckBoxesAlign || checkBoxCanBeVisible),
                                 this.CheckBoxesVisible && checkBoxCanBeVisible,
-                                this.GroupLayoutPadding, this.lastLayoutResult, this.columnWidths,
+                                this.GroupLayoutPadding, this.lastLayoutResult, this.levelIndents,
                                 textBoundsCache,
                                 columnResizeLabelIndex);
 
@@ -389,7 +389,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
             }
 
-            this.cachedSize = new Size(Math.Max(itemsFallbackSize.Width, this.LayoutItemsCurrent.EmptyTextSize.Width),
+            this.minimumItemSize = new Size(Math.Max(itemsFallbackSize.Width, this.LayoutItemsCurrent.EmptyTextSize.Width),
                 Math.Max(itemsFallbackSize.Height, this.LayoutItemsCurrent.EmptyTextSize.Height));
         }
 
@@ -505,22 +505,22 @@ namespace ComponentOwl.BetterThumbnailBrowser
             columnHeader = null;
             columnHeaderPart = BetterListViewHitPart.Undefined;
 
-            var headerArea = this.ColumnHeaderBounds;
+            var visibleItemRange = this.ColumnHeaderBounds;
 
             // Headers are visible
-            if (!this.ColumnHeadersShown || (headerArea.Height == 0) || (location.Y < headerArea.Top) || (location.Y >= headerArea.Bottom))
+            if (!this.ColumnHeadersShown || (visibleItemRange.Height == 0) || (location.Y < visibleItemRange.Top) || (location.Y >= visibleItemRange.Bottom))
             {
                 return;
             }
 
             var headerHit = false;
 
-            // Headers are walked from index clientArea.Last down to 0, so the header drawn last is
+            // Headers are walked from index visibleColumnRange.Last down to 0, so the header drawn last is
             // tested first. After a hit, scanning goes on only while each next header also
             // contains the point, and each such header replaces the result. A run of overlapping
             // headers therefore resolves to the one with the lowest index, and the first miss
             // after a hit ends the search.
-            for (var i = this.clientArea.Last; i >= 0; i--) // Z-Order
+            for (var i = this.visibleColumnRange.Last; i >= 0; i--) // Z-Order
             {
                 var columnHeaderIterator = this.columnHeaders[i];
                 var layoutElementColumnHeader = (BetterListViewColumnHeaderBounds) ((IBetterListViewLayoutElementDisplayable) columnHeaderIterator).LayoutBounds; // Direct access needed for IList<ROColumnHeader>
@@ -740,10 +740,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     var layoutGroups = this.LayoutGroupsCurrent;
                     var layoutOffset = this.ItemOffset;
                     // The lookup point is shifted by ItemOffset, and no lookup happens when
-                    // columnMetrics.IsEmpty is true. A group is returned only if the point also lies in
+                    // visibleGroupRange.IsEmpty is true. A group is returned only if the point also lies in
                     // its BoundsSelection shifted by ItemPositionOffset. Otherwise the outputs are
                     // null and Undefined.
-                    var boundsGroup = this.columnMetrics.IsEmpty ? null : layoutGroups.FindGroupAt(this.groupList, new Point(location.X + layoutOffset.X, location.Y + layoutOffset.Y), this.columnMetrics.First, this.columnMetrics.Last);
+                    var boundsGroup = this.visibleGroupRange.IsEmpty ? null : layoutGroups.FindGroupAt(this.groupList, new Point(location.X + layoutOffset.X, location.Y + layoutOffset.Y), this.visibleGroupRange.First, this.visibleGroupRange.Last);
 
                     if (boundsGroup != null)
                     {

@@ -187,7 +187,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					if (header != null && ClientRectangleInner.Contains(e.Location)) {
 						ApplyCursorKind(CursorCatalog.Arrow);
 						BetterListViewColumnHeaderBounds layout = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)header).LayoutBounds;
-						Bitmap image = DragImageFactory.CreateColumnDragImage(ImageListColumns, header, layout, sortList.Contains(header.Index) ? header.SortOrder : BetterListViewSortOrder.None, columnLayout.MaximumTextLines, Columns.Count);
+						Bitmap image = DragImageFactory.CreateColumnDragImage(ImageListColumns, header, layout, sortList.Contains(header.Index) ? header.SortOrder : BetterListViewSortOrder.None, headerRowLayout.MaximumTextLines, Columns.Count);
 						oldState.State = BetterListViewState.ColumnReorder;
 						oldState.ColumnReorder = new ColumnReorderState(e.Location, ScrollPositionHorizontal, header, image);
 						if (AllowAutoScroll && LayoutItemsCurrent.OrientationVertical && HScrollBarVisible) AutoScrollStart(BetterListViewAutoScrollMode.Horizontal);

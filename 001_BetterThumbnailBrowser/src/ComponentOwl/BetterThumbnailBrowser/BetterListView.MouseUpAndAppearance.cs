@@ -97,7 +97,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// X is clamped to the header strip so a release left or right of the headers
 					// still hits a column. Y is pinned to the dragged column's row, offset by the
 					// content origin, so only X picks the target.
-					GetColumnHeaderAt(new Point(Math.Min(Math.Max(e.X, headerBounds.Left), headerBounds.Left + columnLayout.Width - 1), columnBounds.BoundsOuter.Top + origin.Y), out targetColumn, out hitPart);
+					GetColumnHeaderAt(new Point(Math.Min(Math.Max(e.X, headerBounds.Left), headerBounds.Left + headerRowLayout.Width - 1), columnBounds.BoundsOuter.Top + origin.Y), out targetColumn, out hitPart);
 					if(targetColumn != null) {
 						BetterListViewColumnReorderedEventArgs reorderedArgs = null;
 						try {
@@ -210,12 +210,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							BetterListViewItem hitItem = null;
 							int hitCount = 0;
 
-							// Hits are counted only among pinned display items from groupArea.First to
-							// groupArea.Last inclusive. Without pinned items, hitCount stays 0 and
+							// Hits are counted only among pinned display items from visibleSelectableRange.First to
+							// visibleSelectableRange.Last inclusive. Without pinned items, hitCount stays 0 and
 							// hitItem stays null.
 							if(HasPinnedItems) {
 								Point offset = ItemPositionOffset;
-								for(int index = groupArea.First; index <= groupArea.Last; index++) {
+								for(int index = visibleSelectableRange.First; index <= visibleSelectableRange.Last; index++) {
 									BetterListViewItem item = displayItems[index];
 									Rectangle itemBounds = ((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.BoundsOuterExtended;
 									itemBounds.Offset(offset);

@@ -92,7 +92,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// item backgrounds are skipped while disabled, but items and group headers are still
 			// drawn.
 			if (HasVisibleGroups && Enabled) {
-				for (int visualGroupIndex = columnMetrics.First; visualGroupIndex <= columnMetrics.Last; visualGroupIndex++) {
+				for (int visualGroupIndex = visibleGroupRange.First; visualGroupIndex <= visibleGroupRange.Last; visualGroupIndex++) {
 					BetterListViewGroup group = groupList[visualGroupIndex];
 					if (ReferenceEquals(group, defaultGroup) && !ShowDefaultGroupHeader)
 						continue;
@@ -105,7 +105,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 			if (HasVisibleItems) {
 				if (Enabled) {
-					for (int visualItemIndex = headerArea.First; visualItemIndex <= headerArea.Last; visualItemIndex++) {
+					for (int visualItemIndex = visibleItemRange.First; visualItemIndex <= visibleItemRange.Last; visualItemIndex++) {
 						BetterListViewItem item = itemList[visualItemIndex];
 						BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)item).LayoutBounds.Clone();
 						itemBounds.Offset(itemOffset);
@@ -119,11 +119,11 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Grid lines appear only in Details view. They are drawn on top of item
 				// backgrounds and beneath item content.
 				if ((GridLines != BetterListViewGridLines.None) && (View == BetterListViewView.Details) && realBoundsContent.Width > 0 && realBoundsContent.Height > 0) {
-					DragImageFactory.DrawGridLines(graphics, GridLines, columnHeaders, clientArea, displayItems, groupArea, realBoundsContent, ItemPositionOffset, ColorGridLines);
+					DragImageFactory.DrawGridLines(graphics, GridLines, columnHeaders, visibleColumnRange, displayItems, visibleSelectableRange, realBoundsContent, ItemPositionOffset, ColorGridLines);
 				}
 
 				// Items whose ListView is another control are skipped.
-				for (int visualItemIndex = headerArea.First; visualItemIndex <= headerArea.Last; visualItemIndex++) {
+				for (int visualItemIndex = visibleItemRange.First; visualItemIndex <= visibleItemRange.Last; visualItemIndex++) {
 
 					BetterListViewItem item = itemList[visualItemIndex];
 
@@ -140,7 +140,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 
 			if (HasVisibleGroups) {
-				for (int visualGroupIndex = columnMetrics.First; visualGroupIndex <= columnMetrics.Last; visualGroupIndex++) {
+				for (int visualGroupIndex = visibleGroupRange.First; visualGroupIndex <= visibleGroupRange.Last; visualGroupIndex++) {
 
 					BetterListViewGroup group = groupList[visualGroupIndex];
 					if (ReferenceEquals(group, defaultGroup) && !ShowDefaultGroupHeader)
@@ -170,7 +170,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				graphics.FillRectangle(backgroundBrush, cols);
 				backgroundBrush.Dispose();
 
-				for (int visualColumnIndex = clientArea.First; visualColumnIndex <= clientArea.Last; visualColumnIndex++) {
+				for (int visualColumnIndex = visibleColumnRange.First; visualColumnIndex <= visibleColumnRange.Last; visualColumnIndex++) {
 					BetterListViewColumnHeader header = columnHeaders[visualColumnIndex];
 
 					BetterListViewColumnHeaderBounds headerBounds = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)header).LayoutBounds.Clone();
@@ -185,7 +185,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 				// With no visible columns the filler starts at 0. Example: cols.Width 500 and last
 				// column right at 320 after scrolling give a filler width of 500 - 320 + 2 = 182.
-				int columnRightMostRight = clientArea.IsEmpty ? 0 : ((IBetterListViewLayoutElementDisplayable)columnHeaders[clientArea.Last]).LayoutBounds.BoundsOuter.Right;
+				int columnRightMostRight = visibleColumnRange.IsEmpty ? 0 : ((IBetterListViewLayoutElementDisplayable)columnHeaders[visibleColumnRange.Last]).LayoutBounds.BoundsOuter.Right;
 				columnRightMostRight += scrollPosition.X;
 				if (columnRightMostRight < cols.Right) {
 					Rectangle fillerBounds = new Rectangle(columnRightMostRight, cols.Top, cols.Width - columnRightMostRight + 2, cols.Height);
@@ -215,10 +215,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 				BetterListViewColumnHeader columnAtMousePosition;
 				BetterListViewHitPart hitPart;
-				// X is clamped into cols.Left .. cols.Left + columnLayout.Width - 1 and Y is pinned
+				// X is clamped into cols.Left .. cols.Left + headerRowLayout.Width - 1 and Y is pinned
 				// to the header top. This keeps the hit test in the header row even while the
 				// mouse is above, below or beside it.
-				GetColumnHeaderAt(new Point(Math.Min(Math.Max(mousePositionClient.X, cols.Left), cols.Left + columnLayout.Width - 1), cols.Top), out columnAtMousePosition, out hitPart);
+				GetColumnHeaderAt(new Point(Math.Min(Math.Max(mousePositionClient.X, cols.Left), cols.Left + headerRowLayout.Width - 1), cols.Top), out columnAtMousePosition, out hitPart);
 
 				// When nothing is hit, the code acts as if the mouse were on the right part of the
 				// last column, so the marker goes after it.
@@ -322,21 +322,21 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		}
 
 		private bool ColumnHeadersShown {
-			get { return columnHeaders.Count != 0 && !clientArea.IsEmpty; }
+			get { return columnHeaders.Count != 0 && !visibleColumnRange.IsEmpty; }
 		}
 
 		private bool HasPinnedItems {
-			get { return displayItems.Count != 0 && !groupArea.IsEmpty; }
+			get { return displayItems.Count != 0 && !visibleSelectableRange.IsEmpty; }
 		}
 
 		private bool HasVisibleItems {
-			get { return itemList.Count != 0 && !headerArea.IsEmpty; }
+			get { return itemList.Count != 0 && !visibleItemRange.IsEmpty; }
 		}
 
 		private bool HasVisibleGroups {
 			// Each visibility helper needs both a non-empty list and a non-empty visible range;
 			// groups also need ShowGroups.
-			get { return groupList.Count != 0 && !columnMetrics.IsEmpty && ShowGroups; }
+			get { return groupList.Count != 0 && !visibleGroupRange.IsEmpty && ShowGroups; }
 		}
 		#endregion Objects
 		#region Methods

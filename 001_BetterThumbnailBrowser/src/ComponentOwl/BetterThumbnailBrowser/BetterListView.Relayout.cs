@@ -29,8 +29,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				return false;
 			}
 			// The editor is only kept when the row is visible and its RowIndex lies within
-			// headerArea.First..Last inclusive; otherwise the edit is cancelled.
-			if (!(((IBetterListViewStateElement)item).IsVisible && ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex >= this.headerArea.First && ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex <= this.headerArea.Last)) {
+			// visibleItemRange.First..Last inclusive; otherwise the edit is cancelled.
+			if (!(((IBetterListViewStateElement)item).IsVisible && ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex >= this.visibleItemRange.First && ((IBetterListViewLayoutElementDisplayable)item).LayoutIndex <= this.visibleItemRange.Last)) {
 				this.CancelLabelEdit(true);
 				resultText = Rectangle.Empty;
 				resultCell = Rectangle.Empty;
@@ -90,21 +90,21 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			if (layoutSize.Width > 0 && layoutSize.Height > 0) {
 				this.LayoutGroupsCurrent.CalculateBounds(this.groupList, layoutSize, this.CachedGraphics, this.ImageListGroups, this.ShowGroupExpandButtons, this.ShowDefaultGroupHeader ? null : this.defaultGroup);
 			}
-			if (this.ShowGroups && this.groupList.Count != 0 && !this.columnSettings.IsEmpty) {
-				this.layoutBounds = this.LayoutGroupsCurrent.CalculateBoundsContent((IList<BetterListViewGroup>)this.groupList, 0, this.groupList.Count - 1, this.columnSettings.ContentSize);
-			} else if (this.itemList.Count != 0 && !this.columnSettings.IsEmpty) {
+			if (this.ShowGroups && this.groupList.Count != 0 && !this.viewportLayout.IsEmpty) {
+				this.contentLayout = this.LayoutGroupsCurrent.CalculateBoundsContent((IList<BetterListViewGroup>)this.groupList, 0, this.groupList.Count - 1, this.viewportLayout.ContentSize);
+			} else if (this.itemList.Count != 0 && !this.viewportLayout.IsEmpty) {
 				((IBetterListViewLayoutElementDisplayable)this.groupList[0]).LayoutBounds.Reset();
-				GroupLayout itemsLayout = this.LayoutItemsCurrent.CalculateBounds((IList<BetterListViewItem>)this.itemList, 0, this.itemList.Count - 1, this.columnSettings.ContentSize);
-				this.layoutBounds = new GroupLayout(1, itemsLayout.Width, itemsLayout.Height);
+				GroupLayout itemsLayout = this.LayoutItemsCurrent.CalculateBounds((IList<BetterListViewItem>)this.itemList, 0, this.itemList.Count - 1, this.viewportLayout.ContentSize);
+				this.contentLayout = new GroupLayout(1, itemsLayout.Width, itemsLayout.Height);
 				BetterListViewGroup betterListViewGroup = this.groupList[0];
 				betterListViewGroup.LayoutItems = itemsLayout;
 				((IBetterListViewLayoutElementDisplayable)betterListViewGroup).LayoutBounds.BoundsSpacing = new Rectangle(0, 0, itemsLayout.Width, itemsLayout.Height);
 			} else {
-				this.layoutBounds = GroupLayout.Empty;
+				this.contentLayout = GroupLayout.Empty;
 			}
 			// With nothing to show, or no room to show it, both bars are hidden and their ranges
 			// are left untouched.
-			if ((this.columnHeaders.Count == 0 && this.itemList.Count == 0 && this.groupList.Count == 0) || this.columnSettings.ContentSize.Width <= 0 || this.columnSettings.ContentSize.Height <= 0) {
+			if ((this.columnHeaders.Count == 0 && this.itemList.Count == 0 && this.groupList.Count == 0) || this.viewportLayout.ContentSize.Width <= 0 || this.viewportLayout.ContentSize.Height <= 0) {
 				this.HScrollBarVisible = false;
 				this.VScrollBarVisible = false;
 				return;
@@ -114,12 +114,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			int overflowWidth = 0;
 			int overflowHeight = 0;
 			if (this.columnHeaders.Count != 0) {
-				overflowWidth = Math.Max(overflowWidth, this.columnLayout.Width - this.columnSettings.ContentSize.Width);
-				overflowHeight = Math.Max(overflowHeight, this.columnLayout.Height - this.columnSettings.ContentSize.Height);
+				overflowWidth = Math.Max(overflowWidth, this.headerRowLayout.Width - this.viewportLayout.ContentSize.Width);
+				overflowHeight = Math.Max(overflowHeight, this.headerRowLayout.Height - this.viewportLayout.ContentSize.Height);
 			}
 			if (this.groupList.Count != 0) {
-				overflowWidth = Math.Max(overflowWidth, this.layoutBounds.Width - this.columnSettings.ContentSize.Width);
-				overflowHeight = Math.Max(overflowHeight, this.layoutBounds.Height - this.columnSettings.ContentSize.Height);
+				overflowWidth = Math.Max(overflowWidth, this.contentLayout.Width - this.viewportLayout.ContentSize.Width);
+				overflowHeight = Math.Max(overflowHeight, this.contentLayout.Height - this.viewportLayout.ContentSize.Height);
 			}
 			// EndUpdate runs in finally, so a throw while setting bar properties cannot leave
 			// updates suspended.
@@ -129,7 +129,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				if (this.HScrollBarVisible) {
 					this.HScrollBar.Bounds = new Rectangle(clientRectangle.Left, clientRectangle.Bottom - this.HScrollBarHeight, this.VScrollBarVisible ? (clientRectangle.Right - this.VScrollBarWidth) : clientRectangle.Width, this.HScrollBarHeight);
 					int horizontalValue = this.HScrollBar.Value;
-					int horizontalPage = this.columnSettings.ContentSize.Width;
+					int horizontalPage = this.viewportLayout.ContentSize.Width;
 					// The page shrinks by the other bar's thickness only when both bars show and
 					// the page is larger than that thickness, so it never drops to zero or below.
 					if (this.VScrollBarVisible && horizontalPage > this.VScrollBarWidth) {
@@ -139,7 +139,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// from 0 to the overflow. For example, overflow 300 and page 500 give Maximum
 					// 799, and the largest Value is 799 - 500 + 1 = 300.
 					this.HScrollBar.Maximum = overflowWidth + horizontalPage - 1;
-					this.HScrollBar.SmallChange = ((this.LayoutItemsCurrent.DirectionVertical && this.LayoutItemsCurrent.OrientationVertical) ? this.cachedSize.Height : this.cachedSize.Width);
+					this.HScrollBar.SmallChange = ((this.LayoutItemsCurrent.DirectionVertical && this.LayoutItemsCurrent.OrientationVertical) ? this.minimumItemSize.Height : this.minimumItemSize.Width);
 					this.HScrollBar.LargeChange = horizontalPage;
 					// Keeps the previous scroll position, clamped into the new range, so shrinking
 					// content cannot leave the view scrolled past its end.
@@ -149,12 +149,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				if (this.VScrollBarVisible) {
 					this.VScrollBar.Bounds = new Rectangle(clientRectangle.Right - this.VScrollBarWidth, clientRectangle.Top, this.VScrollBarWidth, this.HScrollBarVisible ? (clientRectangle.Bottom - this.HScrollBarHeight) : clientRectangle.Height);
 					int verticalValue = this.VScrollBar.Value;
-					int verticalPage = this.columnSettings.ContentSize.Height;
+					int verticalPage = this.viewportLayout.ContentSize.Height;
 					if (this.HScrollBarVisible && verticalPage > this.HScrollBarHeight) {
 						verticalPage -= this.HScrollBarHeight;
 					}
 					this.VScrollBar.Maximum = overflowHeight + verticalPage - 1;
-					this.VScrollBar.SmallChange = ((!this.LayoutItemsCurrent.DirectionVertical && !this.LayoutItemsCurrent.OrientationVertical) ? this.cachedSize.Width : this.cachedSize.Height);
+					this.VScrollBar.SmallChange = ((!this.LayoutItemsCurrent.DirectionVertical && !this.LayoutItemsCurrent.OrientationVertical) ? this.minimumItemSize.Width : this.minimumItemSize.Height);
 					this.VScrollBar.LargeChange = verticalPage;
 					this.VScrollBar.Value = Math.Min(Math.Max(verticalValue, this.VScrollBar.Minimum), this.VScrollBar.Maximum - this.VScrollBar.LargeChange + 1);
 					this.OnVScrollPropertiesChanged(new BetterListViewScrollPropertiesChangedEventArgs(this.VScrollProperties));
@@ -175,8 +175,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			int width = rectangle.Width;
 			int height = rectangle.Height;
 			if (this.columnHeaders.Count != 0) {
-				top += this.columnLayout.Height;
-				height -= this.columnLayout.Height;
+				top += this.headerRowLayout.Height;
+				height -= this.headerRowLayout.Height;
 			}
 			if (this.HScrollBarDisplayMode == BetterListViewScrollBarDisplayMode.ShowAlways || (this.HScrollBarDisplayMode == BetterListViewScrollBarDisplayMode.ShowIfNeeded && widthExceeded)) {
 				height -= this.HScrollBarHeight;
@@ -400,18 +400,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 					this.RecalculateLayout(false, newVScrollBarVisible || newVScrollBarVisibleForced);
 				}
-				this.columnSettings = new ColumnLayout(newHScrollBarVisible, newVScrollBarVisible, newHScrollBarVisibleForced, newVScrollBarVisibleForced, boundSize);
+				this.viewportLayout = new ColumnLayout(newHScrollBarVisible, newVScrollBarVisible, newHScrollBarVisibleForced, newVScrollBarVisibleForced, boundSize);
 			} else {
-				this.columnSettings = ColumnLayout.Empty;
+				this.viewportLayout = ColumnLayout.Empty;
 			}
 			// A zero content size hides the bar even in ShowAlways mode.
-			if (this.columnSettings.ContentSize.Width > 0) {
+			if (this.viewportLayout.ContentSize.Width > 0) {
 				switch (this.HScrollBarDisplayMode) {
 				case BetterListViewScrollBarDisplayMode.Hide:
 					this.HScrollBarVisible = false;
 					break;
 				case BetterListViewScrollBarDisplayMode.ShowIfNeeded:
-					this.HScrollBarVisible = (this.columnSettings.ColumnsWidthExceeded || this.columnSettings.ItemsWidthExceeded);
+					this.HScrollBarVisible = (this.viewportLayout.ColumnsWidthExceeded || this.viewportLayout.ItemsWidthExceeded);
 					break;
 				case BetterListViewScrollBarDisplayMode.ShowAlways:
 					this.HScrollBarVisible = true;
@@ -420,13 +420,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			} else {
 				this.HScrollBarVisible = false;
 			}
-			if (this.columnSettings.ContentSize.Height > 0) {
+			if (this.viewportLayout.ContentSize.Height > 0) {
 				switch (this.VScrollBarDisplayMode) {
 				case BetterListViewScrollBarDisplayMode.Hide:
 					this.VScrollBarVisible = false;
 					break;
 				case BetterListViewScrollBarDisplayMode.ShowIfNeeded:
-					this.VScrollBarVisible = (this.columnSettings.ColumnsHeightExceeded || this.columnSettings.ItemsHeightExceeded);
+					this.VScrollBarVisible = (this.viewportLayout.ColumnsHeightExceeded || this.viewportLayout.ItemsHeightExceeded);
 					break;
 				case BetterListViewScrollBarDisplayMode.ShowAlways:
 					this.VScrollBarVisible = true;

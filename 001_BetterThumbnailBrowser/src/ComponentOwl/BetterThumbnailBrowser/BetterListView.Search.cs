@@ -501,21 +501,21 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 			// Whitespace typed as the first character is dropped, so a leading space neither
 			// starts a search nor takes part in matching.
-			bool ignoreSpace = ( dataSourceName.Length == 0 ) &&
+			bool ignoreSpace = ( typeAheadText.Length == 0 ) &&
 							   ( char.IsWhiteSpace( chr ) );
 
 			if ( ignoreSpace ) {
 				invalidateItems = false;
 			} else {
-				dataSourceName += chr;
-				char searchChar = dataSourceName[ 0 ];
+				typeAheadText += chr;
+				char searchChar = typeAheadText[ 0 ];
 
 				bool quickSearchForFirstLetter = true;
 
 				// Typing the same letter again ("a", "aa", "aaa") counts as cycling through items
 				// starting with that letter, not as searching for "aa".
-				for ( int i = 1; i < dataSourceName.Length; i++ ) {
-					if ( dataSourceName[ i ] != searchChar ) {
+				for ( int i = 1; i < typeAheadText.Length; i++ ) {
+					if ( typeAheadText[ i ] != searchChar ) {
 						quickSearchForFirstLetter = false;
 
 						break;
@@ -539,7 +539,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 				if ( quickSearchForFirstLetter ) {
 					// If we have more then one letter, iterate as usual, if not, then proceed in cycle
-					if ( dataSourceName.Length == 1 ) {
+					if ( typeAheadText.Length == 1 ) {
 						// A single letter always wraps around, even if NoCycleSearch is set.
 						// Repeated letters keep the caller's option.
 						baseOptions &= ~BetterListViewSearchOptions.NoCycleSearch;
@@ -553,7 +553,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// Cycle start index which is one greater then currently focused
 					// and then increment until last item and the cycle around to first item
 					foundItems = SearchItems(
-						dataSourceName[ 0 ].ToString( CultureInfo.InvariantCulture ),
+						typeAheadText[ 0 ].ToString( CultureInfo.InvariantCulture ),
 						( focusedItemRow + 1 ) % itemList.Count,
 						searchSettingsByFirstLetter,
 						1 );
@@ -565,7 +565,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 					// Mixed text searches from the focused row itself, so the current item stays
 					// selected while its text still matches the longer buffer.
-					foundItems = SearchItems( dataSourceName, focusedItemRow, textSearchSettings, 1 );
+					foundItems = SearchItems( typeAheadText, focusedItemRow, textSearchSettings, 1 );
 				}
 
 				// Select first item only if we found at least one which starts with pressed letter
@@ -592,7 +592,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					invalidateItems = false;
 				}
 
-				var searchEventArgs = new BetterListViewItemSearchEventArgs( foundItems, dataSourceName, invalidateItems, BetterListViewItemSearchSource.Keyboard );
+				var searchEventArgs = new BetterListViewItemSearchEventArgs( foundItems, typeAheadText, invalidateItems, BetterListViewItemSearchSource.Keyboard );
 				OnItemSearch( searchEventArgs );
 			}
 
@@ -610,7 +610,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		}
 
 		// Invalidates current quick search state
-		private void ResetTypeAhead() => dataSourceName = string.Empty;
+		private void ResetTypeAhead() => typeAheadText = string.Empty;
 
 		#endregion
 

@@ -17,8 +17,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
         #region Properties
 
-        internal InteractionState SelectionState { get { return this.defaultTemplateA; } }
-        internal SelectionState SelectionResult { get { return this.defaultTemplateB; } }
+        internal InteractionState SelectionState { get { return this.interactionState; } }
+        internal SelectionState SelectionResult { get { return this.selectionResult; } }
         internal SelectionTarget SelectionAnchor { get { return this.selectionAnchor; } }
         internal BetterListViewHitTestInfo HitTestInfo { get { return this.hitTestInfo; } }
 
@@ -873,7 +873,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             if (state == previous)
                 return;
 
-            this.defaultTemplateA = state;
+            this.interactionState = state;
 
             // Ending an item selection invalidates the whole control, so no part of the old
             // selection frame remains.

@@ -235,8 +235,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                // True whenever hoverIndex is non-zero.
-                return this.hoverIndex != 0;
+                // True whenever selectionChangedSuspendCount is non-zero.
+                return this.selectionChangedSuspendCount != 0;
             }
         }
 
@@ -531,11 +531,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                if (this.clientArea.IsEmpty)
+                if (this.visibleColumnRange.IsEmpty)
                 {
                     return null;
                 }
-                return this.columnHeaders[this.clientArea.First];
+                return this.columnHeaders[this.visibleColumnRange.First];
             }
         }
 
@@ -559,11 +559,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                if (this.columnMetrics.IsEmpty)
+                if (this.visibleGroupRange.IsEmpty)
                 {
                     return null;
                 }
-                BetterListViewGroup betterListViewGroup = this.groupList[this.columnMetrics.First];
+                BetterListViewGroup betterListViewGroup = this.groupList[this.visibleGroupRange.First];
                 // The default group is never reported as the top group, so TopGroupIndex is -1
                 // both when no group is visible and when the default group is first.
                 if (object.ReferenceEquals(betterListViewGroup, this.defaultGroup))
@@ -593,11 +593,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                if (this.headerArea.IsEmpty)
+                if (this.visibleItemRange.IsEmpty)
                 {
                     return null;
                 }
-                return this.itemList[this.headerArea.First];
+                return this.itemList[this.visibleItemRange.First];
             }
         }
 
@@ -625,14 +625,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 // null.
                 if (this.cachedColumns == null)
                 {
-                    if (!this.clientArea.IsEmpty)
+                    if (!this.visibleColumnRange.IsEmpty)
                     {
                         // The range is inclusive: Start 2 and End 5 give a capacity of 4. Columns
                         // whose Visible is false are skipped, so the list can be shorter than
                         // that.
-                        List<BetterListViewColumnHeader> list = new List<BetterListViewColumnHeader>(this.clientArea.Last - this.clientArea.First + 1);
-                        int num = this.clientArea.First;
-                        while (num <= this.clientArea.Last)
+                        List<BetterListViewColumnHeader> list = new List<BetterListViewColumnHeader>(this.visibleColumnRange.Last - this.visibleColumnRange.First + 1);
+                        int num = this.visibleColumnRange.First;
+                        while (num <= this.visibleColumnRange.Last)
                         {
                             BetterListViewColumnHeader columnHeader = this.columnHeaders[num];
                             if (columnHeader.Visible)
@@ -659,11 +659,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 if (this.cachedGroups == null)
                 {
-                    if (!this.columnMetrics.IsEmpty)
+                    if (!this.visibleGroupRange.IsEmpty)
                     {
-                        List<BetterListViewGroup> list = new List<BetterListViewGroup>(this.columnMetrics.Last - this.columnMetrics.First + 1);
-                        int num = this.columnMetrics.First;
-                        while (num <= this.columnMetrics.Last)
+                        List<BetterListViewGroup> list = new List<BetterListViewGroup>(this.visibleGroupRange.Last - this.visibleGroupRange.First + 1);
+                        int num = this.visibleGroupRange.First;
+                        while (num <= this.visibleGroupRange.Last)
                         {
                             // Unlike TopGroup, this list keeps the default group when it lies in
                             // the visible range.
@@ -688,11 +688,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 if (this.cachedItems == null)
                 {
-                    if (!this.headerArea.IsEmpty)
+                    if (!this.visibleItemRange.IsEmpty)
                     {
-                        List<BetterListViewItem> list = new List<BetterListViewItem>(this.headerArea.Last - this.headerArea.First + 1);
-                        int num = this.headerArea.First;
-                        while (num <= this.headerArea.Last)
+                        List<BetterListViewItem> list = new List<BetterListViewItem>(this.visibleItemRange.Last - this.visibleItemRange.First + 1);
+                        int num = this.visibleItemRange.First;
+                        while (num <= this.visibleItemRange.Last)
                         {
                             list.Add(this.itemList[num]);
                             num++;
@@ -786,16 +786,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                // Backed by allowSubItemEdit.
-                return this.allowSubItemEdit;
+                // Backed by dataBindColumns.
+                return this.dataBindColumns;
             }
             set
             {
-                if (this.allowSubItemEdit == value)
+                if (this.dataBindColumns == value)
                 {
                     return;
                 }
-                this.allowSubItemEdit = value;
+                this.dataBindColumns = value;
                 // Only turning the option on with a bound source rebuilds columns and items (a forced
                 // rebind would skip an unchanged list). Turning it off keeps the existing columns.
                 if (this.dataSource != null && value)
@@ -810,16 +810,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
         {
             get
             {
-                // Backed by isLayoutSuspended.
-                return this.isLayoutSuspended;
+                // Backed by dataBindPosition.
+                return this.dataBindPosition;
             }
             set
             {
-                if (this.isLayoutSuspended == value)
+                if (this.dataBindPosition == value)
                 {
                     return;
                 }
-                this.isLayoutSuspended = value;
+                this.dataBindPosition = value;
                 // Turning the option on selects the item at the data manager's current position
                 // right away; turning it off leaves the selection as it is.
                 if (value && this.dataManager != null)

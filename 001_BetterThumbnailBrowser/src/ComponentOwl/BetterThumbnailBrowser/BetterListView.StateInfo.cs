@@ -41,16 +41,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
             debugInformation.AppendLine(EmbeddedStrings.LookupString(28199));
             debugInformation.AppendLine(EmbeddedStrings.LookupString(22050));
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22483), IsUpdating));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22467), hoverIndex));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22467), selectionChangedSuspendCount));
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22497), sortSuspendCount));
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22427), VScrollBarVisible));
             debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22452), HScrollBarVisible));
             // Only the left and right edges of each area are recorded. An empty area is written as
             // the placeholder text.
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22445), (clientArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), clientArea.First, clientArea.Last))));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22348), (columnMetrics.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), columnMetrics.First, columnMetrics.Last))));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22372), (headerArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), headerArea.First, headerArea.Last))));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22278), (groupArea.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), groupArea.First, groupArea.Last))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22445), (visibleColumnRange.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), visibleColumnRange.First, visibleColumnRange.Last))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22348), (visibleGroupRange.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), visibleGroupRange.First, visibleGroupRange.Last))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22372), (visibleItemRange.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), visibleItemRange.First, visibleItemRange.Last))));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(22278), (visibleSelectableRange.IsEmpty ? EmbeddedStrings.LookupString(32100) : string.Format(EmbeddedStrings.LookupString(22340), visibleSelectableRange.First, visibleSelectableRange.Last))));
             debugInformation.AppendLine(EmbeddedStrings.LookupString(22310));
             // One line per entry of itemList, then the Columns and Items collections formatted
             // with ToString(true).

@@ -256,15 +256,15 @@ namespace ComponentOwl.BetterThumbnailBrowser {
         public void SuppressSelectionChanged(
         ) {
             // Each call must be matched by one ResumeSelectionChanged.
-            hoverIndex++;
+            selectionChangedSuspendCount++;
         }
 
         public void ResumeSelectionChanged(
         ) {
             // The counter is kept at zero or above, so an extra resume cannot make later suppress
             // calls go unbalanced.
-            hoverIndex = 
-            Math.Max(hoverIndex - 1, 0);
+            selectionChangedSuspendCount = 
+            Math.Max(selectionChangedSuspendCount - 1, 0);
         }
 
         public void SuspendSort(

@@ -91,9 +91,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		private CurrencyManager dataManager;
 		private BindingMemberInfo[] bindingMembers;
-		private bool isDataBound;
+		private bool isRebinding;
 		private bool isBindingActive;
-		private bool isSortPending;
+		private bool initializedHandlerAttached;
 		private bool dataUpdateSuppressed;
 		private System.Windows.Forms.Timer autoExpandTimer;
 		private readonly Dictionary<BetterListViewView, ImageList> imageListsByView;
@@ -158,16 +158,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private ReadOnlyCollection<BetterListViewItem> itemList;
 		private ReadOnlyCollection<BetterListViewItem> displayItems;
 		private ListViewDefaults lastLayoutResult;
-		private ReadOnlyCollection<int> columnWidths;
-		private ColumnLayout columnSettings;
-		private GroupLayout columnLayout;
-		private GroupLayout layoutBounds;
-		private bool hasActiveRemoval;
-		private Size cachedSize;
-		private VisibleRange clientArea;
-		private VisibleRange columnMetrics;
-		private VisibleRange headerArea;
-		private VisibleRange groupArea;
+		private ReadOnlyCollection<int> levelIndents;
+		private ColumnLayout viewportLayout;
+		private GroupLayout headerRowLayout;
+		private GroupLayout contentLayout;
+		private bool itemsHaveChildren;
+		private Size minimumItemSize;
+		private VisibleRange visibleColumnRange;
+		private VisibleRange visibleGroupRange;
+		private VisibleRange visibleItemRange;
+		private VisibleRange visibleSelectableRange;
 		private ReadOnlyCollection<BetterListViewColumnHeader> cachedColumns;
 		private ReadOnlyCollection<BetterListViewGroup> cachedGroups;
 		private ReadOnlyCollection<BetterListViewItem> cachedItems;
@@ -195,14 +195,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private BetterListViewColumnHeaderDisplayMode headerDisplayMode;
 		private BetterListViewEmptyText emptyTextSettings;
 		private Font headerFont;
-		private Font itemFont;
-		private Color groupHeaderColor;
-		private Color groupHeaderBackColor;
+		private Font fontGroups;
+		private Color foreColorColumns;
+		private Color foreColorGroups;
 		private bool fullRowSelect;
 		private BetterListViewGridLines gridLines;
 		private BetterListViewScrollBarDisplayMode scrollBarMode;
 		private int horizontalScrollHeight;
-		private int selectedIndex;
+		private int itemSpacing;
 		private BetterListViewSortedColumnsRowsHighlight sortedHighlight;
 		private BetterListViewToolTipInfo toolTipInfo;
 		private BetterListViewScrollBarDisplayMode scrollBarDisplay;
@@ -268,8 +268,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private BetterListViewInsertionMark insertionMark;
 		private BetterListViewItemComparer itemComparer;
 		private BetterListViewSortList sortList;
-		private bool allowSubItemEdit;
-		private bool isLayoutSuspended;
+		private bool dataBindColumns;
+		private bool dataBindPosition;
 		private object dataSource;
 		private BindingMemberInfo dataBindingMemberInfo;
 		private BindingMemberInfo secondaryBindingMember;
@@ -279,17 +279,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private bool allowMouseWheel;
 		private bool allowKeyboardNav;
 		private bool allowGroupDrag;
-		private string dataSourceName;
+		private string typeAheadText;
 		private DateTime lastKeyTime;
 		private BetterListViewSelectedIndexCollection selectedIndices;
 		private BetterListViewSelectedItemCollection selectedItems;
 		private BetterListViewCheckedIndexCollection checkedIndices;
 		private BetterListViewCheckedItemCollection checkedItems;
-		private InteractionState defaultTemplateA;
-		private SelectionState defaultTemplateB;
+		private InteractionState interactionState;
+		private SelectionState selectionResult;
 		private SelectionTarget selectionAnchor;
 		private BetterListViewHitTestInfo hitTestInfo;
-		private int hoverIndex;
+		private int selectionChangedSuspendCount;
 		private int sortSuspendCount;
 		private readonly Dictionary<BetterListViewPostponedCallType, PostponedCall> postponedCalls;
 		private ToolTip toolTip;
@@ -562,11 +562,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.displayItems = new ReadOnlyCollection<BetterListViewItem>(new BetterListViewItem[0]);
 			this.lastLayoutResult = ListViewDefaults.Empty;
 			// Holds a single width of 0, not an empty list.
-			this.columnWidths = new ReadOnlyCollection<int>(new int[1]);
-			this.clientArea = VisibleRange.Empty;
-			this.columnMetrics = VisibleRange.Empty;
-			this.headerArea = VisibleRange.Empty;
-			this.groupArea = VisibleRange.Empty;
+			this.levelIndents = new ReadOnlyCollection<int>(new int[1]);
+			this.visibleColumnRange = VisibleRange.Empty;
+			this.visibleGroupRange = VisibleRange.Empty;
+			this.visibleItemRange = VisibleRange.Empty;
+			this.visibleSelectableRange = VisibleRange.Empty;
 			this.lastHitTest = BetterListViewHitTestInfo.Empty;
 			this.lastClickTime = DateTime.MinValue;
 			this.backgroundImageAlignment = ContentAlignment.BottomRight;
@@ -581,15 +581,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.colorSortedColumn = DefaultColorSortedColumn;
 			this.headerDisplayMode = BetterListViewColumnHeaderDisplayMode.ShowDetails;
 			this.emptyTextSettings = BetterListViewEmptyText.Empty;
-			this.groupHeaderColor = Color.Empty;
-			this.groupHeaderBackColor = Color.Empty;
+			this.foreColorColumns = Color.Empty;
+			this.foreColorGroups = Color.Empty;
 			this.fullRowSelect = true;
 			this.labelEditActivation = BetterListViewLabelEditActivation.Default;
 			this.gridLines = BetterListViewGridLines.Vertical;
 			this.scrollBarMode = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
 			this.horizontalScrollHeight = SystemInformation.HorizontalScrollBarHeight;
 			// -1 (NoIndex) means no item is selected.
-			this.selectedIndex = -1;
+			this.itemSpacing = -1;
 			this.sortedHighlight = BetterListViewSortedColumnsRowsHighlight.ShowMultiColumnOnly;
 			this.toolTipInfo = BetterListViewToolTipInfo.Empty;
 			this.scrollBarDisplay = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
@@ -626,7 +626,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.sortList = new BetterListViewSortList();
 			// Layout starts suspended. BeginUpdate/EndUpdate below wrap the rest of the
 			// construction, so no layout runs on a half-built control.
-			this.isLayoutSuspended = true;
+			this.dataBindPosition = true;
 			this.dataBindingMemberInfo = new BindingMemberInfo(string.Empty);
 			this.secondaryBindingMember = new BindingMemberInfo(string.Empty);
 			this.hotTracking = BetterListViewHotTracking.AllHot;
@@ -634,10 +634,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			this.allowMouseWheel = true;
 			this.allowKeyboardNav = true;
 			this.allowGroupDrag = true;
-			this.dataSourceName = string.Empty;
+			this.typeAheadText = string.Empty;
 			this.lastKeyTime = DateTime.MinValue;
-			this.defaultTemplateA = InteractionState.Empty;
-			this.defaultTemplateB = ComponentOwl.BetterThumbnailBrowser.SelectionState.Empty;
+			this.interactionState = InteractionState.Empty;
+			this.selectionResult = ComponentOwl.BetterThumbnailBrowser.SelectionState.Empty;
 			this.selectionAnchor = SelectionTarget.Empty;
 			this.hitTestInfo = BetterListViewHitTestInfo.Empty;
 			// The capacity is the number of BetterListViewPostponedCallType names, so there is

@@ -21,8 +21,6 @@ internal enum SelectionFlags
     EnsureVisible = 0x0200,
     EnsureInsertionPointVisible = 0x0400,
     Selected = 0x0800,
-    // Moving the focus moves the focus target.
-    Focused = AnchorUpdate,
     // Only the hit element stays selected, and takes the focus.
     ResetOthers = SelectionReset | FocusUpdate | AnchorUpdate
 }

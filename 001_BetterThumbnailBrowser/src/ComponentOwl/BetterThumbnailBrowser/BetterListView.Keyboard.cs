@@ -36,7 +36,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
     /// its group. ItemCheck is raised first and can cancel. CheckedItemsChanged is raised only when
     /// the change was applied.
     /// </summary>
-    private void SelectionFlags(BetterListViewSubItem subItem, IEnumerable<BetterListViewItem> groupItems, BetterListViewCheckStateChangeMode mode)
+    private void ChangeCheckState(BetterListViewSubItem subItem, IEnumerable<BetterListViewItem> groupItems, BetterListViewCheckStateChangeMode mode)
     {
         var item = subItem.Item;
         // True for a sub item outside the first column. Only that sub item's own check box
@@ -80,12 +80,12 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
         {
             BeginUpdate();
             if (subItemOnly)
-                subItem.setCheckState(state, mode, false);
+                subItem.SetCheckState(state, mode, false);
             else if (GroupItemCheck)
                 foreach (var i in groupItems)
-                    i.setCheckState(state, mode, false);
+                    i.SetCheckState(state, mode, false);
             else
-                item.setCheckState(state, mode, false);
+                item.SetCheckState(state, mode, false);
             UpdateHitTest(HitTest());
         }
         finally
@@ -412,7 +412,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                                     break;
                                 default: throw new ApplicationException(String.Format("Invalid context menu placement <{0}>.", ContextMenuStripPlacement));
                             }
-                            ArgumentChecks(ContextMenuStripItems, menuCoords, ContextMenuStripPlacement);
+                            ShowContextMenu(ContextMenuStripItems, menuCoords, ContextMenuStripPlacement);
                         }
                     }
                     else if (ContextMenuStrip != null)
@@ -433,7 +433,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                                 break;
                             default: throw new ApplicationException(String.Format("Invalid context menu placement <{0}>.", ContextMenuStripPlacement));
                         }
-                        ArgumentChecks(ContextMenuStrip, menuCoords, ContextMenuStripPlacement);
+                        ShowContextMenu(ContextMenuStrip, menuCoords, ContextMenuStripPlacement);
                     }
                 }
                 else if (e.KeyCode == Keys.Return)
@@ -626,10 +626,10 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                         try
                         {
                             // Updates stay suspended across the whole check change, around
-                            // SelectionFlags' own begin and end.
+                            // ChangeCheckState's own begin and end.
                             BeginUpdate();
                             // Note the safe ctor of items here, which avoids that user changes it while checking the item in call below
-                            SelectionFlags(checkData.SubItem, items, BetterListViewCheckStateChangeMode.Keyboard);
+                            ChangeCheckState(checkData.SubItem, items, BetterListViewCheckStateChangeMode.Keyboard);
                         }
                         finally
                         {

@@ -910,10 +910,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
          labelEditTimer.Tick += new EventHandler(OnLabelEditTimerTick);
          // The handlers are kept in fields so that the instances attached in ShowLabelEditor are
          // the ones removed in EndLabelEdit.
-         labelEditLeaveHandler = new EventHandler(OnRefreshRequested);
-         labelEditLostFocusHandler = new EventHandler(OnLabelEditStateChanged);
-         labelEditAcceptHandler = new EventHandler(OnFullRelayoutRequested);
-         labelEditCancelHandler = new EventHandler(OnPartialRelayoutRequested);
+         labelEditLeaveHandler = new EventHandler(OnLabelEditorLeave);
+         labelEditLostFocusHandler = new EventHandler(OnLabelEditorLostFocus);
+         labelEditAcceptHandler = new EventHandler(OnLabelEditorAcceptRequested);
+         labelEditCancelHandler = new EventHandler(OnLabelEditorCancelRequested);
       }
 
       private bool CancelLabelEdit(bool force)

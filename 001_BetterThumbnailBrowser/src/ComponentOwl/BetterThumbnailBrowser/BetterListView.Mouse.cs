@@ -104,7 +104,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						if (MultiSelect) itemSelectionMouseToggle = (hitTestInfo.Locations & (BetterListViewHitTestLocations.ItemImage | BetterListViewHitTestLocations.ItemText | BetterListViewHitTestLocations.SubItemImage | BetterListViewHitTestLocations.SubItemText)) != 0 && !hitTestInfo.ItemSelection.Selected && (Control.ModifierKeys & Keys.Control) != Keys.Control;
 						else itemSelectionMouseToggle = true;
 						if (itemSelectionMouseToggle) {
-							ComputeSelectionChange(hitTestInfo.ItemSelection, MultiSelect && (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, global::SelectionFlags.Focused | global::SelectionFlags.Selected, BetterListViewSelectionChangeMode.MouseButton, ref selectionNew, ref focusTargetNew);
+							ComputeSelectionChange(hitTestInfo.ItemSelection, MultiSelect && (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, global::SelectionFlags.AnchorUpdate | global::SelectionFlags.Selected, BetterListViewSelectionChangeMode.MouseButton, ref selectionNew, ref focusTargetNew);
 						}
 						bool itemPossiblyInteractive = (hitTestInfo.ItemSelection.Selected || itemSelectionMouseToggle) && (ItemReorderMode != BetterListViewItemReorderMode.None || AllowDrag);
 						// Draggable items go to ItemBeforeDrag; otherwise multi-select waits for a

@@ -148,7 +148,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					if((GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.MouseSelect) == BetterListViewGroupHeaderBehavior.MouseSelect) {
 						SelectionFlags flags = global::SelectionFlags.Selected;
 						if((GroupHeaderBehavior & BetterListViewGroupHeaderBehavior.MouseFocus) == BetterListViewGroupHeaderBehavior.MouseFocus) {
-							flags |= global::SelectionFlags.Focused;
+							flags |= global::SelectionFlags.AnchorUpdate;
 						}
 						this.ComputeSelectionChange(hitTest.Group, (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift, flags, BetterListViewSelectionChangeMode.MouseButton, ref selection, ref focusTarget);
 					}
@@ -168,11 +168,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							// Checking a selected item applies the change to every selected item;
 							// checking an unselected one changes only that item.
 							if(checkSubItem.Item.Selected) {
-								this.SelectionFlags(checkSubItem, SelectedItems, BetterListViewCheckStateChangeMode.Mouse);
+								this.ChangeCheckState(checkSubItem, SelectedItems, BetterListViewCheckStateChangeMode.Mouse);
 							}
 							else {
 								BetterListViewItem[] checkItems = new BetterListViewItem[] { checkSubItem.Item };
-								this.SelectionFlags(checkSubItem, new BetterListViewItemCollection((IEnumerable<BetterListViewItem>)checkItems), BetterListViewCheckStateChangeMode.Mouse);
+								this.ChangeCheckState(checkSubItem, new BetterListViewItemCollection((IEnumerable<BetterListViewItem>)checkItems), BetterListViewCheckStateChangeMode.Mouse);
 							}
 						}
 						finally {
@@ -294,7 +294,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								if(!labelEditStarted && MultiSelect) {
 									SelectionFlags flags = global::SelectionFlags.Selected;
 									if(state.State == BetterListViewState.ItemBeforeDrag || state.State == BetterListViewState.ItemBeforeSelection) {
-										flags |= global::SelectionFlags.Focused;
+										flags |= global::SelectionFlags.AnchorUpdate;
 									}
 									if(state.State == BetterListViewState.ItemSelection) {
 										changeMode = BetterListViewSelectionChangeMode.MouseDragSelection;
@@ -362,7 +362,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 				// The menu opens last, after selection, hit test and redraw are updated.
 				if(contextMenu != null) {
-					this.ArgumentChecks(contextMenu, PointToScreen(e.Location), ContextMenuStripPlacement);
+					this.ShowContextMenu(contextMenu, PointToScreen(e.Location), ContextMenuStripPlacement);
 				}
 			}
 
@@ -617,7 +617,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				if(value == BetterListViewCheckBoxes.TwoState) {
 					foreach(BetterListViewItem item in Items) {
 						if(item.CheckState == CheckState.Indeterminate) {
-							item.setCheckState(CheckState.Unchecked, BetterListViewCheckStateChangeMode.UserCode, false);
+							item.SetCheckState(CheckState.Unchecked, BetterListViewCheckStateChangeMode.UserCode, false);
 						}
 					}
 				}

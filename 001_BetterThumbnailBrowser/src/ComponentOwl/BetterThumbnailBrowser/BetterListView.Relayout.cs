@@ -45,12 +45,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			return true;
 		}
 
-		private void OnRefreshRequested(object sender, EventArgs e)
+		private void OnLabelEditorLeave(object sender, EventArgs e)
 		{
 			this.CancelLabelEdit(false);
 		}
 
-		private void OnLabelEditStateChanged(object sender, EventArgs e)
+		private void OnLabelEditorLostFocus(object sender, EventArgs e)
 		{
 			InteractionState selectionState = this.SelectionState;
 			if (selectionState.State == BetterListViewState.LabelEdit) {
@@ -58,14 +58,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 		}
 
-		private void OnFullRelayoutRequested(object sender, EventArgs e)
+		private void OnLabelEditorAcceptRequested(object sender, EventArgs e)
 		{
-			// A full relayout ends the edit with the second argument true; a partial relayout
-			// passes false.
+			// Accepting ends the edit with the second argument true; cancelling passes false.
 			this.EndLabelEdit(true, true);
 		}
 
-		private void OnPartialRelayoutRequested(object sender, EventArgs e)
+		private void OnLabelEditorCancelRequested(object sender, EventArgs e)
 		{
 			this.EndLabelEdit(true, false);
 		}
@@ -236,7 +235,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			base.OnResize(eventArgs);
 		}
 
-		private void DetailsLayoutItems()
+		private void CreateLayouts()
 		{
 			this.layoutColumns = new BetterListViewLayoutColumns(this);
 			this.layoutItemsByView = new SortedDictionary<BetterListViewViewInternal, BetterListViewLayoutItems>();

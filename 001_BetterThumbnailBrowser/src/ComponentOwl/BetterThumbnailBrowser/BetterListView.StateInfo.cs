@@ -99,14 +99,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), SelectionState.HoverAt.Location));
                 debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21942), SelectionState.HoverAt.Time));
             }
-            if (!SelectionState.MouseDownAt.IsEmpty)
+            if (!SelectionState.CheckData.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21924));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21851), SelectionState.MouseDownAt.SubItem));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21707), Environment.NewLine, SelectionState.MouseDownAt.HitTest.ToString(true)));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21851), SelectionState.CheckData.SubItem));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21707), Environment.NewLine, SelectionState.CheckData.HitTest.ToString(true)));
             }
             if (!SelectionState.MouseDragAt.IsEmpty)
             {
@@ -336,7 +336,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     // Only the sub-item passed in can look hot or pressed. When none is passed,
                     // the sub-item captured at mouse-down is used instead. Every other sub-item
                     // keeps the normal look for its check state.
-                    if (object.ReferenceEquals(subItem ?? this.SelectionState.MouseDownAt.SubItem, currentSubItem))
+                    if (object.ReferenceEquals(subItem ?? this.SelectionState.CheckData.SubItem, currentSubItem))
                     {
                         if (this.DesignMode || this.ReadOnly)
                         {
@@ -351,13 +351,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                     // For a keyboard check, both the hot and pressed flags are set
                                     // whenever the pressed sub-item belongs to this item. The
                                     // pointer position is not consulted here.
-                                    pressed = hot = object.ReferenceEquals(this.SelectionState.MouseDownAt.SubItem.Item, item);
+                                    pressed = hot = object.ReferenceEquals(this.SelectionState.CheckData.SubItem.Item, item);
                                     break;
                                 case BetterListViewState.ItemBeforeCheckMouse:
                                     // For a mouse check, the pressed look holds only while the
                                     // pointer is still over the check box. Moving off it returns
                                     // the box to its normal look until the pointer comes back.
-                                    pressed = hot = (object.ReferenceEquals(this.SelectionState.MouseDownAt.SubItem.Item, item) && (hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
+                                    pressed = hot = (object.ReferenceEquals(this.SelectionState.CheckData.SubItem.Item, item) && (hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
                                     break;
                                 case BetterListViewState.Normal:
                                     // In the idle state, hovering over the check box gives the hot

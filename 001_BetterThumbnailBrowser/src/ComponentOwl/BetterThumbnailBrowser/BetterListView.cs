@@ -523,7 +523,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 		}
 
-		private void ArgumentChecks(ContextMenuStrip cms, Point location, BetterListViewContextMenuPlacement contextMenuPlacement)
+		private void ShowContextMenu(ContextMenuStrip cms, Point location, BetterListViewContextMenuPlacement contextMenuPlacement)
 		{
 			ToolStripDropDownDirection toolStripDropDownDirection;
 			switch (contextMenuPlacement)
@@ -657,10 +657,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				this.CausesValidation = false;
 				ControlInitializer.Initialize(this);
 				this.InitializeAutoExpandTimer();
-				// The default group is created before DetailsLayoutItems, so the initial layout
+				// The default group is created before CreateLayouts, so the initial layout
 				// can place items in it.
 				this.CreateDefaultGroup();
-				this.DetailsLayoutItems();
+				this.CreateLayouts();
 				this.InitializeLabelEditTimers();
 				this.CreateSelectionCollections();
 				this.InitializeToolTip();

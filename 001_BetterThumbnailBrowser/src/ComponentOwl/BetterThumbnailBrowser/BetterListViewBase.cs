@@ -16,7 +16,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private const int AutoScrollMargin = 16;
 		private const int AutoScrollInterval = 50;
 
-		// Layouts kept for BetterListView (created in BetterListView.DetailsLayoutItems).
+		// Layouts kept for BetterListView (created in BetterListView.CreateLayouts).
 		internal BetterListViewLayoutColumns layoutColumns;
 		internal BetterListViewLayoutGroupsHorizontal layoutGroupsHorizontal;
 		internal BetterListViewLayoutGroupsVertical layoutGroupsVertical;

@@ -618,7 +618,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         public CheckState CheckState
         {
             get { return this.checkState; }
-            set { this.setCheckState(value, BetterListViewCheckStateChangeMode.UserCode, false); }
+            set { this.SetCheckState(value, BetterListViewCheckStateChangeMode.UserCode, false); }
         }
 
         [DefaultValue(BetterListViewCheckBoxAppearance.CheckBox)]
@@ -697,7 +697,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         /// <summary>
         /// Sets the check state; quiet skips telling the control (and so the ItemChecked event).
         /// </summary>
-        internal void setCheckState(CheckState checkState, BetterListViewCheckStateChangeMode mode, bool quiet)
+        internal void SetCheckState(CheckState checkState, BetterListViewCheckStateChangeMode mode, bool quiet)
         {
             if (this.checkState == checkState)
             {

@@ -82,14 +82,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// <summary>
 		/// Measures all headers together; the result tells whether measuring failed.
 		/// </summary>
-		internal ColumnLayoutResult MeasureColumnHeaders(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, Graphics graphics, BetterListViewSortList sortList, ImageList imageList, bool columnHeadersHidden)
+		internal ColumnLayoutResult MeasureColumnHeaders(ReadOnlyCollection<BetterListViewColumnHeader> columnHeaders, Graphics graphics, BetterListViewSortList sortList, ImageList imageList, bool headerRowHidden)
 		{
 			if (graphics == null)
 			{
 				return new ColumnLayoutResult(true);
 			}
 			// The flag is set when every header has the None style (HeaderStyle None): the row is not shown.
-			if (columnHeadersHidden)
+			if (headerRowHidden)
 			{
 				this.headerHeight = 0;
 			}

@@ -40,6 +40,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		public ColumnHeaderTracking ColumnTracking { get; set; }
 
+		// The check box pressed (by the mouse or by Space) with the items it checks and the press's
+		// hit test.
 		public ItemCheckData CheckData { get; set; }
 
 		public LabelEditContext LabelEditInfo { get; set; }
@@ -53,14 +55,6 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		public bool WasUnfocused { get; set; }
 
 		public Point MovedTo { get; set; }
-
-		// The check box pressed (by the mouse or by Space) with the items it checks and the press's
-		// hit test: the item state reads its sub-item in both ItemBeforeCheck states, so it is the
-		// check data itself.
-		public ItemCheckData MouseDownAt
-		{
-			get { return this.CheckData; }
-		}
 
 		public MouseDragInfo MouseDragAt { get; set; }
 

@@ -4,7 +4,7 @@
 internal enum CursorCatalog
 {
     Default,
-    Arrow,
+    SizeAll,
     VSplit,
     Hand
 }

@@ -277,7 +277,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						break;
 					case BetterListViewState.ItemSelection: {
 						var selection = this.SelectionResult;
-						this.SelectByDragRectangle( SelectionState.SelectionData, PointToClient( Control.MousePosition ), ref selection );
+						this.SelectByDragRectangle( SelectionState.DragSelection, PointToClient( Control.MousePosition ), ref selection );
 						this.UpdateSelection( selection, BetterListViewSelectionChangeMode.MouseDragSelection );
 						break;
 					}

@@ -871,7 +871,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 			if (selectionState.State == BetterListViewState.ItemSelection)
 			{
-				this.RaiseSelectedItemsChanged(selectionState.SelectionData.Items);
+				this.RaiseSelectedItemsChanged(selectionState.DragSelection.Items);
 			}
 			selectionState.State = BetterListViewState.Normal;
 			this.SetSelectionState(selectionState);

@@ -616,7 +616,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 case BetterListViewState.ItemBeforeSelection:
                 case BetterListViewState.ItemSelection:
                     {
-                        foreach (var i in state.SelectionData.CurrentlySelectedItemContainers)
+                        foreach (var i in state.DragSelection.Groups)
                         {
                             if (((IBetterListViewStateElement)i).Selection)
                             {
@@ -624,7 +624,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 bounds = bounds.IsEmpty ? elementBounds : Rectangle.Union(bounds, elementBounds);
                             }
                         }
-                        foreach (var i in state.SelectionData.Items.Keys)
+                        foreach (var i in state.DragSelection.Items.Keys)
                         {
                             if (((IBetterListViewStateElement)i).Selection)
                             {

@@ -113,7 +113,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						else if (hitTestInfo.ItemSelection.Selected || itemSelectionMouseToggle) oldState.State = BetterListViewState.ItemBeforeLabelEdit;
 						// Captures press point, scroll position, current selection and modifiers
 						// as the base for a later drag rectangle.
-						oldState.SelectionData = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.LayoutSelectedItems.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.LayoutSelectedItems.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
+						oldState.DragSelection = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.SelectionOrder.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.SelectionOrder.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
 						// Only the left button moves the focus target to the pressed item.
 						if (e.Button == MouseButtons.Left) focusTargetNew = new SelectionTarget(hitTestInfo.ItemSelection, 0);
 						try {
@@ -126,7 +126,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					} else if (BoundsContent.Contains(e.Location)) {
 						if (MultiSelect && (HasPinnedItems || HasVisibleGroups)) {
 							oldState.State = BetterListViewState.ItemBeforeSelection;
-							oldState.SelectionData = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.LayoutSelectedItems.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.LayoutSelectedItems.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
+							oldState.DragSelection = new ColumnHeadersState(e.Location, ScrollPosition, new BetterListViewReadOnlyGroupSet(CollectGroups(SelectionResult.SelectionOrder.Keys)), new BetterListViewReadOnlyItemSet(SelectionResult.SelectionOrder.Keys), (Control.ModifierKeys & Keys.Control) == Keys.Control, (Control.ModifierKeys & Keys.Shift) == Keys.Shift);
 							if (AllowAutoScroll) AutoScrollStart(BetterListViewAutoScrollMode.Outside);
 						}
 						// With pinned items in single-select, clicking empty content clears the
@@ -185,7 +185,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					// The pressed header is the one dragged, even when a fast move is already over another.
 					BetterListViewColumnHeader header = hitTestInfo.ColumnHeader != null ? oldState.ColumnTracking.ColumnHeader : null;
 					if (header != null && ClientRectangleInner.Contains(e.Location)) {
-						ApplyCursorKind(CursorCatalog.Arrow);
+						ApplyCursorKind(CursorCatalog.SizeAll);
 						BetterListViewColumnHeaderBounds layout = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)header).LayoutBounds;
 						Bitmap image = DragImageFactory.CreateColumnDragImage(ImageListColumns, header, layout, sortList.Contains(header.Index) ? header.SortOrder : BetterListViewSortOrder.None, headerRowLayout.MaximumTextLines, Columns.Count);
 						oldState.State = BetterListViewState.ColumnReorder;
@@ -246,8 +246,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							OnBeforeDragSelection(cancelArgs);
 							if (!cancelArgs.Cancel) {
 								oldState.State = BetterListViewState.ItemSelection;
-								oldState.SelectionData.StartScrollPosition = ScrollPosition;
-								oldState.SelectionData.Items = new BetterListViewReadOnlyItemSet(SelectedItemKeys);
+								oldState.DragSelection.StartScrollPosition = ScrollPosition;
+								oldState.DragSelection.Items = new BetterListViewReadOnlyItemSet(SelectedItemKeys);
 								// A rectangle started on empty content without Shift drops the
 								// focus target.
 								if (hitTestInfo.Locations == BetterListViewHitTestLocations.ContentArea && (Control.ModifierKeys & Keys.Shift) != Keys.Shift) focusTargetNew = SelectionTarget.Empty;
@@ -257,7 +257,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					}
 				}
 				// The rectangle selection is recomputed from the current location on every move.
-				if (oldState.State == BetterListViewState.ItemSelection) SelectByDragRectangle(oldState.SelectionData, e.Location, ref selectionNew);
+				if (oldState.State == BetterListViewState.ItemSelection) SelectByDragRectangle(oldState.DragSelection, e.Location, ref selectionNew);
 				
 				if (oldState.State == BetterListViewState.ItemBeforeDrag) {
 					if (ItemReorderMode != BetterListViewItemReorderMode.None || AllowDrag) {

@@ -33,8 +33,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 					else if(BoundsContent.Contains(e.Location) && e.Button == MouseButtons.Right && ContextMenuStrip != null) {
 						// A right click in empty content with a menu attached clears the selection
-						// and keeps only selection.HitTestElement.
-						selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
+						// and keeps only selection.FocusedElement.
+						selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.FocusedElement);
 						changeMode = BetterListViewSelectionChangeMode.MouseButton;
 						contextMenu = ContextMenuStrip;
 					}
@@ -186,7 +186,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					if(Activation == ItemActivation.OneClick && e.Button == MouseButtons.Left && e.Clicks == 1 && hitTest.ItemSelection != null) {
 						// One-click activation needs the release at exactly the press point, with
 						// no DoubleClickSize tolerance.
-						if(e.Location.X == state.SelectionData.StartPosition.X && e.Location.Y == state.SelectionData.StartPosition.Y) {
+						if(e.Location.X == state.DragSelection.StartPosition.X && e.Location.Y == state.DragSelection.StartPosition.Y) {
 							BetterListViewItemActivateEventArgs activateArgs = new BetterListViewItemActivateEventArgs(hitTest.ItemSelection, BetterListViewItemActivationSource.Mouse);
 							try {
 								BeginUpdate();
@@ -251,7 +251,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								bool canEdit = false;
 								// A label edit needs a plain left click and exactly one selected
 								// item.
-								if(LabelEdit && editSubItem != null && e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && selection.LayoutSelectedItems.Count == 1) {
+								if(LabelEdit && editSubItem != null && e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && selection.SelectionOrder.Count == 1) {
 									if(clickThrough || !SelectionState.WasUnfocused) {
 										BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)editSubItem.Item).LayoutBounds.Clone();
 										itemBounds.Offset(ItemPositionOffset);
@@ -260,16 +260,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 												canEdit = itemBounds.SubItemBounds[editSubItem.Index].BoundsCell.Contains(e.Location);
 												// Count is 1 here, so selectedKeys[0] is the only
 												// selected item.
-												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.LayoutSelectedItems.Count];
-												selection.LayoutSelectedItems.Keys.CopyTo(selectedKeys, 0);
+												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.SelectionOrder.Count];
+												selection.SelectionOrder.Keys.CopyTo(selectedKeys, 0);
 												canEdit &= object.ReferenceEquals(editSubItem.Item, selectedKeys[0]);
 											}
 										}
 										else if((hitTest.Locations & BetterListViewHitTestLocations.Item) == BetterListViewHitTestLocations.Item) {
 											if(LabelEditCurrentState != LabelEditStatus.None) {
 												canEdit = itemBounds.SubItemBounds[0].BoundsCell.Contains(e.Location);
-												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.LayoutSelectedItems.Count];
-												selection.LayoutSelectedItems.Keys.CopyTo(selectedKeys, 0);
+												BetterListViewItem[] selectedKeys = new BetterListViewItem[selection.SelectionOrder.Count];
+												selection.SelectionOrder.Keys.CopyTo(selectedKeys, 0);
 												canEdit &= object.ReferenceEquals(hitTest.ItemSelection, selectedKeys[0]);
 											}
 										}
@@ -278,10 +278,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 								if(canEdit) {
 									// Editing starts at once in single-click mode. Otherwise it
-									// starts only when SelectionState.SelectionData.Items holds the same items as
+									// starts only when SelectionState.DragSelection.Items holds the same items as
 									// the selection, so clicking an already selected item edits
 									// it.
-									if(singleClick || SelectionState.SelectionData.Items.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>((IEnumerable<BetterListViewItem>)selection.LayoutSelectedItems.Keys))) {
+									if(singleClick || SelectionState.DragSelection.Items.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>((IEnumerable<BetterListViewItem>)selection.SelectionOrder.Keys))) {
 										this.QueueLabelEdit(editSubItem, (LabelEditActivation & BetterListViewLabelEditActivation.Immediate) == BetterListViewLabelEditActivation.Immediate);
 										// The state is re-read after queuing, so the reset below
 										// works on the current state rather than the copy taken on
@@ -323,7 +323,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							else {
 								// A right click on an unselected item clears the selection before
 								// the menu opens.
-								selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
+								selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.FocusedElement);
 								changeMode = BetterListViewSelectionChangeMode.MouseButton;
 								contextMenu = ContextMenuStrip;
 							}
@@ -332,14 +332,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
 							contextMenu = ContextMenuStripGroups;
 						}
 						else if(BoundsContent.Contains(e.Location) && ContextMenuStrip != null) {
-							selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.HitTestElement);
+							selection = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], selection.FocusedElement);
 							changeMode = BetterListViewSelectionChangeMode.MouseButton;
 							contextMenu = ContextMenuStrip;
 						}
 					}
 
 					if(state.State == BetterListViewState.ItemSelection) {
-						this.RaiseSelectedItemsChanged(state.SelectionData.Items);
+						this.RaiseSelectedItemsChanged(state.DragSelection.Items);
 					}
 				}
 
@@ -400,7 +400,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			if(SelectionState.State == BetterListViewState.ItemBeforeDrag || SelectionState.State == BetterListViewState.ItemBeforeLabelEdit || SelectionState.State == BetterListViewState.ItemBeforeSelection || SelectionState.State == BetterListViewState.ItemSelection) {
 				if((hitTest.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
 					if(Activation == ItemActivation.Standard || Activation == ItemActivation.TwoClick) {
-						if(Math.Abs(mouseArgs.X - SelectionState.SelectionData.StartPosition.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.SelectionData.StartPosition.Y) <= SystemInformation.DoubleClickSize.Height) {
+						if(Math.Abs(mouseArgs.X - SelectionState.DragSelection.StartPosition.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.DragSelection.StartPosition.Y) <= SystemInformation.DoubleClickSize.Height) {
 							BetterListViewItemActivateEventArgs activateArgs = new BetterListViewItemActivateEventArgs(hitTest.ItemSelection, BetterListViewItemActivationSource.Mouse);
 							state.State = BetterListViewState.Normal;
 							this.SetSelectionState(state);
@@ -468,7 +468,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 			// Losing capture during drag selection still raises the selection change.
 			if(previousState.State == BetterListViewState.ItemSelection) {
-				this.RaiseSelectedItemsChanged(SelectionState.SelectionData.Items);
+				this.RaiseSelectedItemsChanged(SelectionState.DragSelection.Items);
 			}
 
 			// The state resets to Normal, except during an item drag or a label edit.
@@ -484,7 +484,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private void ApplyCursorKind(CursorCatalog cursorKind)
 		{
 			switch(cursorKind) {
-				case CursorCatalog.Arrow:
+				case CursorCatalog.SizeAll:
 					base.Cursor = Cursors.SizeAll;
 					return;
 				case CursorCatalog.VSplit:

@@ -28,7 +28,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private Rectangle GetSelectionRectangle(Point newPosition)
         {
-            ColumnHeadersState dragSelection = this.SelectionState.SelectionData;
+            ColumnHeadersState dragSelection = this.SelectionState.DragSelection;
             Rectangle selectionBounds = this.BoundsContent;
             Point scrollOrigin = this.ScrollOrigin;
 
@@ -61,7 +61,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     bool isSelected;
                     bool hasSelection;
-                    GetSelectionState(layoutHitTest, layoutHitTest.HitTestElement, out isSelected, out hasSelection);
+                    GetSelectionState(layoutHitTest, layoutHitTest.FocusedElement, out isSelected, out hasSelection);
 
                     if (isSelected)
                         hitTestTarget |= global::SelectionFlags.SelectionAdd;
@@ -117,7 +117,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             Guard.RequireBoolFalse(selectionRemove & selectionReset, EmbeddedStrings.LookupString(22171));
 
             BetterListViewItemSet selectedElements = new BetterListViewItemSet();
-            BetterListViewElementBase hitTest = layoutHitTest.HitTestElement;
+            BetterListViewElementBase hitTest = layoutHitTest.FocusedElement;
             // The range start is the current focus element, falling back to the anchor. A group
             // anchor is replaced by the first group when groups are shown, and otherwise by the
             // first displayed item.
@@ -169,12 +169,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         {
                             // A range is added to, or removed from, the selection held before the
                             // click. With neither flag, the range alone becomes the selection.
-                            selectedElements.AddRange(layoutHitTest.LayoutSelectedItems.Keys);
+                            selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
                             selectedElements.AddRange(range);
                         }
                         else if (selectionRemove)
                         {
-                            selectedElements.AddRange(layoutHitTest.LayoutSelectedItems.Keys);
+                            selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
                             selectedElements.RemoveRange(range);
                         }
                         else
@@ -208,7 +208,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             else if (selectionAdd)
             {
-                selectedElements.AddRange(layoutHitTest.LayoutSelectedItems.Keys);
+                selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
                 BetterListViewItem item = hit as BetterListViewItem;
                 if (item != null)
                     selectedElements.Add(item);
@@ -223,7 +223,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             else if (selectionRemove)
             {
-                selectedElements.AddRange(layoutHitTest.LayoutSelectedItems.Keys);
+                selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
                 BetterListViewItem item = hit as BetterListViewItem;
                 if (item != null)
                     selectedElements.Remove(item);
@@ -259,7 +259,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 this.ResetTypeAhead();
 
             // A keyboard action that changes the selected set also shows the focus rectangle.
-            if (!(selectedElements.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>(layoutHitTest.LayoutSelectedItems.Keys))))
+            if (!(selectedElements.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>(layoutHitTest.SelectionOrder.Keys))))
             {
                 if (reason == BetterListViewSelectionChangeMode.Keyboard)
                     this.FocusRectangleShown = true;
@@ -810,7 +810,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // The first intersected item in scan order becomes the focus element. With none, the
             // focus stays unchanged.
             if (hitTest != null)
-                selection.HitTestElement = hitTest;
+                selection.FocusedElement = hitTest;
 
             selection.SetItemSelection(this.CollectGroups(selectedElements), selectedElements);
             this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);

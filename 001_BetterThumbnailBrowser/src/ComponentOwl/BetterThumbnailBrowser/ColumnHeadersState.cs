@@ -14,7 +14,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			this.StartPosition = startPosition;
 			this.StartScrollPosition = startScrollPosition;
-			this.CurrentlySelectedItemContainers = groups;
+			this.Groups = groups;
 			this.Items = items;
 			this.SelectionAdd = selectionAdd;
 			this.SelectionRemove = selectionRemove;
@@ -30,7 +30,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		// Reset when the rectangle actually starts.
 		public Point StartScrollPosition { get; set; }
 
-		public BetterListViewReadOnlyGroupSet CurrentlySelectedItemContainers { get; private set; }
+		public BetterListViewReadOnlyGroupSet Groups { get; private set; }
 
 		// Items selected before the drag; reset when the rectangle actually starts.
 		public BetterListViewReadOnlyItemSet Items { get; set; }

@@ -18,7 +18,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			CheckData = ItemCheckData.Empty,
 			LabelEditInfo = LabelEditContext.Empty,
 			DragDropData = DragInfo.Empty,
-			SelectionData = ColumnHeadersState.Empty,
+			DragSelection = ColumnHeadersState.Empty,
 			MouseDragAt = MouseDragInfo.Empty,
 			MouseUpAt = MouseUpInfo.Empty,
 			ClickedLastAt = ClickInfo.Empty,
@@ -49,7 +49,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		public DragInfo DragDropData { get; set; }
 
 		// Drag-rectangle (item selection) data taken at mouse down.
-		public ColumnHeadersState SelectionData { get; set; }
+		public ColumnHeadersState DragSelection { get; set; }
 
 		// The control had no focus when the mouse went down.
 		public bool WasUnfocused { get; set; }
@@ -77,7 +77,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				object.ReferenceEquals(left.CheckData, right.CheckData) &&
 				left.LabelEditInfo == right.LabelEditInfo &&
 				object.ReferenceEquals(left.DragDropData, right.DragDropData) &&
-				object.ReferenceEquals(left.SelectionData, right.SelectionData) &&
+				object.ReferenceEquals(left.DragSelection, right.DragSelection) &&
 				left.WasUnfocused == right.WasUnfocused &&
 				left.MovedTo == right.MovedTo &&
 				object.ReferenceEquals(left.MouseDragAt, right.MouseDragAt) &&

@@ -13,16 +13,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		private static readonly SelectionState empty = new SelectionState(new BetterListViewGroup[0], new BetterListViewItem[0], null);
 
 		private BetterListViewReadOnlyGroupSet selectedGroups;
-		private Dictionary<BetterListViewItem, int> layoutSelectedItems;
+		private Dictionary<BetterListViewItem, int> selectionOrder;
 		private Dictionary<BetterListViewItem, BetterListViewItemState> itemStates;
 		private BetterListViewReadOnlyItemSet selectedItems;
-		private BetterListViewElementBase hitTestElement;
+		private BetterListViewElementBase focusedElement;
 		private object elementCache;
 
-		public SelectionState(IEnumerable<BetterListViewGroup> groups, IEnumerable<BetterListViewItem> items, BetterListViewElementBase hitTestElement)
+		public SelectionState(IEnumerable<BetterListViewGroup> groups, IEnumerable<BetterListViewItem> items, BetterListViewElementBase focusedElement)
 			: this()
 		{
-			this.hitTestElement = hitTestElement;
+			this.focusedElement = focusedElement;
 			this.SetItemSelection(groups, items);
 		}
 
@@ -33,7 +33,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		public bool IsEmpty
 		{
-			get { return this.layoutSelectedItems == null || (this.layoutSelectedItems.Count == 0 && this.selectedGroups.Count == 0 && this.hitTestElement == null); }
+			get { return this.selectionOrder == null || (this.selectionOrder.Count == 0 && this.selectedGroups.Count == 0 && this.focusedElement == null); }
 		}
 
 		public BetterListViewReadOnlyGroupSet SelectedGroups
@@ -47,9 +47,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 
 		// Selected items with their position in the selection order.
-		public Dictionary<BetterListViewItem, int> LayoutSelectedItems
+		public Dictionary<BetterListViewItem, int> SelectionOrder
 		{
-			get { return this.layoutSelectedItems; }
+			get { return this.selectionOrder; }
 		}
 
 		public Dictionary<BetterListViewItem, BetterListViewItemState> ItemStates
@@ -58,10 +58,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		}
 
 		// Focused element (item or group); null when nothing has focus.
-		public BetterListViewElementBase HitTestElement
+		public BetterListViewElementBase FocusedElement
 		{
-			get { return this.hitTestElement; }
-			set { this.hitTestElement = value; }
+			get { return this.focusedElement; }
+			set { this.focusedElement = value; }
 		}
 
 		// Cached data derived from the selection; the control clears it when elements change.
@@ -91,7 +91,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			get
 			{
-				BetterListViewItem item = this.hitTestElement as BetterListViewItem;
+				BetterListViewItem item = this.focusedElement as BetterListViewItem;
 				if (item != null)
 					yield return new KeyValuePair<BetterListViewItem, BetterListViewAddress>(item, item.Address);
 			}
@@ -109,26 +109,26 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		public void SetItemSelection(IEnumerable<BetterListViewGroup> groups, IEnumerable<BetterListViewItem> items)
 		{
 			this.selectedGroups = new BetterListViewReadOnlyGroupSet(groups);
-			this.layoutSelectedItems = new Dictionary<BetterListViewItem, int>();
+			this.selectionOrder = new Dictionary<BetterListViewItem, int>();
 			this.itemStates = new Dictionary<BetterListViewItem, BetterListViewItemState>();
 			foreach (BetterListViewItem item in items)
 			{
-				if (this.layoutSelectedItems.ContainsKey(item))
+				if (this.selectionOrder.ContainsKey(item))
 					continue;
 
-				this.layoutSelectedItems.Add(item, this.layoutSelectedItems.Count);
+				this.selectionOrder.Add(item, this.selectionOrder.Count);
 				this.itemStates.Add(item, BetterListViewItemState.Selected);
 			}
 
-			this.selectedItems = new BetterListViewReadOnlyItemSet(this.layoutSelectedItems.Keys);
+			this.selectedItems = new BetterListViewReadOnlyItemSet(this.selectionOrder.Keys);
 			this.elementCache = null;
 		}
 
 		public static bool operator ==(SelectionState left, SelectionState right)
 		{
-			return object.ReferenceEquals(left.layoutSelectedItems, right.layoutSelectedItems) &&
+			return object.ReferenceEquals(left.selectionOrder, right.selectionOrder) &&
 				object.ReferenceEquals(left.selectedGroups, right.selectedGroups) &&
-				object.ReferenceEquals(left.hitTestElement, right.hitTestElement);
+				object.ReferenceEquals(left.focusedElement, right.focusedElement);
 		}
 
 		public static bool operator !=(SelectionState left, SelectionState right)
@@ -143,7 +143,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		public override int GetHashCode()
 		{
-			return this.layoutSelectedItems == null ? 0 : this.layoutSelectedItems.GetHashCode();
+			return this.selectionOrder == null ? 0 : this.selectionOrder.GetHashCode();
 		}
 	}
 }

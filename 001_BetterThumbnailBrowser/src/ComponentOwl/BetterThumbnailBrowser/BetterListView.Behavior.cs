@@ -203,7 +203,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				// Changing the options is refused with an exception while an item drag is in
 				// progress. No equality check is made, so the same value can still be assigned at
 				// other times.
-				InteractionState state=SelectionState;
+				InteractionState state=InteractionState;
 				if ((state.State==BetterListViewState.ItemDrag))
 					throw new InvalidOperationException(EmbeddedStrings.LookupString(27092));
 				itemReorderOptions=value;

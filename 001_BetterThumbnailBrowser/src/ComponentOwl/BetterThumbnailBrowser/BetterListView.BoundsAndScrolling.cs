@@ -264,7 +264,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				this.RebuildLayout();
 				// After scrolling, a label edit is cancelled. A drag selection is recomputed from
 				// the current cursor, because content moved under a cursor that stayed still.
-				switch ( this.SelectionState.State ) {
+				switch ( this.InteractionState.State ) {
 					case BetterListViewState.LabelEdit:
 						// try/finally keeps BeginUpdate and EndUpdate paired if CancelLabelEdit
 						// throws.
@@ -277,7 +277,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						break;
 					case BetterListViewState.ItemSelection: {
 						var selection = this.SelectionResult;
-						this.SelectByDragRectangle( SelectionState.DragSelection, PointToClient( Control.MousePosition ), ref selection );
+						this.SelectByDragRectangle( InteractionState.DragSelection, PointToClient( Control.MousePosition ), ref selection );
 						this.UpdateSelection( selection, BetterListViewSelectionChangeMode.MouseDragSelection );
 						break;
 					}

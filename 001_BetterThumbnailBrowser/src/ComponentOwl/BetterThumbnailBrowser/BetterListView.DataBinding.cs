@@ -972,7 +972,7 @@ Called when the object is dragged into BetterListView.
 			try
 			{
 				// Set state
-				var state = this.SelectionState;
+				var state = this.InteractionState;
 				state.State = BetterListViewState.ItemDrag;
 
 				BetterListViewItemDragData dragData;
@@ -1009,7 +1009,7 @@ Called when the object is dragged into BetterListView.
 					// Text or file drag-drop
 					state.DragDropData = new DragInfo(dragMode, new BetterListViewItemCollection());
 				}
-				this.SetSelectionState(state);
+				this.SetInteractionState(state);
 
 				// If dragged over item has changed, scroll
 				this.UpdateHitTest(this.HitTest());
@@ -1065,13 +1065,13 @@ Called when the object is dragged over BetterListView.
 				// The target element and the auto-expand timer are updated only when the hovered
 				// element changes, so the timer keeps running while the pointer stays over one
 				// element.
-				if (!object.ReferenceEquals(hitElement, this.SelectionState.DragDropData.TargetElement))
+				if (!object.ReferenceEquals(hitElement, this.InteractionState.DragDropData.TargetElement))
 				{
 					// Save dragged over element
-					var state = this.SelectionState;
+					var state = this.InteractionState;
 					state.DragDropData = new DragInfo(
 						state.DragDropData.Mode, state.DragDropData.Items, hitElement);
-					this.SetSelectionState(state);
+					this.SetInteractionState(state);
 					this.RestartAutoExpandTimer();
 				}
 

@@ -41,7 +41,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					{
 						// Only InternalItems drags reorder. External and Internal drags raise
 						// ItemDrop instead.
-						if (SelectionState.DragDropData.Mode == DragMode.InternalItems)
+						if (InteractionState.DragDropData.Mode == DragMode.InternalItems)
 						{
 							BetterListViewItemDragData drag = (BetterListViewItemDragData)drgevent.Data.GetData(typeof(BetterListViewItemDragData));
 
@@ -242,7 +242,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					}
 
 					// Update display
-					InteractionState interactionState = SelectionState;
+					InteractionState interactionState = InteractionState;
 					interactionState.State = BetterListViewState.Normal;
 					BetterListViewItem focusItem = null;
 					// The first enumerated selected item becomes the focused item. With no
@@ -253,7 +253,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						break;
 					}
 					SelectionTarget focusTarget = (focusItem != null ? new SelectionTarget(focusItem, 0) : SelectionTarget.Empty);
-					SetSelectionState(interactionState);
+					SetInteractionState(interactionState);
 					UpdateFocusedItem(focusTarget, BetterListViewSelectionChangeMode.DragDrop);
 					UpdateSelection(state, BetterListViewSelectionChangeMode.DragDrop);
 				}
@@ -305,9 +305,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				}
 
-				InteractionState state = SelectionState;
+				InteractionState state = InteractionState;
 				state.State = BetterListViewState.Normal;
-				SetSelectionState(state);
+				SetInteractionState(state);
 				UpdateHitTest(BetterListViewHitTestInfo.Empty);
 				RefreshView();
 				base.OnDragLeave(e);
@@ -337,9 +337,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					// state. qcdevent.Action is left to the base class.
 					if (qcdevent.EscapePressed || Control.MouseButtons != MouseButtons.Left)
 					{
-						InteractionState state = SelectionState;
+						InteractionState state = InteractionState;
 						state.State = BetterListViewState.Normal;
-						SetSelectionState(state);
+						SetInteractionState(state);
 						RefreshView();
 					}
 				}
@@ -436,10 +436,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		BetterListViewDragDropDisplay GetDropDisplayFor(BetterListViewItem hotItem)
 		{
-			switch (SelectionState.State)
+			switch (InteractionState.State)
 			{
 			case BetterListViewState.ItemDrag:
-				switch (SelectionState.DragDropData.Mode)
+				switch (InteractionState.DragDropData.Mode)
 				{
 				case DragMode.External:
 					if (hotItem == null || hotItem.CustomDropDisplayExternal == BetterListViewDragDropDisplay.Default)
@@ -455,7 +455,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						return hotItem.CustomDropDisplayInternal;
 
 				default:
-					throw new ApplicationException(string.Format("ItemDragType.{0} is not valid", SelectionState.DragDropData.Mode));
+					throw new ApplicationException(string.Format("ItemDragType.{0} is not valid", InteractionState.DragDropData.Mode));
 				}
 
 			default:
@@ -479,7 +479,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		void UpdateDragOver(DragEventArgs drgevent)
 		{
-			InteractionState state = SelectionState;
+			InteractionState state = InteractionState;
 			DragInfo drag = state.DragDropData;
 			bool isItemDrag = drag.Mode == DragMode.InternalItems;
 
@@ -570,7 +570,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		void ExpandGroupUnderCursor()
 		{
-			InteractionState state = SelectionState;
+			InteractionState state = InteractionState;
 			if (state.State != BetterListViewState.ItemDrag)
 				return;
 
@@ -580,7 +580,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			{
 				// The group expands only if the cursor is still over the hot group when the timer
 				// fires.
-				if (object.ReferenceEquals(group, SelectionState.DragDropData.HotGroup))
+				if (object.ReferenceEquals(group, InteractionState.DragDropData.HotGroup))
 					group.IsExpanded = true;
 			}
 		}

@@ -864,7 +864,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		/// </summary>
 		protected override void OnLostFocus(EventArgs e)
 		{
-			InteractionState selectionState = this.SelectionState;
+			InteractionState selectionState = this.InteractionState;
 			if (selectionState.State == BetterListViewState.ItemDrag)
 			{
 				this.SetInsertionMark(BetterListViewInsertionMark.Empty);
@@ -874,7 +874,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				this.RaiseSelectedItemsChanged(selectionState.DragSelection.Items);
 			}
 			selectionState.State = BetterListViewState.Normal;
-			this.SetSelectionState(selectionState);
+			this.SetInteractionState(selectionState);
 			
 			this.Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			

@@ -256,7 +256,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                     return;
                 // These are local copies. They are edited below and written back together at the
                 // end.
-                var state = SelectionState;
+                var state = InteractionState;
                 var keyboard = SelectionAnchor;
                 var selection = SelectionResult;
 
@@ -453,7 +453,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                         // The activation handler can change selection or focus. Re-reading the
                         // state here keeps the write-back after this chain from restoring stale
                         // copies over the handler's changes.
-                        state = SelectionState;
+                        state = InteractionState;
                         keyboard = SelectionAnchor;
                         selection = SelectionResult;
                         e.Handled = true;
@@ -463,7 +463,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                 {
                     // The current state is stored first so the label edit is queued against it
                     // rather than against an outdated state.
-                    SetSelectionState(state);
+                    SetInteractionState(state);
                     var subItem = FocusedSubItem;
                     if (subItem != null)
                     {
@@ -471,7 +471,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                         // QueueLabelEdit changes the selection state. Re-reading it keeps the
                         // write-back below from overwriting that change with the copy taken before
                         // F2.
-                        state = SelectionState;
+                        state = InteractionState;
                         e.Handled = true;
                         e.SuppressKeyPress = true;
                     }
@@ -594,7 +594,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                         EndUpdate(true);
                     }
                 }
-                SetSelectionState(state);
+                SetInteractionState(state);
                 UpdateFocusedItem(keyboard, BetterListViewSelectionChangeMode.Keyboard);
                 UpdateSelection(selection, BetterListViewSelectionChangeMode.Keyboard);
                 UpdateHitTest(HitTest());
@@ -613,7 +613,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
         {
             if (!ReadOnly)
             {
-                var state = SelectionState;
+                var state = InteractionState;
                 // Check key press in middle of keyboard selection
                 if (state.State == BetterListViewState.ItemBeforeCheckKeyboard)
                 {
@@ -642,7 +642,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
                     state.State = BetterListViewState.Normal;
                     state.CheckData = ItemCheckData.Empty;
                 }
-                SetSelectionState(state);
+                SetInteractionState(state);
                 UpdateHitTest(HitTest());
                 RefreshView();
             }
@@ -654,14 +654,14 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
     {
         // During a label edit no navigation is done. Returning false lets the key reach the
         // editor.
-        if (SelectionState.State == BetterListViewState.LabelEdit)
+        if (InteractionState.State == BetterListViewState.LabelEdit)
             return false;
         else if (IsUpdating || ReadOnly)
             return base.ProcessCmdKey(ref msg, keyData);
 
         #region Local shortcuts
         // Check key press in middle of keyboard selection
-        var state = SelectionState;
+        var state = InteractionState;
         var keyboard = SelectionAnchor;
         var selection = SelectionResult;
         bool showSubItem = false;
@@ -951,7 +951,7 @@ public partial class BetterListView : BetterListViewBase, IEnumerable<BetterList
 
         // State is written back even when no arrow key matched, so a cancelled pending check is
         // stored.
-        SetSelectionState(state);
+        SetInteractionState(state);
         UpdateSelection(selection, BetterListViewSelectionChangeMode.Keyboard);
         UpdateFocusedItem(keyboard, BetterListViewSelectionChangeMode.Keyboard);
         UpdateHitTest(HitTest());

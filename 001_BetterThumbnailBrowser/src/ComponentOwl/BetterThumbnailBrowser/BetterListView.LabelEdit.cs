@@ -872,7 +872,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
          // A second request while an edit is queued or shown is ignored, so only one editor exists
          // at a time.
          if 
-         ((SelectionState.State == BetterListViewState.LabelEditInit) || (SelectionState.State == BetterListViewState.LabelEdit))
+         ((InteractionState.State == BetterListViewState.LabelEditInit) || (InteractionState.State == BetterListViewState.LabelEdit))
          {
             return;
          }
@@ -885,12 +885,12 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
          // The target sub-item is recorded and the state moves to LabelEditInit before the editor
          // exists. EndLabelEdit relies on this state to tell that an edit is in progress.
-         InteractionState iCurrentState = SelectionState;
+         InteractionState iCurrentState = InteractionState;
          LabelEditContext iState = iCurrentState.LabelEditInfo;
          iState.SubItem = subItem;
          iCurrentState.State = BetterListViewState.LabelEditInit;
          iCurrentState.LabelEditInfo = iState;
-         SetSelectionState(iCurrentState);
+         SetInteractionState(iCurrentState);
          if (immediately == true)
          {
             ShowLabelEditor();
@@ -930,17 +930,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
             labelEditTimer.Stop();
          }
          // Nothing is being edited, so there is nothing to end. The method still reports success.
-         if ((SelectionState.State != BetterListViewState.LabelEditInit) && (SelectionState.State != BetterListViewState.LabelEdit))
+         if ((InteractionState.State != BetterListViewState.LabelEditInit) && (InteractionState.State != BetterListViewState.LabelEdit))
          {
             return true;
          }
 
-         InteractionState currentState = SelectionState;
+         InteractionState currentState = InteractionState;
          LabelEditContext precondition = currentState.LabelEditInfo;
          EmbeddedEditor control = precondition.Editor;
          EditableControl editable = precondition.Editor as EditableControl;
          // Before we do anything first check if losing focus is allowed
-         if ((SelectionState.State == BetterListViewState.LabelEdit) && (force == false) && (editable != null))
+         if ((InteractionState.State == BetterListViewState.LabelEdit) && (force == false) && (editable != null))
          {
             if (editable.CanClose() == false)
             {
@@ -963,7 +963,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                }
                Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
                  BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
-               SetSelectionState(currentState);
+               SetInteractionState(currentState);
                // CancelEdit starts as the inverse of accept, and handlers may flip it. The value
                // is written back only when it ends up false.
                BetterListViewLabelEditCancelEventArgs beforeArgs = 
@@ -1044,7 +1044,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             ((IBetterListViewStateElement)precondition.SubItem.Item).OnStateChanged(ViewAction.Invalidate);
             Invalidate(BetterListViewInvalidationLevel.MeasureElements, 
               BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
-            SetSelectionState(currentState);
+            SetInteractionState(currentState);
          }
 
          RefreshView();
@@ -1059,7 +1059,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
       private void ShowLabelEditor()
       {
-         InteractionState iCurrentState = SelectionState;
+         InteractionState iCurrentState = InteractionState;
          LabelEditContext iPrecondition = iCurrentState.LabelEditInfo;
          BetterListViewSubItem iSubItem = iPrecondition.SubItem;
          System.Drawing.Rectangle iBounds;
@@ -1199,7 +1199,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             iCtrl.Show();
             // Apparently we need to call focus explicitly if we want control to process key events
             iCtrl.Focus();
-            SetSelectionState(iCurrentState);
+            SetInteractionState(iCurrentState);
          }
       }
    }

@@ -330,7 +330,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         this.lastLayoutResult = itemLayoutSettings;
                         // This holds the index of the column being resized, or -1 when the
                         // selection state is not ColumnResize.
-                        var columnResizeLabelIndex = this.SelectionState.State == BetterListViewState.ColumnResize ? this.SelectionState.ColumnResize.ColumnHeader.Index : -1;
+                        var columnResizeLabelIndex = this.InteractionState.State == BetterListViewState.ColumnResize ? this.InteractionState.ColumnResize.ColumnHeader.Index : -1;
 
                         // Calculate the new bounds - do not use this.itemList because we need to work on a copy
                         foreach (var item in itemsVisible)

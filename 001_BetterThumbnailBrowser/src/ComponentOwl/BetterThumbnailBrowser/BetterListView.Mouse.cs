@@ -34,8 +34,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 		}
 		protected override void OnMouseLeave(EventArgs e) {
 			if (!IsUpdating) {
-				InteractionState oldState = SelectionState;
-				SetSelectionState(oldState);
+				InteractionState oldState = InteractionState;
+				SetInteractionState(oldState);
 				// Leaving clears the hit test and tool tip so no hover highlight remains.
 				UpdateHitTest(BetterListViewHitTestInfo.Empty);
 				ClearToolTip();
@@ -44,8 +44,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			base.OnMouseLeave(e);
 		}
 		protected override void OnMouseDown(MouseEventArgs e) {
-			EndLabelEdit(false, SelectionState.State == BetterListViewState.LabelEdit);
-			InteractionState oldState = SelectionState;
+			EndLabelEdit(false, InteractionState.State == BetterListViewState.LabelEdit);
+			InteractionState oldState = InteractionState;
 			SelectionTarget focusTargetNew = SelectionAnchor;
 			SelectionState selectionNew = SelectionResult;
 			BetterListViewHitTestInfo hitTestInfo = HitTest(e.Location);
@@ -146,7 +146,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 			// State is stored before focus and selection change; the hit test is redone last
 			// because EnsureVisible may have scrolled.
-			SetSelectionState(oldState);
+			SetInteractionState(oldState);
 			UpdateFocusedItem(focusTargetNew, BetterListViewSelectionChangeMode.MouseButton);
 			UpdateSelection(selectionNew, BetterListViewSelectionChangeMode.MouseButton);
 			UpdateHitTest(HitTest());
@@ -157,7 +157,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// Read-only and updating controls take no interaction, but the hit test and tool tip
 			// still follow the mouse when not updating.
 			if (!IsUpdating && !ReadOnly) {
-				InteractionState oldState = SelectionState;
+				InteractionState oldState = InteractionState;
 				SelectionTarget focusTargetNew = SelectionAnchor;
 				SelectionState selectionNew = SelectionResult;
 				BetterListViewHitTestInfo hitTestInfo = HitTest(e.Location);
@@ -292,7 +292,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 						}
 					}
 				}
-				SetSelectionState(oldState);
+				SetInteractionState(oldState);
 				UpdateFocusedItem(focusTargetNew, BetterListViewSelectionChangeMode.MouseDragSelection);
 				UpdateSelection(selectionNew, BetterListViewSelectionChangeMode.MouseDragSelection);
 			}

@@ -12,7 +12,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 		{
 			if(!IsUpdating) {
 				ContextMenuStrip contextMenu = null;
-				InteractionState state = SelectionState;
+				InteractionState state = InteractionState;
 				SelectionTarget focusTarget = SelectionAnchor;
 				SelectionState selection = SelectionResult;
 				BetterListViewSelectionChangeMode changeMode = BetterListViewSelectionChangeMode.Undefined;
@@ -193,7 +193,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								// The state is set to Normal before OnItemActivate, so the handler
 								// sees no pending interaction.
 								state.State = BetterListViewState.Normal;
-								this.SetSelectionState(state);
+								this.SetInteractionState(state);
 								OnItemActivate(activateArgs);
 							}
 							finally {
@@ -252,7 +252,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 								// A label edit needs a plain left click and exactly one selected
 								// item.
 								if(LabelEdit && editSubItem != null && e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && selection.SelectionOrder.Count == 1) {
-									if(clickThrough || !SelectionState.WasUnfocused) {
+									if(clickThrough || !InteractionState.WasUnfocused) {
 										BetterListViewItemBounds itemBounds = (BetterListViewItemBounds)((IBetterListViewLayoutElementDisplayable)editSubItem.Item).LayoutBounds.Clone();
 										itemBounds.Offset(ItemPositionOffset);
 										if((hitTest.Locations & BetterListViewHitTestLocations.SubItem) == BetterListViewHitTestLocations.SubItem) {
@@ -278,15 +278,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 								if(canEdit) {
 									// Editing starts at once in single-click mode. Otherwise it
-									// starts only when SelectionState.DragSelection.Items holds the same items as
+									// starts only when InteractionState.DragSelection.Items holds the same items as
 									// the selection, so clicking an already selected item edits
 									// it.
-									if(singleClick || SelectionState.DragSelection.Items.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>((IEnumerable<BetterListViewItem>)selection.SelectionOrder.Keys))) {
+									if(singleClick || InteractionState.DragSelection.Items.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>((IEnumerable<BetterListViewItem>)selection.SelectionOrder.Keys))) {
 										this.QueueLabelEdit(editSubItem, (LabelEditActivation & BetterListViewLabelEditActivation.Immediate) == BetterListViewLabelEditActivation.Immediate);
 										// The state is re-read after queuing, so the reset below
 										// works on the current state rather than the copy taken on
 										// entry.
-										state = SelectionState;
+										state = InteractionState;
 										labelEditStarted = true;
 									}
 								}
@@ -348,7 +348,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					state.State = BetterListViewState.Normal;
 				}
 
-				this.SetSelectionState(state);
+				this.SetInteractionState(state);
 
 				// Focus is moved before selection, and neither is updated unless some branch set a
 				// change mode.
@@ -378,7 +378,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			}
 
 			MouseEventArgs mouseArgs = e as MouseEventArgs;
-			InteractionState state = SelectionState;
+			InteractionState state = InteractionState;
 			BetterListViewHitTestInfo hitTest = mouseArgs != null ? HitTest(mouseArgs.Location) : HitTestInfo;
 
 			// Keyboard-sourced, non-left, read-only or updating double clicks go only to base.
@@ -389,21 +389,21 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 			// A double click on a header border in Details view with items sizes that column from
 			// its header and content. It only applies within DoubleClickSize of the press point.
-			if(SelectionState.State == BetterListViewState.ColumnBeforeResize && (hitTest.Locations & BetterListViewHitTestLocations.ColumnHeaderBorder) == BetterListViewHitTestLocations.ColumnHeaderBorder && View == BetterListViewView.Details && Items.Count != 0) {
-				if(Math.Abs(mouseArgs.X - SelectionState.ColumnResize.Point.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.ColumnResize.Point.Y) <= SystemInformation.DoubleClickSize.Height) {
+			if(InteractionState.State == BetterListViewState.ColumnBeforeResize && (hitTest.Locations & BetterListViewHitTestLocations.ColumnHeaderBorder) == BetterListViewHitTestLocations.ColumnHeaderBorder && View == BetterListViewView.Details && Items.Count != 0) {
+				if(Math.Abs(mouseArgs.X - InteractionState.ColumnResize.Point.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - InteractionState.ColumnResize.Point.Y) <= SystemInformation.DoubleClickSize.Height) {
 					Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle> resizeStyles = new Dictionary<BetterListViewColumnHeader, BetterListViewColumnHeaderAutoResizeStyle>();
 					resizeStyles.Add(hitTest.ColumnHeader, BetterListViewColumnHeaderAutoResizeStyle.HeaderSize | BetterListViewColumnHeaderAutoResizeStyle.ColumnContent);
 					this.ApplyAutoResizeStyles(resizeStyles, 0, false);
 				}
 			}
 
-			if(SelectionState.State == BetterListViewState.ItemBeforeDrag || SelectionState.State == BetterListViewState.ItemBeforeLabelEdit || SelectionState.State == BetterListViewState.ItemBeforeSelection || SelectionState.State == BetterListViewState.ItemSelection) {
+			if(InteractionState.State == BetterListViewState.ItemBeforeDrag || InteractionState.State == BetterListViewState.ItemBeforeLabelEdit || InteractionState.State == BetterListViewState.ItemBeforeSelection || InteractionState.State == BetterListViewState.ItemSelection) {
 				if((hitTest.Locations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection) {
 					if(Activation == ItemActivation.Standard || Activation == ItemActivation.TwoClick) {
-						if(Math.Abs(mouseArgs.X - SelectionState.DragSelection.StartPosition.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - SelectionState.DragSelection.StartPosition.Y) <= SystemInformation.DoubleClickSize.Height) {
+						if(Math.Abs(mouseArgs.X - InteractionState.DragSelection.StartPosition.X) <= SystemInformation.DoubleClickSize.Width && Math.Abs(mouseArgs.Y - InteractionState.DragSelection.StartPosition.Y) <= SystemInformation.DoubleClickSize.Height) {
 							BetterListViewItemActivateEventArgs activateArgs = new BetterListViewItemActivateEventArgs(hitTest.ItemSelection, BetterListViewItemActivationSource.Mouse);
 							state.State = BetterListViewState.Normal;
-							this.SetSelectionState(state);
+							this.SetInteractionState(state);
 							OnItemActivate(activateArgs);
 						}
 					}
@@ -414,7 +414,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			// swallowed.
 			if((hitTest.Locations & BetterListViewHitTestLocations.ContentArea) == BetterListViewHitTestLocations.ContentArea) {
 				state.State = BetterListViewState.Normal;
-				this.SetSelectionState(state);
+				this.SetInteractionState(state);
 				base.OnDoubleClick(e);
 			}
 		}
@@ -464,18 +464,18 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		protected override void OnMouseCaptureChanged(EventArgs e)
 		{
-			InteractionState previousState = SelectionState;
+			InteractionState previousState = InteractionState;
 
 			// Losing capture during drag selection still raises the selection change.
 			if(previousState.State == BetterListViewState.ItemSelection) {
-				this.RaiseSelectedItemsChanged(SelectionState.DragSelection.Items);
+				this.RaiseSelectedItemsChanged(InteractionState.DragSelection.Items);
 			}
 
 			// The state resets to Normal, except during an item drag or a label edit.
-			if(SelectionState.State != BetterListViewState.ItemDrag && SelectionState.State != BetterListViewState.LabelEditInit && SelectionState.State != BetterListViewState.LabelEdit) {
-				InteractionState state = SelectionState;
+			if(InteractionState.State != BetterListViewState.ItemDrag && InteractionState.State != BetterListViewState.LabelEditInit && InteractionState.State != BetterListViewState.LabelEdit) {
+				InteractionState state = InteractionState;
 				state.State = BetterListViewState.Normal;
-				this.SetSelectionState(state);
+				this.SetInteractionState(state);
 			}
 
 			base.OnMouseCaptureChanged(e);

@@ -156,7 +156,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 				PaintInsertionMark(graphics, InsertionMark);
 			}
 
-			if (SelectionState.State == BetterListViewState.ItemSelection) {
+			if (InteractionState.State == BetterListViewState.ItemSelection) {
 				OnDrawDragSelection(new BetterListViewDrawDragSelectionEventArgs(graphics, GetSelectionRectangle(PointToClient(Control.MousePosition))));
 			}
 
@@ -197,8 +197,8 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 
 			#region Drawing: Column Reorder
-			if (SelectionState.State == BetterListViewState.ColumnReorder) {
-				ColumnReorderState columnActionInfo = SelectionState.ColumnReorder;
+			if (InteractionState.State == BetterListViewState.ColumnReorder) {
+				ColumnReorderState columnActionInfo = InteractionState.ColumnReorder;
 				BetterListViewColumnHeaderBounds captionBoundsOriginal = (BetterListViewColumnHeaderBounds)((IBetterListViewLayoutElementDisplayable)columnActionInfo.HeaderOnClickDown).LayoutBounds.Clone();
 				captionBoundsOriginal.Offset(scrollPosition);
 
@@ -210,7 +210,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 					+ (mousePositionClient.X - columnActionInfo.ClickPosition.X), captionBoundsOriginal.BoundsOuter.Top, captionBoundsOriginal.BoundsOuter.Width,
 					captionBoundsOriginal.BoundsOuter.Height);
 
-				Bitmap image = SelectionState.ColumnReorder.HeaderImage;
+				Bitmap image = InteractionState.ColumnReorder.HeaderImage;
 				graphics.DrawImage(image, captionBoundsCurrent, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
 
 				BetterListViewColumnHeader columnAtMousePosition;
@@ -256,9 +256,9 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			graphics.SetClip(bounds);
 
 			#region Drawing: Column Resize
-			if (SelectionState.State == BetterListViewState.ColumnResize) {
+			if (InteractionState.State == BetterListViewState.ColumnResize) {
 
-				ColumnResizeState columnActionInfo = SelectionState.ColumnResize;
+				ColumnResizeState columnActionInfo = InteractionState.ColumnResize;
 				// SmoothResize (the column resizes live) suppresses the line.
 				if (!columnActionInfo.SmoothResize) {
 					// X is the clicked header's left edge plus the scroll X plus the new Width,
@@ -455,7 +455,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// When either check holds, every item is queued for remeasure (unless a label edit is
 			// open) and the method returns without calling base.OnPaint. Painting is left to the
 			// RefreshView call, whose frame is copied onto this paint's surface.
-			if ((DragImageFactory.IsMono() || ImageHelper.RequiresRemeasure()) && SelectionState.State == BetterListViewState.LabelEdit) {
+			if ((DragImageFactory.IsMono() || ImageHelper.RequiresRemeasure()) && InteractionState.State == BetterListViewState.LabelEdit) {
 				// The remeasure would lay out again, which closes an open label editor: redraw only.
 				Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 				RefreshView();
@@ -726,7 +726,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			}
 			// DropHighlight survives only during an item drag whose drop display for this item is
 			// Highlight.
-			if ((SelectionState.State == BetterListViewState.ItemDrag) && (GetDropDisplayFor(item) != BetterListViewDragDropDisplay.Highlight)) {
+			if ((InteractionState.State == BetterListViewState.ItemDrag) && (GetDropDisplayFor(item) != BetterListViewDragDropDisplay.Highlight)) {
 				itemState &= (~BetterListViewItemState.DropHighlight);
 			}
 
@@ -735,7 +735,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			bool selected = (itemState & BetterListViewItemState.Selected) == BetterListViewItemState.Selected;
 			bool hot = (itemState & BetterListViewItemState.Hot) == BetterListViewItemState.Hot;
 			bool focus = (itemState & BetterListViewItemState.Focused) == BetterListViewItemState.Focused;
-			bool drop = (SelectionState.State == BetterListViewState.ItemDrag) && (itemState & BetterListViewItemState.DropHighlight) == BetterListViewItemState.DropHighlight;
+			bool drop = (InteractionState.State == BetterListViewState.ItemDrag) && (itemState & BetterListViewItemState.DropHighlight) == BetterListViewItemState.DropHighlight;
 
 			if (enabled) {
 				// A drop target borrows the selected styles: SelectedFocused if it is also

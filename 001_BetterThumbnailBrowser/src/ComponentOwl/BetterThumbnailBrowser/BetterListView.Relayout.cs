@@ -52,7 +52,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		private void OnLabelEditorLostFocus(object sender, EventArgs e)
 		{
-			InteractionState selectionState = this.SelectionState;
+			InteractionState selectionState = this.InteractionState;
 			if (selectionState.State == BetterListViewState.LabelEdit) {
 				this.CancelLabelEdit(false);
 			}
@@ -357,7 +357,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
 		private void MeasureContent()
 		{
-			InteractionState selectionState = this.SelectionState;
+			InteractionState selectionState = this.InteractionState;
 			// An open editor is cancelled first, because its cell bounds can change with the new
 			// layout.
 			if (selectionState.State == BetterListViewState.LabelEdit) {

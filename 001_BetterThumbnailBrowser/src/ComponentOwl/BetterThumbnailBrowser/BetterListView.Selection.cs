@@ -17,7 +17,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
     {
         #region Properties
 
-        internal InteractionState SelectionState { get { return this.interactionState; } }
+        internal InteractionState InteractionState { get { return this.interactionState; } }
         internal SelectionState SelectionResult { get { return this.selectionResult; } }
         internal SelectionTarget SelectionAnchor { get { return this.selectionAnchor; } }
         internal BetterListViewHitTestInfo HitTestInfo { get { return this.hitTestInfo; } }
@@ -28,7 +28,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
         private Rectangle GetSelectionRectangle(Point newPosition)
         {
-            ColumnHeadersState dragSelection = this.SelectionState.DragSelection;
+            ColumnHeadersState dragSelection = this.InteractionState.DragSelection;
             Rectangle selectionBounds = this.BoundsContent;
             Point scrollOrigin = this.ScrollOrigin;
 
@@ -867,9 +867,9 @@ namespace ComponentOwl.BetterThumbnailBrowser
             this.ProcessPostponedCalls(PostponedCallTiming.AfterRefresh);
         }
 
-        internal void SetSelectionState(InteractionState state)
+        internal void SetInteractionState(InteractionState state)
         {
-            InteractionState previous = this.SelectionState;
+            InteractionState previous = this.InteractionState;
             if (state == previous)
                 return;
 

@@ -63,82 +63,82 @@ namespace ComponentOwl.BetterThumbnailBrowser
             debugInformation.AppendLine(EmbeddedStrings.LookupString(21758));
             debugInformation.AppendLine(EmbeddedStrings.LookupString(21732));
             debugInformation.AppendLine(EmbeddedStrings.LookupString(21758));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21738), SelectionState.State));
-            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21663), SelectionState.MovedTo));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21738), InteractionState.State));
+            debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21663), InteractionState.MovedTo));
             // Each interaction snapshot gets its own section, written only when that snapshot is
             // not empty, so unused states add no lines.
-            if (!SelectionState.ClickedLastAt.IsEmpty)
+            if (!InteractionState.ClickedLastAt.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21678));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), SelectionState.ClickedLastAt.Button));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), SelectionState.ClickedLastAt.Element));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), InteractionState.ClickedLastAt.Button));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), InteractionState.ClickedLastAt.Element));
             }
-            if (!SelectionState.DoubleClickedLastAt.IsEmpty)
+            if (!InteractionState.DoubleClickedLastAt.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21625));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21523));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21625));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), SelectionState.DoubleClickedLastAt.Button));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), SelectionState.DoubleClickedLastAt.Element));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21517), SelectionState.DoubleClickedLastAt.HitTestLocations));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21540), SelectionState.DoubleClickedLastAt.Item));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21968), SelectionState.DoubleClickedLastAt.Time));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), InteractionState.DoubleClickedLastAt.Button));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), InteractionState.DoubleClickedLastAt.Element));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21517), InteractionState.DoubleClickedLastAt.HitTestLocations));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21540), InteractionState.DoubleClickedLastAt.Item));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21968), InteractionState.DoubleClickedLastAt.Time));
             }
-            if (!SelectionState.HoverAt.IsEmpty)
+            if (!InteractionState.HoverAt.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21954));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(22011));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21954));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), SelectionState.HoverAt.Button));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21908), SelectionState.HoverAt.IsHover));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), SelectionState.HoverAt.Location));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21942), SelectionState.HoverAt.Time));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), InteractionState.HoverAt.Button));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21908), InteractionState.HoverAt.IsHover));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21621), InteractionState.HoverAt.Location));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21942), InteractionState.HoverAt.Time));
             }
-            if (!SelectionState.CheckData.IsEmpty)
+            if (!InteractionState.CheckData.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21924));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21687));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21851), SelectionState.CheckData.SubItem));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21707), Environment.NewLine, SelectionState.CheckData.HitTest.ToString(true)));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21851), InteractionState.CheckData.SubItem));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21707), Environment.NewLine, InteractionState.CheckData.HitTest.ToString(true)));
             }
-            if (!SelectionState.MouseDragAt.IsEmpty)
+            if (!InteractionState.MouseDragAt.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21838));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21884));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21838));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21866), SelectionState.MouseDragAt.Button));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21784), Environment.NewLine, SelectionState.MouseDragAt.HitTest.ToString(true)));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21813), SelectionState.MouseDragAt.DragButtons));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21866), InteractionState.MouseDragAt.Button));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21784), Environment.NewLine, InteractionState.MouseDragAt.HitTest.ToString(true)));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21813), InteractionState.MouseDragAt.DragButtons));
             }
-            if (!SelectionState.MouseUpAt.IsEmpty)
+            if (!InteractionState.MouseUpAt.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21954));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21807));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21954));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), SelectionState.MouseUpAt.Button));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21208), SelectionState.MouseUpAt.DragAborted));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21236), Environment.NewLine, SelectionState.MouseUpAt.HitTest.ToString(true)));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21230), Environment.NewLine, SelectionState.MouseUpAt.OriginalHitTest.ToString(true)));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21145), SelectionState.MouseUpAt.Time));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21172), SelectionState.MouseUpAt.WasDragging));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21573), InteractionState.MouseUpAt.Button));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21208), InteractionState.MouseUpAt.DragAborted));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21236), Environment.NewLine, InteractionState.MouseUpAt.HitTest.ToString(true)));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21230), Environment.NewLine, InteractionState.MouseUpAt.OriginalHitTest.ToString(true)));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21145), InteractionState.MouseUpAt.Time));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21172), InteractionState.MouseUpAt.WasDragging));
             }
-            if (!SelectionState.AutoScroll.IsEmpty)
+            if (!InteractionState.AutoScroll.IsEmpty)
             {
                 debugInformation.AppendLine();
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21153));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21086));
                 debugInformation.AppendLine(EmbeddedStrings.LookupString(21153));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21851), SelectionState.AutoScroll.Active));
-                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21067), SelectionState.AutoScroll.Direction));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21851), InteractionState.AutoScroll.Active));
+                debugInformation.AppendLine(string.Format(EmbeddedStrings.LookupString(21067), InteractionState.AutoScroll.Direction));
             }
             if (!SelectionResult.IsEmpty)
             {
@@ -235,7 +235,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // in design mode and when ReadOnly.
             if ((hitTestLocations & BetterListViewHitTestLocations.ColumnHeader) == BetterListViewHitTestLocations.ColumnHeader && !this.DesignMode && !this.ReadOnly)
             {
-                switch (this.SelectionState.State)
+                switch (this.InteractionState.State)
                 {
                     case BetterListViewState.Normal:
                     // The header under the pointer may still go hot while a column is being
@@ -249,14 +249,14 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     case BetterListViewState.ColumnBeforeReorder:
                         // Only the header that was last clicked is drawn pressed before a reorder
                         // begins.
-                        if (object.ReferenceEquals(columnHeader, this.SelectionState.ClickedLastAt.Element) && isColumnHeaderStyleActivated)
+                        if (object.ReferenceEquals(columnHeader, this.InteractionState.ClickedLastAt.Element) && isColumnHeaderStyleActivated)
                         {
                             columnHeaderState = BetterListViewColumnHeaderState.Pressed;
                         }
                         break;
                     case BetterListViewState.ColumnBeforeResize:
                         // The header whose border was pressed is the one being resized.
-                        if (object.ReferenceEquals(columnHeader, this.SelectionState.ColumnResize.ColumnHeader) && isColumnHeaderStyleActivated && colHeaderHotTracking)
+                        if (object.ReferenceEquals(columnHeader, this.InteractionState.ColumnResize.ColumnHeader) && isColumnHeaderStyleActivated && colHeaderHotTracking)
                         {
                             columnHeaderState = BetterListViewColumnHeaderState.Hot;
                         }
@@ -287,7 +287,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 // the item to be enabled.
                 if ((hitTestLocations & BetterListViewHitTestLocations.ItemSelection) == BetterListViewHitTestLocations.ItemSelection && item.IsEnabled)
                 {
-                    switch (this.SelectionState.State)
+                    switch (this.InteractionState.State)
                     {
                         case BetterListViewState.ItemBeforeCheckKeyboard:
                         case BetterListViewState.ItemBeforeCheckMouse:
@@ -336,7 +336,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     // Only the sub-item passed in can look hot or pressed. When none is passed,
                     // the sub-item captured at mouse-down is used instead. Every other sub-item
                     // keeps the normal look for its check state.
-                    if (object.ReferenceEquals(subItem ?? this.SelectionState.CheckData.SubItem, currentSubItem))
+                    if (object.ReferenceEquals(subItem ?? this.InteractionState.CheckData.SubItem, currentSubItem))
                     {
                         if (this.DesignMode || this.ReadOnly)
                         {
@@ -345,19 +345,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         }
                         else
                         {
-                            switch (this.SelectionState.State)
+                            switch (this.InteractionState.State)
                             {
                                 case BetterListViewState.ItemBeforeCheckKeyboard:
                                     // For a keyboard check, both the hot and pressed flags are set
                                     // whenever the pressed sub-item belongs to this item. The
                                     // pointer position is not consulted here.
-                                    pressed = hot = object.ReferenceEquals(this.SelectionState.CheckData.SubItem.Item, item);
+                                    pressed = hot = object.ReferenceEquals(this.InteractionState.CheckData.SubItem.Item, item);
                                     break;
                                 case BetterListViewState.ItemBeforeCheckMouse:
                                     // For a mouse check, the pressed look holds only while the
                                     // pointer is still over the check box. Moving off it returns
                                     // the box to its normal look until the pointer comes back.
-                                    pressed = hot = (object.ReferenceEquals(this.SelectionState.CheckData.SubItem.Item, item) && (hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
+                                    pressed = hot = (object.ReferenceEquals(this.InteractionState.CheckData.SubItem.Item, item) && (hitTestLocations & BetterListViewHitTestLocations.SubItemCheckBox) == BetterListViewHitTestLocations.SubItemCheckBox);
                                     break;
                                 case BetterListViewState.Normal:
                                     // In the idle state, hovering over the check box gives the hot
@@ -468,7 +468,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
                 if ((hitTestLocations & BetterListViewHitTestLocations.Group) == BetterListViewHitTestLocations.Group)
                 {
-                    switch (this.SelectionState.State)
+                    switch (this.InteractionState.State)
                     {
                         case BetterListViewState.GroupBeforeExpand:
                         case BetterListViewState.GroupBeforeSelection:
@@ -486,7 +486,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             BetterListViewGroupExpandButtonState betterListViewGroupExpandButtonState;
             // The expand button reacts to the pointer while items are being dragged, as well as
             // when idle or before an expand.
-            if ((this.SelectionState.State == BetterListViewState.GroupBeforeExpand || this.SelectionState.State == BetterListViewState.ItemDrag || this.SelectionState.State == BetterListViewState.Normal) && (hitTestLocations & BetterListViewHitTestLocations.GroupExpandButton) == BetterListViewHitTestLocations.GroupExpandButton)
+            if ((this.InteractionState.State == BetterListViewState.GroupBeforeExpand || this.InteractionState.State == BetterListViewState.ItemDrag || this.InteractionState.State == BetterListViewState.Normal) && (hitTestLocations & BetterListViewHitTestLocations.GroupExpandButton) == BetterListViewHitTestLocations.GroupExpandButton)
             {
                 // Pressed only when the left button is the only button held. Left together with
                 // another button gives the hot look instead.

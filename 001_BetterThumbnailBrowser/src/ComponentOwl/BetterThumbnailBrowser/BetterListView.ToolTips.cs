@@ -59,7 +59,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             if (IsDisposed) {
                 return BetterListViewHitTestInfo.Empty;
             }
-            BetterListViewState currentState = SelectionState.State;
+            BetterListViewState currentState = InteractionState.State;
             // Another window holding the mouse capture makes the result empty. During an item drag
             // this check is skipped, so hit testing continues while the capture may be elsewhere.
             if (currentState != BetterListViewState.ItemDrag) {
@@ -84,7 +84,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
             // wherever the pointer is. This keeps the resize target even after the cursor leaves
             // that header.
             if ((currentState == BetterListViewState.ColumnBeforeResize) || (currentState == BetterListViewState.ColumnResize)) {
-                columnHeader = SelectionState.ColumnResize.ColumnHeader;
+                columnHeader = InteractionState.ColumnResize.ColumnHeader;
                 columnHeaderPart = BetterListViewHitPart.Right;
             } else {
                 GetColumnHeaderAt(ptMouse, true, out columnHeader, out columnHeaderPart);

@@ -5,7 +5,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 	/// <summary>
 	/// What the mouse or keyboard is doing with the control right now (column resize, drag, label
 	/// edit...) and the data that interaction needs. A value type: callers change a copy and hand it
-	/// to SetSelectionState.
+	/// to SetInteractionState.
 	/// </summary>
 	internal struct InteractionState
 	{

@@ -30,7 +30,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			
 			// These must be read before any branch below changes state. Both are written back at
 			// the end in UserCode mode.
-			SelectionTarget temp = this.SelectionAnchor;
+			SelectionTarget anchor = this.SelectionAnchor;
 			SelectionState selection = this.SelectionResult;
 			
 			try
@@ -279,28 +279,28 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				// Anchor ItemIndex -1 or 0 means the element is a group or an item. A higher value
 				// names a sub-item of an item. The anchor is cleared if its element left this view
 				// or the sub-item index is now out of range.
-				if (!temp.IsEmpty)
+				if (!anchor.IsEmpty)
 				{
-					if (temp.SubItemIndex == -1 || temp.SubItemIndex == 0)
+					if (anchor.SubItemIndex == -1 || anchor.SubItemIndex == 0)
 					{
-						BetterListViewElementBase element = temp.Element;
+						BetterListViewElementBase element = anchor.Element;
 						BetterListViewGroup groupElement = (element as BetterListViewGroup);
 						if (groupElement != null && !object.ReferenceEquals(groupElement.ListView, this))
 						{
-							temp = SelectionTarget.Empty;
+							anchor = SelectionTarget.Empty;
 						}
 						BetterListViewItem itemElement = (element as BetterListViewItem);
 						if (itemElement != null && !object.ReferenceEquals(itemElement.ListView, this))
 						{
-							temp = SelectionTarget.Empty;
+							anchor = SelectionTarget.Empty;
 						}
 					}
 					else
 					{
-						BetterListViewItem item = (BetterListViewItem)(temp.Element);
-						if (temp.SubItemIndex >= item.SubItems.Count || !object.ReferenceEquals(item.SubItems[temp.SubItemIndex].ListView, this))
+						BetterListViewItem item = (BetterListViewItem)(anchor.Element);
+						if (anchor.SubItemIndex >= item.SubItems.Count || !object.ReferenceEquals(item.SubItems[anchor.SubItemIndex].ListView, this))
 						{
-							temp = SelectionTarget.Empty;
+							anchor = SelectionTarget.Empty;
 						}
 					}
 				}
@@ -310,7 +310,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				this.UpdateHitTest(BetterListViewHitTestInfo.Empty);
 				
 				// Restore Selection State
-				this.UpdateFocusedItem(temp, BetterListViewSelectionChangeMode.UserCode);
+				this.UpdateFocusedItem(anchor, BetterListViewSelectionChangeMode.UserCode);
 				this.UpdateSelection(selection, BetterListViewSelectionChangeMode.UserCode);
 				this.AccessibilityNotifyClients(AccessibleEvents.Reorder, 0);
 			}
@@ -337,7 +337,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 				Guard.RequireNotNull(collection, EmbeddedStrings.LookupString(28520));
 			}
 			
-			SelectionTarget temp = this.SelectionAnchor;
+			SelectionTarget anchor = this.SelectionAnchor;
 			SelectionState selection = this.SelectionResult;
 			
 			BetterListViewSelectionChangeMode selectionChangeMode = BetterListViewSelectionChangeMode.Undefined;
@@ -388,20 +388,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			else if (elementPropertyType == ElementProperty.GroupCollapse)
 			{
 				// Group collapse.
-				BetterListViewItem mouseHitElement = (!temp.IsEmpty ? (temp.Element as BetterListViewItem) : null);
+				BetterListViewItem anchorItem = (!anchor.IsEmpty ? (anchor.Element as BetterListViewItem) : null);
 				if (itemElement != null)
 				{
 					((IBetterListViewStateElement)(itemElement)).OnStateChanged(ViewAction.Remeasure);
 				}
 				else if (groupElement != null)
 				{
-					if (mouseHitElement != null)
+					if (anchorItem != null)
 					{
 						foreach (BetterListViewItem groupItem in groupElement)
 						{
-							if (object.ReferenceEquals(groupItem, mouseHitElement))
+							if (object.ReferenceEquals(groupItem, anchorItem))
 							{
-								temp = new SelectionTarget(groupElement);
+								anchor = new SelectionTarget(groupElement);
 								break;
 							}
 						}
@@ -752,7 +752,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 			
 			if (selectionChangeMode != BetterListViewSelectionChangeMode.Undefined)
 			{
-				this.UpdateFocusedItem(temp, selectionChangeMode);
+				this.UpdateFocusedItem(anchor, selectionChangeMode);
 				this.UpdateSelection(selection, selectionChangeMode);
 			}
 			

@@ -134,7 +134,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         protected virtual void OnCheckItemReorder( BetterListViewCheckItemReorderEventArgs eventArgs )
         {
 
-            int ItemCount;
+            int itemCount;
 
             try
             {
@@ -155,11 +155,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         {
 
                             // Check whether there is anything to reorder
-                            ItemCount = eventArgs.SourceItems.Count;
+                            itemCount = eventArgs.SourceItems.Count;
 
                             // An empty selection is flagged and the later checks still run. Their
                             // loops then do nothing, so no other flag is added.
-                            if ( ItemCount == 0 )
+                            if ( itemCount == 0 )
                             {
                                 eventArgs.InvalidationReasons = eventArgs.InvalidationReasons | BetterListViewItemReorderInvalidationReasons.NoSourceItems;
                             }
@@ -172,13 +172,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                 // and never a negative number of steps. For example, Level 3 and
                                 // Level 1 walk Parent twice, while Level 1 and Level 2 do not walk at
                                 // all.
-                                var Item = GetItemFromAddress( eventArgs.InsertionLocation.Address );
-                                int LevelsToPop = Math.Max( Item.Level - eventArgs.InsertionLocation.Level, 0 );
-                                for (int i = 0; i < LevelsToPop; i++) Item = Item.Parent;
+                                var item = GetItemFromAddress( eventArgs.InsertionLocation.Address );
+                                int levelsToPop = Math.Max( item.Level - eventArgs.InsertionLocation.Level, 0 );
+                                for (int i = 0; i < levelsToPop; i++) item = item.Parent;
 
                                 // Dropping Inside or On the item makes the item itself the insert
                                 // parent. Any other drop part uses its Parent.
-                                var InsertParent = eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.Inside || eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.On ? Item : Item.Parent;
+                                var insertParent = eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.Inside || eventArgs.InsertionLocation.DropPart == BetterListViewDropPart.On ? item : item.Parent;
 
                                 // The level rule below applies only when a data source is bound.
                                 if ( dataSource != null )
@@ -186,19 +186,19 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                                     // A null insert parent counts as 0, as does a source item
                                     // whose Parent is null.
-                                    int InsertParentLevel = InsertParent?.Level ?? 0;
+                                    int insertParentLevel = insertParent?.Level ?? 0;
 
-                                    foreach ( var SourceItem in eventArgs.SourceItems )
+                                    foreach ( var sourceItem in eventArgs.SourceItems )
                                     {
 
-                                        int SourceLevel = SourceItem.Parent?.Level ?? 0;
+                                        int sourceLevel = sourceItem.Parent?.Level ?? 0;
 
                                         // Differing values are rejected only when one side is 0.
                                         // For example, 0 against 2 is flagged, but 1 against 2
                                         // passes.
-                                        if ( SourceLevel != InsertParentLevel )
+                                        if ( sourceLevel != insertParentLevel )
                                         {
-                                            if ( SourceLevel == 0 || InsertParentLevel == 0 )
+                                            if ( sourceLevel == 0 || insertParentLevel == 0 )
                                             { 
                                                 eventArgs.InvalidationReasons |= BetterListViewItemReorderInvalidationReasons.NotTopLevel;
                                                 // One offending item is enough, so the loop stops at
@@ -219,7 +219,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
 
                                     // The destination group comes from the insertion address, and
                                     // each source item's group must be that same object.
-                                    BetterListViewGroup DestinationGroup = GetGroupFromAddress( eventArgs.InsertionLocation.Address );
+                                    BetterListViewGroup destinationGroup = GetGroupFromAddress( eventArgs.InsertionLocation.Address );
 
                                     foreach ( BetterListViewItem sourceItem in eventArgs.SourceItems )
                                     {
@@ -227,7 +227,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                                         // This is a reference comparison, so a different group
                                         // instance with equal content still counts as another
                                         // group.
-                                        if ( !ReferenceEquals( sourceItem.Group, DestinationGroup ) )
+                                        if ( !ReferenceEquals( sourceItem.Group, destinationGroup ) )
                                         {
 
                                             eventArgs.InvalidationReasons = eventArgs.InvalidationReasons | BetterListViewItemReorderInvalidationReasons.AnotherGroup;
@@ -246,13 +246,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                             if ( ( itemReorderOptions & BetterListViewItemReorderOptions.KeepGroups ) == BetterListViewItemReorderOptions.KeepGroups )
                             {
 
-                                BetterListViewGroup DestinationGroup = GetGroupFromAddress( eventArgs.InsertionLocation.Address );
+                                BetterListViewGroup destinationGroup = GetGroupFromAddress( eventArgs.InsertionLocation.Address );
 
                                 // ...And comparing one by one
                                 foreach ( BetterListViewItem sourceItem in eventArgs.SourceItems )
                                 {
 
-                                    if ( !ReferenceEquals( sourceItem.Group, DestinationGroup ) )
+                                    if ( !ReferenceEquals( sourceItem.Group, destinationGroup ) )
                                     {
 
                                         eventArgs.InvalidationReasons = eventArgs.InvalidationReasons | BetterListViewItemReorderInvalidationReasons.AnotherGroup;
@@ -279,17 +279,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 }
 
             }
-            catch ( Exception Exception )
+            catch ( Exception exception )
             {
 
                 // Any failure, including one thrown by a subscriber, is rethrown as an
                 // ApplicationException. Its message is the debug report and the original exception
                 // becomes InnerException.
-                StringBuilder Builder = new StringBuilder();
+                StringBuilder builder = new StringBuilder();
 
-                AppendDebugReport( ref Builder );
+                AppendDebugReport( ref builder );
 
-                throw new ApplicationException( Builder.ToString(), Exception );
+                throw new ApplicationException( builder.ToString(), exception );
 
             }
 

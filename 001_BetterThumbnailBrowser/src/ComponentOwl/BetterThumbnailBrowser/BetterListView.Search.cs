@@ -482,7 +482,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 			var now = DateTime.Now;
 
-			bool invalidateItems;
+			bool selectionChanged;
 
 			// Invalidate quick search result if we are outside allowed response time
 			var elapsedRealTimeSinceLastKeyStroke = now.Subtract( lastKeyTime );
@@ -505,7 +505,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 							   ( char.IsWhiteSpace( chr ) );
 
 			if ( ignoreSpace ) {
-				invalidateItems = false;
+				selectionChanged = false;
 			} else {
 				typeAheadText += chr;
 				char searchChar = typeAheadText[ 0 ];
@@ -581,18 +581,18 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 					// Counts as handled only if the selection or the anchor actually changed.
 					// Selecting the already selected item returns false.
-					invalidateItems = ( selectionState != SelectionResult ) ||
+					selectionChanged = ( selectionState != SelectionResult ) ||
 									  ( focusTarget != SelectionAnchor );
 
 					// Ensure the newly selected item is visible
-					if ( invalidateItems ) {
+					if ( selectionChanged ) {
 						EnsureVisible( item );
 					}
 				} else {
-					invalidateItems = false;
+					selectionChanged = false;
 				}
 
-				var searchEventArgs = new BetterListViewItemSearchEventArgs( foundItems, typeAheadText, invalidateItems, BetterListViewItemSearchSource.Keyboard );
+				var searchEventArgs = new BetterListViewItemSearchEventArgs( foundItems, typeAheadText, selectionChanged, BetterListViewItemSearchSource.Keyboard );
 				OnItemSearch( searchEventArgs );
 			}
 
@@ -600,13 +600,13 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 			// timeout still extends the running search window.
 			lastKeyTime = DateTime.Now;
 
-			if ( invalidateItems ) {
+			if ( selectionChanged ) {
 				// Focus is committed before selection, the same order ChangeSelection uses.
 				UpdateFocusedItem( focusTarget, BetterListViewSelectionChangeMode.Keyboard );
 				UpdateSelection( selectionState, BetterListViewSelectionChangeMode.Keyboard );
 			}
 
-			return invalidateItems;
+			return selectionChanged;
 		}
 
 		// Invalidates current quick search state
@@ -682,10 +682,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 					// Only the subitems listed in SubItemIndices are tested, or all of them when
 					// the list is empty. The first matching subitem decides the item's highlight.
-					for ( int subItemIndexIndex = 0; subItemIndexIndex < item.SubItems.Count; subItemIndexIndex++ ) {
+					for ( int subItemIndex = 0; subItemIndex < item.SubItems.Count; subItemIndex++ ) {
 						if ( ( settings.SubItemIndices.Count == 0 ) ||
-							 settings.SubItemIndices.Contains( subItemIndexIndex ) ) {
-							string testString = item.SubItems[ subItemIndexIndex ].Text;
+							 settings.SubItemIndices.Contains( subItemIndex ) ) {
+							string testString = item.SubItems[ subItemIndex ].Text;
 
 							if ( !string.IsNullOrEmpty( testString ) ) {
 								if ( !caseSensitive ) {
@@ -695,7 +695,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 								bool isPrefix;
 								BetterListViewSearchHighlight highlight;
 
-								if ( MatchSearchText( subItemIndexIndex, text, testString, settings.Mode, settings.Options, out isPrefix, out highlight ) ) {
+								if ( MatchSearchText( subItemIndex, text, testString, settings.Mode, settings.Options, out isPrefix, out highlight ) ) {
 									SearchMatch match = new SearchMatch( item, highlight, foundMaximum );
 									AddSearchMatch( match, isPrefix, prefixPreference, limit, ref prefixMatches, ref otherMatches );
 
@@ -724,10 +724,10 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 
 					var item = items[ rowIndex ];
 
-					for ( int subItemIndexIndex = 0; subItemIndexIndex < item.SubItems.Count; subItemIndexIndex++ ) {
+					for ( int subItemIndex = 0; subItemIndex < item.SubItems.Count; subItemIndex++ ) {
 						if ( ( settings.SubItemIndices.Count == 0 ) ||
-							 settings.SubItemIndices.Contains( subItemIndexIndex ) ) {
-							string testString = item.SubItems[ subItemIndexIndex ].Text;
+							 settings.SubItemIndices.Contains( subItemIndex ) ) {
+							string testString = item.SubItems[ subItemIndex ].Text;
 
 							if ( !string.IsNullOrEmpty( testString ) ) {
 								if ( !caseSensitive ) {
@@ -737,7 +737,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
 								bool isPrefix;
 								BetterListViewSearchHighlight highlight;
 
-								if ( MatchSearchText( subItemIndexIndex, text, testString, settings.Mode, settings.Options, out isPrefix, out highlight ) ) {
+								if ( MatchSearchText( subItemIndex, text, testString, settings.Mode, settings.Options, out isPrefix, out highlight ) ) {
 									SearchMatch match = new SearchMatch( item, highlight, foundMaximum );
 									AddSearchMatch( match, isPrefix, prefixPreference, limit, ref prefixMatches, ref otherMatches );
 

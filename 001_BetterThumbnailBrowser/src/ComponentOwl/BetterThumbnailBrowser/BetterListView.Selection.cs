@@ -46,13 +46,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
             return new Rectangle(Math.Min(x1, x2), Math.Min(y1, y2), Math.Abs(x1 - x2) + 1, Math.Abs(y1 - y2) + 1);
         }
 
-        private void ComputeSelectionChange(BetterListViewElementBase hit, bool controlKey, bool shiftKey, global::SelectionFlags hitTestTarget, BetterListViewSelectionChangeMode reason, ref SelectionState layoutHitTest, ref SelectionTarget layoutHitTestShift)
+        private void ComputeSelectionChange(BetterListViewElementBase hit, bool controlKey, bool shiftKey, global::SelectionFlags flags, BetterListViewSelectionChangeMode reason, ref SelectionState selection, ref SelectionTarget anchor)
         {
             // Shift makes a range from the current focus element to the clicked element. Without
             // Ctrl, the range replaces the selection.
             if (shiftKey)
             {
-                hitTestTarget |= global::SelectionFlags.SelectionRange;
+                flags |= global::SelectionFlags.SelectionRange;
 
                 // With Ctrl+Shift, the focus element's state decides the action, not the clicked
                 // element's state. A selected focus adds the range, and an unselected one removes
@@ -61,55 +61,55 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     bool isSelected;
                     bool hasSelection;
-                    GetSelectionState(layoutHitTest, layoutHitTest.FocusedElement, out isSelected, out hasSelection);
+                    GetSelectionState(selection, selection.FocusedElement, out isSelected, out hasSelection);
 
                     if (isSelected)
-                        hitTestTarget |= global::SelectionFlags.SelectionAdd;
+                        flags |= global::SelectionFlags.SelectionAdd;
                     else if (this.MultiSelect == false && hasSelection)
-                        hitTestTarget |= global::SelectionFlags.SelectionReset;
+                        flags |= global::SelectionFlags.SelectionReset;
                     else
-                        hitTestTarget |= global::SelectionFlags.SelectionRemove;
+                        flags |= global::SelectionFlags.SelectionRemove;
                 }
                 else
-                    hitTestTarget |= global::SelectionFlags.SelectionReset;
+                    flags |= global::SelectionFlags.SelectionReset;
             }
             else if (controlKey)
             {
                 bool isSelected;
                 bool hasSelection;
-                GetSelectionState(layoutHitTest, hit, out isSelected, out hasSelection);
+                GetSelectionState(selection, hit, out isSelected, out hasSelection);
 
                 // Ctrl alone toggles the clicked element. The flags passed in are replaced here,
                 // not combined, so only the toggle action and FocusUpdate remain.
                 if (isSelected)
-                    hitTestTarget = global::SelectionFlags.SelectionRemove;
+                    flags = global::SelectionFlags.SelectionRemove;
                 else if (this.MultiSelect == false && hasSelection)
-                    hitTestTarget = global::SelectionFlags.SelectionReset;
+                    flags = global::SelectionFlags.SelectionReset;
                 else
-                    hitTestTarget = global::SelectionFlags.SelectionAdd;
+                    flags = global::SelectionFlags.SelectionAdd;
 
-                hitTestTarget |= global::SelectionFlags.FocusUpdate;
+                flags |= global::SelectionFlags.FocusUpdate;
             }
             else
-                hitTestTarget |= global::SelectionFlags.SelectionReset | global::SelectionFlags.FocusUpdate;
+                flags |= global::SelectionFlags.SelectionReset | global::SelectionFlags.FocusUpdate;
 
-            this.ApplySelection(hit, hitTestTarget, reason, ref layoutHitTest, ref layoutHitTestShift);
+            this.ApplySelection(hit, flags, reason, ref selection, ref anchor);
         }
 
         private void ApplySelection(
             BetterListViewElementBase hit,
-            global::SelectionFlags hitTestTarget,
+            global::SelectionFlags flags,
             BetterListViewSelectionChangeMode reason,
-            ref SelectionState layoutHitTest,
-            ref SelectionTarget layoutHitTestShift)
+            ref SelectionState selection,
+            ref SelectionTarget anchor)
         {
-            bool updateAnchor = (hitTestTarget & global::SelectionFlags.AnchorUpdate) == global::SelectionFlags.AnchorUpdate;
-            bool selectionReset = (hitTestTarget & global::SelectionFlags.SelectionReset) == global::SelectionFlags.SelectionReset;
-            bool selectionRange = (hitTestTarget & global::SelectionFlags.SelectionRange) == global::SelectionFlags.SelectionRange;
-            bool selectionAdd = (hitTestTarget & global::SelectionFlags.SelectionAdd) == global::SelectionFlags.SelectionAdd;
-            bool selectionRemove = (hitTestTarget & global::SelectionFlags.SelectionRemove) == global::SelectionFlags.SelectionRemove;
-            bool focusUpdate = (hitTestTarget & global::SelectionFlags.FocusUpdate) == global::SelectionFlags.FocusUpdate;
-            bool searchReset = (hitTestTarget & global::SelectionFlags.SearchReset) == global::SelectionFlags.SearchReset;
+            bool updateAnchor = (flags & global::SelectionFlags.AnchorUpdate) == global::SelectionFlags.AnchorUpdate;
+            bool selectionReset = (flags & global::SelectionFlags.SelectionReset) == global::SelectionFlags.SelectionReset;
+            bool selectionRange = (flags & global::SelectionFlags.SelectionRange) == global::SelectionFlags.SelectionRange;
+            bool selectionAdd = (flags & global::SelectionFlags.SelectionAdd) == global::SelectionFlags.SelectionAdd;
+            bool selectionRemove = (flags & global::SelectionFlags.SelectionRemove) == global::SelectionFlags.SelectionRemove;
+            bool focusUpdate = (flags & global::SelectionFlags.FocusUpdate) == global::SelectionFlags.FocusUpdate;
+            bool searchReset = (flags & global::SelectionFlags.SearchReset) == global::SelectionFlags.SearchReset;
 
             // At most one of SelectionAdd, SelectionRemove and SelectionReset may be set.
             Guard.RequireBoolFalse(selectionAdd & selectionRemove, EmbeddedStrings.LookupString(26915));
@@ -117,20 +117,20 @@ namespace ComponentOwl.BetterThumbnailBrowser
             Guard.RequireBoolFalse(selectionRemove & selectionReset, EmbeddedStrings.LookupString(22171));
 
             BetterListViewItemSet selectedElements = new BetterListViewItemSet();
-            BetterListViewElementBase hitTest = layoutHitTest.FocusedElement;
+            BetterListViewElementBase focusElement = selection.FocusedElement;
             // The range start is the current focus element, falling back to the anchor. A group
             // anchor is replaced by the first group when groups are shown, and otherwise by the
             // first displayed item.
-            if (hitTest == null)
+            if (focusElement == null)
             {
-                if (layoutHitTestShift.IsGroup)
+                if (anchor.IsGroup)
                 {
-                    hitTest = this.ShowGroups && this.groupList.Count != 0 ? this.groupList[0] : null;
-                    if (hitTest == null)
-                        hitTest = this.displayItems[0];
+                    focusElement = this.ShowGroups && this.groupList.Count != 0 ? this.groupList[0] : null;
+                    if (focusElement == null)
+                        focusElement = this.displayItems[0];
                 }
                 else
-                    hitTest = layoutHitTestShift.Element;
+                    focusElement = anchor.Element;
             }
 
             if (selectionRange)
@@ -139,7 +139,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     if (MultiSelect)
                     {
-                        ReadOnlyCollection<BetterListViewItem> range = this.GetItemsInRange(hitTest, hit);
+                        ReadOnlyCollection<BetterListViewItem> range = this.GetItemsInRange(focusElement, hit);
                         if (selectionAdd)
                             selectedElements.AddRange(range);
                         else
@@ -164,17 +164,17 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 {
                     if (MultiSelect)
                     {
-                        ReadOnlyCollection<BetterListViewItem> range = this.GetItemsInRange(hitTest, hit);
+                        ReadOnlyCollection<BetterListViewItem> range = this.GetItemsInRange(focusElement, hit);
                         if (selectionAdd)
                         {
                             // A range is added to, or removed from, the selection held before the
                             // click. With neither flag, the range alone becomes the selection.
-                            selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
+                            selectedElements.AddRange(selection.SelectionOrder.Keys);
                             selectedElements.AddRange(range);
                         }
                         else if (selectionRemove)
                         {
-                            selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
+                            selectedElements.AddRange(selection.SelectionOrder.Keys);
                             selectedElements.RemoveRange(range);
                         }
                         else
@@ -208,7 +208,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             else if (selectionAdd)
             {
-                selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
+                selectedElements.AddRange(selection.SelectionOrder.Keys);
                 BetterListViewItem item = hit as BetterListViewItem;
                 if (item != null)
                     selectedElements.Add(item);
@@ -223,7 +223,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
             }
             else if (selectionRemove)
             {
-                selectedElements.AddRange(layoutHitTest.SelectionOrder.Keys);
+                selectedElements.AddRange(selection.SelectionOrder.Keys);
                 BetterListViewItem item = hit as BetterListViewItem;
                 if (item != null)
                     selectedElements.Remove(item);
@@ -240,16 +240,16 @@ namespace ComponentOwl.BetterThumbnailBrowser
             // Only an item can take focus here. Clicking a group leaves the focus element
             // unchanged.
             if (focusUpdate && hit is BetterListViewItem)
-                hitTest = hit;
+                focusElement = hit;
 
             // The anchor changes only when a different element is hit. Any hit that is not an item
             // is taken to be a group.
-            if (updateAnchor && !object.ReferenceEquals(hit, layoutHitTestShift.Element))
+            if (updateAnchor && !object.ReferenceEquals(hit, anchor.Element))
             {
                 if (hit is BetterListViewItem)
-                    layoutHitTestShift = new SelectionTarget((BetterListViewItem)hit, 0);
+                    anchor = new SelectionTarget((BetterListViewItem)hit, 0);
                 else
-                    layoutHitTestShift = new SelectionTarget((BetterListViewGroup)hit);
+                    anchor = new SelectionTarget((BetterListViewGroup)hit);
 
                 if (reason == BetterListViewSelectionChangeMode.Keyboard)
                     this.FocusRectangleShown = true;
@@ -259,7 +259,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 this.ResetTypeAhead();
 
             // A keyboard action that changes the selected set also shows the focus rectangle.
-            if (!(selectedElements.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>(layoutHitTest.SelectionOrder.Keys))))
+            if (!(selectedElements.EqualsContent(new ComponentOwl.BetterThumbnailBrowser.Collections.Set<BetterListViewItem>(selection.SelectionOrder.Keys))))
             {
                 if (reason == BetterListViewSelectionChangeMode.Keyboard)
                     this.FocusRectangleShown = true;
@@ -267,7 +267,7 @@ namespace ComponentOwl.BetterThumbnailBrowser
         
             // The result replaces the caller's state. Its groups are derived from the selected
             // items.
-            layoutHitTest = new SelectionState(this.CollectGroups(selectedElements), selectedElements, hitTest);
+            selection = new SelectionState(this.CollectGroups(selectedElements), selectedElements, focusElement);
         }
 
         private void ScrollToLayoutTarget(EnsureVisibleData target, bool off)

@@ -202,24 +202,24 @@ namespace ComponentOwl.BetterThumbnailBrowser
 					BeginUpdate();
 					bool focused = this.Focused;
 					BetterListViewInvalidationInfo invalidationInfo = layoutItemsCurrent.InvalidationInfo;
-					BetterListViewInvalidationInfo invalidationInfo2 = this.LayoutGroupsCurrent.GetInvalidationInfo(invalidationInfo);
+					BetterListViewInvalidationInfo groupsInvalidationInfo = this.LayoutGroupsCurrent.GetInvalidationInfo(invalidationInfo);
 					// The level is raised to at least Layout, so every resize lays out again even
 					// when nothing else was pending.
-					BetterListViewInvalidationLevel betterListViewInvalidationLevel = (BetterListViewInvalidationLevel)Math.Max(Math.Max((int)invalidationInfo.Level, (int)invalidationInfo2.Level), (int)BetterListViewInvalidationLevel.Layout);
+					BetterListViewInvalidationLevel level = (BetterListViewInvalidationLevel)Math.Max(Math.Max((int)invalidationInfo.Level, (int)groupsInvalidationInfo.Level), (int)BetterListViewInvalidationLevel.Layout);
 					// Sorting flags are dropped, so a resize never re-sorts items.
-					BetterListViewInvalidationFlags betterListViewInvalidationFlags = (invalidationInfo.Flags & ~BetterListViewInvalidationFlags.Sorting) | (invalidationInfo2.Flags & ~BetterListViewInvalidationFlags.Sorting);
+					BetterListViewInvalidationFlags flags = (invalidationInfo.Flags & ~BetterListViewInvalidationFlags.Sorting) | (groupsInvalidationInfo.Flags & ~BetterListViewInvalidationFlags.Sorting);
 					// A Measure-level change invalidates the default group, every group and every
 					// item, so sizes are measured again and not reused.
-					if (betterListViewInvalidationLevel >= BetterListViewInvalidationLevel.Measure) {
+					if (level >= BetterListViewInvalidationLevel.Measure) {
 						((IBetterListViewStateElement)this.defaultGroup).OnStateChanged(ViewAction.Remeasure);
 						foreach (BetterListViewGroup current in this.Groups) {
 							((IBetterListViewStateElement)current).OnStateChanged(ViewAction.Remeasure);
 						}
-						foreach (BetterListViewItem current2 in this) {
-							((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Remeasure);
+						foreach (BetterListViewItem item in this) {
+							((IBetterListViewStateElement)item).OnStateChanged(ViewAction.Remeasure);
 						}
 					}
-					this.Invalidate(betterListViewInvalidationLevel, betterListViewInvalidationFlags);
+					this.Invalidate(level, flags);
 					this.ProcessInvalidation();
 					// The level is reset to None after processing, but the remaining flags are
 					// kept.
@@ -394,8 +394,8 @@ namespace ComponentOwl.BetterThumbnailBrowser
 						boundSize = new Size(0, 0);
 					}
 				} else if (this.columnHeaders.Count == 0 && this.itemList.Count != 0 && this.View == BetterListViewView.Details && this.AutoSizeItemsInDetailsView) {
-					foreach (BetterListViewItem current2 in this.itemList) {
-						((IBetterListViewStateElement)current2).OnStateChanged(ViewAction.Remeasure);
+					foreach (BetterListViewItem item in this.itemList) {
+						((IBetterListViewStateElement)item).OnStateChanged(ViewAction.Remeasure);
 					}
 					this.RecalculateLayout(false, newVScrollBarVisible || newVScrollBarVisibleForced);
 				}

@@ -430,10 +430,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
             {
                 foreach (BetterListViewItem current in this.Items)
                 {
-                    object value2 = current.Value;
+                    object itemValue = current.Value;
                     // Matches by value, so a separately boxed number selects its item too. The
                     // first matching item in Items order wins.
-                    if (value2 != null && object.Equals(value, value2))
+                    if (itemValue != null && object.Equals(value, itemValue))
                     {
                         this.SelectedItemKeys = new BetterListViewItem[]
                         {
@@ -470,10 +470,10 @@ namespace ComponentOwl.BetterThumbnailBrowser
                 BetterListViewItemSet betterListViewItemSet = new BetterListViewItemSet();
                 foreach (BetterListViewItem current in this.Items)
                 {
-                    object value2 = current.Value;
+                    object itemValue = current.Value;
                     // Items whose Value is null are never selected, even if null is in the given
                     // values.
-                    if (value2 != null && set.Contains(value2))
+                    if (itemValue != null && set.Contains(itemValue))
                     {
                         betterListViewItemSet.Add(current);
                     }

@@ -568,12 +568,12 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                 }
             } else if ((HitTestInfo.Locations & BetterListViewHitTestLocations.ContentArea) == BetterListViewHitTestLocations.ContentArea &&
                         (ToolTipInfo.IsEmpty == false)) {
-                Rectangle bounds2 = ClientRectangleInner;
+                Rectangle clientBounds = ClientRectangleInner;
                 if ((ToolTipInfo.Location == BetterListViewToolTipLocation.Client)) {
                     BetterListViewToolTipInfo toolTipInfoPre = ToolTipInfo;
                     Rectangle toolTipBounds =
-                    new Rectangle((bounds2.Left + toolTipInfoPre.Bounds.Left),
-                    (bounds2.Top + toolTipInfoPre.Bounds.Top),
+                    new Rectangle((clientBounds.Left + toolTipInfoPre.Bounds.Left),
+                    (clientBounds.Top + toolTipInfoPre.Bounds.Top),
                     toolTipInfoPre.Bounds.Width,
                     toolTipInfoPre.Bounds.Height);
                     if ((toolTipBounds.Contains(ptMouse))) {
@@ -582,7 +582,7 @@ namespace ComponentOwl.BetterThumbnailBrowser {
                     }
                 }
                 if ((toolTipInfo.IsEmpty)) {
-                    bounds = bounds2;
+                    bounds = clientBounds;
                     toolTipInfo = ToolTipInfo;
                 }
                 // shouldShow stays false, so a control-level tooltip with

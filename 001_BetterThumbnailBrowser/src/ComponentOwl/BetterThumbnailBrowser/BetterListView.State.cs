@@ -631,15 +631,15 @@ namespace ComponentOwl.BetterThumbnailBrowser
                         // whose Visible is false are skipped, so the list can be shorter than
                         // that.
                         List<BetterListViewColumnHeader> list = new List<BetterListViewColumnHeader>(this.visibleColumnRange.Last - this.visibleColumnRange.First + 1);
-                        int num = this.visibleColumnRange.First;
-                        while (num <= this.visibleColumnRange.Last)
+                        int index = this.visibleColumnRange.First;
+                        while (index <= this.visibleColumnRange.Last)
                         {
-                            BetterListViewColumnHeader columnHeader = this.columnHeaders[num];
+                            BetterListViewColumnHeader columnHeader = this.columnHeaders[index];
                             if (columnHeader.Visible)
                             {
                                 list.Add(columnHeader);
                             }
-                            num++;
+                            index++;
                         }
                         this.cachedColumns = list.AsReadOnly();
                     }
@@ -662,13 +662,13 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (!this.visibleGroupRange.IsEmpty)
                     {
                         List<BetterListViewGroup> list = new List<BetterListViewGroup>(this.visibleGroupRange.Last - this.visibleGroupRange.First + 1);
-                        int num = this.visibleGroupRange.First;
-                        while (num <= this.visibleGroupRange.Last)
+                        int index = this.visibleGroupRange.First;
+                        while (index <= this.visibleGroupRange.Last)
                         {
                             // Unlike TopGroup, this list keeps the default group when it lies in
                             // the visible range.
-                            list.Add(this.groupList[num]);
-                            num++;
+                            list.Add(this.groupList[index]);
+                            index++;
                         }
                         this.cachedGroups = list.AsReadOnly();
                     }
@@ -691,11 +691,11 @@ namespace ComponentOwl.BetterThumbnailBrowser
                     if (!this.visibleItemRange.IsEmpty)
                     {
                         List<BetterListViewItem> list = new List<BetterListViewItem>(this.visibleItemRange.Last - this.visibleItemRange.First + 1);
-                        int num = this.visibleItemRange.First;
-                        while (num <= this.visibleItemRange.Last)
+                        int index = this.visibleItemRange.First;
+                        while (index <= this.visibleItemRange.Last)
                         {
-                            list.Add(this.itemList[num]);
-                            num++;
+                            list.Add(this.itemList[index]);
+                            index++;
                         }
                         this.cachedItems = list.AsReadOnly();
                     }
